@@ -1,0 +1,55 @@
+using System.Buffers;
+
+namespace MiviDex.Rpc;
+
+public enum EnvelopeKind : byte
+{
+    Request = 0,
+    Response = 1,
+    Error = 2,
+    Event = 3
+}
+
+/// <summary>
+/// Lane picks buffering: State keeps only the newest, Ordered queues and counts drops.
+/// </summary>
+public enum RpcLane : byte
+{
+    Control = 0,
+    Ordered = 1,
+    State = 2
+}
+
+public enum RpcDispatch : byte
+{
+    Sequential = 0,
+    Concurrent = 1
+}
+
+public interface IRpcCoalescable
+{
+    bool CanCoalesce { get; }
+}
+
+public interface IRpcSerializerProvider
+{
+    RpcBuffer Serialize(object value);
+    object Deserialize(Type targetType, ReadOnlyMemory<byte> data);
+}
+
+public interface IRpcSerializable<T>
+    where T : new()
+{
+    /// <summary>
+    /// Each serializable type exposes its serializer statically, so no instance is needed to find
+    /// it.
+    /// </summary>
+    static abstract IRpcSerializer<T> Serializer { get; }
+}
+
+public interface IRpcSerializer<T>
+{
+    RpcBuffer Serialize(T value);
+    void WriteFields(FlatBufferWriter writer, T value);
+    T Deserialize(FlatBufferReader reader);
+}
