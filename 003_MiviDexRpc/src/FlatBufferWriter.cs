@@ -85,11 +85,11 @@ public partial class FlatBufferWriter
 
     private static byte[] BuildEmptyTable()
     {
-        // 12 bytes: root offset 4, a 4-byte vtable with no fields, then the table whose soffset of
+        // 12 bytes: root offset 8, a 4-byte vtable with no fields, then the table whose soffset of
         // 4 points back to that vtable.
         byte[] buffer = new byte[12];
         // Root offset
-        BinaryPrimitives.WriteInt32LittleEndian(buffer.AsSpan(0), 4);
+        BinaryPrimitives.WriteInt32LittleEndian(buffer.AsSpan(0), 8);
         // V-Table
         BinaryPrimitives.WriteUInt16LittleEndian(buffer.AsSpan(4), 4); // vtable size
         BinaryPrimitives.WriteUInt16LittleEndian(buffer.AsSpan(6), 4); // object size

@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.WebSockets;
-using MiviDex.Rpc.Generated;
 using Microsoft.AspNetCore.Http;
 using Serilog;
 

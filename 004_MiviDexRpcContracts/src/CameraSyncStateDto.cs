@@ -8,7 +8,7 @@ namespace MiviDex.Rpc.Contracts;
 /// Teleport frames are never coalesced.
 /// </summary>
 [RpcTable]
-public class CameraSyncStateDto : IRpcCoalescable
+public partial class CameraSyncStateDto : IRpcCoalescable
 {
     /// <summary>
     /// Only smooth frames may be merged with newer ones; dropping a teleport frame would lose the

@@ -4,7 +4,7 @@ namespace MiviDex.Rpc.Contracts;
 
 /// <summary>Wire shape of a completed drawing stroke.</summary>
 [RpcTable]
-public class DrawingStrokeDto
+public partial class DrawingStrokeDto
 {
     /// <summary>
     /// Points, PointGameTimes and Pressures are separate parallel arrays, so each entry in one is

@@ -6,7 +6,7 @@ namespace MiviDex.Rpc.Contracts;
 /// Mirrored playback state payload shared between the members of a room.
 /// </summary>
 [RpcTable]
-public class GameMirrorStateDto
+public partial class GameMirrorStateDto
 {
     /// <summary>Identifies the synchronized room the state belongs to.</summary>
     public string RoomName { get; set; } = "";

@@ -6,7 +6,7 @@ namespace MiviDex.Rpc.Contracts;
 /// Request body for a new asset upload. The <c>WorkspaceId</c> +
 /// <c>IdempotencyKey</c> pair identifies the upload across retries.
 /// </summary>
-public class HostedAssetUploadRequestDto
+public partial class HostedAssetUploadRequestDto
 {
     /// <summary>
     /// Reusing the same IdempotencyKey for a retry is what lets the server treat it as the same
@@ -23,7 +23,7 @@ public class HostedAssetUploadRequestDto
 /// Response to an upload request: the URL the client should send the bytes
 /// to, or <see cref="AlreadyExists"/> when the asset is already known.
 /// </summary>
-public class HostedAssetUploadDto
+public partial class HostedAssetUploadDto
 {
     /// <summary>
     /// When AlreadyExists is true the asset is already known, so no bytes need sending to
@@ -41,14 +41,14 @@ public class HostedAssetUploadDto
 /// Carries the same WorkspaceId and IdempotencyKey pair as the upload request, so the confirmation
 /// is tied to that upload.
 /// </summary>
-public class HostedAssetConfirmDto
+public partial class HostedAssetConfirmDto
 {
     public string WorkspaceId    { get; set; } = "";
     public string IdempotencyKey { get; set; } = "";
     public long   AssetId        { get; set; }
 }
 
-public class HostedAssetDownloadArgsDto
+public partial class HostedAssetDownloadArgsDto
 {
     public string WorkspaceId { get; set; } = "";
     public long   AssetId     { get; set; }
@@ -57,7 +57,7 @@ public class HostedAssetDownloadArgsDto
 /// <summary>
 /// Time-boxed download URL for an asset.
 /// </summary>
-public class HostedAssetDownloadDto
+public partial class HostedAssetDownloadDto
 {
     /// <summary>
     /// DownloadUrl is only good for TtlSeconds, so a fresh one is requested after it lapses.
@@ -73,7 +73,7 @@ public class HostedAssetDownloadDto
 /// <summary>
 /// IsDeleted rows are still listed, so a client can drop its local copy when it sees one.
 /// </summary>
-public class HostedAssetDto
+public partial class HostedAssetDto
 {
     public string WorkspaceId { get; set; } = "";
     public long   AssetId     { get; set; }
@@ -84,7 +84,7 @@ public class HostedAssetDto
     public bool   IsDeleted   { get; set; }
 }
 
-public class HostedAssetListDto
+public partial class HostedAssetListDto
 {
     public System.Collections.Generic.IList<HostedAssetDto> Assets { get; set; }
         = new System.Collections.Generic.List<HostedAssetDto>();
@@ -93,7 +93,7 @@ public class HostedAssetListDto
 /// <summary>
 /// Subscribe to workspace changes since a given sequence number.
 /// </summary>
-public class HostedSubscribeArgsDto
+public partial class HostedSubscribeArgsDto
 {
     public string WorkspaceId { get; set; } = "";
     /// <summary>
@@ -107,7 +107,7 @@ public class HostedSubscribeArgsDto
 /// One entry in a workspace's ordered change feed; Seq orders entries within a workspace and
 /// PayloadJson holds the entity data as JSON text.
 /// </summary>
-public class HostedChangeDto
+public partial class HostedChangeDto
 {
     public string WorkspaceId   { get; set; } = "";
     public long   Seq           { get; set; }

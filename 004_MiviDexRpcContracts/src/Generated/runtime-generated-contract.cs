@@ -13,7 +13,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class SubscribeChanges_Args : IRpcSerializable<SubscribeChanges_Args>
     {
         public static IRpcSerializer<SubscribeChanges_Args> Serializer { get; } = new SubscribeChanges_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedSubscribeArgsDto Args { get; set; }
+        public Rpc.Contracts.HostedSubscribeArgsDto Args { get; set; }
 
         private sealed class SubscribeChanges_Args__Serializer : IRpcSerializer<SubscribeChanges_Args>
         {
@@ -31,7 +31,7 @@ namespace MiviDex.Rpc.Contracts.Generated
                 // Field index 0 is the wire identity of Args. Deserialize reads the same index, so
                 // the two must change together. Renumbering breaks payloads written by the other
                 // side of the connection.
-                writer.WriteTable(0, value.Args, static (w, v) => Rpc.Contracts.Generated.HostedSubscribeArgsDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Args, static (w, v) => Rpc.Contracts.HostedSubscribeArgsDto.Serializer.WriteFields(w, v));
             }
 
             public SubscribeChanges_Args Deserialize(FlatBufferReader reader)
@@ -39,7 +39,7 @@ namespace MiviDex.Rpc.Contracts.Generated
                 var result = new SubscribeChanges_Args();
                 // The nested table is read back through HostedSubscribeArgsDto's own serializer,
                 // from the same slot 0 the writer used.
-                result.Args = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedSubscribeArgsDto.Serializer.Deserialize(r));
+                result.Args = reader.ReadTable(0, static r => Rpc.Contracts.HostedSubscribeArgsDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -164,7 +164,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class RecordDraftEvent_Args : IRpcSerializable<RecordDraftEvent_Args>
     {
         public static IRpcSerializer<RecordDraftEvent_Args> Serializer { get; } = new RecordDraftEvent_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedRecordDraftEventDto Command { get; set; }
+        public Rpc.Contracts.HostedRecordDraftEventDto Command { get; set; }
 
         private sealed class RecordDraftEvent_Args__Serializer : IRpcSerializer<RecordDraftEvent_Args>
         {
@@ -177,13 +177,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, RecordDraftEvent_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedRecordDraftEventDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedRecordDraftEventDto.Serializer.WriteFields(w, v));
             }
 
             public RecordDraftEvent_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new RecordDraftEvent_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedRecordDraftEventDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedRecordDraftEventDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -196,7 +196,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class ClearDraft_Args : IRpcSerializable<ClearDraft_Args>
     {
         public static IRpcSerializer<ClearDraft_Args> Serializer { get; } = new ClearDraft_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedClearDraftDto Command { get; set; }
+        public Rpc.Contracts.HostedClearDraftDto Command { get; set; }
 
         private sealed class ClearDraft_Args__Serializer : IRpcSerializer<ClearDraft_Args>
         {
@@ -209,13 +209,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, ClearDraft_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedClearDraftDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedClearDraftDto.Serializer.WriteFields(w, v));
             }
 
             public ClearDraft_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new ClearDraft_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedClearDraftDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedClearDraftDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -317,7 +317,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class SetGameWinner_Args : IRpcSerializable<SetGameWinner_Args>
     {
         public static IRpcSerializer<SetGameWinner_Args> Serializer { get; } = new SetGameWinner_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedGameWinnerDto Command { get; set; }
+        public Rpc.Contracts.HostedGameWinnerDto Command { get; set; }
 
         private sealed class SetGameWinner_Args__Serializer : IRpcSerializer<SetGameWinner_Args>
         {
@@ -330,13 +330,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, SetGameWinner_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedGameWinnerDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedGameWinnerDto.Serializer.WriteFields(w, v));
             }
 
             public SetGameWinner_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new SetGameWinner_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedGameWinnerDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedGameWinnerDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -349,7 +349,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class SwapGameSides_Args : IRpcSerializable<SwapGameSides_Args>
     {
         public static IRpcSerializer<SwapGameSides_Args> Serializer { get; } = new SwapGameSides_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedGameSidesDto Command { get; set; }
+        public Rpc.Contracts.HostedGameSidesDto Command { get; set; }
 
         private sealed class SwapGameSides_Args__Serializer : IRpcSerializer<SwapGameSides_Args>
         {
@@ -362,13 +362,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, SwapGameSides_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedGameSidesDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedGameSidesDto.Serializer.WriteFields(w, v));
             }
 
             public SwapGameSides_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new SwapGameSides_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedGameSidesDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedGameSidesDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -381,7 +381,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class UpdateGame_Args : IRpcSerializable<UpdateGame_Args>
     {
         public static IRpcSerializer<UpdateGame_Args> Serializer { get; } = new UpdateGame_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedGameUpdateDto Command { get; set; }
+        public Rpc.Contracts.HostedGameUpdateDto Command { get; set; }
 
         private sealed class UpdateGame_Args__Serializer : IRpcSerializer<UpdateGame_Args>
         {
@@ -394,13 +394,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, UpdateGame_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedGameUpdateDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedGameUpdateDto.Serializer.WriteFields(w, v));
             }
 
             public UpdateGame_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new UpdateGame_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedGameUpdateDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedGameUpdateDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -413,7 +413,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class SetGameActive_Args : IRpcSerializable<SetGameActive_Args>
     {
         public static IRpcSerializer<SetGameActive_Args> Serializer { get; } = new SetGameActive_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedGameActivateDto Command { get; set; }
+        public Rpc.Contracts.HostedGameActivateDto Command { get; set; }
 
         private sealed class SetGameActive_Args__Serializer : IRpcSerializer<SetGameActive_Args>
         {
@@ -426,13 +426,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, SetGameActive_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedGameActivateDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedGameActivateDto.Serializer.WriteFields(w, v));
             }
 
             public SetGameActive_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new SetGameActive_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedGameActivateDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedGameActivateDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -503,7 +503,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class AcquireLease_Args : IRpcSerializable<AcquireLease_Args>
     {
         public static IRpcSerializer<AcquireLease_Args> Serializer { get; } = new AcquireLease_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedLeaseAcquireDto Command { get; set; }
+        public Rpc.Contracts.HostedLeaseAcquireDto Command { get; set; }
 
         private sealed class AcquireLease_Args__Serializer : IRpcSerializer<AcquireLease_Args>
         {
@@ -516,13 +516,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, AcquireLease_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedLeaseAcquireDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedLeaseAcquireDto.Serializer.WriteFields(w, v));
             }
 
             public AcquireLease_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new AcquireLease_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedLeaseAcquireDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedLeaseAcquireDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -535,7 +535,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class Heartbeat_Args : IRpcSerializable<Heartbeat_Args>
     {
         public static IRpcSerializer<Heartbeat_Args> Serializer { get; } = new Heartbeat_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedLeaseHeartbeatDto Command { get; set; }
+        public Rpc.Contracts.HostedLeaseHeartbeatDto Command { get; set; }
 
         private sealed class Heartbeat_Args__Serializer : IRpcSerializer<Heartbeat_Args>
         {
@@ -548,13 +548,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, Heartbeat_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedLeaseHeartbeatDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedLeaseHeartbeatDto.Serializer.WriteFields(w, v));
             }
 
             public Heartbeat_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new Heartbeat_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedLeaseHeartbeatDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedLeaseHeartbeatDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -567,7 +567,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class ReleaseLease_Args : IRpcSerializable<ReleaseLease_Args>
     {
         public static IRpcSerializer<ReleaseLease_Args> Serializer { get; } = new ReleaseLease_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedLeaseReleaseDto Command { get; set; }
+        public Rpc.Contracts.HostedLeaseReleaseDto Command { get; set; }
 
         private sealed class ReleaseLease_Args__Serializer : IRpcSerializer<ReleaseLease_Args>
         {
@@ -580,13 +580,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, ReleaseLease_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedLeaseReleaseDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedLeaseReleaseDto.Serializer.WriteFields(w, v));
             }
 
             public ReleaseLease_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new ReleaseLease_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedLeaseReleaseDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedLeaseReleaseDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -680,7 +680,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class CreateMatch_Args : IRpcSerializable<CreateMatch_Args>
     {
         public static IRpcSerializer<CreateMatch_Args> Serializer { get; } = new CreateMatch_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedMatchCommandDto Command { get; set; }
+        public Rpc.Contracts.HostedMatchCommandDto Command { get; set; }
 
         private sealed class CreateMatch_Args__Serializer : IRpcSerializer<CreateMatch_Args>
         {
@@ -693,13 +693,13 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, CreateMatch_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedMatchCommandDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedMatchCommandDto.Serializer.WriteFields(w, v));
             }
 
             public CreateMatch_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new CreateMatch_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedMatchCommandDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedMatchCommandDto.Serializer.Deserialize(r));
                 return result;
             }
         }
@@ -712,7 +712,7 @@ namespace MiviDex.Rpc.Contracts.Generated
     public sealed class UpdateMatch_Args : IRpcSerializable<UpdateMatch_Args>
     {
         public static IRpcSerializer<UpdateMatch_Args> Serializer { get; } = new UpdateMatch_Args__Serializer();
-        public Rpc.Contracts.Generated.HostedMatchCommandDto Command { get; set; }
+        public Rpc.Contracts.HostedMatchCommandDto Command { get; set; }
 
         private sealed class UpdateMatch_Args__Serializer : IRpcSerializer<UpdateMatch_Args>
         {
@@ -725,70 +725,15 @@ namespace MiviDex.Rpc.Contracts.Generated
 
             public void WriteFields(FlatBufferWriter writer, UpdateMatch_Args value)
             {
-                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.Generated.HostedMatchCommandDto.Serializer.WriteFields(w, v));
+                writer.WriteTable(0, value.Command, static (w, v) => Rpc.Contracts.HostedMatchCommandDto.Serializer.WriteFields(w, v));
             }
 
             public UpdateMatch_Args Deserialize(FlatBufferReader reader)
             {
                 var result = new UpdateMatch_Args();
-                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.Generated.HostedMatchCommandDto.Serializer.Deserialize(r));
+                result.Command = reader.ReadTable(0, static r => Rpc.Contracts.HostedMatchCommandDto.Serializer.Deserialize(r));
                 return result;
             }
         }
-    }
-
-    /// <summary>
-    /// Routes the "hostedmatch." methods to an IHostedMatchRpc implementation. Create and update
-    /// receive the same command type.
-    /// </summary>
-    public sealed class HostedMatchRpcDispatcher : IRpcDispatcher
-    {
-        public static HostedMatchRpcDispatcher Instance { get; } = new();
-
-        /// <summary>
-        /// Keep this table in step with the switch in InvokeAsync. Lookup is ordinal and
-        /// case-sensitive.
-        /// </summary>
-        private static readonly Dictionary<string, System.Type> _parameterTypes = new(StringComparer.Ordinal)
-        {
-            { "hostedmatch.list_matches", typeof(ListMatches_Args) },
-            { "hostedmatch.create_match", typeof(CreateMatch_Args) },
-            { "hostedmatch.update_match", typeof(UpdateMatch_Args) },
-        };
-
-        public IReadOnlyDictionary<string, System.Type> ParameterTypes => _parameterTypes;
-
-        public async Task<object> InvokeAsync(object implementation, string method, object args)
-        {
-            var impl = (IHostedMatchRpc)implementation;
-            // Because create and update share a payload shape, a payload sent under the wrong one
-            // of those two method names still passes the type check here.
-            return method switch
-            {
-                "hostedmatch.list_matches" => await impl.ListMatches(
-                    (args as ListMatches_Args ?? throw RpcException.BadRequest("Method 'hostedmatch.list_matches' requires arguments of type 'ListMatches_Args'")).WorkspaceId),
-                "hostedmatch.create_match" => await impl.CreateMatch(
-                    (args as CreateMatch_Args ?? throw RpcException.BadRequest("Method 'hostedmatch.create_match' requires arguments of type 'CreateMatch_Args'")).Command),
-                "hostedmatch.update_match" => await impl.UpdateMatch(
-                    (args as UpdateMatch_Args ?? throw RpcException.BadRequest("Method 'hostedmatch.update_match' requires arguments of type 'UpdateMatch_Args'")).Command),
-                _ => throw new InvalidOperationException($"Unknown method: {method}"),
-            };
-        }
-
-        public bool IsSubscription(string method) => method switch
-        {
-            _ => false,
-        };
-
-        public string? GetChannel(string method) => method switch
-        {
-            _ => null,
-        };
-
-        /// <summary>
-        /// As in every dispatcher in this file, all methods require authentication regardless of
-        /// name.
-        /// </summary>
-        public bool RequiresAuth(string method) => true;
     }
 }

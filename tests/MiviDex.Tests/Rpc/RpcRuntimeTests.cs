@@ -1,0 +1,102 @@
+using System.Net;
+using System.Net.WebSockets;
+using MiviDex.Rpc;
+using MiviDex.Rpc.Client;
+using MiviDex.Rpc.Contracts;
+using MiviDex.Web.Rpc;
+
+namespace MiviDex.Tests.Rpc;
+
+public class RpcRuntimeTests
+{
+    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
+
+    private static async Task<RpcClient> ConnectAsync(RpcLoopbackServer server)
+    {
+        var client = new RpcClient(new RpcClientOptions { Url = server.RpcUrl }, new HybridRpcSerializerProvider());
+        await client.ConnectAsync(server.RpcUrl);
+        return client;
+    }
+
+    [Fact]
+    public async Task Request_reaches_the_registered_service_and_its_answer_comes_back()
+    {
+        await using var server = await RpcLoopbackServer.StartAsync();
+        await using var client = await ConnectAsync(server);
+
+        var answer = await client.CallAsync<string>("ping.echo", "hello").WaitAsync(Timeout);
+
+        Assert.Equal("echo: hello", answer);
+    }
+
+    [Fact]
+    public async Task Unknown_method_and_missing_payload_come_back_as_rpc_errors()
+    {
+        await using var server = await RpcLoopbackServer.StartAsync();
+        await using var client = await ConnectAsync(server);
+
+        var unknown = await Assert.ThrowsAsync<RpcException>(() => client.CallAsync<string>("ping.nope", "x").WaitAsync(Timeout));
+        Assert.Equal(404, unknown.Code);
+
+        var empty = await Assert.ThrowsAsync<RpcException>(() => client.CallRawAsync("ping.echo", Array.Empty<byte>()).WaitAsync(Timeout));
+        Assert.Equal(400, empty.Code);
+
+        // The connection stays usable after an error.
+        Assert.Equal("echo: again", await client.CallAsync<string>("ping.echo", "again").WaitAsync(Timeout));
+    }
+
+    [Fact]
+    public async Task Subscription_receives_published_events_and_stops_after_unsubscribe()
+    {
+        await using var server = await RpcLoopbackServer.StartAsync();
+        await using var client = await ConnectAsync(server);
+
+        var subscription = await client.SubscribeAsync<DrawingEventDto>("drawing.subscribe_drawing_events", "room-1").WaitAsync(Timeout);
+        Assert.Equal("drawing.events", subscription.Channel);
+        var received = new TaskCompletionSource<DrawingEventDto>(TaskCreationOptions.RunContinuationsAsynchronously);
+        subscription.EventReceived += evt => received.TrySetResult(evt);
+
+        await WaitUntil(() => server.Drawing.SubscriberCount == 1);
+        await client.CallAsync("drawing.send_event", new MiviDex.Rpc.Contracts.Generated.SendEvent_Args
+        {
+            Evt = new DrawingEventDto { RoomName = "room-1", EventType = "stroke", StrokeId = "s1", Points = [new Vector3Dto { X = 1, Y = 2, Z = 3 }] },
+        }).WaitAsync(Timeout);
+
+        var evt = await received.Task.WaitAsync(Timeout);
+        Assert.Equal("s1", evt.StrokeId);
+        Assert.Equal(3f, Assert.Single(evt.Points).Z);
+
+        await subscription.DisposeAsync();
+        await server.Drawing.SubscriberEnded.Task.WaitAsync(Timeout);
+        Assert.Equal(0, server.Drawing.SubscriberCount);
+    }
+
+    [Fact]
+    public async Task Pairing_token_is_checked_at_the_upgrade()
+    {
+        await using var server = await RpcLoopbackServer.StartAsync();
+        var token = RpcPairingTokenStore.GenerateToken();
+        server.PairingTokens.Register(token, "companion-1");
+
+        using var refused = new ClientWebSocket();
+        refused.Options.CollectHttpResponseDetails = true;
+        refused.Options.SetRequestHeader("Authorization", "Bearer not-" + token);
+        await Assert.ThrowsAsync<WebSocketException>(() => refused.ConnectAsync(new Uri(server.RpcUrl), CancellationToken.None));
+        Assert.Equal(HttpStatusCode.Unauthorized, refused.HttpStatusCode);
+
+        using var paired = new ClientWebSocket();
+        paired.Options.SetRequestHeader("Authorization", "Bearer " + token);
+        await paired.ConnectAsync(new Uri(server.RpcUrl), CancellationToken.None);
+        Assert.Equal(WebSocketState.Open, paired.State);
+    }
+
+    private static async Task WaitUntil(Func<bool> condition)
+    {
+        var deadline = DateTime.UtcNow + Timeout;
+        while (!condition())
+        {
+            if (DateTime.UtcNow > deadline) throw new TimeoutException();
+            await Task.Delay(20);
+        }
+    }
+}
