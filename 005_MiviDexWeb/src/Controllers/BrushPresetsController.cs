@@ -1,6 +1,6 @@
 using MiviDex.Common.Auth.Filters;
 using MiviDex.Common.Config;
-using BlueBottleIPC.LeagueBroadcast.Commands;
+using NordeTecIPC.LeagueBroadcast.Commands;
 using Microsoft.AspNetCore.Mvc;
 
 namespace MiviDex.Web.Controllers;

@@ -10,7 +10,7 @@ using MiviDex.GameLib.Ingame.State.Data;
 using MiviDex.GameLib.Ingame.State.Transition;
 using MiviDex.GameLib.Ingame.Utility;
 using MiviDex.Web.Utils;
-using BlueBottleIPC.LeagueBroadcast.Snapshot;
+using NordeTecIPC.LeagueBroadcast.Snapshot;
 using Farsight.Extensions;
 using Microsoft.AspNetCore.Mvc;
 

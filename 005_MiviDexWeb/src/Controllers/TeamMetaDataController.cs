@@ -7,7 +7,7 @@ using System.Text.Json.Serialization;
 using MiviDex.Common.Logging;
 using MiviDex.Common.JsonConverters;
 using Farsight.Auth;
-using BlueBottleIPC.LeagueBroadcast.Commands;
+using NordeTecIPC.LeagueBroadcast.Commands;
 
 using ColorUtils = MiviDex.Common.Utils.ColorUtils;
 

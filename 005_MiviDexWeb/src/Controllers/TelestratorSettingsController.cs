@@ -1,7 +1,7 @@
 using MiviDex.Common.Auth.Filters;
 using MiviDex.Common.Config;
 using Microsoft.AspNetCore.Mvc;
-using BlueBottleIPC.LeagueBroadcast.Commands;
+using NordeTecIPC.LeagueBroadcast.Commands;
 
 namespace MiviDex.Web.Controllers;
 

@@ -2,7 +2,7 @@ using MiviDex.Common.Auth.Filters;
 using MiviDex.Common.Window;
 using MiviDex.Web.Services;
 using Microsoft.AspNetCore.Mvc;
-using BlueBottleIPC.LeagueBroadcast.Commands;
+using NordeTecIPC.LeagueBroadcast.Commands;
 
 namespace MiviDex.Web.Controllers;
 

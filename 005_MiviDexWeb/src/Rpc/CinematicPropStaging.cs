@@ -3,9 +3,9 @@ using System.Threading.Channels;
 using MiviDex.Common.Api.Scene.Events;
 using MiviDex.GameLib.Cinematics;
 using MiviDex.GameLib.Cinematics.Data;
-using BlueBottleIPC.LeagueBroadcast.Cinematics;
-using BlueBottleIPC.LeagueBroadcast.Entity;
-using BlueBottleIPC.LeagueBroadcast.Scene;
+using NordeTecIPC.LeagueBroadcast.Cinematics;
+using NordeTecIPC.LeagueBroadcast.Entity;
+using NordeTecIPC.LeagueBroadcast.Scene;
 using Farsight.BBObject;
 using Microsoft.Extensions.Logging;
 
@@ -303,9 +303,9 @@ internal sealed class CinematicPropStaging : IDisposable
 
         return new ComponentTransform
         {
-            Position = new BlueBottleIPC.LeagueBroadcast.Common.Vector3 { X = position.X, Y = position.Y, Z = position.Z },
-            Rotation = new BlueBottleIPC.LeagueBroadcast.Common.Quaternion { X = rotation.X, Y = rotation.Y, Z = rotation.Z, W = rotation.W },
-            Scale = new BlueBottleIPC.LeagueBroadcast.Common.Vector3 { X = scale.X, Y = scale.Y, Z = scale.Z },
+            Position = new NordeTecIPC.LeagueBroadcast.Common.Vector3 { X = position.X, Y = position.Y, Z = position.Z },
+            Rotation = new NordeTecIPC.LeagueBroadcast.Common.Quaternion { X = rotation.X, Y = rotation.Y, Z = rotation.Z, W = rotation.W },
+            Scale = new NordeTecIPC.LeagueBroadcast.Common.Vector3 { X = scale.X, Y = scale.Y, Z = scale.Z },
             ParentId = 0,
         };
     }

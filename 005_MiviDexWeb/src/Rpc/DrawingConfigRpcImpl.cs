@@ -220,7 +220,7 @@ internal sealed class DrawingConfigRpcImpl(
     /// </summary>
     private void RequireStrokes()
     {
-        if (!featureProvider.HasFeature(BlueBottleIPC.LeagueBroadcast.Commands.Feature.Strokes))
+        if (!featureProvider.HasFeature(NordeTecIPC.LeagueBroadcast.Commands.Feature.Strokes))
             throw new RpcException(403, "Telestrator configuration requires the Strokes feature.");
     }
 

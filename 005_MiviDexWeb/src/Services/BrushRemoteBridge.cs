@@ -7,7 +7,7 @@ using MiviDex.Web.Dtos;
 using MiviDex.Web.Rpc;
 using Farsight;
 using Farsight.Auth;
-using BlueBottleIPC.LeagueBroadcast.Commands;
+using NordeTecIPC.LeagueBroadcast.Commands;
 using Microsoft.Extensions.Hosting;
 
 namespace MiviDex.Web.Services;
@@ -73,8 +73,8 @@ public class BrushRemoteBridge : IHostedService, ICasterSessionController, IDisp
     public bool IsSessionActive => _roomName != null;
     public string? CurrentRoomName => _roomName;
 
-    public BlueBottleIPC.LeagueBroadcast.Commands.Feature RequiredFeature
-        => BlueBottleIPC.LeagueBroadcast.Commands.Feature.Strokes_Remote;
+    public NordeTecIPC.LeagueBroadcast.Commands.Feature RequiredFeature
+        => NordeTecIPC.LeagueBroadcast.Commands.Feature.Strokes_Remote;
 
     public Task StartAsync(CancellationToken cancellationToken)
     {

@@ -14,7 +14,7 @@ using MiviDex.GameLib.Ingame.State.Data;
 using MiviDex.GameLib.Ingame.State.Serialization;
 using MiviDex.GameLib.PostGame;
 using MiviDex.Rpc.Contracts;
-using BlueBottleIPC.LeagueBroadcast.Snapshot;
+using NordeTecIPC.LeagueBroadcast.Snapshot;
 
 namespace MiviDex.Web.Services;
 
@@ -625,7 +625,7 @@ public class CasterCommandExecutor
     /// allow/deny rule itself, including how a null required feature is treated, is decided by
     /// CasterFeatureGate.IsAllowed.
     /// </summary>
-    private static Result? Reject(BlueBottleIPC.LeagueBroadcast.Commands.Feature? requiredFeature, string target, IFeatureProvider featureProvider)
+    private static Result? Reject(NordeTecIPC.LeagueBroadcast.Commands.Feature? requiredFeature, string target, IFeatureProvider featureProvider)
     {
         return CasterFeatureGate.IsAllowed(featureProvider, requiredFeature)
             ? null

@@ -1,4 +1,4 @@
-using BlueBottleIPC.LeagueBroadcast.Commands;
+using NordeTecIPC.LeagueBroadcast.Commands;
 using MiviDex.Common.Auth;
 using MiviDex.Common.Auth.Config;
 using MiviDex.Common.Config;

@@ -29,7 +29,7 @@ public sealed partial class LeagueUiVisibilityApplier(
         StyleSet styleSet,
         LeagueUiConfig config,
         bool autoInit,
-        Func<BlueBottleIPC.LeagueBroadcast.Commands.Feature, bool> hasFeature)
+        Func<NordeTecIPC.LeagueBroadcast.Commands.Feature, bool> hasFeature)
     {
         var states = new List<LeagueUiElementState>(LeagueUiElementCatalog.Elements.Count);
         foreach (var element in LeagueUiElementCatalog.Elements)

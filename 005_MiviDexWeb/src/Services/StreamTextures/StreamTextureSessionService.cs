@@ -1,6 +1,6 @@
-using Solbetec.Auth;
-using BlueBottleIPC.LeagueBroadcast.Commands;
-using Solbetec.BBObject;
+using Farsight.Auth;
+using NordeTecIPC.LeagueBroadcast.Commands;
+using Farsight.BBObject;
 using Microsoft.AspNetCore.WebUtilities;
 using System.Collections.Concurrent;
 using System.Net.Http.Headers;
