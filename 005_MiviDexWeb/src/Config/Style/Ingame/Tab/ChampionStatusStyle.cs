@@ -1,5 +1,4 @@
 using MiviDex.Common.Style.Shared;
-using Farsight.Extensions;
 
 namespace MiviDex.Web.Config.Style.Ingame.Tab;
 

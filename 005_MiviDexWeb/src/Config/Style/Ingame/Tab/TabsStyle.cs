@@ -5,7 +5,6 @@ using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Shared;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
-using Farsight.Extensions;
 
 namespace MiviDex.Web.Config.Style.Ingame.Tab;
 

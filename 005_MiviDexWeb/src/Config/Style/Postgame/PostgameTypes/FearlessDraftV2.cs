@@ -3,7 +3,6 @@ using System.Text.Json.Serialization;
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Shared;
-using NordeTecIPC.Bridge.EventPayloads.Events;
 using MiviDex.Common.Config;
 using NordeTecIPC.LeagueBroadcast.Commands;
 
