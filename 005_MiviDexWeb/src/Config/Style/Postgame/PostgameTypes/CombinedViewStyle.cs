@@ -3,6 +3,7 @@ using System.Text.Json.Serialization;
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Export;
+using NordeTec.Telemetry.Helpers;
 using MiviDex.Common.Config;
 using NordeTecIPC.LeagueBroadcast.Commands;
 

@@ -3,7 +3,9 @@ using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Shared;
 using MiviDex.Common.Style.Shared.ModularStyle;
+using NordeTecExpression;
 using NordeTecIPC.LeagueBroadcast.Commands;
+using NordeTecModular;
 using System.Text.Json.Serialization;
 
 namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes
