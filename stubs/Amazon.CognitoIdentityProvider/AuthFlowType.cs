@@ -1,0 +1,9 @@
+// Stand-in for the AWSSDK.CognitoIdentityProvider model (not served by the registry): the members
+// the program and the user pool stand-in use.
+namespace Amazon.CognitoIdentityProvider;
+
+public enum AuthFlowType
+{
+    USER_PASSWORD_AUTH,
+    REFRESH_TOKEN_AUTH,
+}
