@@ -1,0 +1,136 @@
+using System.Net;
+using System.Runtime.CompilerServices;
+using Amazon.CognitoIdentityProvider;
+using Amazon.CognitoIdentityProvider.Model;
+using Farsight.Auth;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using MiviDex.Common.Auth.Config;
+using MiviDex.Common.Auth.Providers;
+using MiviDex.Common.Auth.Services;
+using MiviDex.Common.Config;
+using MiviDex.Common.Window;
+using MiviDex.Web.Controllers;
+using MiviDex.Web.Services;
+
+namespace MiviDex.Tests.Auth;
+
+/// <summary>
+/// A user signed in by email through the user pool stand-in, and the feature gates of the
+/// controllers, registered the way HostServiceExtensions registers the feature provider.
+/// </summary>
+public sealed class FeatureGateTests : IAsyncLifetime
+{
+    private WebApplication _app = null!;
+    private HttpClient _client = null!;
+    private CredentialsConfig _credentials = null!;
+    private EmailPasswordAuth _emailPasswordAuth = null!;
+
+    [ModuleInitializer]
+    internal static void UseTemporaryDataFolder()
+    {
+        // Only where no other initializer of the test run has moved the data folder already.
+        var userFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MiviDex");
+        if (ConfigUtils.BaseAppDataPath == userFolder)
+            ConfigUtils.BaseAppDataPath = Path.Combine(Path.GetTempPath(), "mividex-tests-" + Guid.NewGuid().ToString("N"));
+    }
+
+    public async Task InitializeAsync()
+    {
+        var builder = WebApplication.CreateSlimBuilder();
+        builder.WebHost.UseTestServer();
+        builder.Services.AddControllers().AddApplicationPart(typeof(SceneConsoleWindowController).Assembly);
+        builder.Services.AddSingleton(new CredentialsConfig());
+        builder.Services.AddTransient<IFeatureProvider>(sp => sp.GetRequiredService<CredentialsConfig>());
+        builder.Services.AddScoped<IFeatureEntitlementService, FeatureEntitlementService>();
+        builder.Services.AddSingleton<IWindowService, OpenedWindows>();
+        builder.Services.AddSingleton<EmailPasswordAuth>();
+        _app = builder.Build();
+        _app.MapControllers();
+        await _app.StartAsync();
+        _client = _app.GetTestClient();
+        _credentials = _app.Services.GetRequiredService<CredentialsConfig>();
+        _emailPasswordAuth = _app.Services.GetRequiredService<EmailPasswordAuth>();
+    }
+
+    public async Task DisposeAsync() => await _app.DisposeAsync();
+
+    private static async Task<(string Email, string Password)> RegisterUser(bool confirmed)
+    {
+        var pool = new AmazonCognitoIdentityProviderClient();
+        var email = $"user-{Guid.NewGuid():N}@example.com";
+        const string password = "Correct-Horse-7";
+        await pool.SignUpAsync(new SignUpRequest { Username = email, Password = password });
+        if (confirmed)
+            await pool.AdminConfirmSignUpAsync(new AdminConfirmSignUpRequest { Username = email });
+        return (email, password);
+    }
+
+    [Fact]
+    public async Task FreeSignInHoldsNoPlanFeatureAndIsRefusedByTheGates()
+    {
+        var (email, password) = await RegisterUser(confirmed: true);
+
+        Assert.True(await _emailPasswordAuth.RequestLogin(_credentials, email, password, CancellationToken.None));
+        Assert.True(_credentials.IsValid());
+        Assert.Equal(email, _credentials.User?.Email);
+        Assert.Empty(_credentials.GetCurrentFeatures());
+
+        var console = await _client.PostAsync("/api/scripting/console/open", null);
+        Assert.Equal(HttpStatusCode.Forbidden, console.StatusCode);
+        var telestrator = await _client.PostAsync("/api/drawing/telestrator/open", null);
+        Assert.Equal(HttpStatusCode.Forbidden, telestrator.StatusCode);
+
+        // Only a feature the gateway grants opens a gate, and only its own.
+        _credentials.SetFeatures(["SceneEditorOperator"]);
+        console = await _client.PostAsync("/api/scripting/console/open", null);
+        Assert.Equal(HttpStatusCode.OK, console.StatusCode);
+        telestrator = await _client.PostAsync("/api/drawing/telestrator/open", null);
+        Assert.Equal(HttpStatusCode.Forbidden, telestrator.StatusCode);
+    }
+
+    [Fact]
+    public async Task WrongPasswordAndUnconfirmedAccountGiveNoSession()
+    {
+        var (email, password) = await RegisterUser(confirmed: true);
+        Assert.False(await _emailPasswordAuth.RequestLogin(_credentials, email, password + "x", CancellationToken.None));
+        Assert.False(await _emailPasswordAuth.RequestLogin(_credentials, "nobody-" + email, password, CancellationToken.None));
+        Assert.False(_credentials.IsValid());
+
+        var (unconfirmed, unconfirmedPassword) = await RegisterUser(confirmed: false);
+        await Assert.ThrowsAsync<UserNotConfirmedException>(() =>
+            _emailPasswordAuth.RequestLogin(_credentials, unconfirmed, unconfirmedPassword, CancellationToken.None));
+        Assert.False(_credentials.IsValid());
+
+        // Features granted to a session do not outlive it.
+        _credentials.SetFeatures(["SceneEditorOperator"]);
+        Assert.Empty(_credentials.GetCurrentFeatures());
+    }
+
+    /// <summary>
+    /// The host's window service: every window opens and records the pages it is sent to.
+    /// </summary>
+    private sealed class OpenedWindows : IWindowService
+    {
+        private sealed class Page : INavigatableWindow
+        {
+            public string? Url { get; private set; }
+            public void Navigate(string url) => Url = url;
+        }
+
+        public object FocusWindow(WindowType windowType) => new Page();
+        public object OpenWindow(WindowType windowType, WindowType? parentWindow = null) => new Page();
+        public INavigatableWindow OpenWebWindow(WindowType windowType, WindowType? parentWindow = null, string? url = null) => new Page();
+        public void CloseWindow(WindowType windowType) { }
+        public void RegisterWindow(WindowType windowType, object window) { }
+        public void MinimizeWindow(WindowType windowType) { }
+        public bool? MaximizeWindow(WindowType windowType) => null;
+        public object? GetWindow(WindowType windowType) => null;
+        public bool IsRestarting => false;
+        public void BeginRestart() { }
+        public void Restart() { }
+    }
+}
