@@ -64,10 +64,10 @@ public class GameDatabase
     /// </summary>
     public async Task<bool> StartNextGameAsync()
     {
-        var started = await _db.RunAsync(async db =>
+        var started = await _db.RunAsync<(bool Started, GameWithTeams? Game)>(async db =>
         {
             if (await db.Games.AnyAsync(g => g.IsActive))
-                return (Started: true, Game: (GameWithTeams?)null);
+                return (true, null);
             var matchId = await db.Matches.Where(m => m.IsActive).Select(m => (uint?)m.MatchId).FirstOrDefaultAsync();
             if (matchId == null)
                 return (false, null);
