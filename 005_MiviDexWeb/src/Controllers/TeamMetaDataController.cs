@@ -4,10 +4,9 @@ using MiviDex.Common.Database.Model.Member;
 using MiviDex.Common.Database.Model.Team;
 using System.Drawing;
 using System.Text.Json.Serialization;
-using MiviDex.Common.Logging;
 using MiviDex.Common.JsonConverters;
 using Farsight.Auth;
-using BlueBottleIPC.LeagueBroadcast.Commands;
+using NordeTecIPC.LeagueBroadcast.Commands;
 
 using ColorUtils = MiviDex.Common.Utils.ColorUtils;
 

@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
+using MiviDex.Common.JsonConverters;
 
 namespace MiviDex.Common.Database.Model.Team;
 
@@ -23,12 +24,16 @@ public class TeamData
 
     public bool IsActive { get; set; } = true;
 
+    [JsonConverter(typeof(RGBAColorToColorStringJsonConverter))]
     public int? PrimaryColor { get; set; }
 
+    [JsonConverter(typeof(RGBAColorToColorStringJsonConverter))]
     public int? SecondaryColor { get; set; }
 
+    [JsonConverter(typeof(RGBAColorToColorStringJsonConverter))]
     public int? TertiaryColor { get; set; }
 
+    [JsonConverter(typeof(RGBAColorToColorStringJsonConverter))]
     public int? BackgroundColor { get; set; }
 
     [JsonIgnore]
