@@ -178,10 +178,10 @@ public class SeasonDatabase
             var row = await db.Seasons.FindAsync(seasonId);
             if (row == null)
                 return SeasonDeleteResult.NotFound;
-            if (row.IsActive)
-                return SeasonDeleteResult.IsActive;
             if (await db.Seasons.CountAsync() == 1)
                 return SeasonDeleteResult.IsOnlySeason;
+            if (row.IsActive)
+                return SeasonDeleteResult.IsActive;
             deleted = await LoadSeasonAsync(db, db.Seasons.Where(s => s.SeasonId == seasonId), true);
             await db.TeamsInSeasons.Where(t => t.SeasonId == seasonId).ExecuteDeleteAsync();
             await db.TeamSeasonScores.Where(t => t.SeasonId == seasonId).ExecuteDeleteAsync();

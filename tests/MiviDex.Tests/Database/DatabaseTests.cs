@@ -1,0 +1,162 @@
+using Microsoft.Extensions.Logging.Abstractions;
+using MiviDex.Common.Config;
+using MiviDex.Common.Database;
+using MiviDex.Common.Database.Model.Match;
+using MiviDex.Common.Database.Model.Member;
+using MiviDex.Common.Database.Model.Team;
+
+namespace MiviDex.Tests.Database;
+
+/// <summary>
+/// The database classes as the host registers them, over a database file in a temporary data
+/// folder.
+/// </summary>
+public sealed class DatabaseTests : IDisposable
+{
+    private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "mividex-db-" + Guid.NewGuid().ToString("N"));
+    private readonly DatabaseController _controller;
+    private readonly TeamDatabase _teams;
+    private readonly MatchDatabase _matches;
+    private readonly GameDatabase _games;
+    private readonly SeasonDatabase _seasons;
+
+    public DatabaseTests()
+    {
+        ConfigUtils.BaseAppDataPath = _dataPath;
+        _controller = new DatabaseController(NullLogger<DatabaseController>.Instance);
+        _teams = new TeamDatabase(_controller, NullLogger<TeamDatabase>.Instance);
+        _matches = new MatchDatabase(_controller, NullLogger<MatchDatabase>.Instance);
+        _games = new GameDatabase(_controller, NullLogger<GameDatabase>.Instance);
+        _seasons = new SeasonDatabase(_controller, NullLogger<SeasonDatabase>.Instance);
+    }
+
+    public void Dispose()
+    {
+        _controller.Dispose();
+        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        try { Directory.Delete(_dataPath, true); } catch (IOException) { }
+    }
+
+    private Task<uint> AddTeam(string name) => _teams.AddTeamAsync(new TeamWithMembers
+    {
+        Name = name,
+        Tag = name.ToUpperInvariant(),
+        Members = [new TeamMember { Alias = name + "Top", Tag = "EUW", Role = TeamMemberRole.Player }],
+    });
+
+    [Fact]
+    public async Task TeamRoundTripsThroughCreateReadUpdateAndDelete()
+    {
+        var id = await AddTeam("Blue");
+        Assert.True(File.Exists(Path.Combine(ConfigUtils.DataPath, DatabaseController.DatabaseFileName)));
+
+        var team = await _teams.GetTeamAsync(id);
+        Assert.NotNull(team);
+        var member = Assert.Single(team.Members);
+        Assert.NotEqual(Guid.Empty, member.PUUID);
+
+        team.Name = "Blue Renamed";
+        team.Members[0].Alias = "NewAlias";
+        var added = new TeamMember { TeamId = id, Alias = "Sub", PUUID = Guid.NewGuid() };
+        await _teams.AddTeamMemberAsync(added);
+        // A change to the added member after it was added is written by the next update.
+        added.IconUri = "cache/teams/1/player.png";
+        Assert.True(await _teams.UpdateTeamAsync(team));
+
+        using (var reopened = new DatabaseController(NullLogger<DatabaseController>.Instance))
+        {
+            var stored = await new TeamDatabase(reopened, NullLogger<TeamDatabase>.Instance).GetTeamAsync(id);
+            Assert.Equal("Blue Renamed", stored!.Name);
+            Assert.Equal(["NewAlias", "Sub"], stored.Members.Select(m => m.Alias));
+            Assert.Equal("cache/teams/1/player.png", stored.Members[1].IconUri);
+        }
+
+        Assert.True(await _teams.RemoveTeamMemberAsync(added.MemberId));
+        Assert.True(await _teams.RemoveTeamAsync(id));
+        Assert.Null(await _teams.GetTeamAsync(id));
+        Assert.False(await _teams.RemoveTeamAsync(id));
+        Assert.False(await _teams.HasTeam());
+    }
+
+    [Fact]
+    public async Task MatchBetweenTwoTeamsPlaysItsGamesAndGetsItsWinner()
+    {
+        var blue = await AddTeam("Blue");
+        var red = await AddTeam("Red");
+        var matchId = await _matches.AddMatchAsync(
+            new MatchData { IsActive = true, Type = BestOfType.BO3, Date = new DateTime(2026, 1, 1, 18, 0, 0) },
+            [blue, red], TimeSpan.FromMinutes(45));
+
+        var match = await _matches.GetMatchAsync(matchId);
+        Assert.Equal(MatchLifecycleState.Current, match!.LifecycleState);
+        Assert.Equal([blue, red], match.Teams.Select(t => t.TeamId));
+        Assert.Equal([1, 2, 3], match.Games.Select(g => g.GameNumber));
+        Assert.Equal(new DateTime(2026, 1, 1, 19, 30, 0), match.Games[2].GameDate);
+        Assert.Equal(red, (await _matches.GetTeamAtStagePosition(matchId, 2))!.TeamId);
+
+        for (var i = 0; i < 2; i++)
+        {
+            Assert.True(await _games.StartNextGameAsync());
+            var game = await _games.GetCurrentGameAsync();
+            Assert.Equal(i + 1, game!.GameNumber);
+            Assert.True(await _games.SetGameWinner(game, red));
+            Assert.True(await _games.FinishCurrentGameAsync());
+        }
+        Assert.Null(await _games.GetCurrentGameAsync());
+        Assert.Equal(2, (await _games.GetPreviousGameAsync())!.GameNumber);
+
+        Assert.True(await _matches.FinishCurrentMatchAsync());
+        var finished = await _matches.GetMatchAsync(matchId);
+        Assert.Equal(red, finished!.WinnerId);
+        Assert.Equal(MatchLifecycleState.Completed, finished.LifecycleState);
+        Assert.False(finished.IsActive);
+        Assert.Equal([true, true, false], finished.Games.Select(g => g.IsComplete));
+        Assert.Null(await _matches.GetCurrentMatchAsync());
+        Assert.False(await _games.StartNextGameAsync());
+    }
+
+    [Fact]
+    public async Task SeasonStandingsCountAFinishedGame()
+    {
+        var seasonId = (await _seasons.GetCurrentSeasonIdAsync())!.Value;
+        var blue = await AddTeam("Blue");
+        var red = await AddTeam("Red");
+        await _matches.AddMatchAsync(new MatchData { IsActive = true, Type = BestOfType.BO1, SeasonId = seasonId }, [blue, red]);
+
+        await _games.StartNextGameAsync();
+        // A running game counts only once it is finished.
+        await _games.SetGameWinner((await _games.GetCurrentGameAsync())!, red);
+        Assert.All(await _seasons.GetSeasonStandingsAsync(seasonId), row => Assert.Equal(0u, row.GameWins + row.GameLosses));
+        await _games.FinishCurrentGameAsync();
+
+        var standings = await _seasons.GetSeasonStandingsAsync(seasonId);
+        Assert.Equal([red, blue], standings.Select(r => r.TeamId));
+        Assert.Equal((1u, 0u), (standings[0].GameWins, standings[0].GameLosses));
+        Assert.Equal((0u, 1u), (standings[1].GameWins, standings[1].GameLosses));
+
+        // A stored season score takes the place of the counted series record.
+        await _teams.UpdateTeamSeasonScore(seasonId, blue, new TeamScore { Wins = 4, Losses = 1 });
+        standings = await _seasons.GetSeasonStandingsAsync(seasonId);
+        Assert.Equal(blue, standings[0].TeamId);
+        Assert.Equal(4u, standings[0].Wins);
+    }
+
+    [Fact]
+    public async Task RefusedChanges()
+    {
+        var seasonId = (await _seasons.GetCurrentSeasonIdAsync())!.Value;
+        Assert.Equal(SeasonDatabase.SeasonDeleteResult.IsActive, await _seasons.DeleteSeasonAsync(seasonId));
+        var other = await _seasons.AddSeasonAsync(new() { SeasonName = "Spring" });
+        Assert.Equal(0u, await _seasons.SetSeasonActive(seasonId));
+        Assert.Equal(other, await _seasons.SetSeasonActive(other));
+        Assert.Equal(SeasonDatabase.SeasonDeleteResult.Deleted, await _seasons.DeleteSeasonAsync(seasonId));
+        Assert.Equal(SeasonDatabase.SeasonDeleteResult.IsOnlySeason, await _seasons.DeleteSeasonAsync(other));
+        Assert.Equal(SeasonDatabase.SeasonDeleteResult.NotFound, await _seasons.DeleteSeasonAsync(seasonId));
+
+        var blue = await AddTeam("Blue");
+        var matchId = await _matches.AddMatchAsync(new MatchData { Type = BestOfType.BO1 }, [blue]);
+        Assert.False(await _matches.UpdateTeamsInMatchAsync(matchId, [blue, 999]));
+        Assert.False(await _matches.SetCurrentMatchAsync(999));
+        Assert.Null(await _games.GetGameAsync(999));
+    }
+}
