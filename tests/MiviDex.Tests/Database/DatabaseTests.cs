@@ -145,8 +145,9 @@ public sealed class DatabaseTests : IDisposable
     public async Task RefusedChanges()
     {
         var seasonId = (await _seasons.GetCurrentSeasonIdAsync())!.Value;
-        Assert.Equal(SeasonDatabase.SeasonDeleteResult.IsActive, await _seasons.DeleteSeasonAsync(seasonId));
+        Assert.Equal(SeasonDatabase.SeasonDeleteResult.IsOnlySeason, await _seasons.DeleteSeasonAsync(seasonId));
         var other = await _seasons.AddSeasonAsync(new() { SeasonName = "Spring" });
+        Assert.Equal(SeasonDatabase.SeasonDeleteResult.IsActive, await _seasons.DeleteSeasonAsync(seasonId));
         Assert.Equal(0u, await _seasons.SetSeasonActive(seasonId));
         Assert.Equal(other, await _seasons.SetSeasonActive(other));
         Assert.Equal(SeasonDatabase.SeasonDeleteResult.Deleted, await _seasons.DeleteSeasonAsync(seasonId));
