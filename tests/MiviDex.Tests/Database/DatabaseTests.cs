@@ -160,4 +160,33 @@ public sealed class DatabaseTests : IDisposable
         Assert.False(await _matches.SetCurrentMatchAsync(999));
         Assert.Null(await _games.GetGameAsync(999));
     }
+    [Fact]
+    public async Task BackupArchiveRestoresTheDatabaseAndTeamIcons()
+    {
+        var id = await AddTeam("Blue");
+        var icon = await TeamDatabase.SaveTeamIcon(id, "\"data:image/png;base64," + Convert.ToBase64String([1, 2, 3]) + "\"");
+        Assert.Equal($"cache/teams/{id}/icon.png", icon);
+        Assert.Null(await TeamDatabase.SaveTeamIcon(id, "not an image"));
+
+        var snapshot = Path.Combine(_dataPath, "snapshot.sqlite");
+        var archive = Path.Combine(_dataPath, "backup.lbdb");
+        await _controller.SnapshotLocalDatabaseFileAsync(snapshot);
+        await DatabaseBackupArchive.PackAsync(snapshot, DatabaseBackupArchive.DefaultTeamAssetsRoot, archive);
+        Assert.True(await DatabaseBackupArchive.IsArchiveAsync(archive));
+        Assert.False(await DatabaseBackupArchive.IsArchiveAsync(snapshot));
+
+        var team = (await _teams.GetTeamAsync(id))!;
+        team.Name = "Changed";
+        await _teams.UpdateTeamAsync(team);
+        Directory.Delete(DatabaseBackupArchive.DefaultTeamAssetsRoot, true);
+
+        var refresh = new DatabaseRefreshService(_controller, NullLogger<DatabaseRefreshService>.Instance);
+        var reloaded = false;
+        refresh.DatabaseReloaded += (_, _) => reloaded = true;
+        await refresh.ReplaceDatabaseAndReloadAsync(archive);
+
+        Assert.True(reloaded);
+        Assert.Equal("Blue", (await _teams.GetTeamAsync(id))!.Name);
+        Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync(ConfigUtils.RelativeToAbsolutePath(icon!)));
+    }
 }

@@ -104,6 +104,32 @@ public class DatabaseController : IDisposable
     }
 
     /// <summary>
+    /// Puts a copy of the given database file in place of the local one and reads from it.
+    /// </summary>
+    public async Task ReplaceLocalDatabaseAsync(string sourcePath)
+    {
+        if (CreateTableTask != null)
+            await CreateTableTask.ConfigureAwait(false);
+        await _gate.WaitAsync().ConfigureAwait(false);
+        try
+        {
+            await _context.DisposeAsync().ConfigureAwait(false);
+            // Pooled connections keep the file open; the WAL side files belong to the old file.
+            SqliteConnection.ClearAllPools();
+            foreach (var sideFile in new[] { LocalDatabasePath + "-wal", LocalDatabasePath + "-shm" })
+                File.Delete(sideFile);
+            File.Copy(sourcePath, LocalDatabasePath, overwrite: true);
+            _context = Open(LocalDatabasePath);
+            await _context.Database.EnsureCreatedAsync().ConfigureAwait(false);
+            _logger.LogInformation("Database replaced from {Path}", sourcePath);
+        }
+        finally
+        {
+            _gate.Release();
+        }
+    }
+
+    /// <summary>
     /// Writes a consistent copy of the local database to the given file.
     /// </summary>
     public async Task SnapshotLocalDatabaseFileAsync(string destinationPath)
