@@ -99,6 +99,7 @@ public sealed class DatabaseTests : IDisposable
             Assert.True(await _games.StartNextGameAsync());
             var game = await _games.GetCurrentGameAsync();
             Assert.Equal(i + 1, game!.GameNumber);
+            Assert.Equal([blue, red], (await _teams.GetCurrentlyPlayingTeamsAsync()).Select(t => t.TeamId));
             Assert.True(await _games.SetGameWinner(game, red));
             Assert.True(await _games.FinishCurrentGameAsync());
         }

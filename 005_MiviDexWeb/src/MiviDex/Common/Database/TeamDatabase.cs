@@ -41,6 +41,17 @@ public class TeamDatabase
         _db.RunAsync(async db => (await LoadTeamsAsync(db, db.Teams.Where(t => t.TeamId == teamId && !t.IsDeleted))).FirstOrDefault());
 
     /// <summary>
+    /// The teams of the running game in side order (side 1 first); empty when no game runs.
+    /// </summary>
+    public Task<List<TeamWithMembers>> GetCurrentlyPlayingTeamsAsync() => _db.RunAsync(async db =>
+    {
+        var gameId = await db.Games.Where(g => g.IsActive).OrderBy(g => g.GameId).Select(g => (uint?)g.GameId).FirstOrDefaultAsync();
+        if (gameId == null)
+            return new List<TeamWithMembers>();
+        return (await GameDatabase.LoadGameAsync(db, gameId.Value))!.Teams;
+    });
+
+    /// <summary>
     /// Loads teams with their members, in id order, as copies: changing one changes nothing until
     /// it is handed to UpdateTeamAsync.
     /// </summary>
