@@ -13,12 +13,20 @@ public class GameDatabase
 {
     private readonly DatabaseController _db;
     private readonly ILogger<GameDatabase> _logger;
+    private readonly IHostedManualGateway? _hosted;
 
-    public GameDatabase(DatabaseController db, ILogger<GameDatabase> logger)
+    public GameDatabase(DatabaseController db, ILogger<GameDatabase> logger, IHostedManualGateway? hosted = null)
     {
         _db = db;
         _logger = logger;
+        _hosted = hosted;
     }
+
+    /// <summary>
+    /// While a hosted workspace is focused, writes go to it (and come back through its cache)
+    /// instead of the local database.
+    /// </summary>
+    private bool IsHosted => _hosted?.IsHostedManualWriteActive == true;
 
     /// <summary>Raised with the game that became current, or null when none is.</summary>
     public event EventHandler<GameWithTeams?>? CurrentGameChanged;
@@ -141,9 +149,21 @@ public class GameDatabase
             row.GameTime = gameTime;
     });
 
-    public Task<bool> SetGameComplete(GameData game, bool isComplete) => Update(game, row => row.IsComplete = isComplete);
+    public async Task<bool> SetGameComplete(GameData game, bool isComplete)
+    {
+        if (!IsHosted)
+            return await Update(game, row => row.IsComplete = isComplete);
+        await _hosted!.RouteSetGameCompleteAsync(game.GameId, isComplete);
+        return true;
+    }
 
-    public Task<bool> SetGameDate(GameData game, DateTime date) => Update(game, row => row.GameDate = date);
+    public async Task<bool> SetGameDate(GameData game, DateTime date)
+    {
+        if (!IsHosted)
+            return await Update(game, row => row.GameDate = date);
+        await _hosted!.RouteSetGameDateAsync(game.GameId, date);
+        return true;
+    }
 
     public Task<bool> SetGameRuleSet(GameData game, MatchRuleSet ruleSet) => Update(game, row => row.RuleSet = ruleSet);
 

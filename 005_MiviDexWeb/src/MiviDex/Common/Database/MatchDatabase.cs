@@ -14,12 +14,20 @@ public class MatchDatabase
 {
     private readonly DatabaseController _db;
     private readonly ILogger<MatchDatabase> _logger;
+    private readonly IHostedManualGateway? _hosted;
 
-    public MatchDatabase(DatabaseController db, ILogger<MatchDatabase> logger)
+    public MatchDatabase(DatabaseController db, ILogger<MatchDatabase> logger, IHostedManualGateway? hosted = null)
     {
         _db = db;
         _logger = logger;
+        _hosted = hosted;
     }
+
+    /// <summary>
+    /// While a hosted workspace is focused, writes go to it (and come back through its cache)
+    /// instead of the local database.
+    /// </summary>
+    private bool IsHosted => _hosted?.IsHostedManualWriteActive == true;
 
     public event EventHandler<MatchWithGamesAndTeams>? MatchAdded;
     public event EventHandler<MatchWithGamesAndTeams>? MatchUpdated;
@@ -37,6 +45,8 @@ public class MatchDatabase
     public async Task<uint> AddMatchAsync(MatchData match, IEnumerable<uint> teamIds, TimeSpan? timePerGame = null)
     {
         var teams = teamIds.ToList();
+        if (IsHosted)
+            return match.MatchId = await _hosted!.RouteCreateMatchAsync(match, teams);
         var added = await _db.RunAsync(async db =>
         {
             var row = new MatchData();
@@ -220,6 +230,11 @@ public class MatchDatabase
     /// </summary>
     public async Task<bool> UpdateMatchAsync(MatchData match, bool updateGroup = false)
     {
+        if (IsHosted && match is MatchWithGamesAndTeams hostedMatch)
+        {
+            await _hosted!.RouteUpdateMatchAsync(hostedMatch);
+            return true;
+        }
         var updated = await _db.RunAsync(async db =>
         {
             var row = await db.Matches.FindAsync(match.MatchId);
@@ -249,6 +264,11 @@ public class MatchDatabase
     /// </summary>
     public async Task<bool> UpdateMatchBestOfType(MatchData match, BestOfType type, TimeSpan? timePerGame)
     {
+        if (IsHosted && match is MatchWithGamesAndTeams hostedMatch)
+        {
+            await _hosted!.RouteUpdateMatchFormatAsync(hostedMatch, (int)type);
+            return true;
+        }
         var updated = await _db.RunAsync(async db =>
         {
             var row = await db.Matches.FindAsync(match.MatchId);
@@ -272,6 +292,11 @@ public class MatchDatabase
     /// </summary>
     public async Task<bool> UpdateTeamsInMatchAsync(uint matchId, List<uint> teamIds)
     {
+        if (IsHosted)
+        {
+            await _hosted!.RouteUpdateMatchTeamsAsync(matchId, teamIds);
+            return true;
+        }
         var updated = await _db.RunAsync(async db =>
         {
             if (await db.Matches.FindAsync(matchId) == null)
@@ -300,6 +325,11 @@ public class MatchDatabase
     /// <summary>Removes the series with its games and team links.</summary>
     public async Task<bool> DeleteMatch(MatchWithGamesAndTeams match)
     {
+        if (IsHosted)
+        {
+            await _hosted!.RouteDeleteMatchAsync(match.MatchId);
+            return true;
+        }
         var deleted = await _db.RunAsync(async db =>
         {
             var row = await db.Matches.FindAsync(match.MatchId);

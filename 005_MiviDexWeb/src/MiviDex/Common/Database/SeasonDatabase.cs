@@ -22,12 +22,20 @@ public class SeasonDatabase
 
     private readonly DatabaseController _db;
     private readonly ILogger<SeasonDatabase> _logger;
+    private readonly IHostedManualGateway? _hosted;
 
-    public SeasonDatabase(DatabaseController db, ILogger<SeasonDatabase> logger)
+    public SeasonDatabase(DatabaseController db, ILogger<SeasonDatabase> logger, IHostedManualGateway? hosted = null)
     {
         _db = db;
         _logger = logger;
+        _hosted = hosted;
     }
+
+    /// <summary>
+    /// While a hosted workspace is focused, writes go to it (and come back through its cache)
+    /// instead of the local database.
+    /// </summary>
+    private bool IsHosted => _hosted?.IsHostedManualWriteActive == true;
 
     public event EventHandler<SeasonData>? SeasonAdded;
     public event EventHandler<SeasonData>? SeasonUpdated;
@@ -93,6 +101,8 @@ public class SeasonDatabase
     /// </summary>
     public async Task<uint> AddSeasonAsync(SeasonData season)
     {
+        if (IsHosted)
+            return season.SeasonId = await _hosted!.RouteCreateSeasonAsync(season);
         var added = await _db.RunAsync(async db =>
         {
             var row = new SeasonData { IsActive = season.IsActive };
@@ -127,6 +137,11 @@ public class SeasonDatabase
     /// </summary>
     public async Task<bool> UpdateSeasonAsync(SeasonData season)
     {
+        if (IsHosted)
+        {
+            await _hosted!.RouteUpdateSeasonAsync(season);
+            return true;
+        }
         var updated = await _db.RunAsync(async db =>
         {
             var row = await db.Seasons.FindAsync(season.SeasonId);
@@ -149,6 +164,11 @@ public class SeasonDatabase
     /// </summary>
     public async Task<uint> SetSeasonActive(uint seasonId)
     {
+        if (IsHosted)
+        {
+            await _hosted!.RouteSetSeasonActiveAsync(seasonId);
+            return seasonId;
+        }
         var started = await _db.RunAsync(async db =>
         {
             var row = await db.Seasons.FindAsync(seasonId);
@@ -172,6 +192,11 @@ public class SeasonDatabase
     /// </summary>
     public async Task<SeasonDeleteResult> DeleteSeasonAsync(uint seasonId)
     {
+        if (IsHosted)
+        {
+            await _hosted!.RouteDeleteSeasonAsync(seasonId);
+            return SeasonDeleteResult.Deleted;
+        }
         SeasonData? deleted = null;
         var result = await _db.RunAsync(async db =>
         {

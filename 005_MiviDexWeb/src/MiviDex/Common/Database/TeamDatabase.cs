@@ -14,12 +14,20 @@ public class TeamDatabase
 {
     private readonly DatabaseController _db;
     private readonly ILogger<TeamDatabase> _logger;
+    private readonly IHostedManualGateway? _hosted;
 
-    public TeamDatabase(DatabaseController db, ILogger<TeamDatabase> logger)
+    public TeamDatabase(DatabaseController db, ILogger<TeamDatabase> logger, IHostedManualGateway? hosted = null)
     {
         _db = db;
         _logger = logger;
+        _hosted = hosted;
     }
+
+    /// <summary>
+    /// While a hosted workspace is focused, writes go to it (and come back through its cache)
+    /// instead of the local database.
+    /// </summary>
+    private bool IsHosted => _hosted?.IsHostedManualWriteActive == true;
 
     public event EventHandler<TeamWithMembers>? TeamAdded;
     public event EventHandler<TeamWithMembers>? TeamUpdated;
@@ -66,6 +74,16 @@ public class TeamDatabase
 
     public async Task<uint> AddTeamAsync(TeamWithMembers team)
     {
+        if (IsHosted)
+        {
+            team.TeamId = await _hosted!.RouteCreateTeamAsync(team);
+            foreach (var member in team.Members)
+            {
+                member.TeamId = team.TeamId;
+                member.MemberId = await _hosted.RouteCreateMemberAsync(member);
+            }
+            return team.TeamId;
+        }
         await _db.RunAsync(async db =>
         {
             var row = new TeamData();
@@ -97,6 +115,13 @@ public class TeamDatabase
     /// </summary>
     public async Task<bool> UpdateTeamAsync(TeamWithMembers team)
     {
+        if (IsHosted)
+        {
+            await _hosted!.RouteUpdateTeamAsync(team);
+            foreach (var member in team.Members)
+                await _hosted.RouteUpdateMemberAsync(member);
+            return true;
+        }
         var found = await _db.RunAsync(async db =>
         {
             var row = await db.Teams.FindAsync(team.TeamId).ConfigureAwait(false);
@@ -123,29 +148,50 @@ public class TeamDatabase
     /// Adds the member (to member.TeamId) and sets its new MemberId. The added member stays
     /// bound to the database, so a later UpdateTeamAsync also writes changes made to it.
     /// </summary>
-    public Task AddTeamMemberAsync(TeamMember member) => _db.RunAsync(async db =>
+    public async Task AddTeamMemberAsync(TeamMember member)
     {
-        if (member.PUUID == Guid.Empty)
-            member.PUUID = Guid.NewGuid();
-        db.TeamMembers.Add(member);
-        await db.SaveChangesAsync().ConfigureAwait(false);
-    });
+        if (IsHosted)
+        {
+            member.MemberId = await _hosted!.RouteCreateMemberAsync(member);
+            return;
+        }
+        await _db.RunAsync(async db =>
+        {
+            if (member.PUUID == Guid.Empty)
+                member.PUUID = Guid.NewGuid();
+            db.TeamMembers.Add(member);
+            await db.SaveChangesAsync().ConfigureAwait(false);
+        });
+    }
 
-    public Task<bool> RemoveTeamMemberAsync(uint memberId) => _db.RunAsync(async db =>
+    public async Task<bool> RemoveTeamMemberAsync(uint memberId)
     {
-        var row = await db.TeamMembers.FindAsync(memberId).ConfigureAwait(false);
-        if (row == null)
-            return false;
-        db.TeamMembers.Remove(row);
-        await db.SaveChangesAsync().ConfigureAwait(false);
-        return true;
-    });
+        if (IsHosted)
+        {
+            await _hosted!.RouteDeleteMemberAsync(memberId);
+            return true;
+        }
+        return await _db.RunAsync(async db =>
+        {
+            var row = await db.TeamMembers.FindAsync(memberId).ConfigureAwait(false);
+            if (row == null)
+                return false;
+            db.TeamMembers.Remove(row);
+            await db.SaveChangesAsync().ConfigureAwait(false);
+            return true;
+        });
+    }
 
     /// <summary>
     /// Marks the team deleted and inactive; false when there is no such team.
     /// </summary>
     public async Task<bool> RemoveTeamAsync(uint teamId)
     {
+        if (IsHosted)
+        {
+            await _hosted!.RouteDeleteTeamAsync(teamId);
+            return true;
+        }
         var removed = await _db.RunAsync(async db =>
         {
             var row = await db.Teams.FindAsync(teamId).ConfigureAwait(false);
@@ -202,18 +248,26 @@ public class TeamDatabase
     /// <summary>
     /// Sets (or replaces) the team's stored score in the season.
     /// </summary>
-    public Task UpdateTeamSeasonScore(uint seasonId, uint teamId, TeamScore score) => _db.RunAsync(async db =>
+    public async Task UpdateTeamSeasonScore(uint seasonId, uint teamId, TeamScore score)
     {
-        var row = await db.TeamSeasonScores.FindAsync(seasonId, teamId).ConfigureAwait(false);
-        if (row == null)
+        if (IsHosted)
         {
-            row = new TeamSeasonScore { SeasonId = seasonId, TeamId = teamId };
-            db.TeamSeasonScores.Add(row);
+            await _hosted!.RouteSetTeamSeasonScoreAsync(seasonId, teamId, score.Wins, score.Losses);
+            return;
         }
-        row.Wins = score.Wins;
-        row.Losses = score.Losses;
-        await db.SaveChangesAsync().ConfigureAwait(false);
-    });
+        await _db.RunAsync(async db =>
+        {
+            var row = await db.TeamSeasonScores.FindAsync(seasonId, teamId).ConfigureAwait(false);
+            if (row == null)
+            {
+                row = new TeamSeasonScore { SeasonId = seasonId, TeamId = teamId };
+                db.TeamSeasonScores.Add(row);
+            }
+            row.Wins = score.Wins;
+            row.Losses = score.Losses;
+            await db.SaveChangesAsync().ConfigureAwait(false);
+        });
+    }
 
     /// <summary>Stored scores of the team, by season id.</summary>
     public Task<Dictionary<uint, TeamScore>> GetTeamSeasonScoresAsync(uint teamId) => _db.RunAsync(db =>
