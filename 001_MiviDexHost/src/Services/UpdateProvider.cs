@@ -4,13 +4,13 @@ using MiviDex.Host.Abstractions;
 using MiviDex.Host.Services;
 using MiviDex.Web;
 using MiviDex.Web.Config;
-using MiviDex.Web.Repositories;
 using MiviDex.Web.Services;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using NuGet.Versioning;
 using Velopack;
 using Velopack.Exceptions;
+using SemanticVersion = NuGet.Versioning.SemanticVersion;
 
 namespace MiviDex.Host.Services;
 
@@ -23,13 +23,13 @@ internal class UpdateProvider : IUpdateProvider, IHostedService
     private readonly ILogger<UpdateProvider> _logger;
     private readonly IUpdateUIProvider _updateUIProvider;
     private readonly AppConfig _appConfig;
-    private readonly UpdateFeedConfig _feedConfig;
+    private readonly UpdateFeedDescriptor _feedConfig;
     private readonly IAppLifecycleEvents? _appLifecycle;
 
     public UpdateProvider(ILogger<UpdateProvider> logger, 
         IUpdateUIProvider updateUIProvider, 
         AppConfig appConfig,
-        UpdateFeedConfig feedConfig,
+        UpdateFeedDescriptor feedConfig,
         IAppLifecycleEvents? appLifecycle = null)
     {
         _logger = logger;
@@ -160,8 +160,8 @@ internal class UpdateProvider : IUpdateProvider, IHostedService
         }
     }
 
-    private static bool IsRelevantRelease(SemanticVersion version, SemanticVersion? currentVersion,
-        SemanticVersion targetVersion, bool isDowngrade)
+    private static bool IsRelevantRelease(Velopack.SemanticVersion version, Velopack.SemanticVersion? currentVersion,
+        Velopack.SemanticVersion targetVersion, bool isDowngrade)
     {
         // For a downgrade or unknown current version a range makes no sense, so only the target's
         // notes are shown.
