@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
+using MiviDex.Web.Config;
 using MiviDex.Web.Services;
 using MiviDex.Web.Services.Login;
 using Microsoft.Extensions.Logging;
@@ -13,14 +14,14 @@ namespace MiviDex.Host.Services;
 /// Tracks at most one poll and one prediction, held in instance fields for the lifetime of this
 /// service. The mock flags affect only the read methods. Create and end calls still go to Twitch.
 /// </summary>
-public class TwitchApiService(ITwitchAuthService twitchAuthService, TwitchWebSocketService twitchWebSocketService, ILogger<TwitchApiService> logger) : ITwitchApiService
+public class TwitchApiService(ITwitchAuthService twitchAuthService, TwitchWebSocketService twitchWebSocketService, TwitchConfig twitchConfig, ILogger<TwitchApiService> logger) : ITwitchApiService
 {
     private readonly ITwitchAuthService _twitchAuthService = twitchAuthService;
     private readonly TwitchWebSocketService _twitchWebSocketService = twitchWebSocketService;
     private readonly ILogger<TwitchApiService> _logger = logger;
 
-    private const string PollsUrl = "https://api.twitch.tv/helix/polls";
-    private const string PredictionsUrl = "https://api.twitch.tv/helix/predictions";
+    private string PollsUrl => $"{twitchConfig.HelixUrl}/polls";
+    private string PredictionsUrl => $"{twitchConfig.HelixUrl}/predictions";
 
     private TwitchPollDto? activePoll;
     private TwitchPredictionDto? activePrediction;

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using MiviDex.Common.Auth.Config;
 using MiviDex.Web.Api.Dto;
+using MiviDex.Web.Config;
 using MiviDex.Web.Services.Login;
 using Microsoft.Extensions.Logging;
 
@@ -17,10 +18,12 @@ public class TwitchAuthService : ITwitchAuthService
 {
     private static readonly SemaphoreSlim _tokenSemaphore = new(1, 1);
     private readonly ILogger<TwitchAuthService> _logger;
+    private readonly TwitchConfig _twitchConfig;
 
-    public TwitchAuthService(CredentialsConfig credentialsConfig, ILogger<TwitchAuthService> logger)
+    public TwitchAuthService(CredentialsConfig credentialsConfig, TwitchConfig twitchConfig, ILogger<TwitchAuthService> logger)
     {
         _logger = logger;
+        _twitchConfig = twitchConfig;
         CredentialsConfig = credentialsConfig;
     }
 
@@ -84,7 +87,7 @@ public class TwitchAuthService : ITwitchAuthService
         };
 
         var form = new FormUrlEncodedContent(requestData);
-        var response = await client.PostAsync("https://id.twitch.tv/oauth2/token", form);
+        var response = await client.PostAsync($"{_twitchConfig.OAuthUrl}/token", form);
 
         if (response.IsSuccessStatusCode)
         {
@@ -98,7 +101,7 @@ public class TwitchAuthService : ITwitchAuthService
             // The helix users endpoint needs both a Bearer token and the Client-Id header. Called
             // with no id, it returns the user who owns the token, which is why the first entry is
             // used for the name and broadcaster id.
-            var userInfoResponse = await client.GetAsync("https://api.twitch.tv/helix/users");
+            var userInfoResponse = await client.GetAsync($"{_twitchConfig.HelixUrl}/users");
             if (userInfoResponse.IsSuccessStatusCode)
             {
                 var userInfoJson = await userInfoResponse.Content.ReadAsStringAsync();
@@ -141,7 +144,7 @@ public class TwitchAuthService : ITwitchAuthService
         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("OAuth", twitchAuthToken.AccessToken);
 
         // The validate endpoint expects the "OAuth" scheme, not "Bearer".
-        var response = await client.GetAsync("https://id.twitch.tv/oauth2/validate");
+        var response = await client.GetAsync($"{_twitchConfig.OAuthUrl}/validate");
         // Any non-success status sends this through ValidateAccessToken, which calls validate a
         // second time. If refreshing fails there, the stored credentials are cleared, so the user
         // has to sign in again.
@@ -204,7 +207,7 @@ public class TwitchAuthService : ITwitchAuthService
             { "token", token }
         };
 
-        await client.PostAsync("https://id.twitch.tv/oauth2/revoke", new FormUrlEncodedContent(requestData));
+        await client.PostAsync($"{_twitchConfig.OAuthUrl}/revoke", new FormUrlEncodedContent(requestData));
     }
 
     private async Task<bool> ValidateAccessToken()
@@ -228,7 +231,7 @@ public class TwitchAuthService : ITwitchAuthService
             CredentialsConfig.TwitchAuthToken.AccessToken);
 
         // This endpoint returns detailed token metadata if valid
-        var response = await client.GetAsync("https://id.twitch.tv/oauth2/validate");
+        var response = await client.GetAsync($"{_twitchConfig.OAuthUrl}/validate");
 
         // Only a 401 leads to a refresh. Any other failure status, such as 5xx or 429, still
         // returns true, so a token that has not been confirmed is passed on as valid.
@@ -289,7 +292,7 @@ public class TwitchAuthService : ITwitchAuthService
         };
 
         var form = new FormUrlEncodedContent(requestData);
-        var response = await client.PostAsync("https://id.twitch.tv/oauth2/token", form);
+        var response = await client.PostAsync($"{_twitchConfig.OAuthUrl}/token", form);
 
         if (response.IsSuccessStatusCode)
         {
@@ -300,7 +303,7 @@ public class TwitchAuthService : ITwitchAuthService
                 new AuthenticationHeaderValue("Bearer", tokenResponse?.AccessToken);
             client.DefaultRequestHeaders.Add("Client-Id", CredentialsConfig.TwitchClientId);
 
-            var userInfoResponse = await client.GetAsync("https://api.twitch.tv/helix/users");
+            var userInfoResponse = await client.GetAsync($"{_twitchConfig.HelixUrl}/users");
             if (userInfoResponse.IsSuccessStatusCode)
             {
                 var userInfoJson = await userInfoResponse.Content.ReadAsStringAsync();

@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using MiviDex.Common.Auth.Config;
 using MiviDex.Common.Auth.Services.Login;
 using MiviDex.Web.Api.Dto.TwitchApiModels;
+using MiviDex.Web.Config;
 using MiviDex.Web.Services;
 using MiviDex.Web.Services.Login;
 using Microsoft.Extensions.Hosting;
@@ -58,9 +59,11 @@ public class TwitchWebSocketService : IHostedService
         ApiGatewayService apiGatewayService,
         CredentialsConfig credentialsConfig,
         ILogger<TwitchWebSocketService> logger,
-        ILoginService loginService
+        ILoginService loginService,
+        TwitchConfig twitchConfig
     )
     {
+        _twitchConfig = twitchConfig;
         _twitchAuthService = twitchAuthService;
         _apiGatewayService = apiGatewayService;
         _credentialsConfig = credentialsConfig;
@@ -144,7 +147,7 @@ public class TwitchWebSocketService : IHostedService
             var clientId = await _twitchAuthService.GetClientId();
 
             using var request = new HttpRequestMessage(HttpMethod.Get,
-                $"https://api.twitch.tv/helix/streams?user_id={userId}");
+                $"{_twitchConfig.HelixUrl}/streams?user_id={userId}");
             request.Headers.Add("Authorization", $"Bearer {accessToken}");
             request.Headers.Add("Client-Id", clientId);
 
@@ -181,6 +184,7 @@ public class TwitchWebSocketService : IHostedService
     private readonly ILogger<TwitchWebSocketService> _logger;
     private readonly ILoginService _loginService;
     private readonly Lock _monitoringLock;
+    private readonly TwitchConfig _twitchConfig;
     private bool _isMonitoringStarted;
 
     #endregion
@@ -301,7 +305,7 @@ public class TwitchWebSocketService : IHostedService
 
         // Each call makes a new client; a vote started without StopVoteAsync leaves the earlier
         // client connected and subscribed.
-        _client = new TwitchClient(new WebSocketClient());
+        _client = new TwitchClient(new WebSocketClient(_twitchConfig.ChatUrl));
         _client.Initialize(credentials, currentBroadcasterUsername);
 
         _client.OnMessageReceived += OnMessageReceived;
