@@ -1,0 +1,7 @@
+// Stand-in for the maker's Farsight library (not served): raised by LeagueConnector when the game's
+// injected module disconnects.
+namespace Farsight;
+
+public sealed class NativeGameEndedEventArgs : EventArgs
+{
+}
