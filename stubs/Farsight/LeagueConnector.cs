@@ -2,7 +2,6 @@
 // injected into it. The game is a host and is not rebuilt here, so the connector is not connected
 // unless a test connects it (Connect) and feeds it game snapshots (FeedGameInfo). While not connected
 // every command is refused (false) and no game event is raised.
-using NordeTecIPC.LeagueBroadcast;
 using NordeTecIPC.LeagueBroadcast.Commands;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 

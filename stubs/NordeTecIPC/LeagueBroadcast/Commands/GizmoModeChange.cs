@@ -1,5 +1,5 @@
 // Stand-in for the maker's NordeTecIPC library (not served): the scene editor gizmo's handle mode.
-namespace NordeTecIPC.LeagueBroadcast;
+namespace NordeTecIPC.LeagueBroadcast.Commands;
 
 public enum GizmoModeChange : byte
 {
