@@ -1,0 +1,23 @@
+using System.Reactive.Subjects;
+using NordeTecIPC.LeagueBroadcast.Snapshot;
+
+namespace MiviDex.GameLib.Ingame.State;
+
+/// <summary>
+/// The state of the running (or mocked) game: its latest snapshot, its players and the updates
+/// handed to the overlays.
+/// </summary>
+public interface IStateDataSource
+{
+    /// <summary>
+    /// The latest game snapshot; null until the game sent its first one.
+    /// </summary>
+    BehaviorSubject<GameInfo?> CurrentGameInfo { get; }
+
+    /// <summary>
+    /// The latest update for the overlays; subscribers get every new one.
+    /// </summary>
+    BehaviorSubject<IngameStateUpdateData> GameUpdate { get; }
+
+    IReadOnlyList<TabPlayer> Players { get; }
+}

@@ -1,0 +1,108 @@
+using System.Reactive.Subjects;
+using MiviDex.GameLib.Ingame.State.Serialization;
+using MiviDex.GameLib.Ingame.State.Transition;
+using NordeTecIPC.LeagueBroadcast.Snapshot;
+
+namespace MiviDex.GameLib.Ingame.State;
+
+/// <summary>
+/// The state of a real game, built from the snapshots its data source sends. The serialization
+/// manager turns it into the updates the overlays get.
+/// </summary>
+public class IngameState : IStateDataSource
+{
+    private readonly Lock _lock = new();
+    private List<TabPlayer> _players = new();
+    private TransitionEvents _pendingEvents = new();
+
+    public IngameState()
+    {
+        GameUpdate = new BehaviorSubject<IngameStateUpdateData>(new IngameStateUpdateData(new IngameFrontendData(), null));
+    }
+
+    public BehaviorSubject<GameInfo?> CurrentGameInfo { get; } = new(null);
+
+    public BehaviorSubject<IngameStateUpdateData> GameUpdate { get; }
+
+    public IReadOnlyList<TabPlayer> Players
+    {
+        get
+        {
+            lock (_lock) return _players;
+        }
+    }
+
+    /// <summary>
+    /// Takes a new snapshot: the players are rebuilt from its heroes and every hero that died or
+    /// came back since the previous snapshot is kept for the next update.
+    /// </summary>
+    public void Update(GameInfo snapshot)
+    {
+        var players = snapshot.Heroes
+            .OrderBy(hero => hero.Info.Team)
+            .ThenBy(hero => hero.HeroIndex)
+            .Select(ToPlayer)
+            .ToList();
+
+        lock (_lock)
+        {
+            var before = _players.ToDictionary(player => player.NetworkId, player => player.IsAlive);
+            foreach (var player in players)
+            {
+                if (!before.TryGetValue(player.NetworkId, out var wasAlive) || wasAlive == player.IsAlive)
+                    continue;
+                (player.IsAlive ? _pendingEvents.HeroRespawns : _pendingEvents.HeroDeaths).Add(player.NetworkId);
+            }
+
+            _players = players;
+        }
+
+        CurrentGameInfo.OnNext(snapshot);
+    }
+
+    /// <summary>
+    /// Hands the overlays a new update: the current state with the overlays that the given
+    /// conditions show, and what happened since the last update.
+    /// </summary>
+    public IngameStateUpdateData Publish(IngameStateSerializationData showing)
+    {
+        TransitionEvents events;
+        var data = new IngameFrontendData
+        {
+            GameTime = CurrentGameInfo.Value?.GameTime ?? 0f,
+            Overlays = showing.GetActiveOverlays().ToList(),
+            Mocking = GetMockingConfiguration()
+        };
+        lock (_lock)
+        {
+            data.Players = _players.ToList();
+            events = _pendingEvents;
+            _pendingEvents = new TransitionEvents();
+        }
+
+        var update = new IngameStateUpdateData(data, events.IsEmpty ? null : events);
+        GameUpdate.OnNext(update);
+        return update;
+    }
+
+    /// <summary>
+    /// The mocked features a mocked game shows; a real game shows none.
+    /// </summary>
+    protected virtual MockingConfiguration? GetMockingConfiguration() => null;
+
+    private static TabPlayer ToPlayer(AIHeroClient hero)
+    {
+        var name = hero.Info.Name ?? string.Empty;
+        var split = name.Split('#');
+        return new TabPlayer
+        {
+            Name = name,
+            PlayerName = split.ElementAtOrDefault(0) ?? string.Empty,
+            PlayerHashtag = split.ElementAtOrDefault(1) ?? string.Empty,
+            NetworkId = hero.Info.NetworkId,
+            Team = hero.Info.Team,
+            Champion = hero.Common.Identifier ?? string.Empty,
+            IsAlive = hero.Common.IsAlive
+        };
+    }
+}

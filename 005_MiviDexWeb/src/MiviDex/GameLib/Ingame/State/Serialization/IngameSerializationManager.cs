@@ -1,0 +1,92 @@
+using System.Collections.Concurrent;
+using MiviDex.GameLib.Ingame.Config;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+
+namespace MiviDex.GameLib.Ingame.State.Serialization;
+
+/// <summary>
+/// Holds which overlays show (the common conditions, and those a single overlay client set) and,
+/// in the background, hands the overlays a new state of the running or mocked game every state
+/// update interval. A change of the conditions is handed on at once.
+/// </summary>
+public sealed class IngameSerializationManager : BackgroundService
+{
+    private readonly IngameController _ingameController;
+    private readonly IngameConfigFile _config;
+    private readonly ILogger<IngameSerializationManager> _logger;
+    private readonly Lock _lock = new();
+    private readonly ConcurrentDictionary<string, IngameStateSerializationData> _clientConditions = new();
+    private readonly IngameStateSerializationData _common = new();
+
+    public IngameSerializationManager(IngameController ingameController, IngameConfigFile config, ILogger<IngameSerializationManager> logger)
+    {
+        _ingameController = ingameController;
+        _config = config;
+        _logger = logger;
+    }
+
+    /// <summary>
+    /// The conditions every overlay client follows.
+    /// </summary>
+    public IngameStateSerializationData Common
+    {
+        get
+        {
+            lock (_lock) return _common.Clone();
+        }
+    }
+
+    public bool IsOverlayVisible(string overlayName)
+    {
+        lock (_lock) return _common.GetActiveOverlays().Contains(overlayName);
+    }
+
+    /// <summary>
+    /// Shows or hides the overlays that the update sets, at the given game time, and hands the
+    /// overlays the changed state.
+    /// </summary>
+    public void UpdateSerializationCondition(IngameStateSerializationData data, float gameTime)
+    {
+        lock (_lock) _common.Apply(data);
+        _logger.LogDebug("Overlay conditions changed at game time {GameTime}", gameTime);
+        PublishState();
+    }
+
+    public bool TryAddSerializationCondition(string socketId, IngameStateSerializationData data)
+    {
+        if (string.IsNullOrWhiteSpace(socketId))
+            return false;
+        _clientConditions[socketId] = data;
+        return true;
+    }
+
+    public bool TryGetSerializationCondition(string socketId, out IngameStateSerializationData? data) =>
+        _clientConditions.TryGetValue(socketId, out data);
+
+    /// <summary>
+    /// Hands the overlays the current state of the game, when one runs.
+    /// </summary>
+    public IngameStateUpdateData? PublishState()
+    {
+        if (!_ingameController.TryGetState(out var source) || source is not IngameState state)
+            return null;
+        return state.Publish(Common);
+    }
+
+    protected override async Task ExecuteAsync(CancellationToken stoppingToken)
+    {
+        using var timer = new PeriodicTimer(TimeSpan.FromMilliseconds(Math.Max(50, _config.StateUpdateIntervalInMilliseconds)));
+        while (await timer.WaitForNextTickAsync(stoppingToken))
+        {
+            try
+            {
+                PublishState();
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Failed to hand the in-game state to the overlays");
+            }
+        }
+    }
+}
