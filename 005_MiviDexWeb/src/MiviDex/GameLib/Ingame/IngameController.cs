@@ -208,9 +208,9 @@ public sealed class IngameController : IDisposable
             _paused = false;
         }
 
+        // GameStarted follows with the first snapshot, so a game that started has a clock.
         _logger.LogInformation("Game connected");
         CurrentGameStatus.OnNext(GameState.Starting);
-        Raise(() => GameStarted?.Invoke(this, new GameStartedEventArgs(false)));
     }
 
     private void EndGame(GameEndCause cause)
@@ -223,8 +223,11 @@ public sealed class IngameController : IDisposable
         }
 
         _logger.LogInformation("Game ended ({Cause})", cause);
+        // A game that never sent a snapshot was not reported as started, so its end is not either.
+        var started = CurrentGameStatus.Value == GameState.Running;
         CurrentGameStatus.OnNext(GameState.None);
-        Raise(() => GameEnded?.Invoke(this, new GameEndedEventArgs(cause, false)));
+        if (started)
+            Raise(() => GameEnded?.Invoke(this, new GameEndedEventArgs(cause, false)));
     }
 
     private void EnsureLoop()
@@ -297,7 +300,10 @@ public sealed class IngameController : IDisposable
         TrackClock(snapshot.GameTime);
         state.Update(snapshot);
         if (CurrentGameStatus.Value == GameState.Starting)
+        {
             CurrentGameStatus.OnNext(GameState.Running);
+            Raise(() => GameStarted?.Invoke(this, new GameStartedEventArgs(false)));
+        }
     }
 
     /// <summary>
