@@ -2,11 +2,15 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.Extensions.DependencyInjection;
+using Farsight;
 using MiviDex.Common.Runtime;
+using MiviDex.GameLib.Ingame;
+using NordeTecIPC.LeagueBroadcast.Snapshot;
 using MiviDex.Web.Controllers;
 
 namespace MiviDex.Tests.Ingame;
 
+[Collection(LeagueConnectorCollection.Name)]
 public class BroadcastRuntimeTests
 {
     [Fact]
@@ -36,11 +40,25 @@ public class BroadcastRuntimeTests
     }
 
     [Fact]
-    public async Task Leaving_broadcast_while_capturing_needs_confirmation()
+    public async Task Leaving_broadcast_while_a_game_is_captured_needs_confirmation()
     {
-        var capture = new IngameTestHost.CaptureActivity { IsActive = true };
-        await using var host = await IngameTestHost.StartAsync(capture);
+        await using var host = await IngameTestHost.StartAsync();
+        var controller = host.Services.GetRequiredService<IngameController>();
+        await controller.Enable(null, fromConfig: true);
+        try
+        {
+            LeagueConnector.Connect(new GameInfo { GameTime = 10f });
+            await IngameControllerTests.WaitFor(() => controller.CurrentGameStatus.Value == GameState.Running);
+            await Refused_then_confirmed(host);
+        }
+        finally
+        {
+            LeagueConnector.Disconnect();
+        }
+    }
 
+    private static async Task Refused_then_confirmed(IngameTestHost host)
+    {
         var refused = await host.Client.PutAsJsonAsync("/api/runtime", new SetBroadcastRuntimeModeDto("Inactive"));
         Assert.Equal(HttpStatusCode.Conflict, refused.StatusCode);
         var error = await refused.Content.ReadFromJsonAsync<BroadcastRuntimeTransitionErrorDto>(JsonSerializerOptions.Web);
@@ -54,8 +72,8 @@ public class BroadcastRuntimeTests
     [Fact]
     public async Task An_authoring_session_returns_to_the_mode_before_it_and_waits_for_its_game()
     {
-        var capture = new IngameTestHost.CaptureActivity();
-        await using var host = await IngameTestHost.StartAsync(capture);
+        var session = new IngameTestHost.GameSession();
+        await using var host = await IngameTestHost.StartAsync(session);
         var service = host.Services.GetRequiredService<BroadcastRuntimeModeService>();
         var context = host.Services.GetRequiredService<BroadcastRuntimeContext>();
         await Put(host, "Inactive", HttpStatusCode.OK);
@@ -63,13 +81,13 @@ public class BroadcastRuntimeTests
         Assert.True(service.BeginAuthoringSession(false).Success);
         Assert.Equal(BroadcastRuntimeMode.Authoring, context.Mode);
 
-        capture.IsAuthoringGameRunning = true;
+        session.OwnedGameRunning = true;
         var refused = service.EndAuthoringSession();
         Assert.False(refused.Success);
         Assert.NotNull(refused.Error);
         Assert.Equal(BroadcastRuntimeMode.Authoring, context.Mode);
 
-        capture.IsAuthoringGameRunning = false;
+        session.OwnedGameRunning = false;
         Assert.True(service.EndAuthoringSession().Success);
         Assert.Equal(BroadcastRuntimeMode.Inactive, context.Mode);
     }

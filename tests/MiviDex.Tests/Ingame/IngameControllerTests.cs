@@ -11,6 +11,7 @@ using NordeTecIPC.LeagueBroadcast.Snapshot;
 
 namespace MiviDex.Tests.Ingame;
 
+[Collection(LeagueConnectorCollection.Name)]
 public class IngameControllerTests
 {
     [Fact]
@@ -84,7 +85,7 @@ public class IngameControllerTests
         ]
     };
 
-    private static async Task WaitFor(Func<bool> condition)
+    internal static async Task WaitFor(Func<bool> condition)
     {
         var deadline = DateTime.UtcNow.AddSeconds(5);
         while (!condition())

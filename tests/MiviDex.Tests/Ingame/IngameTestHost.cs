@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using MiviDex.Common.Data.AppState;
+using MiviDex.Common.GameDataSource;
 using MiviDex.Common.Runtime;
 using MiviDex.GameLib.Ingame;
 using MiviDex.GameLib.Ingame.Config;
@@ -32,16 +33,19 @@ public sealed class IngameTestHost : IAsyncDisposable
 
     public IServiceProvider Services => _app.Services;
 
-    public static async Task<IngameTestHost> StartAsync(IBroadcastCaptureActivity? captureActivity = null)
+    public static async Task<IngameTestHost> StartAsync(IGameSessionService? gameSession = null)
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.WebHost.UseTestServer();
         builder.Services.AddControllers().AddApplicationPart(typeof(IngameMockingController).Assembly);
         builder.Services.AddSingleton<AppStateContext>();
-        builder.Services.AddSingleton(new IngameConfigFile { StateUpdateIntervalInMilliseconds = 60_000 });
+        builder.Services.AddSingleton(new IngameConfigFile { StateUpdateIntervalInMilliseconds = 60_000, PollingIntervalInMilliseconds = 20 });
         builder.Services.AddSingleton<BroadcastRuntimeContext>();
         builder.Services.AddSingleton<BroadcastRuntimeModeService>();
-        builder.Services.AddSingleton(captureActivity ?? new CaptureActivity());
+        builder.Services.AddSingleton<IBroadcastCaptureActivity, BroadcastCaptureActivity>();
+        builder.Services.AddSingleton<IGameDataSource, LocalFarsightDataSource>();
+        if (gameSession != null)
+            builder.Services.AddSingleton(gameSession);
         builder.Services.AddSingleton<ITwitchApiService, NoTwitch>();
         builder.Services.AddSingleton<IngameController>();
         builder.Services.AddSingleton<IngameSerializationManager>();
@@ -56,11 +60,15 @@ public sealed class IngameTestHost : IAsyncDisposable
 
     public ValueTask DisposeAsync() => _app.DisposeAsync();
 
-    /// <summary>Capture activity a test sets.</summary>
-    public sealed class CaptureActivity : IBroadcastCaptureActivity
+    /// <summary>The scene editor's game session, whose owned game a test starts and stops.</summary>
+    public sealed class GameSession : IGameSessionService
     {
-        public bool IsActive { get; set; }
-        public bool IsAuthoringGameRunning { get; set; }
+        public bool OwnedGameRunning { get; set; }
+        public IReadOnlyList<SceneEditorLaunchOptionDto> GetLaunchOptions() => [];
+        public Task<ReplayImportResult> ImportReplayAsync(string fileName, Stream stream, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public Task<GameSessionActionResult> LaunchAsync(string installId, string replayId, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public Task<GameSessionActionResult> StopOwnedGameAsync(CancellationToken cancellationToken) => throw new NotSupportedException();
+        public GameSessionStatusDto GetStatus() => new(OwnedGameRunning, false, OwnedGameRunning, null);
     }
 
     /// <summary>No Twitch account: the mocking endpoints only pass their flags on.</summary>
