@@ -163,9 +163,9 @@ public sealed partial class CompanionRpcImpl : ICompanionRpc
         {
             CurrentSeriesId = currentMatch?.MatchId,
             Series = series,
-            PregameStyleSets = GetStyleSetNames(SetPhaseType.Pregame),
-            IngameStyleSets = GetStyleSetNames(SetPhaseType.Ingame),
-            PostgameStyleSets = GetStyleSetNames(SetPhaseType.Postgame)
+            PregameStyleSets = GetStyleSetNames(SetPhaseType.PreGame),
+            IngameStyleSets = GetStyleSetNames(SetPhaseType.InGame),
+            PostgameStyleSets = GetStyleSetNames(SetPhaseType.PostGame)
         };
     }
 
@@ -521,13 +521,13 @@ public sealed partial class CompanionRpcImpl : ICompanionRpc
         var activeSetUpdate = new ActiveStyleSetUpdateMessage(_activeSet, setPhase);
         switch (setPhase)
         {
-            case SetPhaseType.Pregame:
+            case SetPhaseType.PreGame:
                 await _pregameSocketServer.BroadcastAsync(activeSetUpdate);
                 break;
-            case SetPhaseType.Ingame:
+            case SetPhaseType.InGame:
                 await _ingameSocketServer.BroadcastAsync(activeSetUpdate);
                 break;
-            case SetPhaseType.Postgame:
+            case SetPhaseType.PostGame:
                 await _postgameSocketServer.BroadcastAsync(activeSetUpdate);
                 break;
         }
