@@ -52,7 +52,7 @@ public class LaneModelBinder : IModelBinder
         }
 
         // Try enum parse (standard enum names)
-        if (Enum.TryParse<Lane>(value, ignoreCase: true, out var laneFromEnum))
+        if (Enum.TryParse<Lane>(value, ignoreCase: true, out var laneFromEnum) && Enum.IsDefined(laneFromEnum))
         {
             bindingContext.Result = ModelBindingResult.Success(laneFromEnum);
             return Task.CompletedTask;

@@ -52,7 +52,7 @@ public class SetPhaseTypeModelBinder : IModelBinder
         }
 
         // Try standard enum names (Pre, In, Post)
-        if (Enum.TryParse<SetPhaseType>(value, ignoreCase: true, out var phaseFromEnum))
+        if (Enum.TryParse<SetPhaseType>(value, ignoreCase: true, out var phaseFromEnum) && Enum.IsDefined(phaseFromEnum))
         {
             bindingContext.Result = ModelBindingResult.Success(phaseFromEnum);
             return Task.CompletedTask;
