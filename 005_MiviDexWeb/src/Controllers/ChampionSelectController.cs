@@ -4,7 +4,6 @@ using MiviDex.Common.Data;
 using MiviDex.Common.Data.AppState;
 using MiviDex.Common.Database;
 using MiviDex.Common.Database.Model.Match;
-using MiviDex.Common.Modules;
 using MiviDex.GameLib.Pregame;
 using MiviDex.GameLib.Pregame.Data;
 using MiviDex.GameLib.Pregame.Data.Mocking;
@@ -15,7 +14,6 @@ using MiviDex.Web.Websocket.Messages.ChampionSelect;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Primitives;
-using static Websocket.Client.WebsocketClient;
 
 namespace MiviDex.Web.Controllers;
 
