@@ -73,7 +73,11 @@ public class PreGameController : IDisposable
             {
                 await PollAsync(ct);
             }
-            catch (Exception e) when (!ct.IsCancellationRequested)
+            catch (OperationCanceledException) when (ct.IsCancellationRequested)
+            {
+                return;
+            }
+            catch (Exception e)
             {
                 _logger.LogError(e, "Error reading champion select from the League client");
             }

@@ -109,8 +109,8 @@ public class ChampSelectStateMock : IDisposable
                 _state.End(false);
             }
 
-            Randomize();
             _appCtx.MockingChampionSelect.OnNext(true);
+            Randomize();
 
             if (randomizationInterval > 0)
             {
