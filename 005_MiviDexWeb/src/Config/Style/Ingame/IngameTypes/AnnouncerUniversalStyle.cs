@@ -1,7 +1,7 @@
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Shared;
-using BlueBottleIPC.LeagueBroadcast.Commands;
+using NordeTecIPC.LeagueBroadcast.Commands;
 
 namespace MiviDex.Web.Config.Style.Ingame.IngameTypes;
 

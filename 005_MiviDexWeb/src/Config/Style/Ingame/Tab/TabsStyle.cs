@@ -4,7 +4,7 @@ using MiviDex.Common.Config;
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Shared;
-using BlueBottleIPC.LeagueBroadcast.Snapshot;
+using NordeTecIPC.LeagueBroadcast.Snapshot;
 using Farsight.Extensions;
 
 namespace MiviDex.Web.Config.Style.Ingame.Tab;

@@ -1,0 +1,20 @@
+namespace MiviDex.Common.Style.Shared;
+
+/// <summary>
+/// An ImageStyle for a champion icon, with the kind of champion picture it shows.
+/// </summary>
+public class ChampionIconStyle : ImageStyle
+{
+    public ChampionIconType IconType { get; set; }
+
+    public ChampionIconStyle()
+    {
+    }
+
+    public ChampionIconStyle(string padding, string margin, BorderStyle border, string width, string height, string align,
+        ObjectFit objectFit, float opacity, ChampionIconType iconType)
+        : base(padding, margin, border, width, height, align, objectFit, opacity)
+    {
+        IconType = iconType;
+    }
+}

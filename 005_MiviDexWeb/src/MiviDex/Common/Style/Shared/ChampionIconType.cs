@@ -1,0 +1,10 @@
+namespace MiviDex.Common.Style.Shared;
+
+/// <summary>
+/// Which champion picture an icon shows.
+/// </summary>
+public enum ChampionIconType
+{
+    Storage,
+    Round
+}

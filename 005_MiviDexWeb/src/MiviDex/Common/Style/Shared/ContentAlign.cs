@@ -1,0 +1,17 @@
+namespace MiviDex.Common.Style.Shared;
+
+/// <summary>
+/// The anchor of an element on the screen, on a three by three grid. Written as its number.
+/// </summary>
+public enum ContentAlign
+{
+    TopLeft,
+    TopCenter,
+    TopRight,
+    MiddleLeft,
+    Center,
+    MiddleRight,
+    BottomLeft,
+    BottomCenter,
+    BottomRight
+}

@@ -1,0 +1,7 @@
+namespace MiviDex.Common.Style.Shared;
+
+public enum GradientType
+{
+    Linear,
+    Radial
+}

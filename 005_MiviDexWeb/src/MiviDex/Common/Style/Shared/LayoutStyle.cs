@@ -1,0 +1,28 @@
+namespace MiviDex.Common.Style.Shared;
+
+/// <summary>
+/// The box of an element of the first style generation: spacing, border, size and alignment.
+/// </summary>
+public class LayoutStyle
+{
+    public string Padding { get; set; } = "";
+    public string Margin { get; set; } = "";
+    public BorderStyle Border { get; set; } = new();
+    public string Width { get; set; } = "";
+    public string Height { get; set; } = "";
+    public string Align { get; set; } = "";
+
+    public LayoutStyle()
+    {
+    }
+
+    public LayoutStyle(string padding, string margin, BorderStyle border, string width, string height, string align = "")
+    {
+        Padding = padding;
+        Margin = margin;
+        Border = border;
+        Width = width;
+        Height = height;
+        Align = align;
+    }
+}

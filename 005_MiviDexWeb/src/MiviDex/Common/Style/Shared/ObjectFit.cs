@@ -1,0 +1,13 @@
+namespace MiviDex.Common.Style.Shared;
+
+/// <summary>
+/// The CSS object-fit of an ImageStyle.
+/// </summary>
+public enum ObjectFit
+{
+    Fill,
+    Contain,
+    Cover,
+    None,
+    ScaleDown
+}

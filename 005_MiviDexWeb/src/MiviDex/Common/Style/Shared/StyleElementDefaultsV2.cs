@@ -1,0 +1,63 @@
+namespace MiviDex.Common.Style.Shared;
+
+/// <summary>
+/// Builders for the nodes of V2 style trees, so that the style defaults name only the values they
+/// set. Every call builds new objects; no two defaults share one.
+/// </summary>
+public static class StyleElementDefaultsV2
+{
+    public static StyleNodeMeta Node(string nodeId, string label, string type = "container", int order = 0)
+    {
+        return new StyleNodeMeta(nodeId, label, type, order);
+    }
+
+    /// <summary>
+    /// A part left out gets an empty style; the background colour is the container's only background.
+    /// </summary>
+    public static ContainerStyleV2 Container(LayoutStyleV2? layout = null, SizingStyleV2? sizing = null,
+        PositionTransformStyleV2? positionTransform = null, ColorStyleV2? background = null, BorderStyleV2? border = null,
+        ShadowStyleV2? shadow = null, AnimationStyleV2? animation = null)
+    {
+        return new ContainerStyleV2(
+            layout ?? new LayoutStyleV2(),
+            sizing ?? new SizingStyleV2(),
+            positionTransform ?? new PositionTransformStyleV2(),
+            new BackgroundStyleV2(background ?? new ColorStyleV2()),
+            border ?? new BorderStyleV2(),
+            shadow,
+            animation);
+    }
+
+    public static ContainerElementStyleV2 ContainerElement(StyleNodeMeta node, ContainerStyleV2 container)
+    {
+        return new ContainerElementStyleV2(node, container);
+    }
+
+    public static ImageStyleV2 Image(StyleNodeMeta node, SizingStyleV2 sizing, string objectFit = "cover",
+        string objectPosition = "center", IEnumerable<ImageContentStyleV2>? content = null)
+    {
+        return new ImageStyleV2(node, sizing, new ShadowStyleV2(), objectFit, objectPosition, content?.ToList());
+    }
+
+    /// <summary>
+    /// Without a container the image sits in an empty one.
+    /// </summary>
+    public static ImageElementStyleV2 ImageElement(StyleNodeMeta node, ImageStyleV2 image, ContainerStyleV2? container = null)
+    {
+        return new ImageElementStyleV2(node, container ?? Container(), image);
+    }
+
+    public static TextStyleV2 Text(StyleNodeMeta node, ColorStyleV2 color, string fontFamily = "", string fontWeight = "",
+        string fontSize = "", string textAlign = "", string lineHeight = "")
+    {
+        return new TextStyleV2(node, color, fontFamily, fontWeight, fontSize, textAlign, lineHeight: lineHeight);
+    }
+
+    /// <summary>
+    /// Without a container the text sits in an empty one.
+    /// </summary>
+    public static TextElementStyleV2 TextElement(StyleNodeMeta node, TextStyleV2 text, ContainerStyleV2? container = null)
+    {
+        return new TextElementStyleV2(node, container ?? Container(), text);
+    }
+}

@@ -1,0 +1,11 @@
+namespace MiviDex.Common.Style.Shared;
+
+/// <summary>
+/// The CSS text-orientation of a TextStyle.
+/// </summary>
+public enum TextOrientation
+{
+    Mixed,
+    Upright,
+    Sideways
+}
