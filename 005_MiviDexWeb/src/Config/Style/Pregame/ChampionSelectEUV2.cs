@@ -90,17 +90,17 @@ public class ChampionSelectEUV2 : IStyleVariant
     {
         return StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2(
-                Display: "flex",
-                FlexDirection: "column"
+                display: "flex",
+                flexDirection: "column"
             ),
             sizing: new SizingStyleV2(
-                Width: "90vw"
+                width: "90vw"
             ),
-            position: new PositionTransformStyleV2(
-                Position: "absolute",
-                Bottom: "3.5rem",
-                Left: "50%",
-                TransformX: "-50%"
+            positionTransform: new PositionTransformStyleV2(
+                position: "absolute",
+                bottom: "3.5rem",
+                left: "50%",
+                translateX: "-50%"
             ),
             animation: RevealAnimation()
         );
@@ -117,17 +117,17 @@ public class ChampionSelectEUV2 : IStyleVariant
                 nodeId: "championSelect.coaches",
                 label: "Coaches",
                 type: "container",
-                displayOrder: 0
+                order: 0
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    Display: "flex",
-                    FlexDirection: "row",
-                    JustifyContent: "space-between",
-                    AlignItems: "flex-end"
+                    display: "flex",
+                    flexDirection: "row",
+                    justifyContent: "space-between",
+                    alignItems: "flex-end"
                 ),
                 sizing: new SizingStyleV2(
-                    Width: "100%"
+                    width: "100%"
                 )
             ),
             blue: Text(
@@ -139,11 +139,11 @@ public class ChampionSelectEUV2 : IStyleVariant
                 align: "left",
                 container: StyleElementDefaultsV2.Container(
                     layout: new LayoutStyleV2(
-                        Display: "flex",
-                        AlignItems: "center",
-                        Padding: "8px"
+                        display: "flex",
+                        alignItems: "center",
+                        padding: "8px"
                     ),
-                    color: new ColorStyleV2("#04001A")
+                    background: new ColorStyleV2("#04001A")
                 )
             ),
             red: Text(
@@ -155,12 +155,12 @@ public class ChampionSelectEUV2 : IStyleVariant
                 align: "right",
                 container: StyleElementDefaultsV2.Container(
                     layout: new LayoutStyleV2(
-                        Display: "flex",
-                        JustifyContent: "flex-end",
-                        AlignItems: "center",
-                        Padding: "8px"
+                        display: "flex",
+                        justifyContent: "flex-end",
+                        alignItems: "center",
+                        padding: "8px"
                     ),
-                    color: new ColorStyleV2("#04001A")
+                    background: new ColorStyleV2("#04001A")
                 )
             )
         );
@@ -177,27 +177,27 @@ public class ChampionSelectEUV2 : IStyleVariant
                 nodeId: "championSelect.timer",
                 label: "Phase Timer",
                 type: "container",
-                displayOrder: 1
+                order: 1
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    Display: "flex",
-                    JustifyContent: "center"
+                    display: "flex",
+                    justifyContent: "center"
                 ),
                 sizing: new SizingStyleV2(
-                    Width: "100%",
-                    Height: "16px"
+                    width: "100%",
+                    height: "16px"
                 ),
-                color: new ColorStyleV2("#04001A")
+                background: new ColorStyleV2("#04001A")
             ),
             fill: Box(
                 id: "championSelect.timer.fill",
                 label: "Timer Progress",
-                layout: new LayoutStyleV2(Display: ""),
+                layout: new LayoutStyleV2(display: ""),
                 background: new ColorStyleV2("var(--lb-side-neutral)"),
                 sizing: new SizingStyleV2(
-                    Width: "100%",
-                    Height: "100%"
+                    width: "100%",
+                    height: "100%"
                 )
             )
         );
@@ -215,16 +215,16 @@ public class ChampionSelectEUV2 : IStyleVariant
                 nodeId: "championSelect.draft",
                 label: "Draft Row",
                 type: "container",
-                displayOrder: 2
+                order: 2
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    Display: "grid",
-                    GridTemplateColumns: "1fr 9vw 1fr"
+                    display: "grid",
+                    gridTemplateColumns: "1fr 9vw 1fr"
                 ),
                 sizing: new SizingStyleV2(
-                    Width: "100%",
-                    Height: "25vh"
+                    width: "100%",
+                    height: "25vh"
                 )
             ),
             blueTeam: CreatePicks("blue", "Blue Picks", BlueGradient()),
@@ -266,14 +266,14 @@ public class ChampionSelectEUV2 : IStyleVariant
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    Display: "grid",
-                    GridTemplateColumns: "repeat(5, minmax(0, 1fr))"
+                    display: "grid",
+                    gridTemplateColumns: "repeat(5, minmax(0, 1fr))"
                 ),
                 sizing: new SizingStyleV2(
-                    Width: "100%",
-                    Height: "100%"
+                    width: "100%",
+                    height: "100%"
                 ),
-                color: background
+                background: background
             ),
             player: CreatePlayer(prefix, label)
         );
@@ -294,21 +294,21 @@ public class ChampionSelectEUV2 : IStyleVariant
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    Display: "grid"
+                    display: "grid"
                 ),
                 sizing: new SizingStyleV2(
-                    Width: "100%",
-                    Height: "100%"
+                    width: "100%",
+                    height: "100%"
                 ),
-                position: new PositionTransformStyleV2(
-                    Position: "relative",
-                    ZIndex: "1"
+                positionTransform: new PositionTransformStyleV2(
+                    position: "relative",
+                    zIndex: "1"
                 ),
-                color: new ColorStyleV2("#04001A"),
+                background: new ColorStyleV2("#04001A"),
                 border: new BorderStyleV2(
-                    Color: new ColorStyleV2("#00000077"),
-                    Width: "0 1px",
-                    Style: "solid"
+                    color: new ColorStyleV2("#00000077"),
+                    width: "0 1px",
+                    style: "solid"
                 )
             ),
             portrait: Image(
@@ -330,21 +330,21 @@ public class ChampionSelectEUV2 : IStyleVariant
                 align: "center",
                 container: StyleElementDefaultsV2.Container(
                     layout: new LayoutStyleV2(
-                        Display: "flex",
-                        JustifyContent: "center",
-                        AlignItems: "center"
+                        display: "flex",
+                        justifyContent: "center",
+                        alignItems: "center"
                     ),
                     sizing: new SizingStyleV2(
-                        Width: "100%",
-                        Height: "3vh"
+                        width: "100%",
+                        height: "3vh"
                     ),
-                    position: new PositionTransformStyleV2(
-                        Position: "absolute",
-                        Bottom: "0px",
-                        Left: "0px",
-                        ZIndex: "2"
+                    positionTransform: new PositionTransformStyleV2(
+                        position: "absolute",
+                        bottom: "0px",
+                        left: "0px",
+                        zIndex: "2"
                     ),
-                    color: new ColorStyleV2("#04001A")
+                    background: new ColorStyleV2("#04001A")
                 )
             ),
             champion: HiddenText(
@@ -355,18 +355,18 @@ public class ChampionSelectEUV2 : IStyleVariant
                 id: prefix + ".player.statistics",
                 label: "Champion Statistics",
                 layout: new LayoutStyleV2(
-                    Display: "flex",
-                    FlexDirection: "column",
-                    JustifyContent: "center",
-                    AlignItems: "center",
-                    Padding: "0.35rem"
+                    display: "flex",
+                    flexDirection: "column",
+                    justifyContent: "center",
+                    alignItems: "center",
+                    padding: "0.35rem"
                 ),
-                sizing: new SizingStyleV2(Width: "100%", Height: "3rem"),
+                sizing: new SizingStyleV2(width: "100%", height: "3rem"),
                 position: new PositionTransformStyleV2(
-                    Position: "absolute",
-                    Bottom: "0px",
-                    Left: "0px",
-                    ZIndex: "3"
+                    position: "absolute",
+                    bottom: "0px",
+                    left: "0px",
+                    zIndex: "3"
                 ),
                 background: new ColorStyleV2("#04001AF2")
             ),
@@ -392,16 +392,16 @@ public class ChampionSelectEUV2 : IStyleVariant
                 nodeId: "championSelect.footer",
                 label: "Team Names and Bans",
                 type: "container",
-                displayOrder: 3
+                order: 3
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    Display: "grid",
-                    GridTemplateColumns: "1fr 9vw 1fr"
+                    display: "grid",
+                    gridTemplateColumns: "1fr 9vw 1fr"
                 ),
                 sizing: new SizingStyleV2(
-                    Width: "100%",
-                    Height: "8vh"
+                    width: "100%",
+                    height: "8vh"
                 )
             ),
             blueTeam: CreateTeamFooter("blue", "Blue Team", false),
@@ -413,16 +413,16 @@ public class ChampionSelectEUV2 : IStyleVariant
                 ),
                 container: StyleElementDefaultsV2.Container(
                     layout: new LayoutStyleV2(
-                        Display: "flex",
-                        FlexDirection: "column",
-                        JustifyContent: "center",
-                        AlignItems: "center"
+                        display: "flex",
+                        flexDirection: "column",
+                        justifyContent: "center",
+                        alignItems: "center"
                     ),
                     sizing: new SizingStyleV2(
-                        Width: "9vw",
-                        Height: "8vh"
+                        width: "9vw",
+                        height: "8vh"
                     ),
-                    color: new ColorStyleV2("#04001A")
+                    background: new ColorStyleV2("#04001A")
                 ),
                 label: Text("championSelect.footer.patch.label", "Patch Label", "#FFFFFF", "200", "1.6vh", "center"),
                 number: Text("championSelect.footer.patch.number", "Patch Number", "#FFFFFF", "200", "2.2vh", "center")
@@ -451,25 +451,25 @@ public class ChampionSelectEUV2 : IStyleVariant
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    Display: "grid",
-                    GridTemplateColumns: "1fr 1fr"
+                    display: "grid",
+                    gridTemplateColumns: "1fr 1fr"
                 ),
                 sizing: new SizingStyleV2(
-                    Width: "100%",
-                    Height: "100%"
+                    width: "100%",
+                    height: "100%"
                 )
             ),
             identity: Box(
                 id: prefix + ".identity",
                 label: "Team Identity",
                 layout: new LayoutStyleV2(
-                    Display: "flex",
-                    FlexDirection: "row",
-                    JustifyContent: reverse ? "flex-end" : "flex-start",
-                    AlignItems: "center"
+                    display: "flex",
+                    flexDirection: "row",
+                    justifyContent: reverse ? "flex-end" : "flex-start",
+                    alignItems: "center"
                 ),
                 background: new ColorStyleV2("transparent"),
-                sizing: new SizingStyleV2(Width: "100%", Height: "100%")
+                sizing: new SizingStyleV2(width: "100%", height: "100%")
             ),
             icon: HiddenImage(
                 id: prefix + ".identity.icon",
@@ -490,13 +490,13 @@ public class ChampionSelectEUV2 : IStyleVariant
                 id: prefix + ".bans",
                 label: "Champion Bans",
                 layout: new LayoutStyleV2(
-                    Display: "flex",
-                    FlexDirection: reverse ? "row" : "row-reverse",
-                    Gap: "0.25rem",
-                    JustifyContent: "flex-start",
-                    AlignItems: "center"
+                    display: "flex",
+                    flexDirection: reverse ? "row" : "row-reverse",
+                    gap: "0.25rem",
+                    justifyContent: "flex-start",
+                    alignItems: "center"
                 ),
-                sizing: new SizingStyleV2(Width: "100%", Height: "100%")
+                sizing: new SizingStyleV2(width: "100%", height: "100%")
             ),
             ban: Image(
                 nodeId: prefix + ".ban",
@@ -522,18 +522,18 @@ public class ChampionSelectEUV2 : IStyleVariant
     {
         return new AnimationStyleV2(
             new AnimationDirectionStyleV2(
-                ExpandedByDefault: true,
+                Enabled: true,
                 Direction: "collapse",
                 Delay: "1.5s",
                 Duration: "0.5s",
-                Timing: "cubic-bezier(.32, .27, .23, .88)"
+                Easing: "cubic-bezier(.32, .27, .23, .88)"
             ),
             new AnimationDirectionStyleV2(
-                ExpandedByDefault: true,
+                Enabled: true,
                 Direction: "collapse",
                 Delay: "1.5s",
                 Duration: "0.5s",
-                Timing: "cubic-bezier(.32, .27, .23, .88)"
+                Easing: "cubic-bezier(.32, .27, .23, .88)"
             )
         );
     }
@@ -592,8 +592,8 @@ public class ChampionSelectEUV2 : IStyleVariant
             container: StyleElementDefaultsV2.Container(
                 layout: layout,
                 sizing: sizing,
-                position: position,
-                color: background
+                positionTransform: position,
+                background: background
             )
         );
     }
@@ -626,10 +626,10 @@ public class ChampionSelectEUV2 : IStyleVariant
                     type: "text"
                 ),
                 color: new ColorStyleV2(color),
-                family: "var(--lb-global-font)",
-                weight: weight,
-                size: size,
-                align: align,
+                fontFamily: "var(--lb-global-font)",
+                fontWeight: weight,
+                fontSize: size,
+                textAlign: align,
                 lineHeight: "1"
             ),
             container: container
@@ -674,12 +674,12 @@ public class ChampionSelectEUV2 : IStyleVariant
                     type: "image"
                 ),
                 sizing: new SizingStyleV2(
-                    Width: imageWidth,
-                    Height: imageHeight
+                    width: imageWidth,
+                    height: imageHeight
                 ),
-                fit: fit,
-                align: "center",
-                sources: nodeId.EndsWith("tournamentIcon", StringComparison.Ordinal)
+                objectFit: fit,
+                objectPosition: "center",
+                content: nodeId.EndsWith("tournamentIcon", StringComparison.Ordinal)
                     ?
                     [
                         new ImageContentStyleV2(
@@ -691,17 +691,17 @@ public class ChampionSelectEUV2 : IStyleVariant
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    Display: "flex",
-                    JustifyContent: "center",
-                    AlignItems: "center",
-                    Padding: padding
+                    display: "flex",
+                    justifyContent: "center",
+                    alignItems: "center",
+                    padding: padding
                 ),
                 sizing: new SizingStyleV2(
-                    Width: containerWidth,
-                    Height: containerHeight
+                    width: containerWidth,
+                    height: containerHeight
                 ),
-                position: new PositionTransformStyleV2(Position: "relative"),
-                color: background
+                positionTransform: new PositionTransformStyleV2(position: "relative"),
+                background: background
             )
         );
     }

@@ -74,8 +74,8 @@ public class FearlessBanV2 : IStyleVariant
                     new LayoutStyleV2("flex", null, null, null, "0.375rem", alignItems: "center", padding: "0 0.5rem"),
                     new SizingStyleV2(width: "auto", height: "auto"),
                     border: mirrored
-                        ? new BorderStyleV2(border: "0 0 0 1px", borderColor: new ColorStyleV2(MutedGrey), borderStyle: "solid")
-                        : new BorderStyleV2(border: "0 1px 0 0", borderColor: new ColorStyleV2(MutedGrey), borderStyle: "solid"))),
+                        ? new BorderStyleV2(width: "0 0 0 1px", color: new ColorStyleV2(MutedGrey), style: "solid")
+                        : new BorderStyleV2(width: "0 1px 0 0", color: new ColorStyleV2(MutedGrey), style: "solid"))),
             StyleElementDefaultsV2.TextElement(
                 StyleElementDefaultsV2.Node(team + ".label", "Game Label", "container"),
                 new TextStyleV2(
@@ -84,7 +84,7 @@ public class FearlessBanV2 : IStyleVariant
                     fontFamily: "var(--lb-global-font)",
                     fontWeight: "800",
                     fontSize: "0.85rem",
-                    textAlignment: "center",
+                    textAlign: "center",
                     textTransform: "",
                     textDecoration: "",
                     lineHeight: "1",
@@ -101,15 +101,15 @@ public class FearlessBanV2 : IStyleVariant
                 StyleElementDefaultsV2.Container(
                     null,
                     new SizingStyleV2(width: "2.25rem", height: "2.25rem"),
-                    color: new ColorStyleV2(SurfaceOpaque),
-                    border: new BorderStyleV2(border: "0 0 2px 0", borderColor: new ColorStyleV2(accent), borderStyle: "solid", borderRadius: "0.1875rem"))),
+                    background: new ColorStyleV2(SurfaceOpaque),
+                    border: new BorderStyleV2(width: "0 0 2px 0", color: new ColorStyleV2(accent), style: "solid", radius: "0.1875rem"))),
             StyleElementDefaultsV2.ContainerElement(
                 StyleElementDefaultsV2.Node(team + ".banMark", "Ban Strike", "container"),
                 StyleElementDefaultsV2.Container(
                     null,
                     new SizingStyleV2(width: "120%", height: "1.5px"),
                     positionTransform: new PositionTransformStyleV2("absolute", "50%", "", "", "-10%", "", "", ""),
-                    color: new ColorStyleV2(accent))));
+                    background: new ColorStyleV2(accent))));
     }
 }
 

@@ -39,10 +39,10 @@ public class AnnouncerV2 : IStyleVariant
             null,
             new ShadowStyleV2(false, null, null, null, null, null, false),
             animation: new AnimationStyleV2(
-                enter: new AnimationDirectionStyleV2(true, "scale", scaleStart: "0.86", scaleEnd: "0", duration: "460ms",
-                    timingFunction: "cubic-bezier(0.16, 1, 0.3, 1)"),
-                exit: new AnimationDirectionStyleV2(true, "scale", scaleStart: "0.88", scaleEnd: "0", duration: "380ms",
-                    timingFunction: "cubic-bezier(0.7, 0, 0.84, 0)"))));
+                enter: new AnimationDirectionStyleV2(true, "scale", InitialScale: "0.86", Scale: "0", Duration: "460ms",
+                    Easing: "cubic-bezier(0.16, 1, 0.3, 1)"),
+                exit: new AnimationDirectionStyleV2(true, "scale", InitialScale: "0.88", Scale: "0", Duration: "380ms",
+                    Easing: "cubic-bezier(0.7, 0, 0.84, 0)"))));
 
     /// <summary>
     /// The two rules differ only in the anchored edge. Top sets top "0" and Bottom sets bottom "0",
@@ -116,7 +116,7 @@ public class AnnouncerV2 : IStyleVariant
             StyleElementDefaultsV2.Container(
                 sizing: new SizingStyleV2("70%", "", "", "1px"),
                 positionTransform: new PositionTransformStyleV2("absolute", top, "", bottom, "15%"),
-                color: new ColorStyleV2("#E2E8F0E6")));
+                background: new ColorStyleV2("#E2E8F0E6")));
     }
 
     /// <summary>
@@ -169,7 +169,7 @@ public class AnnouncerV2 : IStyleVariant
     {
         return StyleElementDefaultsV2.ContainerElement(
             StyleElementDefaultsV2.Node($"announcer.{id}", label, "container", order),
-            StyleElementDefaultsV2.Container(color: new ColorStyleV2(color)));
+            StyleElementDefaultsV2.Container(background: new ColorStyleV2(color)));
     }
 
     /// <summary>

@@ -54,12 +54,10 @@ public class DamageFlow : IStyleVariant
         // Layout.border repeats Border below; the two are separate objects, so editing one leaves
         // the other unchanged.
         Layout = new LayoutStyle(
-            marginTop: "0px",
-            marginBottom: "0px",
+            margin: "0px",
             border: new BorderStyle("1px", "solid", "rgba(200,155,60,0.6)", "4px 4px 0 0"),
             width: "252px",
-            height: "770px",
-            transform: "");
+            height: "770px");
         Background = new ColorStyle("rgba(0,0,0,1)");
         Border = new BorderStyle("1px", "solid", "rgba(200,155,60,0.6)", "4px 4px 0 0");
         HeaderText = new TextStyle("Arial", "700", "9px", "center", "rgba(255,255,255,0.8)");

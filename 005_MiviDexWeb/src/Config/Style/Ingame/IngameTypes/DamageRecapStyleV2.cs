@@ -17,21 +17,21 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes;
 public class DamageRecapV2 : IStyleVariant
 {
     [JsonPropertyName("_node")] public StyleNodeMeta Node { get; set; } = StyleElementDefaultsV2.Node(
-        Name: "damageRecap",
-        Label: "Damage Recap",
-        Type: "container");
+        nodeId: "damageRecap",
+        label: "Damage Recap",
+        type: "container");
 
     // Placed absolutely at 16.75rem from the right edge, 22rem wide and 34rem high, so the panel
     // does not cover whatever sits in that right-hand gutter.
     public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
         new LayoutStyleV2(
-            Display: "flex",
-            Direction: "column"),
+            display: "flex",
+            flexDirection: "column"),
         new SizingStyleV2("22rem", "", "", "34rem"),
         new PositionTransformStyleV2(
-            Position: "absolute",
-            Top: "0px",
-            Right: "16.75rem"),
+            position: "absolute",
+            top: "0px",
+            right: "16.75rem"),
         new ColorStyleV2("#07101AF2"),
         new BorderStyleV2(new ColorStyleV2("#FFFFFF26"), "1px", "solid", "0px"),
         new ShadowStyleV2(true, new ColorStyleV2("#00000080"), "0px", "12px", "32px", "0px", false));
@@ -81,16 +81,15 @@ public class DamageRecapV2 : IStyleVariant
             StyleElementDefaultsV2.Node(id, label, "container"),
             StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
-                    Display: display,
-                    Direction: direction ?? "row",
-                    ColumnsTracks: columns ?? "",
-                    ContainerGap: gap,
-                    AlignItems: "center",
-                    JustifyContent: id.EndsWith("pagination") ? "center" : "",
-                    Padding: padding,
-                    InnerLayout: ""),
+                    display: display,
+                    flexDirection: direction ?? "row",
+                    gridTemplateColumns: columns ?? "",
+                    gap: gap,
+                    alignItems: "center",
+                    justifyContent: id.EndsWith("pagination") ? "center" : "",
+                    padding: padding),
                 new SizingStyleV2(width, "", "", height ?? "auto"),
-                Border: id.EndsWith("header")
+                border: id.EndsWith("header")
                     ? new BorderStyleV2(new ColorStyleV2("#FFFFFF1F"), "0 0 1px 0", "solid", "0px")
                     : new BorderStyleV2(new ColorStyleV2(), "", "", ""))
         );
@@ -118,13 +117,13 @@ public class DamageRecapV2 : IStyleVariant
             StyleElementDefaultsV2.Node(id, label, "container"),
             StyleElementDefaultsV2.Image(
                 StyleElementDefaultsV2.Node(id + ".image", label + " Image", "image"),
-                new SizingStyleV2(width, Height: height),
+                new SizingStyleV2(width, height: height),
                 "cover",
                 "center"),
             StyleElementDefaultsV2.Container(
                 null,
-                new SizingStyleV2(width, Height: height),
-                Border: new BorderStyleV2(new ColorStyleV2("#E84057"), "2px", "solid", "0px")));
+                new SizingStyleV2(width, height: height),
+                border: new BorderStyleV2(new ColorStyleV2("#E84057"), "2px", "solid", "0px")));
     }
 }
 
@@ -138,14 +137,14 @@ public class DamageRecapEntryStyleV2
     /// </summary>
     public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
         new LayoutStyleV2(
-            Display: "grid",
-            ColumnsTracks: "2.75rem 1fr auto",
-            ContainerGap: "0.65rem",
-            AlignItems: "center",
-            Padding: "0.65rem 0.8rem"),
+            display: "grid",
+            gridTemplateColumns: "2.75rem 1fr auto",
+            gap: "0.65rem",
+            alignItems: "center",
+            padding: "0.65rem 0.8rem"),
         new SizingStyleV2("100%", "", "", "auto"),
-        Background: new ColorStyleV2("#FFFFFF08"),
-        Border: new BorderStyleV2(new ColorStyleV2("#FFFFFF14"), "0 0 1px 0", "solid", "0px"));
+        background: new ColorStyleV2("#FFFFFF08"),
+        border: new BorderStyleV2(new ColorStyleV2("#FFFFFF14"), "0 0 1px 0", "solid", "0px"));
     public ImageElementStyleV2 SourceIcon { get; set; } = DamageRecapV2.Image("damageRecap.entry.sourceIcon", "Source Icon", "2.35rem", "2.35rem");
     public ContainerElementStyleV2 Details { get; set; } = DamageRecapV2.Element(
         "damageRecap.entry.details", "Source Details", "flex", null, "0.35rem", "0px", "100%", "column");
@@ -160,7 +159,7 @@ public class DamageRecapEntryStyleV2
         "damageRecap.entry.spells", "Spell Breakdown", "flex", null, "0.3rem", "0px", "100%");
     public ImageStyleV2 SpellIcon { get; set; } = StyleElementDefaultsV2.Image(
         StyleElementDefaultsV2.Node("damageRecap.entry.spellIcon", "Spell Icon", "image"),
-        new SizingStyleV2("1.3rem", Height: "1.3rem"),
+        new SizingStyleV2("1.3rem", height: "1.3rem"),
         "cover",
         "center");
     public TextStyleV2 SpellDamage { get; set; } = DamageRecapV2.Text("damageRecap.entry.spellDamage", "Spell Damage", "#FFFFFF", "700", "0.62rem");

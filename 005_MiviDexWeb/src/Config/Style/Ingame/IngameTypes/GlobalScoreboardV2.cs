@@ -94,8 +94,8 @@ public class GlobalScoreboardV2
                 bottom: "",
                 left: "0",
                 zIndex: "",
-                scaleWidth: "",
-                scaleHeight: ""
+                translateX: "",
+                translateY: ""
             ),
             background: new BackgroundStyleV2
             (
@@ -116,7 +116,7 @@ public class GlobalScoreboardV2
         ),
         topContent: new TopContentV2
         (
-            container: new ContainerStyleV2
+            Container: new ContainerStyleV2
             (
                 layout: new LayoutStyleV2
                 (
@@ -155,10 +155,10 @@ public class GlobalScoreboardV2
                 customCss: ".topContent-leftTeam {\n  justify-self: end;\n}\n"
                 + ".topContent-rightTeam {\n  justify-self: start;\n}\n"
             ),
-            leftTeam: new TeamSectionV2
+            LeftTeam: new TeamSectionV2
             (
-                node: new StyleNodeMeta("topContent.leftTeam", "Left Team"),
-                container: new ContainerStyleV2
+                Node: new StyleNodeMeta("topContent.leftTeam", "Left Team"),
+                Container: new ContainerStyleV2
                 (
                     layout: new LayoutStyleV2
                     (
@@ -209,10 +209,10 @@ public class GlobalScoreboardV2
                     ),
                     customCss: null
                 ),
-                teamInfo: new TeamInfoV2
+                TeamInfo: new TeamInfoV2
                 (
-                    node: new StyleNodeMeta("topContent.leftTeam.teamInfo", "Team Info"),
-                    container: new ContainerStyleV2
+                    Node: new StyleNodeMeta("topContent.leftTeam.teamInfo", "Team Info"),
+                    Container: new ContainerStyleV2
                     (
                         layout: new LayoutStyleV2
                         (
@@ -253,10 +253,10 @@ public class GlobalScoreboardV2
                         shadow: new ShadowStyleV2(),
                         customCss: null
                     ),
-                    teamIcon: new TeamIconV2
+                    TeamIcon: new TeamIconV2
                     (
-                        node: new StyleNodeMeta("topContent.leftTeam.teamInfo.teamIcon", "Team Icon"),
-                        container: new ContainerStyleV2
+                        Node: new StyleNodeMeta("topContent.leftTeam.teamInfo.teamIcon", "Team Icon"),
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -297,7 +297,7 @@ public class GlobalScoreboardV2
                             shadow: null!,
                             customCss: null
                         ),
-                        icon: new ImageStyleV2
+                        Icon: new ImageStyleV2
                         (
                             node: new StyleNodeMeta("topContent.leftTeam.teamInfo.teamIcon.icon", "Icon Image", "image"),
                             sizing: new SizingStyleV2
@@ -314,15 +314,15 @@ public class GlobalScoreboardV2
                             objectPosition: "center"
                         )
                     ),
-                    seriesIndicators: new BooleanIndicatorV2
+                    BooleanIndicator: new BooleanIndicatorV2
                     (
-                        node: new StyleNodeMeta
+                        Node: new StyleNodeMeta
                         (
                             "topContent.leftTeam.teamInfo.booleanIndicator",
                             "Series Indicator",
                             nodeOrder: 1
                         ),
-                        container: new ContainerStyleV2
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -363,15 +363,15 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        activeIndicator: new IndicatorV2
+                        ActiveIndicator: new IndicatorV2
                         (
-                            node: new StyleNodeMeta
+                            Node: new StyleNodeMeta
                             (
                                 "topContent.leftTeam.teamInfo.booleanIndicator.activeIndicator",
                                 "Active Indicator",
                                 nodeOrder: 1
                             ),
-                            container: new ContainerStyleV2
+                            Container: new ContainerStyleV2
                             (
                                 layout: new LayoutStyleV2
                                 (
@@ -413,15 +413,15 @@ public class GlobalScoreboardV2
                                 customCss: null
                             )
                         ),
-                        inactiveIndicator: new IndicatorV2
+                        InactiveIndicator: new IndicatorV2
                         (
-                            node: new StyleNodeMeta
+                            Node: new StyleNodeMeta
                             (
                                 "topContent.leftTeam.teamInfo.booleanIndicator.inactiveIndicator",
                                 "Inactive Indicator",
                                 nodeOrder: 2
                             ),
-                            container: new ContainerStyleV2
+                            Container: new ContainerStyleV2
                             (
                                 layout: new LayoutStyleV2
                                 (
@@ -464,10 +464,10 @@ public class GlobalScoreboardV2
                             )
                         )
                     ),
-                    teamInfos: new TeamInfosV2
+                    TeamInfos: new TeamInfosV2
                     (
-                        node: new StyleNodeMeta("topContent.leftTeam.teamInfo.teamInfos", "Team Infos", nodeOrder: 2),
-                        container: new ContainerStyleV2
+                        Node: new StyleNodeMeta("topContent.leftTeam.teamInfo.teamInfos", "Team Infos", nodeOrder: 2),
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -508,7 +508,7 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        teamName: new TextStyleV2
+                        TeamName: new TextStyleV2
                         (
                             node: new StyleNodeMeta
                             (
@@ -527,7 +527,7 @@ public class GlobalScoreboardV2
                             letterSpacing: "normal",
                             wordSpacing: "normal"
                         ),
-                        teamInfo: new TextStyleV2
+                        TeamInfo: new TextStyleV2
                         (
                             node: new StyleNodeMeta
                             (
@@ -547,7 +547,7 @@ public class GlobalScoreboardV2
                             letterSpacing: "normal",
                             wordSpacing: "normal"
                         ),
-                        seasonScore: new TextStyleV2
+                        SeasonScores: new TextStyleV2
                         (
                             node: new StyleNodeMeta
                             (
@@ -569,10 +569,10 @@ public class GlobalScoreboardV2
                         )
                     )
                 ),
-                pitTimer: new ObjectiveTimerV2
+                PitTimer: new ObjectiveTimerV2
                 (
-                    node: new StyleNodeMeta("topContent.leftTeam.pitTimer", "Dragon Pit Timer", nodeOrder: 1),
-                    container: new ContainerStyleV2
+                    Node: new StyleNodeMeta("topContent.leftTeam.pitTimer", "Dragon Pit Timer", nodeOrder: 1),
+                    Container: new ContainerStyleV2
                     (
                         layout: new LayoutStyleV2
                         (
@@ -605,8 +605,8 @@ public class GlobalScoreboardV2
                             bottom: "0",
                             left: "auto",
                             zIndex: "",
-                            scaleWidth: "",
-                            scaleHeight: ""
+                            translateX: "",
+                            translateY: ""
                         ),
                         background: new BackgroundStyleV2
                         (
@@ -623,37 +623,23 @@ public class GlobalScoreboardV2
                         shadow: new ShadowStyleV2(enabled: false),
                         animation: new AnimationStyleV2
                         (
-                            visible: new AnimationDirectionStyleV2
+                            enter: new AnimationDirectionStyleV2
                             (
-                                enabled: true,
-                                keyframes: "collapse",
-                                display: "",
-                                duration: "0.28s",
-                                easing: "ease-out",
-                                iterationCount: "",
-                                fillMode: "",
-                                startOffsetMs: "",
-                                direction: "",
-                                pauseWhileGameStarting: "",
-                                playOnce: ""
+                                Enabled: true,
+                                Type: "collapse",
+                                Duration: "0.28s",
+                                Easing: "ease-out"
                             ),
-                            hidden: new AnimationDirectionStyleV2
+                            exit: new AnimationDirectionStyleV2
                             (
-                                enabled: true,
-                                keyframes: "collapse",
-                                display: "",
-                                duration: "0.28s",
-                                easing: "ease-in",
-                                iterationCount: "",
-                                fillMode: "",
-                                startOffsetMs: "",
-                                direction: "",
-                                pauseWhileGameStarting: "",
-                                playOnce: ""
+                                Enabled: true,
+                                Type: "collapse",
+                                Duration: "0.28s",
+                                Easing: "ease-in"
                             )
                         )
                     ),
-                    teamIcon: new ImageStyleV2
+                    Icon: new ImageStyleV2
                     (
                         node: new StyleNodeMeta("topContent.leftTeam.pitTimer.icon", "Dragon Icon", "image", 1),
                         sizing: new SizingStyleV2
@@ -669,11 +655,11 @@ public class GlobalScoreboardV2
                         objectPosition: "center",
                         content: new ImageContentStyleV2("/style/ingame/objectives/dragonpit/elder_white.svg")
                     ),
-                    textContainer: new TextContainerV2
+                    TextContainer: new TextContainerV2
                     (
-                        node: new StyleNodeMeta(
+                        Node: new StyleNodeMeta(
                             "topContent.leftTeam.pitTimer.textContainer", "Text Container", "container", 2),
-                        container: new ContainerStyleV2
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -714,7 +700,7 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        timerText: new TextStyleV2
+                        TimerText: new TextStyleV2
                         (
                             node: new StyleNodeMeta
                             (
@@ -733,7 +719,7 @@ public class GlobalScoreboardV2
                             letterSpacing: "normal",
                             wordSpacing: "normal"
                         ),
-                        goldText: new TextStyleV2
+                        GoldText: new TextStyleV2
                         (
                             node: new StyleNodeMeta
                             (
@@ -754,10 +740,10 @@ public class GlobalScoreboardV2
                             wordSpacing: "normal"
                         )
                     ),
-                    timerBar: new TimerBarV2
+                    TimerBar: new TimerBarV2
                     (
-                        node: new StyleNodeMeta("topContent.leftTeam.pitTimer.timerBar", "Timer Bar", "container", 3),
-                        container: new ContainerStyleV2
+                        Node: new StyleNodeMeta("topContent.leftTeam.pitTimer.timerBar", "Timer Bar", "container", 3),
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -790,8 +776,8 @@ public class GlobalScoreboardV2
                                     bottom: "0px",
                                     left: "",
                                     zIndex: "",
-                                    scaleWidth: "",
-                                    scaleHeight: ""
+                                    translateX: "",
+                                    translateY: ""
                                 ),
                             background: new BackgroundStyleV2
                                 (
@@ -808,15 +794,15 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        remainingTime: new RemainingTimeV2
+                        RemainingTime: new RemainingTimeV2
                         (
-                            node: new StyleNodeMeta
+                            Node: new StyleNodeMeta
                             (
                                 "topContent.leftTeam.pitTimer.timerBar.remainingTime",
                                 "Remaining Time",
                                 nodeOrder: 1
                             ),
-                            container: new ContainerStyleV2
+                            Container: new ContainerStyleV2
                             (
                                 layout: new LayoutStyleV2
                                 (
@@ -861,10 +847,10 @@ public class GlobalScoreboardV2
                         )
                     )
                 ),
-                teamScore: new TeamScoreV2
+                TeamScore: new TeamScoreV2
                 (
-                    node: new StyleNodeMeta("topContent.leftTeam.teamScore", "Team Score", nodeOrder: 2),
-                    container: new ContainerStyleV2
+                    Node: new StyleNodeMeta("topContent.leftTeam.teamScore", "Team Score", nodeOrder: 2),
+                    Container: new ContainerStyleV2
                     (
                         layout: new LayoutStyleV2
                         (
@@ -905,7 +891,7 @@ public class GlobalScoreboardV2
                         shadow: new ShadowStyleV2(),
                         customCss: null
                     ),
-                    towers: new TextWidthIconStyleV2
+                    Tower: new TextWidthIconStyleV2
                     (
                         node: new StyleNodeMeta("topContent.leftTeam.teamScore.tower", "Tower Score"),
                         container: new ContainerStyleV2
@@ -978,10 +964,10 @@ public class GlobalScoreboardV2
                             content: new ImageContentStyleV2("/style/ingame/scoreboard/tower.png")
                         )
                     ),
-                    gold: new GoldV2
+                    Gold: new GoldV2
                     (
-                        node: new StyleNodeMeta("topContent.leftTeam.teamScore.gold", "Gold Container", "container", 1),
-                        container: new ContainerStyleV2
+                        Node: new StyleNodeMeta("topContent.leftTeam.teamScore.gold", "Gold Container", "container", 1),
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -1022,7 +1008,7 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        gold: new TextWidthIconStyleV2
+                        Gold: new TextWidthIconStyleV2
                         (
                             node: new StyleNodeMeta(
                                 "topContent.leftTeam.teamScore.gold.gold", "Gold Info", "container"),
@@ -1096,11 +1082,11 @@ public class GlobalScoreboardV2
                                 content: new ImageContentStyleV2("/style/ingame/scoreboard/gold.png")
                             )
                         ),
-                        goldAdvantage: new GoldAdvantageV2
+                        GoldAdvantage: new GoldAdvantageV2
                         (
-                            node: new StyleNodeMeta("topContent.leftTeam.teamScore.gold.goldAdvantage",
+                            Node: new StyleNodeMeta("topContent.leftTeam.teamScore.gold.goldAdvantage",
                                 "Gold Advantage", nodeOrder: 1),
-                            container: new ContainerStyleV2
+                            Container: new ContainerStyleV2
                             (
                                 layout: new LayoutStyleV2
                                 (
@@ -1141,7 +1127,7 @@ public class GlobalScoreboardV2
                                 shadow: new ShadowStyleV2(),
                                 customCss: null
                             ),
-                            text: new TextStyleV2
+                            Text: new TextStyleV2
                             (
                                 node: new StyleNodeMeta("topContent.leftTeam.teamScore.gold.goldAdvantage.text",
                                     "Advantage Text", "text"),
@@ -1153,7 +1139,7 @@ public class GlobalScoreboardV2
                             )
                         )
                     ),
-                    kills: new TextStyleV2
+                    Kills: new TextStyleV2
                     (
                         node: new StyleNodeMeta("topContent.leftTeam.teamScore.kills", "Kills Count", "text", 2),
                         color: "var(--lb-side-blue)",
@@ -1167,10 +1153,10 @@ public class GlobalScoreboardV2
                     )
                 )
             ),
-            tournamentIcon: new TournamentIconV2
+            TournamentIcon: new TournamentIconV2
             (
-                node: new StyleNodeMeta("topContent.tournamentIcon", "Tournament Icon", nodeOrder: 1),
-                container: new ContainerStyleV2
+                Node: new StyleNodeMeta("topContent.tournamentIcon", "Tournament Icon", nodeOrder: 1),
+                Container: new ContainerStyleV2
                 (
                     layout: new LayoutStyleV2
                     (
@@ -1220,7 +1206,7 @@ public class GlobalScoreboardV2
                     ),
                     customCss: null
                 ),
-                icon: new ImageStyleV2
+                Icon: new ImageStyleV2
                 (
                     node: new StyleNodeMeta("topContent.tournamentIcon.icon", "Tournament Logo", "image", 2),
                     sizing: new SizingStyleV2
@@ -1237,10 +1223,10 @@ public class GlobalScoreboardV2
                     objectPosition: "center"
                 )
             ),
-            rightTeam: new TeamSectionV2
+            RightTeam: new TeamSectionV2
             (
-                node: new StyleNodeMeta("topContent.rightTeam", "Right Team", nodeOrder: 2),
-                container: new ContainerStyleV2
+                Node: new StyleNodeMeta("topContent.rightTeam", "Right Team", nodeOrder: 2),
+                Container: new ContainerStyleV2
                 (
                     layout: new LayoutStyleV2
                     (
@@ -1290,10 +1276,10 @@ public class GlobalScoreboardV2
                     ),
                     customCss: null
                 ),
-                teamInfo: new TeamInfoV2
+                TeamInfo: new TeamInfoV2
                 (
-                    node: new StyleNodeMeta("topContent.rightTeam.teamInfo", "Team Info"),
-                    container: new ContainerStyleV2
+                    Node: new StyleNodeMeta("topContent.rightTeam.teamInfo", "Team Info"),
+                    Container: new ContainerStyleV2
                     (
                         layout: new LayoutStyleV2
                         (
@@ -1334,10 +1320,10 @@ public class GlobalScoreboardV2
                         shadow: new ShadowStyleV2(),
                         customCss: null
                     ),
-                    teamIcon: new TeamIconV2
+                    TeamIcon: new TeamIconV2
                     (
-                        node: new StyleNodeMeta("topContent.rightTeam.teamInfo.teamIcon", "Team Icon"),
-                        container: new ContainerStyleV2
+                        Node: new StyleNodeMeta("topContent.rightTeam.teamInfo.teamIcon", "Team Icon"),
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -1378,7 +1364,7 @@ public class GlobalScoreboardV2
                             shadow: null!,
                             customCss: null
                         ),
-                        icon: new ImageStyleV2
+                        Icon: new ImageStyleV2
                         (
                             node: new StyleNodeMeta("topContent.rightTeam.teamInfo.teamIcon.icon", "Icon Image",
                                 "image"),
@@ -1396,14 +1382,14 @@ public class GlobalScoreboardV2
                             objectPosition: "center"
                         )
                     ),
-                    seriesIndicators: new BooleanIndicatorV2
+                    BooleanIndicator: new BooleanIndicatorV2
                     (
-                        node: new StyleNodeMeta(
+                        Node: new StyleNodeMeta(
                             "topContent.rightTeam.teamInfo.booleanIndicator",
                             "Series Indicator",
                             nodeOrder: 1
                         ),
-                        container: new ContainerStyleV2
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -1444,14 +1430,14 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        activeIndicator: new IndicatorV2
+                        ActiveIndicator: new IndicatorV2
                         (
-                            node: new StyleNodeMeta(
+                            Node: new StyleNodeMeta(
                                 "topContent.rightTeam.teamInfo.booleanIndicator.activeIndicator",
                                 "Active Indicator",
                                 nodeOrder: 1
                             ),
-                            container: new ContainerStyleV2
+                            Container: new ContainerStyleV2
                             (
                                 layout: new LayoutStyleV2
                                 (
@@ -1493,14 +1479,14 @@ public class GlobalScoreboardV2
                                 customCss: null
                             )
                         ),
-                        inactiveIndicator: new IndicatorV2
+                        InactiveIndicator: new IndicatorV2
                         (
-                            node: new StyleNodeMeta(
+                            Node: new StyleNodeMeta(
                                 "topContent.rightTeam.teamInfo.booleanIndicator.inactiveIndicator",
                                 "Inactive Indicator",
                                 nodeOrder: 2
                             ),
-                            container: new ContainerStyleV2
+                            Container: new ContainerStyleV2
                             (
                                 layout: new LayoutStyleV2
                                 (
@@ -1543,11 +1529,11 @@ public class GlobalScoreboardV2
                             )
                         )
                     ),
-                    teamInfos: new TeamInfosV2
+                    TeamInfos: new TeamInfosV2
                     (
-                        node: new StyleNodeMeta("topContent.rightTeam.teamInfo.teamInfos", "Team Infos",
+                        Node: new StyleNodeMeta("topContent.rightTeam.teamInfo.teamInfos", "Team Infos",
                             nodeOrder: 2),
-                        container: new ContainerStyleV2
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -1588,7 +1574,7 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        teamName: new TextStyleV2
+                        TeamName: new TextStyleV2
                         (
                             node: new StyleNodeMeta(
                                 "topContent.rightTeam.teamInfo.teamInfos.teamName",
@@ -1606,7 +1592,7 @@ public class GlobalScoreboardV2
                             letterSpacing: "normal",
                             wordSpacing: "normal"
                         ),
-                        teamInfo: new TextStyleV2
+                        TeamInfo: new TextStyleV2
                         (
                             node: new StyleNodeMeta(
                                 "topContent.rightTeam.teamInfo.teamInfos.teamInfo",
@@ -1625,7 +1611,7 @@ public class GlobalScoreboardV2
                             letterSpacing: "normal",
                             wordSpacing: "normal"
                         ),
-                        seasonScore: new TextStyleV2
+                        SeasonScores: new TextStyleV2
                         (
                             node: new StyleNodeMeta(
                                 "topContent.rightTeam.teamInfo.teamInfos.seasonScores",
@@ -1646,10 +1632,10 @@ public class GlobalScoreboardV2
                         )
                     )
                 ),
-                pitTimer: new ObjectiveTimerV2
+                PitTimer: new ObjectiveTimerV2
                 (
-                    node: new StyleNodeMeta("topContent.rightTeam.pitTimer", "Baron Pit Timer", nodeOrder: 1),
-                    container: new ContainerStyleV2
+                    Node: new StyleNodeMeta("topContent.rightTeam.pitTimer", "Baron Pit Timer", nodeOrder: 1),
+                    Container: new ContainerStyleV2
                     (
                         layout: new LayoutStyleV2
                         (
@@ -1682,8 +1668,8 @@ public class GlobalScoreboardV2
                             bottom: "0px",
                             left: "auto",
                             zIndex: "",
-                            scaleWidth: "",
-                            scaleHeight: ""
+                            translateX: "",
+                            translateY: ""
                         ),
                         background: new BackgroundStyleV2
                         (
@@ -1700,37 +1686,23 @@ public class GlobalScoreboardV2
                         shadow: new ShadowStyleV2(enabled: false),
                         animation: new AnimationStyleV2
                         (
-                            visible: new AnimationDirectionStyleV2
+                            enter: new AnimationDirectionStyleV2
                             (
-                                enabled: true,
-                                keyframes: "collapse",
-                                display: "",
-                                duration: "0.28s",
-                                easing: "ease-out",
-                                iterationCount: "",
-                                fillMode: "",
-                                startOffsetMs: "",
-                                direction: "",
-                                pauseWhileGameStarting: "",
-                                playOnce: ""
+                                Enabled: true,
+                                Type: "collapse",
+                                Duration: "0.28s",
+                                Easing: "ease-out"
                             ),
-                            hidden: new AnimationDirectionStyleV2
+                            exit: new AnimationDirectionStyleV2
                             (
-                                enabled: true,
-                                keyframes: "collapse",
-                                display: "",
-                                duration: "0.28s",
-                                easing: "ease-in",
-                                iterationCount: "",
-                                fillMode: "",
-                                startOffsetMs: "",
-                                direction: "",
-                                pauseWhileGameStarting: "",
-                                playOnce: ""
+                                Enabled: true,
+                                Type: "collapse",
+                                Duration: "0.28s",
+                                Easing: "ease-in"
                             )
                         )
                     ),
-                    teamIcon: new ImageStyleV2
+                    Icon: new ImageStyleV2
                     (
                         node: new StyleNodeMeta("topContent.rightTeam.pitTimer.icon", "Baron Icon", "image"),
                         sizing: new SizingStyleV2
@@ -1746,11 +1718,11 @@ public class GlobalScoreboardV2
                         objectPosition: "center",
                         content: new ImageContentStyleV2("/style/ingame/objectives/baronpit/baron_white.svg")
                     ),
-                    textContainer: new TextContainerV2
+                    TextContainer: new TextContainerV2
                     (
-                        node: new StyleNodeMeta(
+                        Node: new StyleNodeMeta(
                             "topContent.rightTeam.pitTimer.textContainer", "Text Container", "container", 2),
-                        container: new ContainerStyleV2
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -1791,7 +1763,7 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        timerText: new TextStyleV2
+                        TimerText: new TextStyleV2
                         (
                             node: new StyleNodeMeta(
                                 "topContent.rightTeam.pitTimer.textContainer.timerText",
@@ -1809,7 +1781,7 @@ public class GlobalScoreboardV2
                             letterSpacing: "normal",
                             wordSpacing: "normal"
                         ),
-                        goldText: new TextStyleV2
+                        GoldText: new TextStyleV2
                         (
                             node: new StyleNodeMeta(
                                 "topContent.rightTeam.pitTimer.textContainer.goldText",
@@ -1829,10 +1801,10 @@ public class GlobalScoreboardV2
                             wordSpacing: "normal"
                         )
                     ),
-                    timerBar: new TimerBarV2
+                    TimerBar: new TimerBarV2
                     (
-                        node: new StyleNodeMeta("topContent.rightTeam.pitTimer.timerBar", "Timer Bar", "container", 3),
-                        container: new ContainerStyleV2
+                        Node: new StyleNodeMeta("topContent.rightTeam.pitTimer.timerBar", "Timer Bar", "container", 3),
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -1865,8 +1837,8 @@ public class GlobalScoreboardV2
                                     bottom: "0px",
                                     left: "",
                                     zIndex: "",
-                                    scaleWidth: "",
-                                    scaleHeight: ""
+                                    translateX: "",
+                                    translateY: ""
                                 ),
                             background: new BackgroundStyleV2
                                 (
@@ -1883,14 +1855,14 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        remainingTime: new RemainingTimeV2
+                        RemainingTime: new RemainingTimeV2
                         (
-                            node: new StyleNodeMeta(
+                            Node: new StyleNodeMeta(
                                 "topContent.rightTeam.pitTimer.timerBar.remainingTime",
                                 "Remaining Time",
                                 nodeOrder: 1
                             ),
-                            container: new ContainerStyleV2
+                            Container: new ContainerStyleV2
                             (
                                 layout: new LayoutStyleV2
                                 (
@@ -1935,10 +1907,10 @@ public class GlobalScoreboardV2
                         )
                     )
                 ),
-                teamScore: new TeamScoreV2
+                TeamScore: new TeamScoreV2
                 (
-                    node: new StyleNodeMeta("topContent.rightTeam.teamScore", "Team Score", nodeOrder: 2),
-                    container: new ContainerStyleV2
+                    Node: new StyleNodeMeta("topContent.rightTeam.teamScore", "Team Score", nodeOrder: 2),
+                    Container: new ContainerStyleV2
                     (
                         layout: new LayoutStyleV2
                         (
@@ -1979,7 +1951,7 @@ public class GlobalScoreboardV2
                         shadow: new ShadowStyleV2(),
                         customCss: null
                     ),
-                    towers: new TextWidthIconStyleV2
+                    Tower: new TextWidthIconStyleV2
                     (
                         node: new StyleNodeMeta("topContent.rightTeam.teamScore.tower", "Tower Score"),
                         container: new ContainerStyleV2
@@ -2052,10 +2024,10 @@ public class GlobalScoreboardV2
                             content: new ImageContentStyleV2("/style/ingame/scoreboard/tower.png")
                         )
                     ),
-                    gold: new GoldV2
+                    Gold: new GoldV2
                     (
-                        node: new StyleNodeMeta("topContent.rightTeam.teamScore.gold", "Gold Container", "container", 1),
-                        container: new ContainerStyleV2
+                        Node: new StyleNodeMeta("topContent.rightTeam.teamScore.gold", "Gold Container", "container", 1),
+                        Container: new ContainerStyleV2
                         (
                             layout: new LayoutStyleV2
                             (
@@ -2096,7 +2068,7 @@ public class GlobalScoreboardV2
                             shadow: new ShadowStyleV2(),
                             customCss: null
                         ),
-                        gold: new TextWidthIconStyleV2
+                        Gold: new TextWidthIconStyleV2
                         (
                             node: new StyleNodeMeta(
                                 "topContent.rightTeam.teamScore.gold.gold", "Gold Info", "container"),
@@ -2170,11 +2142,11 @@ public class GlobalScoreboardV2
                                 content: new ImageContentStyleV2("/style/ingame/scoreboard/gold.png")
                             )
                         ),
-                        goldAdvantage: new GoldAdvantageV2
+                        GoldAdvantage: new GoldAdvantageV2
                         (
-                            node: new StyleNodeMeta("topContent.rightTeam.teamScore.gold.goldAdvantage",
+                            Node: new StyleNodeMeta("topContent.rightTeam.teamScore.gold.goldAdvantage",
                                 "Gold Advantage", nodeOrder: 1),
-                            container: new ContainerStyleV2
+                            Container: new ContainerStyleV2
                             (
                                 layout: new LayoutStyleV2
                                 (
@@ -2215,7 +2187,7 @@ public class GlobalScoreboardV2
                                 shadow: new ShadowStyleV2(),
                                 customCss: null
                             ),
-                            text: new TextStyleV2
+                            Text: new TextStyleV2
                             (
                                 node: new StyleNodeMeta("topContent.rightTeam.teamScore.gold.goldAdvantage.text",
                                     "Advantage Text", "text"),
@@ -2227,7 +2199,7 @@ public class GlobalScoreboardV2
                             )
                         )
                     ),
-                    kills: new TextStyleV2
+                    Kills: new TextStyleV2
                     (
                         node: new StyleNodeMeta("topContent.rightTeam.teamScore.kills", "Kills Count", "text", 2),
                         color: "var(--lb-side-red)",
@@ -2244,7 +2216,7 @@ public class GlobalScoreboardV2
         ),
         bottomContent: new BottomContentV2
         (
-            container: new ContainerStyleV2
+            Container: new ContainerStyleV2
             (
                 layout: new LayoutStyleV2
                 (
@@ -2294,10 +2266,10 @@ public class GlobalScoreboardV2
                 ),
                 customCss: null
             ),
-            leftTeam: new ObjectiveListV2
+            LeftTeam: new ObjectiveListV2
             (
-                node: new StyleNodeMeta("bottomContent.leftTeam", "Left Team"),
-                container: new ContainerStyleV2
+                Node: new StyleNodeMeta("bottomContent.leftTeam", "Left Team"),
+                Container: new ContainerStyleV2
                 (
                     layout: new LayoutStyleV2
                     (
@@ -2338,7 +2310,7 @@ public class GlobalScoreboardV2
                     shadow: null!,
                     customCss: null
                 ),
-                grubs: new ImageStyleV2
+                GrubIcon: new ImageStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.leftTeam.grubIcon", "Grubs Icon", "image"),
                     sizing: new SizingStyleV2
@@ -2355,7 +2327,7 @@ public class GlobalScoreboardV2
                     objectPosition: "center",
                     content: new ImageContentStyleV2("/style/ingame/scoreboard/grubs.png")
                 ),
-                grubsText: new TextStyleV2
+                GrubText: new TextStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.leftTeam.grubText", "Grubs Count", "text", 1),
                     color: "var(--lb-overlay-text-primary)",
@@ -2364,7 +2336,7 @@ public class GlobalScoreboardV2
                     fontSize: "16px",
                     textAlign: "center"
                 ),
-                plates: new ImageStyleV2
+                PlateIcon: new ImageStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.leftTeam.plateIcon", "Plates Icon", "image", 2),
                     sizing: new SizingStyleV2
@@ -2381,7 +2353,7 @@ public class GlobalScoreboardV2
                     objectPosition: "center",
                     content: new ImageContentStyleV2("/style/ingame/scoreboard/towerPlate.png")
                 ),
-                platesText: new TextStyleV2
+                PlateText: new TextStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.leftTeam.plateText", "Plates Count", "text", 3),
                     color: "var(--lb-overlay-text-primary)",
@@ -2390,7 +2362,7 @@ public class GlobalScoreboardV2
                     fontSize: "16px",
                     textAlign: "center"
                 ),
-                dragons: new ImageStyleV2
+                DragonIcons: new ImageStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.leftTeam.dragonIcons", "Dragon Icon", "image", 4),
                     sizing: new SizingStyleV2
@@ -2418,10 +2390,10 @@ public class GlobalScoreboardV2
                     ]
                 )
             ),
-            gameTimer: new GameTimerV2
+            GameTimer: new GameTimerV2
             (
-                node: new StyleNodeMeta("bottomContent.gameTimer", "Game Timer", nodeOrder: 1),
-                container: new ContainerStyleV2
+                Node: new StyleNodeMeta("bottomContent.gameTimer", "Game Timer", nodeOrder: 1),
+                Container: new ContainerStyleV2
                 (
                     layout: new LayoutStyleV2
                     (
@@ -2462,7 +2434,7 @@ public class GlobalScoreboardV2
                     shadow: new ShadowStyleV2(),
                     customCss: null
                 ),
-                text: new TextStyleV2
+                Text: new TextStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.gameTimer.text", "Timer Text", "text"),
                     color: "var(--lb-overlay-text-primary)",
@@ -2472,10 +2444,10 @@ public class GlobalScoreboardV2
                     textAlign: "center"
                 )
             ),
-            rightTeam: new ObjectiveListV2
+            RightTeam: new ObjectiveListV2
             (
-                node: new StyleNodeMeta("bottomContent.rightTeam", "Right Team", nodeOrder: 2),
-                container: new ContainerStyleV2
+                Node: new StyleNodeMeta("bottomContent.rightTeam", "Right Team", nodeOrder: 2),
+                Container: new ContainerStyleV2
                 (
                     layout: new LayoutStyleV2
                     (
@@ -2516,7 +2488,7 @@ public class GlobalScoreboardV2
                     shadow: new ShadowStyleV2(),
                     customCss: null
                 ),
-                grubs: new ImageStyleV2
+                GrubIcon: new ImageStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.rightTeam.grubIcon", "Grubs Icon", "image"),
                     sizing: new SizingStyleV2
@@ -2533,7 +2505,7 @@ public class GlobalScoreboardV2
                     objectPosition: "center",
                     content: new ImageContentStyleV2("/style/ingame/scoreboard/grubs.png")
                 ),
-                grubsText: new TextStyleV2
+                GrubText: new TextStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.rightTeam.grubText", "Grubs Count", "text", 1),
                     color: "var(--lb-overlay-text-primary)",
@@ -2542,7 +2514,7 @@ public class GlobalScoreboardV2
                     fontSize: "16px",
                     textAlign: "center"
                 ),
-                plates: new ImageStyleV2
+                PlateIcon: new ImageStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.rightTeam.plateIcon", "Plates Icon", "image", 2),
                     sizing: new SizingStyleV2
@@ -2559,7 +2531,7 @@ public class GlobalScoreboardV2
                     objectPosition: "center",
                     content: new ImageContentStyleV2("/style/ingame/scoreboard/towerPlate.png")
                 ),
-                platesText: new TextStyleV2
+                PlateText: new TextStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.rightTeam.plateText", "Plates Count", "text", 3),
                     color: "var(--lb-overlay-text-primary)",
@@ -2568,7 +2540,7 @@ public class GlobalScoreboardV2
                     fontSize: "16px",
                     textAlign: "center"
                 ),
-                dragons: new ImageStyleV2
+                DragonIcons: new ImageStyleV2
                 (
                     node: new StyleNodeMeta("bottomContent.rightTeam.dragonIcons", "Dragon Icon", "image", 4),
                     sizing: new SizingStyleV2
@@ -2595,7 +2567,7 @@ public class GlobalScoreboardV2
                     ]
                 )
             ),
-            customCss: null
+            customCSS: null
         )
     )
     {

@@ -56,17 +56,17 @@ public class GoldGraphV2 : IStyleVariant
     private static ContainerStyleV2 CreateRootContainer()
     {
         var animation = new AnimationStyleV2(
-            new AnimationDirectionStyleV2(Eligible: true, "slide", "down", "var(--lb-duration-slow)", "0s", "var(--lb-easing-enter)", "100%"),
-            new AnimationDirectionStyleV2(Eligible: true, "slide", "down", "var(--lb-duration-normal)", "0s", "var(--lb-easing-exit)", "100%"));
+            new AnimationDirectionStyleV2(Enabled: true, "slide", "down", "var(--lb-duration-slow)", "0s", "var(--lb-easing-enter)", "100%"),
+            new AnimationDirectionStyleV2(Enabled: true, "slide", "down", "var(--lb-duration-normal)", "0s", "var(--lb-easing-exit)", "100%"));
 
         // Left 50% with a -50% transform centres the panel horizontally, pinned to the top edge.
         return StyleElementDefaultsV2.Container(
-            new LayoutStyleV2("flex", "column", Gap: "0px"),
-            new SizingStyleV2(Width: "43vw", Height: "23.2vh"),
-            new PositionTransformStyleV2(Position: "absolute", Top: "0px", Left: "50%", Transform: "-50%"),
+            new LayoutStyleV2("flex", "column", gap: "0px"),
+            new SizingStyleV2(width: "43vw", height: "23.2vh"),
+            new PositionTransformStyleV2(position: "absolute", top: "0px", left: "50%", translateX: "-50%"),
             new ColorStyleV2("var(--lb-overlay-surface-strong)"),
             new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-strong)"), "1px 1px 0px", "solid", "var(--lb-overlay-radius-top)"),
-            new ShadowStyleV2(true, new ColorStyleV2("#000000A3"), OffsetY: "-0.25rem", Blur: "1.5rem", Inset: false),
+            new ShadowStyleV2(true, new ColorStyleV2("#000000A3"), offsetY: "-0.25rem", blur: "1.5rem", inset: false),
             animation);
     }
 
@@ -75,8 +75,8 @@ public class GoldGraphV2 : IStyleVariant
         return StyleElementDefaultsV2.ContainerElement(
             StyleElementDefaultsV2.Node("goldGraph.header", "Result Header", "container", 0),
             StyleElementDefaultsV2.Container(
-                new LayoutStyleV2("grid", GridTemplateColumns: "1fr auto auto 1fr", Gap: "0.6rem", AlignItems: "center", Padding: "0 0.85rem"),
-                new SizingStyleV2(Width: "100%", Height: HeaderHeight),
+                new LayoutStyleV2("grid", gridTemplateColumns: "1fr auto auto 1fr", gap: "0.6rem", alignItems: "center", padding: "0 0.85rem"),
+                new SizingStyleV2(width: "100%", height: HeaderHeight),
                 background: new ColorStyleV2("var(--lb-overlay-surface-base)"),
                 border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-subtle)"), "0 0 1px 0", "solid", "0px")));
     }
@@ -90,8 +90,8 @@ public class GoldGraphV2 : IStyleVariant
         var node = StyleElementDefaultsV2.Node($"goldGraph.header.{id}", label, "container", order);
         return StyleElementDefaultsV2.TextElement(
             node,
-            StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node($"goldGraph.header.{id}.text", $"{label} Text", "text", 0), new ColorStyleV2(color), FontWeight: "800", FontSize: "0.8rem", TextAlign: alignment),
-            StyleElementDefaultsV2.Container(sizing: new SizingStyleV2(Width: "100%")));
+            StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node($"goldGraph.header.{id}.text", $"{label} Text", "text", 0), new ColorStyleV2(color), fontWeight: "800", fontSize: "0.8rem", textAlign: alignment),
+            StyleElementDefaultsV2.Container(sizing: new SizingStyleV2(width: "100%")));
     }
 
     private static TextElementStyleV2 CreateTitle()
@@ -99,7 +99,7 @@ public class GoldGraphV2 : IStyleVariant
         var node = StyleElementDefaultsV2.Node("goldGraph.header.title", "Metric Label", "container", 1);
         return StyleElementDefaultsV2.TextElement(
             node,
-            StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node("goldGraph.header.title.text", "Metric Label Text", "text", 0), new ColorStyleV2("var(--lb-overlay-text-secondary)"), FontWeight: "700", FontSize: "0.6875rem", TextAlign: "right"));
+            StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node("goldGraph.header.title.text", "Metric Label Text", "text", 0), new ColorStyleV2("var(--lb-overlay-text-secondary)"), fontWeight: "700", fontSize: "0.6875rem", textAlign: "right"));
     }
 
     private static TextElementStyleV2 CreateDifference()
@@ -107,7 +107,7 @@ public class GoldGraphV2 : IStyleVariant
         var node = StyleElementDefaultsV2.Node("goldGraph.header.difference", "Current Difference", "container", 2);
         return StyleElementDefaultsV2.TextElement(
             node,
-            StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node("goldGraph.header.difference.text", "Difference Text", "text", 0), new ColorStyleV2("var(--lb-overlay-text-primary)"), FontWeight: "800", FontSize: "1.15rem", TextAlign: "left"));
+            StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node("goldGraph.header.difference.text", "Difference Text", "text", 0), new ColorStyleV2("var(--lb-overlay-text-primary)"), fontWeight: "800", fontSize: "1.15rem", textAlign: "left"));
     }
 
     private static ContainerElementStyleV2 CreatePlot()
@@ -115,7 +115,7 @@ public class GoldGraphV2 : IStyleVariant
         return StyleElementDefaultsV2.ContainerElement(
             StyleElementDefaultsV2.Node("goldGraph.plot", "Graph Plot", "container", 1),
             StyleElementDefaultsV2.Container(
-                sizing: new SizingStyleV2(Width: "100%", Height: "calc(100% - 2.6rem)"),
+                sizing: new SizingStyleV2(width: "100%", height: "calc(100% - 2.6rem)"),
                 background: new ColorStyleV2("var(--lb-overlay-surface-base)")));
     }
 
@@ -138,8 +138,8 @@ public class GoldGraphV2 : IStyleVariant
     public TextStyleV2 Axis { get; set; } = StyleElementDefaultsV2.Text(
         StyleElementDefaultsV2.Node("goldGraph.plot.axis", "Axis Labels", "text", 0),
         new ColorStyleV2("var(--lb-overlay-text-muted)"),
-        FontWeight: "700",
-        FontSize: "0.6875rem");
+        fontWeight: "700",
+        fontSize: "0.6875rem");
     /// <summary>
     /// The last argument sets the grid dash length as "4".
     /// </summary>
@@ -155,7 +155,7 @@ public class GoldGraphV2 : IStyleVariant
         new ColorStyleV2("var(--lb-overlay-text-muted)"),
         new ColorStyleV2("var(--lb-overlay-border-strong)"),
         "0.14",
-        StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node("goldGraph.plot.teamfightBands.text", "Teamfight Score", "text", 0), new ColorStyleV2("var(--lb-overlay-text-secondary)"), FontWeight: "800", FontSize: "0.625rem", TextAlign: "center"));
+        StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node("goldGraph.plot.teamfightBands.text", "Teamfight Score", "text", 0), new ColorStyleV2("var(--lb-overlay-text-secondary)"), fontWeight: "800", fontSize: "0.625rem", textAlign: "center"));
 
     public Version FileVersion { get; set; } = new(1, 1);
 }

@@ -24,9 +24,9 @@ internal static class InfoAnalyticsDefaultsV2
             StyleElementDefaultsV2.Text(
                 StyleElementDefaultsV2.Node(id + ".text", label + " Text", "text", 0),
                 new ColorStyleV2(color),
-                FontWeight: weight,
-                FontSize: size,
-                TextAlign: alignment));
+                fontWeight: weight,
+                fontSize: size,
+                textAlign: alignment));
     }
 
     /// <summary>

@@ -82,7 +82,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
 
         public TeamfightTimelineStyle()
         {
-            Position = new GlobalPosition(ContentAlign.CENTER, "0px", "0px");
+            Position = new GlobalPosition(ContentAlign.Center, "0px", "0px");
             Layout = new LayoutStyle(
                 "0px",
                 "0px",
@@ -125,9 +125,9 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                 "28px",
                 "28px",
                 "",
-                ObjectFit.CONTAIN,
+                ObjectFit.Contain,
                 1.0f,
-                ChampionIconType.ROUND);
+                ChampionIconType.Round);
 
             DeathIcon = new TeamfightDeathIconStyle
             (
@@ -167,7 +167,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2("flex", "column", null, null, null, null, null, null, null, "", ""),
             sizing: new SizingStyleV2("50rem", "", "", "18rem", "", ""),
-            position: new PositionTransformStyleV2("absolute", "", "50%", "0px", "", "", "50%", ""),
+            positionTransform: new PositionTransformStyleV2("absolute", "", "50%", "0px", "", "", "50%", ""),
             background: new ColorStyleV2("#07101AF2"),
             border: new BorderStyleV2(new ColorStyleV2("#FFFFFF26"), "1px", "solid", "0px")
         );
@@ -187,7 +187,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         public TextStyleV2 Tab { get; set; } = Text("teamfightTimeline.tab", "Panel Tabs", "#FFFFFF", "700", "0.6rem");
 
         public ContainerElementStyleV2 Overview { get; set; } = StyleElementDefaultsV2.ContainerElement(
-            node: StyleElementDefaultsV2.Node("teamfightTimeline.overview", "Fight Overview", fieldOffset: 1),
+            node: StyleElementDefaultsV2.Node("teamfightTimeline.overview", "Fight Overview", order: 1),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2("grid", null, "1fr 11rem 1fr", null, "1rem", null, null, null, null, "0.85rem 1rem", ""),
                 sizing: new SizingStyleV2("100%", "", "", "15.25rem", "", "")
@@ -201,7 +201,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         public TeamfightTimelineTeamStyleV2 RedTeam { get; set; } = CreateTeam("red", "Red Team", "var(--lb-side-red)");
 
         public ContainerElementStyleV2 KillFeed { get; set; } = StyleElementDefaultsV2.ContainerElement(
-            node: StyleElementDefaultsV2.Node("teamfightTimeline.killFeed", "Kill Feed", fieldOffset: 1),
+            node: StyleElementDefaultsV2.Node("teamfightTimeline.killFeed", "Kill Feed", order: 1),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2("flex", "column", null, null, "0.35rem", null, null, null, null, "", ""),
                 sizing: new SizingStyleV2("100%", "", "", "100%", "", ""),
@@ -212,7 +212,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         public TextStyleV2 KillTime { get; set; } = Text("teamfightTimeline.killTime", "Kill Time", "#B6C1D1", "600", "0.58rem");
 
         public ContainerElementStyleV2 Chart { get; set; } = StyleElementDefaultsV2.ContainerElement(
-            node: StyleElementDefaultsV2.Node("teamfightTimeline.chart", "Damage Timeline", fieldOffset: 2),
+            node: StyleElementDefaultsV2.Node("teamfightTimeline.chart", "Damage Timeline", order: 2),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2("flex", "column", null, null, "0.5rem", null, null, null, null, "0.75rem 1rem", ""),
                 sizing: new SizingStyleV2("100%", "", "", "15.25rem", "", "")
@@ -274,7 +274,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         /// defaults.
         /// </summary>
         private static TextStyleV2 Text(string id, string label, string color, string weight, string size) =>
-            StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node(id, label, "text"), new ColorStyleV2(color), weight: weight, size: size);
+            StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node(id, label, "text"), new ColorStyleV2(color), fontWeight: weight, fontSize: size);
     }
 
     public class TeamfightTimelineTeamStyleV2(StyleNodeMeta node, ContainerStyleV2 container, ImageStyleV2 champion, TextStyleV2 playerName, TextStyleV2 damage, TeamFightHealthStyleV2 damageBar)

@@ -50,7 +50,7 @@ public class KillFeed : IStyleVariant
     public KillFeedEntryStyle Entry { get; set; } = new(
         "7px",
         "0px",
-        new BorderStyle(0, "#F8F8F833", "#161D2FB2"),
+        new BorderStyle("0", "solid", "#F8F8F833"),
         "40px",
         "auto",
         "space-evenly",
@@ -74,7 +74,7 @@ public class KillFeed : IStyleVariant
         new KillFeedIconStyle("30px", "30px"),
         new KillFeedKillIconStyle("32px", "32px", "kill-icon.png", true),
         new KillFeedIconStyle("30px", "30px"),
-        new KillFeedAssistersStyle("30px", "30px", "3px", ContentAlign.FlexStart),
+        new KillFeedAssistersStyle("30px", "30px", "3px", ContentAlign.MiddleLeft),
         true);
 
     public class KillFeedContainerStyle

@@ -234,9 +234,9 @@ public class KillFeedV2 : IStyleVariant
 
     [JsonPropertyName("_node")]
     public StyleNodeMeta? Node { get; set; } = StyleElementDefaultsV2.Node(
-        id: "killFeed",
-        name: "Kill Feed",
-        role: "container",
+        nodeId: "killFeed",
+        label: "Kill Feed",
+        type: "container",
         order: 0
     );
 
@@ -272,7 +272,7 @@ public class KillFeedV2 : IStyleVariant
             "",
             ""
         ),
-        color: null,
+        background: null,
         border: null,
         shadow: null,
         animation: CreateEntryAnimation()
@@ -295,9 +295,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
     public ContainerElementStyleV2 Accent { get; set; } = CreateAccent();
     public ContainerElementStyleV2 Assisters { get; set; } = StyleElementDefaultsV2.ContainerElement(
         node: StyleElementDefaultsV2.Node(
-            id: "killFeed.entry.assisters",
-            name: "Assisters",
-            role: "container",
+            nodeId: "killFeed.entry.assisters",
+            label: "Assisters",
+            type: "container",
             order: 3
         ),
         container: StyleElementDefaultsV2.Container(
@@ -323,7 +323,7 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
                 maxHeight: ""
             ),
             positionTransform: null,
-            color: null,
+            background: null,
             border: null,
             shadow: null,
             animation: null
@@ -343,9 +343,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
     );
     public ImageStyleV2 KillIcon { get; set; } = StyleElementDefaultsV2.Image(
         node: StyleElementDefaultsV2.Node(
-            id: "killFeed.entry.killIcon",
-            name: "Kill Icon",
-            role: "image",
+            nodeId: "killFeed.entry.killIcon",
+            label: "Kill Icon",
+            type: "image",
             order: 6
         ),
         sizing: new SizingStyleV2(
@@ -358,7 +358,7 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
         ),
         objectFit: "contain",
         objectPosition: "center",
-        images: new[] { new ImageContentStyleV2("style/ingame/killfeed/Kills.svg") }
+        content: new[] { new ImageContentStyleV2("style/ingame/killfeed/Kills.svg") }
     );
     public ImageStyleV2 VictimIcon { get; set; } = CreateChampionIcon(
         id: "victim",
@@ -374,9 +374,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
     /// </summary>
     public KillFeedEntryV2() : base(
         node: StyleElementDefaultsV2.Node(
-            id: "killFeed.entry",
-            name: "Kill Entry",
-            role: "container",
+            nodeId: "killFeed.entry",
+            label: "Kill Entry",
+            type: "container",
             order: 0
         ),
         container: StyleElementDefaultsV2.Container(
@@ -402,7 +402,7 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
                 maxHeight: ""
             ),
             positionTransform: null,
-            color: new ColorStyleV2("var(--lb-overlay-surface-glass)"),
+            background: new ColorStyleV2("var(--lb-overlay-surface-glass)"),
             border: new BorderStyleV2(
                 color: new ColorStyleV2("var(--lb-overlay-border-subtle)"),
                 width: "1px",
@@ -533,7 +533,7 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
                 minHeight: "",
                 maxHeight: ""
             ),
-            color: new ColorStyleV2("")
+            background: new ColorStyleV2("")
         );
 
         // The variant keys "blue", "red" and "neutral" are the keys that migration looks up in
@@ -547,9 +547,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
 
         return StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node(
-                id: "killFeed.entry.accent",
-                name: "Team Accent",
-                role: "container",
+                nodeId: "killFeed.entry.accent",
+                label: "Team Accent",
+                type: "container",
                 order: 0
             ),
             container: container
@@ -564,9 +564,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
     {
         return StyleElementDefaultsV2.Image(
             node: StyleElementDefaultsV2.Node(
-                id: $"killFeed.entry.{id}",
-                name: name,
-                role: "image",
+                nodeId: $"killFeed.entry.{id}",
+                label: name,
+                type: "image",
                 order: order
             ),
             sizing: new SizingStyleV2(

@@ -39,9 +39,9 @@ public class KillParticipationStyle : IStyleVariant
     public Version FileVersion { get; set; } = new(1, 3);
 
     public KillParticipationStyle() {
-        Position = new GlobalPosition(contentAlign: ContentAlign.RightBottom, bottom: "0px", right: "0px");
+        Position = new GlobalPosition(contentAlign: ContentAlign.BottomRight, offsetY: "0px", offsetX: "0px");
         Layout = new LayoutStyle(
-            gap: "8px", padding: "0px", border: new BorderStyle(width: "0px", style: "none", color: new ColorStyle("transparent"), radius: "0px"),
+            padding: "0px", border: new BorderStyle(width: "0px", style: "none", color: new ColorStyle("transparent"), radius: "0px"),
             width: "270px", height: "40%", margin: "10px 10px 0px 0px"
         );
         Background = new ColorStyle("#000000");
@@ -59,8 +59,8 @@ public class KillParticipationStyle : IStyleVariant
         BlueTeamColor = new ColorStyle(Team.Blue);
         RedTeamColor = new ColorStyle(Team.Red);
         ChampionIcon = new ImageStyle(
-            left: "0px",
-            bottom: "0px",
+            padding: "0px",
+            margin: "0px",
             border: new BorderStyle(width: "1px", style: "solid", color: new ColorStyle("rgba(255,255,255,0.2)"), radius: "50%"),
             width: "24px",
             height: "24px"

@@ -52,7 +52,7 @@ public class KillParticipationV2 : IStyleVariant
             new PositionTransformStyleV2("absolute", "", "50%", "0px", "", "", "50%", ""),
             new ColorStyleV2("#07101AF2"),
             new BorderStyleV2(new ColorStyleV2("#FFFFFF26")),
-            new ShadowStyleV2(Enabled: true, new ColorStyleV2("#00000080"), "0px", "12px", "32px", "0px", false));
+            new ShadowStyleV2(enabled: true, new ColorStyleV2("#00000080"), "0px", "12px", "32px", "0px", false));
 
     private static TextStyleV2 CreateTitle() =>
         StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node("killParticipation.title", "Title", "text", 0),

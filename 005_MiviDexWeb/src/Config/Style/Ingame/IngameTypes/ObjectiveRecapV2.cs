@@ -26,7 +26,7 @@ public class ObjectiveRecapV2 : IStyleVariant
         layout: new LayoutStyleV2("flex", "column", null, null, "0.5rem", null, null, null, null, "0.75rem"),
         sizing: new SizingStyleV2("46rem", "", "", "auto"),
         positionTransform: new PositionTransformStyleV2("absolute", "", "", "0px", "50%", "", "-50%"),
-        colors: new ColorStyleV2("#07101AF2"),
+        background: new ColorStyleV2("#07101AF2"),
         border: new BorderStyleV2(new ColorStyleV2("#FFFFFF24"), "1px", "solid", "0.25rem"));
 
     public ContainerElementStyleV2 Header { get; set; } = Box("header", "Objective Header", "grid", "3rem 1fr", "0.75rem");
@@ -84,7 +84,7 @@ public class ObjectiveRecapV2 : IStyleVariant
             StyleElementDefaultsV2.Node($"objectiveRecap.{id}", label),
             StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(layout, direction, columns, null, gap, null, null, null, "center", "0.5rem"),
-                colors: new ColorStyleV2("#FFFFFF0A"),
+                background: new ColorStyleV2("#FFFFFF0A"),
                 border: new BorderStyleV2(new ColorStyleV2("#FFFFFF18"), "1px", "solid", "0.1875rem")));
 
     private static TextElementStyleV2 Text(string id, string label, string color, string weight, string size, string alignment = "left")
@@ -92,10 +92,10 @@ public class ObjectiveRecapV2 : IStyleVariant
             StyleElementDefaultsV2.Node($"objectiveRecap.{id}", label),
             StyleElementDefaultsV2.Text(
                 StyleElementDefaultsV2.Node($"objectiveRecap.{id}.text", $"{label} Text", "text"),
-                colors: new ColorStyleV2(color),
-                weight: weight,
-                size: size,
-                alignment: alignment,
+                color: new ColorStyleV2(color),
+                fontWeight: weight,
+                fontSize: size,
+                textAlign: alignment,
                 lineHeight: "1"));
 
     /// <summary>
@@ -108,7 +108,7 @@ public class ObjectiveRecapV2 : IStyleVariant
             StyleElementDefaultsV2.Image(
                 StyleElementDefaultsV2.Node($"objectiveRecap.{id}.image", $"{label} Image", "image"),
                 sizing: new SizingStyleV2(size, "", "", size),
-                fit: "cover",
-                position: "center"),
+                objectFit: "cover",
+                objectPosition: "center"),
             StyleElementDefaultsV2.Container(border: new BorderStyleV2(new ColorStyleV2("#FFFFFF30"), "1px", "solid", "0.1875rem")));
 }

@@ -12,6 +12,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
     /// </summary>
     public record PlayerScoreboardSlot(ScoreboardChampionSlot ScoreboardChampionSlot, ItemSlot ItemSlot, RoleQuestSlot RoleQuest, PlayerKDA PlayerKDA)
     {
+        public RoleQuestSlot RoleQuest { get; set; } = RoleQuest;
+
         /// <summary>
         /// Each read builds a new object tree, so callers can change or replace a copy without
         /// affecting later reads. Sizes mix rem and em: rem follows the root font size, while em
@@ -32,8 +34,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Default,
-                    WritingMode.HORIZONTAL_TB
+                    TextOrientation.Mixed,
+                    WritingMode.HorizontalTb
                 )),
                 new RespawnTimer(new TextStyle(
                     "Arial",
@@ -43,8 +45,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#d13837",
                     "#000000",
                     false,
-                    TextOrientation.Default,
-                    WritingMode.HORIZONTAL_TB
+                    TextOrientation.Mixed,
+                    WritingMode.HorizontalTb
                 )),
                 new ChampionImage(new LayoutStyle(
                     "0px",
@@ -68,8 +70,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Default,
-                    WritingMode.HORIZONTAL_TB
+                    TextOrientation.Mixed,
+                    WritingMode.HorizontalTb
                 ),
                 new TextStyle(
                     "Arial",
@@ -79,8 +81,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Default,
-                    WritingMode.HORIZONTAL_TB
+                    TextOrientation.Mixed,
+                    WritingMode.HorizontalTb
                 ),
                 new TextStyle(
                     "Arial",
@@ -90,8 +92,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Default,
-                    WritingMode.HORIZONTAL_TB
+                    TextOrientation.Mixed,
+                    WritingMode.HorizontalTb
                 )
              ),
              new RoleQuestSlot(new LayoutStyle(
@@ -116,8 +118,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                      "#FFFFFF",
                      "#000000",
                      false,
-                     TextOrientation.Default,
-                     WritingMode.HORIZONTAL_TB
+                     TextOrientation.Mixed,
+                     WritingMode.HorizontalTb
                 ),
                  new TextStyle(
                      "Arial",
@@ -127,8 +129,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                      "#FFFFFF",
                      "#000000",
                      false,
-                     TextOrientation.Default,
-                     WritingMode.HORIZONTAL_TB
+                     TextOrientation.Mixed,
+                     WritingMode.HorizontalTb
                 ),
                 new TextStyle(
                     "Arial",
@@ -138,8 +140,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Default,
-                    WritingMode.HORIZONTAL_TB
+                    TextOrientation.Mixed,
+                    WritingMode.HorizontalTb
                 )
              )
         );

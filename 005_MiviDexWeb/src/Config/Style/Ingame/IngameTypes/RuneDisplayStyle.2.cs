@@ -61,7 +61,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes {
 					position: "absolute",
 					left: "50%",
 					top: "0px",
-					transformX: "50%"
+					translateX: "50%"
 				),
 				background: new ColorStyleV2("#07101AF2"),
 				border: new BorderStyleV2(
@@ -104,10 +104,10 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes {
 			var name = StyleElementDefaultsV2.Text(
 				node: StyleElementDefaultsV2.Node($"{prefix}.name", $"{label} Name", "text", 0),
 				color: new ColorStyleV2(accent),
-				font: "var(--lb-global-font)",
-				weight: "800",
-				size: "14px",
-				align: id == "blue" ? "left" : "right",
+				fontFamily: "var(--lb-global-font)",
+				fontWeight: "800",
+				fontSize: "14px",
+				textAlign: id == "blue" ? "left" : "right",
 				lineHeight: "1"
 			);
 
@@ -190,10 +190,10 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes {
 			var name = StyleElementDefaultsV2.Text(
 				node: StyleElementDefaultsV2.Node($"{playerPrefix}.name", "Player Name", "text", 1),
 				color: null,
-				font: "var(--lb-global-font)",
-				weight: "700",
-				size: "0.65rem",
-				align: "center",
+				fontFamily: "var(--lb-global-font)",
+				fontWeight: "700",
+				fontSize: "0.65rem",
+				textAlign: "center",
 				lineHeight: "1"
 			);
 

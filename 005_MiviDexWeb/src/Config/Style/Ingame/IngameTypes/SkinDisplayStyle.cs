@@ -33,16 +33,16 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes {
 		public SkinDisplayStyle() {
 			// Anchored bottom-middle and raised 110px from that edge.
 			Position = new GlobalPosition(
-				Common.Style.Shared.ContentAlign.BottomMiddle,
+				Common.Style.Shared.ContentAlign.BottomCenter,
 				"0px",
 				offsetY: "110px"
 			);
 			Layout = new LayoutStyle(
-				Radius: "0px",
-				Spacing: "0px",
-				Border: new BorderStyle("0px", "none", "#000", "0px"),
-				MaxWidth: "600px",
-				Height: "280px"
+				"0px",
+				"0px",
+				new BorderStyle("0px", "none", "#000", "0px"),
+				"600px",
+				"280px"
 			);
 			Background = new ColorStyle("#000000");
 			// A 90° linear gradient from transparent to 85% black (alpha 217 of 255), darkening

@@ -55,14 +55,14 @@ public class ChampionTabsV2 : IStyleVariant
         // experience, energy, rage, objective glow, respawn, then the anchor point.
         return new ChampionTabSideStyleV2(
             StyleElementDefaultsV2.Node($"championTabs.{id}", label),
-            StyleElementDefaultsV2.ContainerElement(StyleElementDefaultsV2.Node(stackId, "Player Stack"), StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", null, null, "var(--lb-space-4)", null, null, null, edge == "left" ? "flex-start" : "flex-end"), position: new PositionTransformStyleV2("absolute", "8rem", edge == "right" ? "0px" : null, left: edge == "left" ? "0px" : null), animation: entry)),
+            StyleElementDefaultsV2.ContainerElement(StyleElementDefaultsV2.Node(stackId, "Player Stack"), StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", null, null, "var(--lb-space-4)", null, null, null, edge == "left" ? "flex-start" : "flex-end"), positionTransform: new PositionTransformStyleV2("absolute", "8rem", edge == "right" ? "0px" : null, left: edge == "left" ? "0px" : null), animation: entry)),
             new ScoreboardPlayerCardStyleV2(
                 StyleElementDefaultsV2.Node(cardId, "Player Card"),
-                StyleElementDefaultsV2.Container(new LayoutStyleV2("grid", gridTemplateColumns: columns, gridTemplateRows: "repeat(3, minmax(0, 1fr))"), new SizingStyleV2("4.5rem", height: "4.5rem"), color: new ColorStyleV2("var(--lb-overlay-surface-base)"), border: new BorderStyleV2(new ColorStyleV2(accent), border, "solid", radius), shadow: new ShadowStyleV2(true, new ColorStyleV2("#0000008C"), "0", "0.125rem", "0.5rem", "0", false)),
+                StyleElementDefaultsV2.Container(new LayoutStyleV2("grid", gridTemplateColumns: columns, gridTemplateRows: "repeat(3, minmax(0, 1fr))"), new SizingStyleV2("4.5rem", height: "4.5rem"), background: new ColorStyleV2("var(--lb-overlay-surface-base)"), border: new BorderStyleV2(new ColorStyleV2(accent), border, "solid", radius), shadow: new ShadowStyleV2(true, new ColorStyleV2("#0000008C"), "0", "0.125rem", "0.5rem", "0", false)),
                 StyleElementDefaultsV2.ImageElement(StyleElementDefaultsV2.Node($"{cardId}.portrait", "Champion Portrait", type: "image"), StyleElementDefaultsV2.Image(StyleElementDefaultsV2.Node($"{cardId}.portrait.image", "Portrait Image", type: "image"), new SizingStyleV2("100%", height: "100%"), "cover", "center")),
                 Text($"{cardId}.name", "Player Name", "var(--lb-overlay-text-primary)", "700", "var(--lb-font-size-xs)", edge, LabelContainer(edge)),
                 Text($"{cardId}.level", "Level / Respawn", "var(--lb-overlay-text-primary)", "700", "var(--lb-font-size-sm)", edge, PortraitTextContainer(edge, false))),
-            StyleElementDefaultsV2.ContainerElement(StyleElementDefaultsV2.Node($"championTabs.{id}.abilities", "Abilities"), StyleElementDefaultsV2.Container(new LayoutStyleV2("grid", null, null, "repeat(3, minmax(0, 1fr))", "1px", null, null, null, null, "1px"), new SizingStyleV2("100%", height: "100%"), color: new ColorStyleV2("var(--lb-overlay-surface-strong)"), border: new BorderStyleV2(new ColorStyleV2("transparent"), "0px", "solid", "var(--lb-radius-xs)"))),
+            StyleElementDefaultsV2.ContainerElement(StyleElementDefaultsV2.Node($"championTabs.{id}.abilities", "Abilities"), StyleElementDefaultsV2.Container(new LayoutStyleV2("grid", null, null, "repeat(3, minmax(0, 1fr))", "1px", null, null, null, null, "1px"), new SizingStyleV2("100%", height: "100%"), background: new ColorStyleV2("var(--lb-overlay-surface-strong)"), border: new BorderStyleV2(new ColorStyleV2("transparent"), "0px", "solid", "var(--lb-radius-xs)"))),
             StyleElementDefaultsV2.ContainerElement(StyleElementDefaultsV2.Node($"championTabs.{id}.status", "Health, Resource and XP"), StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", null, null, "1px"), new SizingStyleV2("100%", height: "100%"))),
             Text($"championTabs.{id}.stacks", "Champion Stacks", "var(--lb-overlay-text-primary)", "700", "var(--lb-font-size-xs)", edge, PortraitTextContainer(edge, true)),
             new ChampionTabLevelUpStyleV2(StyleElementDefaultsV2.Node($"championTabs.{id}.levelUp", "Level-up Notification"), true, 2200, new ColorStyleV2(accent), StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node($"championTabs.{id}.levelUp.text", "Level-up Text", type: "text"), new ColorStyleV2("var(--lb-overlay-text-primary)"), fontWeight: "700", fontSize: "var(--lb-font-size-xl)")),
@@ -75,12 +75,12 @@ public class ChampionTabsV2 : IStyleVariant
     // Text is offset from the inner edge by one third plus a spacing step, so it lands beside the
     // one-third portrait column; top chooses the stack counter at the top versus the level text a
     // third of the way down.
-    private static ContainerStyleV2 PortraitTextContainer(string edge, bool top) => StyleElementDefaultsV2.Container(position: new PositionTransformStyleV2("absolute", top ? "0px" : null, edge == "right" ? "calc(33.333% + var(--lb-space-1))" : null, top ? null : "33.333%", edge == "left" ? "calc(33.333% + var(--lb-space-1))" : null, "2"));
+    private static ContainerStyleV2 PortraitTextContainer(string edge, bool top) => StyleElementDefaultsV2.Container(positionTransform: new PositionTransformStyleV2("absolute", top ? "0px" : null, edge == "right" ? "calc(33.333% + var(--lb-space-1))" : null, top ? null : "33.333%", edge == "left" ? "calc(33.333% + var(--lb-space-1))" : null, "2"));
 
     // Each text element gets a child node with ".text" added to both the id and the label.
     private static TextElementStyleV2 Text(string id, string label, string color, string weight, string size, string alignment, ContainerStyleV2? container = null) => StyleElementDefaultsV2.TextElement(
         StyleElementDefaultsV2.Node(id, label),
-        StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node($"{id}.text", $"{label} Text", type: "text"), new ColorStyleV2(color), fontWeight: weight, fontSize: size, alignment: alignment),
+        StyleElementDefaultsV2.Text(StyleElementDefaultsV2.Node($"{id}.text", $"{label} Text", type: "text"), new ColorStyleV2(color), fontWeight: weight, fontSize: size, textAlign: alignment),
         container);
 }
 

@@ -50,43 +50,43 @@ public class TwitchPollV2 : IStyleVariant
     private static ContainerStyleV2 CreateRootContainer() =>
         StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2(
-                Display: "flex",
-                FlexDirection: "column",
-                Gap: "1rem",
-                Padding: "1.25rem"
+                display: "flex",
+                flexDirection: "column",
+                gap: "1rem",
+                padding: "1.25rem"
             ),
-            sizing: new SizingStyleV2(Width: "22rem", MinWidth: "18rem"),
+            sizing: new SizingStyleV2(width: "22rem", minWidth: "18rem"),
             positionTransform: new PositionTransformStyleV2(
-                Position: "absolute",
-                Top: "3rem",
-                Right: "3rem",
-                ZIndex: "999"
+                position: "absolute",
+                top: "3rem",
+                right: "3rem",
+                zIndex: "999"
             ),
-            background: new ColorStyleV2(Value: "#11131FEE"),
+            background: new ColorStyleV2(color: "#11131FEE"),
             border: new BorderStyleV2(
-                Color: new ColorStyleV2(Value: "#9146FF"),
-                Width: "1px",
-                Style: "solid",
-                Radius: "0.75rem"
+                color: new ColorStyleV2(color: "#9146FF"),
+                width: "1px",
+                style: "solid",
+                radius: "0.75rem"
             ),
             shadow: new ShadowStyleV2(
-                Enabled: true,
-                Color: new ColorStyleV2(Value: "#00000080"),
-                Y: "0.75rem",
-                Blur: "2rem",
-                Inset: false
+                enabled: true,
+                color: new ColorStyleV2(color: "#00000080"),
+                offsetY: "0.75rem",
+                blur: "2rem",
+                inset: false
             )
         );
 
     private static ContainerElementStyleV2 CreateHeader() =>
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.header", "Header", "container"),
-            style: StyleElementDefaultsV2.Container(
+            container: StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
-                    Display: "flex",
-                    Gap: "1rem",
-                    JustifyContent: "space-between",
-                    AlignItems: "flex-start"
+                    display: "flex",
+                    gap: "1rem",
+                    justifyContent: "space-between",
+                    alignItems: "flex-start"
                 )
             )
         );
@@ -112,13 +112,13 @@ public class TwitchPollV2 : IStyleVariant
                 textAlign: "center",
                 lineHeight: "1rem"
             ),
-            style: StyleElementDefaultsV2.Container(
-                layout: new LayoutStyleV2(Padding: "0.375rem 0.625rem"),
-                sizing: new SizingStyleV2(MinWidth: "3rem"),
-                background: new ColorStyleV2(Value: "#9146FF"),
+            container: StyleElementDefaultsV2.Container(
+                layout: new LayoutStyleV2(padding: "0.375rem 0.625rem"),
+                sizing: new SizingStyleV2(minWidth: "3rem"),
+                background: new ColorStyleV2(color: "#9146FF"),
                 border: new BorderStyleV2(
-                    Color: new ColorStyleV2(Value: "transparent"),
-                    Radius: "999px"
+                    color: new ColorStyleV2(color: "transparent"),
+                    radius: "999px"
                 )
             )
         );
@@ -126,11 +126,11 @@ public class TwitchPollV2 : IStyleVariant
     private static ContainerElementStyleV2 CreateChoices() =>
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.choices", "Choices", "container", 1),
-            style: StyleElementDefaultsV2.Container(
+            container: StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
-                    Display: "flex",
-                    FlexDirection: "column",
-                    Gap: "0.75rem"
+                    display: "flex",
+                    flexDirection: "column",
+                    gap: "0.75rem"
                 )
             )
         );
@@ -140,14 +140,14 @@ public class TwitchPollV2 : IStyleVariant
             node: StyleElementDefaultsV2.Node("poll.total", "Total Votes", "container", 2),
             text: StyleElementDefaultsV2.Text(
                 node: StyleElementDefaultsV2.Node("poll.total.text", "Total Votes Text", "text"),
-                color: new ColorStyleV2(Value: "#B7BAC8"),
+                color: new ColorStyleV2(color: "#B7BAC8"),
                 fontWeight: "600",
                 fontSize: "0.7rem",
                 textAlign: "right",
                 lineHeight: "1rem"
             ),
-            style: StyleElementDefaultsV2.Container(
-                new LayoutStyleV2(Padding: "0.125rem 0 0")
+            container: StyleElementDefaultsV2.Container(
+                new LayoutStyleV2(padding: "0.125rem 0 0")
             )
         );
 }
@@ -162,21 +162,21 @@ public class TwitchPollChoiceStyleV2
         StyleElementDefaultsV2.Node("poll.choice", "Choice", "container");
     public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
         new LayoutStyleV2(
-            Display: "flex",
-            FlexDirection: "column",
-            Gap: "0.375rem"
+            display: "flex",
+            flexDirection: "column",
+            gap: "0.375rem"
         )
     );
 
     public ContainerElementStyleV2 Summary { get; set; } =
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.choice.summary", "Choice Summary", "container"),
-            style: StyleElementDefaultsV2.Container(
+            container: StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
-                    Display: "flex",
-                    Gap: "0.75rem",
-                    JustifyContent: "space-between",
-                    AlignItems: "baseline"
+                    display: "flex",
+                    gap: "0.75rem",
+                    justifyContent: "space-between",
+                    alignItems: "baseline"
                 )
             )
         );
@@ -193,7 +193,7 @@ public class TwitchPollChoiceStyleV2
     public TextStyleV2 Percentage { get; set; } =
         StyleElementDefaultsV2.Text(
             node: StyleElementDefaultsV2.Node("poll.choice.percentage", "Vote Percentage", "text"),
-            color: new ColorStyleV2(Value: "#D8C8FF"),
+            color: new ColorStyleV2(color: "#D8C8FF"),
             fontWeight: "800",
             fontSize: "0.8rem",
             textAlign: "right",
@@ -206,12 +206,12 @@ public class TwitchPollChoiceStyleV2
     public ContainerElementStyleV2 Track { get; set; } =
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.choice.track", "Vote Track", "container", 1),
-            style: StyleElementDefaultsV2.Container(
-                sizing: new SizingStyleV2(Width: "100%", Height: "0.5rem"),
-                background: new ColorStyleV2(Value: "#FFFFFF1F"),
+            container: StyleElementDefaultsV2.Container(
+                sizing: new SizingStyleV2(width: "100%", height: "0.5rem"),
+                background: new ColorStyleV2(color: "#FFFFFF1F"),
                 border: new BorderStyleV2(
-                    Color: new ColorStyleV2(Value: "transparent"),
-                    Radius: "999px"
+                    color: new ColorStyleV2(color: "transparent"),
+                    radius: "999px"
                 )
             )
         );
@@ -219,12 +219,12 @@ public class TwitchPollChoiceStyleV2
     public ContainerElementStyleV2 Fill { get; set; } =
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.choice.fill", "Vote Fill", "container"),
-            style: StyleElementDefaultsV2.Container(
-                sizing: new SizingStyleV2(Width: "100%", Height: "100%"),
-                background: new ColorStyleV2(Value: "#9146FF"),
+            container: StyleElementDefaultsV2.Container(
+                sizing: new SizingStyleV2(width: "100%", height: "100%"),
+                background: new ColorStyleV2(color: "#9146FF"),
                 border: new BorderStyleV2(
-                    Color: new ColorStyleV2(Value: "transparent"),
-                    Radius: "999px"
+                    color: new ColorStyleV2(color: "transparent"),
+                    radius: "999px"
                 )
             )
         );

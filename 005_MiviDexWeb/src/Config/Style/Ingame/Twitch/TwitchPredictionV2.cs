@@ -61,7 +61,7 @@ public class TwitchPredictionV2 : IStyleVariant
                 true,
                 new ColorStyleV2("#00000080"),
                 offsetY: "0.75rem",
-                blurRadius: "2rem",
+                blur: "2rem",
                 inset: false));
 
     /// <summary>
@@ -102,8 +102,9 @@ public class TwitchPredictionV2 : IStyleVariant
             StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(padding: "0.375rem 0.625rem"),
                 new SizingStyleV2(minWidth: "3rem"),
+                null,
                 new ColorStyleV2("#9146FF"),
-                new BorderStyleV2(new ColorStyleV2("transparent"), borderRadius: "999px")));
+                new BorderStyleV2(new ColorStyleV2("transparent"), radius: "999px")));
 
     /// <summary>
     /// The trailing 1 is an extra node argument that the header and title nodes do not pass.

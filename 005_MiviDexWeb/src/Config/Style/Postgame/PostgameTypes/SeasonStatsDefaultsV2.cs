@@ -13,7 +13,7 @@ internal static class SeasonStatsDefaultsV2
     /// box.
     /// </summary>
     internal static ContainerStyleV2 Box(string width, string height, string layout, string? direction = null, string? gap = null, string? padding = "", string? background = "transparent", string? border = "transparent", string? align = null, string? justify = null, AnimationStyleV2? animation = null, string? borderWidth = "1px", string? radius = ".35rem")
-        => StyleElementDefaultsV2.Container(new LayoutStyleV2(layout, direction, Gap: gap, Align: align, Justify: justify, Padding: padding), new SizingStyleV2(width, Height: height), null, new ColorStyleV2(background), new BorderStyleV2(new ColorStyleV2(border), borderWidth, Radius: radius), null, animation);
+        => StyleElementDefaultsV2.Container(new LayoutStyleV2(layout, direction, gap: gap, alignItems: align, justifyContent: justify, padding: padding), new SizingStyleV2(width, height: height), null, new ColorStyleV2(background), new BorderStyleV2(new ColorStyleV2(border), borderWidth, radius: radius), null, animation);
     /// <summary>
     /// Fades in over 600 ms and out over 400 ms, so exits are quicker than entries.
     /// </summary>
@@ -44,13 +44,13 @@ internal static class SeasonStatsDefaultsV2
     /// </summary>
     internal static TextElementStyleV2 Text(string id, string label, string color, string weight, string size, string align = "left", string letterSpacing = "")
         => StyleElementDefaultsV2.TextElement(StyleElementDefaultsV2.Node(id, label, "container"),
-            new TextStyleV2(StyleElementDefaultsV2.Node(id + ".text", label + " Text", "text"), new(color), "var(--lb-global-font)", weight, size, align, LetterSpacing: letterSpacing));
+            new TextStyleV2(StyleElementDefaultsV2.Node(id + ".text", label + " Text", "text"), new(color), "var(--lb-global-font)", weight, size, align, letterSpacing: letterSpacing));
     /// <summary>
     /// Width and height both take the one size value, so images are always square; the frame
     /// container gets the same size along with the border.
     /// </summary>
     internal static ImageElementStyleV2 Image(string id, string label, string size, string? border = "var(--lb-overlay-border-subtle)", string? borderWidth = "1px", string radius = "var(--lb-radius-sm)", string championAsset = "square")
         => StyleElementDefaultsV2.ImageElement(StyleElementDefaultsV2.Node(id, label, "container"),
-            StyleElementDefaultsV2.Image(StyleElementDefaultsV2.Node(id + ".image", label + " Image", "image"), new(size, Height: size), ChampionAsset: championAsset),
-            StyleElementDefaultsV2.Container(null, new(size, Height: size), border: new(new(border), borderWidth, Radius: radius)));
+            StyleElementDefaultsV2.Image(StyleElementDefaultsV2.Node(id + ".image", label + " Image", "image"), new(size, height: size), championAsset: championAsset),
+            StyleElementDefaultsV2.Container(null, new(size, height: size), border: new(new(border), borderWidth, radius: radius)));
 }

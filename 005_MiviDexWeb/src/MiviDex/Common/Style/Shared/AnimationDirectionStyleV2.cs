@@ -5,8 +5,8 @@ namespace MiviDex.Common.Style.Shared;
 /// direction, timing and the distance, scale and opacity it starts from.
 /// </summary>
 public record AnimationDirectionStyleV2(
-    bool Enabled,
-    string Type,
+    bool Enabled = false,
+    string Type = "",
     string Direction = "",
     string Duration = "",
     string Delay = "",

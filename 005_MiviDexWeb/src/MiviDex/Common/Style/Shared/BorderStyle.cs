@@ -14,7 +14,7 @@ public class BorderStyle
     {
     }
 
-    public BorderStyle(string width, string style, ColorStyle color, string radius)
+    public BorderStyle(string width, string style, ColorStyle color, string radius = "")
     {
         Width = width;
         Style = style;

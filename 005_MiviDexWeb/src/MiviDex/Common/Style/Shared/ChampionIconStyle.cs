@@ -11,8 +11,8 @@ public class ChampionIconStyle : ImageStyle
     {
     }
 
-    public ChampionIconStyle(string padding, string margin, BorderStyle border, string width, string height, string align,
-        ObjectFit objectFit, float opacity, ChampionIconType iconType)
+    public ChampionIconStyle(string padding = "", string margin = "", BorderStyle? border = null, string width = "", string height = "",
+        string align = "", ObjectFit objectFit = ObjectFit.Cover, float opacity = 1f, ChampionIconType iconType = ChampionIconType.Storage)
         : base(padding, margin, border, width, height, align, objectFit, opacity)
     {
         IconType = iconType;

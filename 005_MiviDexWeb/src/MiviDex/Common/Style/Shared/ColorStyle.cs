@@ -8,6 +8,10 @@ public class ColorStyle
 {
     public string Color { get; set; } = "";
     public ColorGradientData? Gradient { get; set; }
+    /// <summary>
+    /// The opacity in percent that the overlay applies to the colour; null leaves the colour as it is.
+    /// </summary>
+    public int? Opacity { get; set; }
 
     public ColorStyle()
     {
@@ -16,6 +20,12 @@ public class ColorStyle
     public ColorStyle(string color)
     {
         Color = color;
+    }
+
+    public ColorStyle(string color, int opacity)
+    {
+        Color = color;
+        Opacity = opacity;
     }
 
     public ColorStyle(ColorGradientData gradient)

@@ -1,7 +1,7 @@
 namespace MiviDex.Common.Style.Shared;
 
 /// <summary>
-/// The box of a V2 element: layout, size, position, background, border, shadows, animation and the
+/// The box of a V2 element: layout, size, position, background, border, shadow, animation and the
 /// user's own CSS.
 /// </summary>
 public class ContainerStyleV2
@@ -11,7 +11,7 @@ public class ContainerStyleV2
     public PositionTransformStyleV2 PositionTransform { get; set; } = new();
     public BackgroundStyleV2 Background { get; set; } = new();
     public BorderStyleV2 Border { get; set; } = new();
-    public List<ShadowStyleV2> Shadows { get; set; } = [];
+    public ShadowStyleV2? Shadows { get; set; }
     public AnimationStyleV2? Animation { get; set; }
     public string? CustomCss { get; set; }
 
@@ -28,7 +28,7 @@ public class ContainerStyleV2
         PositionTransform = positionTransform;
         Background = background;
         Border = border;
-        Shadows = shadow is null ? [] : [shadow];
+        Shadows = shadow;
         Animation = animation;
         CustomCss = customCss;
     }

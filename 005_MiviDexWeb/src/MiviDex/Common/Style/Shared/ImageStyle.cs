@@ -12,7 +12,7 @@ public class ImageStyle : LayoutStyle
     {
     }
 
-    public ImageStyle(string padding, string margin, BorderStyle border, string width, string height, string align = "",
+    public ImageStyle(string padding = "", string margin = "", BorderStyle? border = null, string width = "", string height = "", string align = "",
         ObjectFit objectFit = ObjectFit.Cover, float opacity = 1f)
         : base(padding, margin, border, width, height, align)
     {

@@ -15,19 +15,23 @@ public class ImageStyleV2
     public string ObjectFit { get; set; } = "";
     public string ObjectPosition { get; set; } = "";
     public List<ImageContentStyleV2> Content { get; set; } = [];
+    /// <summary>
+    /// Which picture of the champion the overlay shows (for example "square"), where it shows one.
+    /// </summary>
+    public string? ChampionAsset { get; set; }
 
     public ImageStyleV2()
     {
     }
 
     public ImageStyleV2(StyleNodeMeta node, SizingStyleV2 sizing, ShadowStyleV2 shadow, string objectFit, string objectPosition,
-        List<ImageContentStyleV2>? content = null)
+        params List<ImageContentStyleV2> content)
     {
         Node = node;
         Sizing = sizing;
         Shadow = shadow;
         ObjectFit = objectFit;
         ObjectPosition = objectPosition;
-        Content = content ?? [];
+        Content = content;
     }
 }

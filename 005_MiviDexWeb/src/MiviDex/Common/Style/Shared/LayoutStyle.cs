@@ -16,11 +16,12 @@ public class LayoutStyle
     {
     }
 
-    public LayoutStyle(string padding, string margin, BorderStyle border, string width, string height, string align = "")
+    public LayoutStyle(string padding = "", string margin = "", BorderStyle? border = null, string width = "", string height = "",
+        string align = "")
     {
         Padding = padding;
         Margin = margin;
-        Border = border;
+        Border = border ?? new BorderStyle();
         Width = width;
         Height = height;
         Align = align;

@@ -8,7 +8,7 @@ public class LayoutStyleV2
 {
     public string? Display { get; set; }
     public string? FlexDirection { get; set; }
-    public string? GridTemplateColumns { get; set; }
+    public string? GridColumns { get; set; }
     public string? GridTemplateRows { get; set; }
     public string? Gap { get; set; }
     public string? AspectRatio { get; set; }
@@ -28,7 +28,7 @@ public class LayoutStyleV2
     {
         Display = display;
         FlexDirection = flexDirection;
-        GridTemplateColumns = gridTemplateColumns;
+        GridColumns = gridTemplateColumns;
         GridTemplateRows = gridTemplateRows;
         Gap = gap;
         AspectRatio = aspectRatio;

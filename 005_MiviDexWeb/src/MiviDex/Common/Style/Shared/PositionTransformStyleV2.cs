@@ -1,7 +1,7 @@
 namespace MiviDex.Common.Style.Shared;
 
 /// <summary>
-/// The CSS position of an element, its offsets and stacking order, and the scale applied to it.
+/// The CSS position of an element, its offsets and stacking order, and the horizontal and vertical translation applied to it.
 /// </summary>
 public class PositionTransformStyleV2
 {
@@ -11,15 +11,15 @@ public class PositionTransformStyleV2
     public string? Bottom { get; set; }
     public string? Left { get; set; }
     public string? ZIndex { get; set; }
-    public string? ScaleWidth { get; set; }
-    public string? ScaleHeight { get; set; }
+    public string? TranslateX { get; set; }
+    public string? TranslateY { get; set; }
 
     public PositionTransformStyleV2()
     {
     }
 
     public PositionTransformStyleV2(string? position = null, string? top = null, string? right = null, string? bottom = null,
-        string? left = null, string? zIndex = null, string? scaleWidth = null, string? scaleHeight = null)
+        string? left = null, string? zIndex = null, string? translateX = null, string? translateY = null)
     {
         Position = position;
         Top = top;
@@ -27,7 +27,7 @@ public class PositionTransformStyleV2
         Bottom = bottom;
         Left = left;
         ZIndex = zIndex;
-        ScaleWidth = scaleWidth;
-        ScaleHeight = scaleHeight;
+        TranslateX = translateX;
+        TranslateY = translateY;
     }
 }

@@ -6,7 +6,7 @@ namespace MiviDex.Common.Style.Shared;
 /// </summary>
 public static class StyleElementDefaultsV2
 {
-    public static StyleNodeMeta Node(string nodeId, string label, string type = "container", int order = 0)
+    public static StyleNodeMeta Node(string nodeId, string label, string type = StyleNodeMeta.KindValues.Container, int order = 0)
     {
         return new StyleNodeMeta(nodeId, label, type, order);
     }
@@ -34,9 +34,12 @@ public static class StyleElementDefaultsV2
     }
 
     public static ImageStyleV2 Image(StyleNodeMeta node, SizingStyleV2 sizing, string objectFit = "cover",
-        string objectPosition = "center", IEnumerable<ImageContentStyleV2>? content = null)
+        string objectPosition = "center", IEnumerable<ImageContentStyleV2>? content = null, string? championAsset = null)
     {
-        return new ImageStyleV2(node, sizing, new ShadowStyleV2(), objectFit, objectPosition, content?.ToList());
+        return new ImageStyleV2(node, sizing, new ShadowStyleV2(), objectFit, objectPosition, content?.ToList() ?? [])
+        {
+            ChampionAsset = championAsset
+        };
     }
 
     /// <summary>
@@ -47,10 +50,10 @@ public static class StyleElementDefaultsV2
         return new ImageElementStyleV2(node, container ?? Container(), image);
     }
 
-    public static TextStyleV2 Text(StyleNodeMeta node, ColorStyleV2 color, string fontFamily = "", string fontWeight = "",
+    public static TextStyleV2 Text(StyleNodeMeta node, ColorStyleV2? color = null, string fontFamily = "", string fontWeight = "",
         string fontSize = "", string textAlign = "", string lineHeight = "")
     {
-        return new TextStyleV2(node, color, fontFamily, fontWeight, fontSize, textAlign, lineHeight: lineHeight);
+        return new TextStyleV2(node, color ?? new ColorStyleV2(), fontFamily, fontWeight, fontSize, textAlign, lineHeight: lineHeight);
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ public class TextStyle
     {
     }
 
-    public TextStyle(string fontFamily, string fontWeight, string fontSize, string align, ColorStyle color,
+    public TextStyle(string fontFamily, string fontWeight, string fontSize, string align = "", ColorStyle? color = null,
         TextOutline? textOutline = null, bool italic = false, TextOrientation textOrientation = TextOrientation.Mixed,
         WritingMode writingMode = WritingMode.HorizontalTb)
     {
@@ -27,7 +27,7 @@ public class TextStyle
         FontWeight = fontWeight;
         FontSize = fontSize;
         Align = align;
-        Color = color;
+        Color = color ?? new ColorStyle();
         TextOutline = textOutline;
         Italic = italic;
         TextOrientation = textOrientation;

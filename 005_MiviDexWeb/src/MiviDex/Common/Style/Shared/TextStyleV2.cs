@@ -10,7 +10,7 @@ public class TextStyleV2
 {
     [JsonPropertyName("_node")]
     public StyleNodeMeta Node { get; set; } = new();
-    public ColorStyleV2 Color { get; set; } = new();
+    public ColorStyleV2 TextColor { get; set; } = new();
     public string FontFamily { get; set; } = "";
     public string FontWeight { get; set; } = "";
     public string FontSize { get; set; } = "";
@@ -32,7 +32,7 @@ public class TextStyleV2
         string letterSpacing = "", string wordSpacing = "", TextOutlineV2? textBorder = null, string? customCss = null)
     {
         Node = node;
-        Color = color;
+        TextColor = color;
         FontFamily = fontFamily;
         FontWeight = fontWeight;
         FontSize = fontSize;

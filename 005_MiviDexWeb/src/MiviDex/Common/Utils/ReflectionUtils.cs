@@ -1,0 +1,33 @@
+using System.Reflection;
+
+namespace MiviDex.Common.Utils;
+
+/// <summary>
+/// Copies values between objects by their public properties.
+/// </summary>
+public static class ReflectionUtils
+{
+    /// <summary>
+    /// Sets every public writable property of target that source has under the same name and a
+    /// type target can hold, to source's value.
+    /// </summary>
+    public static void CopyProperties(object source, object target)
+    {
+        foreach (var targetProperty in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (!targetProperty.CanWrite || targetProperty.GetIndexParameters().Length > 0)
+            {
+                continue;
+            }
+
+            var sourceProperty = source.GetType().GetProperty(targetProperty.Name, BindingFlags.Public | BindingFlags.Instance);
+            if (sourceProperty is null || !sourceProperty.CanRead || sourceProperty.GetIndexParameters().Length > 0
+                || !targetProperty.PropertyType.IsAssignableFrom(sourceProperty.PropertyType))
+            {
+                continue;
+            }
+
+            targetProperty.SetValue(target, sourceProperty.GetValue(source));
+        }
+    }
+}
