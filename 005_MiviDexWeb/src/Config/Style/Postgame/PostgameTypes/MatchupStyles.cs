@@ -1,6 +1,5 @@
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Shared;
-using MiviDex.Common.Style.Shared.ModularStyle;
 using System.Text.Json.Serialization;
 
 namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes

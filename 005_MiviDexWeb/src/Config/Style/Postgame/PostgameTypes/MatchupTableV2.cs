@@ -2,7 +2,6 @@ using MiviDex.Common.Config;
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Shared;
-using MiviDex.Common.Style.Shared.ModularStyle;
 using NordeTecIPC.LeagueBroadcast.Commands;
 using System.Text.Json.Serialization;
 

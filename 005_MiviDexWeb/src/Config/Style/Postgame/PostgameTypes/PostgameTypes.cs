@@ -2,7 +2,6 @@ using System.Text.Json.Serialization;
 using MiviDex.Common.Config;
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
-using MiviDex.Common.Style.Export;
 using MiviDex.Common.Style.Shared;
 
 namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes;

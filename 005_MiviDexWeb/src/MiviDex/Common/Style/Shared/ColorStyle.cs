@@ -1,3 +1,5 @@
+using NordeTecIPC.LeagueBroadcast.Snapshot;
+
 namespace MiviDex.Common.Style.Shared;
 
 /// <summary>
@@ -20,6 +22,19 @@ public class ColorStyle
     public ColorStyle(string color)
     {
         Color = color;
+    }
+
+    /// <summary>
+    /// Follows the team's colour variable of the overlay theme; any other side takes the neutral one.
+    /// </summary>
+    public ColorStyle(Team team)
+    {
+        Color = team switch
+        {
+            Team.Blue => "var(--lb-overlay-team-blue)",
+            Team.Red => "var(--lb-overlay-team-red)",
+            _ => "var(--lb-overlay-team-neutral)"
+        };
     }
 
     public ColorStyle(string color, int opacity)
