@@ -11,9 +11,9 @@ public class ChampionIconStyle : ImageStyle
     {
     }
 
-    public ChampionIconStyle(string padding = "", string margin = "", BorderStyle? border = null, string width = "", string height = "",
+    public ChampionIconStyle(string padding = "", string margin = "", BorderStyle? border = null, string height = "", string width = "",
         string align = "", ObjectFit objectFit = ObjectFit.Cover, float opacity = 1f, ChampionIconType iconType = ChampionIconType.Storage)
-        : base(padding, margin, border, width, height, align, objectFit, opacity)
+        : base(padding, margin, border, height, width, align, objectFit, opacity)
     {
         IconType = iconType;
     }

@@ -12,9 +12,9 @@ public class ImageStyle : LayoutStyle
     {
     }
 
-    public ImageStyle(string padding = "", string margin = "", BorderStyle? border = null, string width = "", string height = "", string align = "",
+    public ImageStyle(string padding = "", string margin = "", BorderStyle? border = null, string height = "", string width = "", string align = "",
         ObjectFit objectFit = ObjectFit.Cover, float opacity = 1f)
-        : base(padding, margin, border, width, height, align)
+        : base(padding, margin, border, height, width, align)
     {
         ObjectFit = objectFit;
         Opacity = opacity;

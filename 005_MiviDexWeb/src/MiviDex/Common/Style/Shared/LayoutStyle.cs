@@ -16,7 +16,7 @@ public class LayoutStyle
     {
     }
 
-    public LayoutStyle(string padding = "", string margin = "", BorderStyle? border = null, string width = "", string height = "",
+    public LayoutStyle(string padding = "", string margin = "", BorderStyle? border = null, string height = "", string width = "",
         string align = "")
     {
         Padding = padding;
