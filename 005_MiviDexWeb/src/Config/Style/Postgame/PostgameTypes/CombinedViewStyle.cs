@@ -2,8 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
-using MiviDex.Common.Style.Export;
-using NordeTec.Telemetry.Helpers;
 using MiviDex.Common.Config;
 using NordeTecIPC.LeagueBroadcast.Commands;
 

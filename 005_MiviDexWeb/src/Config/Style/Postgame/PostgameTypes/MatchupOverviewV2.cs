@@ -2,10 +2,7 @@ using MiviDex.Common.Config;
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Shared;
-using MiviDex.Common.Style.Shared.ModularStyle;
-using NordeTecExpression;
 using NordeTecIPC.LeagueBroadcast.Commands;
-using NordeTecModular;
 using System.Text.Json.Serialization;
 
 namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes
@@ -83,7 +80,7 @@ namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes
                 "cover",
                 "center"),
             StyleElementDefaultsV2.Container(
-                size: new SizingStyleV2("3rem", height: "3rem"),
+                sizing: new SizingStyleV2("3rem", height: "3rem"),
                 border: new BorderStyleV2(new ColorStyleV2("#FFFFFF24"), radius: ".2rem")));
 
         public TextElementStyleV2 Kda { get; set; } =

@@ -2,10 +2,7 @@ using MiviDex.Common.Config;
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Attributes;
 using MiviDex.Common.Style.Shared;
-using MiviDex.Common.Style.Shared.ModularStyle;
-using NordeTecExpression;
 using NordeTecIPC.LeagueBroadcast.Commands;
-using NordeTecModular;
 using System.Text.Json.Serialization;
 
 namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes
@@ -133,7 +130,7 @@ namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes
             string border = "transparent")
         {
             return StyleElementDefaultsV2.Container(
-                new LayoutStyleV2(layout, direction: direction, gap: gap, padding: padding),
+                new LayoutStyleV2(layout, flexDirection: direction, gap: gap, padding: padding),
                 new SizingStyleV2(width, height: height),
                 background: new ColorStyleV2(background),
                 border: new BorderStyleV2(new ColorStyleV2(border), radius: ".35rem"));
@@ -204,7 +201,7 @@ namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes
                         "cover",
                         "center"),
                     StyleElementDefaultsV2.Container(
-                        size: new SizingStyleV2(iconSize, height: iconSize),
+                        sizing: new SizingStyleV2(iconSize, height: iconSize),
                         border: new BorderStyleV2(new ColorStyleV2("#FFFFFF24"), radius: "50%"))),
                 MatchupTableV2.Text(id + ".name", "Team Name", "#FFFFFF", "800", "1rem", "center"));
         }
