@@ -1,20 +1,20 @@
 namespace MiviDex.Common.Config;
 
 /// <summary>
-/// Game camera options applied when the game connects: unlocking the camera zoom (needs the
-/// GameCameraZoomUnlock feature) and the spectator gold floating-text fix. Both are off by default.
+/// The game camera settings the host applies to the game each time a game starts.
 /// </summary>
 [ConfigFile(FileName = "GameCamera")]
 [ConfigFileVersion("1.0")]
-public class GameCameraConfig : IConfigFile
+public class GameCameraConfig : ConfigFile
 {
-    public Version FileVersion { get; set; } = new(1, 0);
+    public override void UpdateFileVersion(Version previous)
+    {
+    }
 
+    /// <summary>
+    /// Unlocks the camera zoom when a game starts (needs the zoom-unlock feature too).
+    /// </summary>
     public bool AutoUnlockZoomOnConnect { get; set; }
 
     public bool FixSpectatorGoldFloatingText { get; set; }
-
-    public void UpdateFileVersion(Version previous)
-    {
-    }
 }
