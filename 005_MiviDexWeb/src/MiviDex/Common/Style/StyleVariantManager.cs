@@ -131,11 +131,11 @@ public class StyleVariantManager
     }
 
     /// <summary>
-    /// Saves a custom variant from a variant object or its JSON and tells the listeners.
-    /// Throws ArgumentException for a name that cannot be a file name or a value that is not a
+    /// Saves a custom variant from a variant object or its JSON and tells the listeners; true once
+    /// written. Throws ArgumentException for a name that cannot be a file name or a value that is not a
     /// variant of the type.
     /// </summary>
-    public void SaveStyleVariant(Type styleVariantType, string variantName, object styleVariant)
+    public bool SaveStyleVariant(Type styleVariantType, string variantName, object styleVariant)
     {
         ValidateName(variantName);
         IStyleVariant? variant;
@@ -169,6 +169,7 @@ public class StyleVariantManager
             VariantType = identifier,
             VariantStyle = variant
         });
+        return true;
     }
 
     public void CreateStyleVariant<T>(T instance, string variantName) where T : IStyleVariant
