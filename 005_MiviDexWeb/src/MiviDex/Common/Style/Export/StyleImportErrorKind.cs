@@ -1,0 +1,9 @@
+namespace MiviDex.Common.Style.Export;
+
+public enum StyleImportErrorKind
+{
+    None,
+    InvalidPackage,
+    Conflict,
+    Failed
+}
