@@ -122,7 +122,7 @@ public class StyleSetManager
             throw new ArgumentException($"Style set name '{name}' cannot be used as a file name.");
         }
 
-        if (File.Exists(GetPath(phase, name, false)) || File.Exists(GetPath(phase, name, true)))
+        if (NameExists(phase, name))
         {
             throw new ArgumentException($"Style set with name '{name}' already exists.");
         }
@@ -153,7 +153,7 @@ public class StyleSetManager
 
         var renamed = !string.Equals(newName, name, StringComparison.Ordinal);
         if (renamed && !string.Equals(newName, name, StringComparison.OrdinalIgnoreCase)
-            && (File.Exists(GetPath(phase, newName, false)) || File.Exists(GetPath(phase, newName, true))))
+            && NameExists(phase, newName))
         {
             throw new ArgumentException($"Style set with name '{newName}' already exists.");
         }
@@ -221,6 +221,15 @@ public class StyleSetManager
         }
 
         return styleSet;
+    }
+
+    /// <summary>
+    /// Names are compared ignoring case, as the file systems of the app's main platform do.
+    /// </summary>
+    private bool NameExists(SetPhaseType phase, string name)
+    {
+        var names = GetPhaseSets(phase);
+        return (names.Preset ?? []).Concat(names.Custom ?? []).Contains(name, StringComparer.OrdinalIgnoreCase);
     }
 
     private static string GetFolder(SetPhaseType phase, bool isPreset) =>
