@@ -17,7 +17,7 @@ public class StyleEditorV2Registry
         {
             var editor = type.GetCustomAttribute<StyleEditorV2Attribute>(false);
             var variant = type.GetCustomAttribute<StyleVariantAttribute>(false);
-            if (editor == null || variant == null || !TryGetPhase(variant.OutDir, out var phase))
+            if (editor == null || variant == null || !SetPhaseTypeExtensions.TryFromFriendlyString(variant.OutDir, out var phase))
             {
                 continue;
             }
@@ -88,20 +88,5 @@ public class StyleEditorV2Registry
 
         Decorate(view);
         return view;
-    }
-
-    private static bool TryGetPhase(string outDir, out SetPhaseType phase)
-    {
-        phase = SetPhaseType.InGame;
-        foreach (var candidate in new[] { SetPhaseType.PreGame, SetPhaseType.InGame, SetPhaseType.PostGame })
-        {
-            if (string.Equals(candidate.ToFriendlyString(), outDir, StringComparison.OrdinalIgnoreCase))
-            {
-                phase = candidate;
-                return true;
-            }
-        }
-
-        return false;
     }
 }

@@ -1,8 +1,8 @@
 namespace MiviDex.Common.Style.Set;
 
 /// <summary>
-/// The overlay phase a style set belongs to. The callers spell the phases two ways; both spellings
-/// are one value.
+/// The broadcast phase a style set belongs to. The callers spell the phases two ways; both
+/// spellings are one value.
 /// </summary>
 public enum SetPhaseType
 {
