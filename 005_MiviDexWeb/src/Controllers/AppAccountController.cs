@@ -12,7 +12,6 @@ using MiviDex.Web.Services;
 using MiviDex.Web.Services.Login;
 using NordeTecIPC.LeagueBroadcast.Commands;
 using Farsight.Auth;
-using Farsight.Web;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.WebUtilities;
 using System.Diagnostics;
@@ -632,7 +631,7 @@ public class AppAccountController(
     {
         var window = windowService.OpenWebWindow(
             MiviDex.Web.Services.WindowType.Login,
-            MiviDex.Web.Services.WindowType.Home
+            MiviDex.Web.Services.WindowType.Main
         );
         if (window == null)
             return StatusCode(500, "Could not start plan window");

@@ -9,7 +9,7 @@ namespace MiviDex.Web.Rpc;
 /// automatic login/profile hydration path.
 /// </summary>
 [FlatBuffersRpc("profile")]
-[RpcDispatch(RpcDispatch.Priority)]
+[RpcDispatch(RpcDispatch.Concurrent)]
 public interface IProfileRpc
 {
     /// <summary>Joined profile + identity read. Refreshes the advisory identity only when the server handed back a token.</summary>

@@ -3,10 +3,10 @@ using MiviDex.Rpc;
 namespace MiviDex.Web.Rpc;
 
 /// <summary>
-/// Dispatched per tenant, so each call is resolved against the calling tenant.
+/// Dispatched in order on each connection.
 /// </summary>
 [FlatBuffersRpc("subscription")]
-[RpcDispatch(RpcDispatch.PerTenant)]
+[RpcDispatch(RpcDispatch.Sequential)]
 public interface ISubscriptionRpc
 {
     Task<SubscriptionStatusDto> GetStatus();

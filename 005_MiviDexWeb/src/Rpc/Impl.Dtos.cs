@@ -18,7 +18,7 @@ namespace MiviDex.Web.Rpc
                 WriteFields(writer, value);
                 // tableSize must equal the number of field slots written in WriteFields; adding a
                 // field means raising it and giving the new field the next unused index.
-                return writer.Finish(tableSize: 1);
+                return writer.Finish(fieldCount: 1);
             }
 
             public void WriteFields(FlatBufferWriter writer, ReleaseHistoryDto value)
@@ -63,7 +63,7 @@ namespace MiviDex.Web.Rpc
                 WriteFields(writer, value);
                 // Five slots, indexed 0 to 4; the indices form the wire contract with the reader,
                 // so existing fields must keep their numbers when new ones are added.
-                return writer.Finish(tableSize: 5);
+                return writer.Finish(fieldCount: 5);
             }
 
             public void WriteFields(FlatBufferWriter writer, UpdateSettingsDto value)
@@ -105,7 +105,7 @@ namespace MiviDex.Web.Rpc
             {
                 var writer = new FlatBufferWriter();
                 WriteFields(writer, value);
-                return writer.Finish(tableSize: 3);
+                return writer.Finish(fieldCount: 3);
             }
 
             public void WriteFields(FlatBufferWriter writer, ReleaseNoteEntryDto value)
@@ -150,7 +150,7 @@ namespace MiviDex.Web.Rpc
                 WriteFields(writer, value);
                 // Eight slots, indexed 0 to 7, matching the indices used in WriteFields and
                 // Deserialize.
-                return writer.Finish(tableSize: 8);
+                return writer.Finish(fieldCount: 8);
             }
 
             public void WriteFields(FlatBufferWriter writer, SubscriptionStatusDto value)
@@ -208,7 +208,7 @@ namespace MiviDex.Web.Rpc
             {
                 var writer = new FlatBufferWriter();
                 WriteFields(writer, value);
-                return writer.Finish(tableSize: 2);
+                return writer.Finish(fieldCount: 2);
             }
 
             public void WriteFields(FlatBufferWriter writer, BillingCycleDto value)
@@ -244,7 +244,7 @@ namespace MiviDex.Web.Rpc
             {
                 var writer = new FlatBufferWriter();
                 WriteFields(writer, value);
-                return writer.Finish(tableSize: 2);
+                return writer.Finish(fieldCount: 2);
             }
 
             public void WriteFields(FlatBufferWriter writer, ScheduledChangeDto value)
@@ -279,7 +279,7 @@ namespace MiviDex.Web.Rpc
             {
                 var writer = new FlatBufferWriter();
                 WriteFields(writer, value);
-                return writer.Finish(tableSize: 1);
+                return writer.Finish(fieldCount: 1);
             }
 
             public void WriteFields(FlatBufferWriter writer, PricingCatalogDto value)
@@ -314,7 +314,7 @@ namespace MiviDex.Web.Rpc
             {
                 var writer = new FlatBufferWriter();
                 WriteFields(writer, value);
-                return writer.Finish(tableSize: 4);
+                return writer.Finish(fieldCount: 4);
             }
 
             public void WriteFields(FlatBufferWriter writer, PlanPricingDto value)
@@ -353,7 +353,7 @@ namespace MiviDex.Web.Rpc
             {
                 var writer = new FlatBufferWriter();
                 WriteFields(writer, value);
-                return writer.Finish(tableSize: 3);
+                return writer.Finish(fieldCount: 3);
             }
 
             public void WriteFields(FlatBufferWriter writer, CheckoutResultDto value)
@@ -394,7 +394,7 @@ namespace MiviDex.Web.Rpc
             {
                 var writer = new FlatBufferWriter();
                 WriteFields(writer, value);
-                return writer.Finish(tableSize: 3);
+                return writer.Finish(fieldCount: 3);
             }
 
             public void WriteFields(FlatBufferWriter writer, PortalResultDto value)

@@ -1,9 +1,7 @@
-using Farsight.Web;
 using Microsoft.Extensions.Logging;
 using MiviDex.Rpc;
 using MiviDex.Web.Api.Dto;
 using MiviDex.Web.Services;
-using BlueClient.Common.Pricing;  // for PaymentInterval & LocalizedPriceData
 using CommonLoginService = MiviDex.Common.Auth.Services.Login.ILoginService;
 
 namespace MiviDex.Web.Rpc;

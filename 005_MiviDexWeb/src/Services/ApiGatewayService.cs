@@ -3,7 +3,6 @@ using Amazon.Runtime;
 using Amazon.Runtime.CredentialManagement;
 using MiviDex.Web.Api.Dto;
 using MiviDex.Common.Auth.Services;
-using Farsight.Web;
 using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;

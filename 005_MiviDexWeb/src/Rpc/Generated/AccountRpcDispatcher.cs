@@ -321,12 +321,12 @@ public sealed class AccountRpcDispatcher : IRpcDispatcher
         };
     }
     /// <summary>
-    /// Only account.get_status is dispatched as Data; every other method, including unlisted names,
-    /// falls back to Command.
+    /// Only account.get_status is dispatched concurrently; every other method, including unlisted
+    /// names, is dispatched in order.
     /// </summary>
     public RpcDispatch GetDispatch(string method) => method switch
     {
-        "account.get_status" => RpcDispatch.Data,
-        _ => RpcDispatch.Command,
+        "account.get_status" => RpcDispatch.Concurrent,
+        _ => RpcDispatch.Sequential,
     };
 }
