@@ -1,5 +1,4 @@
 using System.Net;
-using System.Runtime.CompilerServices;
 using Amazon.CognitoIdentityProvider;
 using Amazon.CognitoIdentityProvider.Model;
 using Farsight.Auth;
@@ -11,7 +10,6 @@ using Microsoft.Extensions.Logging.Abstractions;
 using MiviDex.Common.Auth.Config;
 using MiviDex.Common.Auth.Providers;
 using MiviDex.Common.Auth.Services;
-using MiviDex.Common.Config;
 using MiviDex.Common.Window;
 using MiviDex.Web.Controllers;
 using MiviDex.Web.Services;
@@ -28,15 +26,6 @@ public sealed class FeatureGateTests : IAsyncLifetime
     private HttpClient _client = null!;
     private CredentialsConfig _credentials = null!;
     private EmailPasswordAuth _emailPasswordAuth = null!;
-
-    [ModuleInitializer]
-    internal static void UseTemporaryDataFolder()
-    {
-        // Only where no other initializer of the test run has moved the data folder already.
-        var userFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MiviDex");
-        if (ConfigUtils.BaseAppDataPath == userFolder)
-            ConfigUtils.BaseAppDataPath = Path.Combine(Path.GetTempPath(), "mividex-tests-" + Guid.NewGuid().ToString("N"));
-    }
 
     public async Task InitializeAsync()
     {
