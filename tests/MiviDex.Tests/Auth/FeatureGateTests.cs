@@ -12,7 +12,12 @@ using MiviDex.Common.Auth.Providers;
 using MiviDex.Common.Auth.Services;
 using MiviDex.Common.Window;
 using MiviDex.Web.Controllers;
+using MiviDex.Web.Filters;
+using MiviDex.Web.Middleware;
 using MiviDex.Web.Services;
+using Microsoft.OpenApi;
+using Swashbuckle.AspNetCore.Swagger;
+using Swashbuckle.AspNetCore.SwaggerGen;
 
 namespace MiviDex.Tests.Auth;
 
@@ -37,8 +42,15 @@ public sealed class FeatureGateTests : IAsyncLifetime
         builder.Services.AddScoped<IFeatureEntitlementService, FeatureEntitlementService>();
         builder.Services.AddSingleton<IWindowService, OpenedWindows>();
         builder.Services.AddSingleton<EmailPasswordAuth>();
+        // As Startup documents the API.
+        builder.Services.AddTransient<SwaggerTierOperationFilter>();
+        builder.Services.AddSwaggerGen(c => c.SwaggerDoc("v1", new OpenApiInfo { Title = "Api", Version = "v1" }));
+        builder.Services.Configure<SwaggerGenOptions>(c =>
+            c.OperationFilterDescriptors.Add(new FilterDescriptor { Type = typeof(SwaggerTierOperationFilter), Arguments = [] }));
         _app = builder.Build();
+        _app.UseTierContext();
         _app.MapControllers();
+        _app.MapGet("/fails", string () => throw new InvalidOperationException("store unreadable"));
         await _app.StartAsync();
         _client = _app.GetTestClient();
         _credentials = _app.Services.GetRequiredService<CredentialsConfig>();
@@ -97,6 +109,33 @@ public sealed class FeatureGateTests : IAsyncLifetime
         // Features granted to a session do not outlive it.
         _credentials.SetFeatures(["SceneEditorOperator"]);
         Assert.Empty(_credentials.GetCurrentFeatures());
+    }
+
+    [Fact]
+    public void SwaggerDocumentsALockedEndpointAsForbiddenUntilTheFeatureIsGranted()
+    {
+        OpenApiOperation TelestratorOpen() => _app.Services.GetRequiredService<ISwaggerProvider>().GetSwagger("v1")
+            .Paths["/api/drawing/telestrator/open"].Operations![HttpMethod.Post];
+
+        var locked = TelestratorOpen();
+        Assert.Equal(["403"], locked.Responses!.Keys);
+        Assert.StartsWith("🔒", locked.Summary);
+
+        _credentials.SetSession(EmailPasswordAuth.ProviderName, "id", "access", "refresh", DateTime.UtcNow.AddHours(1), null);
+        _credentials.SetFeatures(["TelestratorDrawing"]);
+        var open = TelestratorOpen();
+        Assert.StartsWith("🔓", open.Summary);
+        Assert.Contains("200", open.Responses!.Keys);
+    }
+
+    [Fact]
+    public async Task AnUnhandledFailureBecomesAJson500()
+    {
+        var response = await _client.GetAsync("/fails");
+        Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+        using var body = System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync());
+        Assert.Equal("Internal server error", body.RootElement.GetProperty("error").GetString());
+        Assert.Equal("store unreadable", body.RootElement.GetProperty("message").GetString());
     }
 
     /// <summary>
