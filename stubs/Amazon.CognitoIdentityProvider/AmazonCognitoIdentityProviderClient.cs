@@ -60,8 +60,7 @@ public class AmazonCognitoIdentityProviderClient
         IdToken = NewToken(),
         AccessToken = NewToken(),
         RefreshToken = refreshToken,
-        ExpiresIn = TokenLifetimeSeconds,
-        TokenType = "Bearer"
+        ExpiresIn = TokenLifetimeSeconds
     };
 
     private static string NewToken() => Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));

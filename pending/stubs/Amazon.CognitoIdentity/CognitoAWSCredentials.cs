@@ -14,12 +14,9 @@ public class CognitoAWSCredentials : AWSCredentials
     public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region)
     {
         IdentityPoolId = identityPoolId;
-        Region = region;
     }
 
     public string IdentityPoolId { get; }
-    public RegionEndpoint Region { get; }
-    public int LoginsCount => _logins.Count;
 
     public void AddLogin(string providerName, string token) => _logins[providerName] = token;
 

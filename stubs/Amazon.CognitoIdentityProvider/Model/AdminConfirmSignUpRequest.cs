@@ -4,6 +4,5 @@ namespace Amazon.CognitoIdentityProvider.Model;
 
 public class AdminConfirmSignUpRequest
 {
-    public string UserPoolId { get; set; } = string.Empty;
     public string Username { get; set; } = string.Empty;
 }

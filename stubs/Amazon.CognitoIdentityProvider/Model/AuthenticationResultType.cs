@@ -8,5 +8,4 @@ public class AuthenticationResultType
     public string AccessToken { get; set; } = string.Empty;
     public string? RefreshToken { get; set; }
     public int ExpiresIn { get; set; }
-    public string TokenType { get; set; } = string.Empty;
 }

@@ -27,7 +27,6 @@ public class UserLoginFlow
         _logger = logger;
     }
 
-    public bool IsAwaitingAuthType => !_authType.Task.IsCompleted;
     public bool IsAwaitingPlanSelection { get; private set; }
     public string? Email { get; private set; }
 
