@@ -26,7 +26,7 @@ public class ProfileRpcImpl: IProfileRpc {
     /// Email accounts are recognised by an exact, case-sensitive match of the configured provider
     /// against one user-pool identifier.
     /// </summary>
-    private bool IsEmailProvider => string.Equals(_credentialsConfig.AuthProvider, "cognito-idp.eu-central-1.amazonaws.com/eu-central-1_USERPOOLID", StringComparison.Ordinal);
+    private bool IsEmailProvider => string.Equals(_credentialsConfig.AuthProvider, "cognito-idp.eu-central-1.amazonaws.com/USER_POOL_ID", StringComparison.Ordinal);
 
     /// <summary>
     /// Maps the provider to a short name: email pool gives "email", Google gives "google", any
