@@ -1,5 +1,6 @@
 using MiviDex.Common.Database.Model.Game;
 using MiviDex.Common.Database.Model.Match;
+using MiviDex.Common.Database.Model.PostGame;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 
@@ -35,6 +36,8 @@ public class GameDatabase
     public event EventHandler<GameWithTeams>? GameDeleted;
     public event EventHandler<GameWithTeams>? GameFinished;
     public event EventHandler<GameWithTeams>? TeamSidesSwapped;
+    /// <summary>Raised with the game id when a record of its statistics was stored.</summary>
+    public event EventHandler<uint>? PostGameStatsUpdated;
 
     internal static async Task<GameWithTeams?> LoadGameAsync(MainDbContext db, uint gameId)
     {
@@ -210,4 +213,69 @@ public class GameDatabase
         TeamSidesSwapped?.Invoke(this, reordered);
         return true;
     }
+
+    /// <summary>
+    /// Stores one record (DataType) of a game's statistics, replacing the earlier one; deaths and
+    /// picks belong to the post-game record and are replaced with it.
+    /// </summary>
+    public async Task SavePostGameInfosAsync(uint gameId, PostGameDataType dataType, PostGameInfos infos,
+        IEnumerable<PlayerDeath>? deaths = null, IEnumerable<PickInGame>? picks = null)
+    {
+        await _db.RunAsync(async db =>
+        {
+            await db.PostGamePlayerInfos.Where(p => p.GameId == gameId && p.DataType == dataType).ExecuteDeleteAsync();
+            await db.PostGameTeamInfos.Where(t => t.GameId == gameId && t.DataType == dataType).ExecuteDeleteAsync();
+            foreach (var player in infos.PlayerInfos)
+            {
+                player.GameId = gameId;
+                player.DataType = dataType;
+                db.PostGamePlayerInfos.Add(player);
+            }
+            foreach (var team in infos.TeamInfos)
+            {
+                team.GameId = gameId;
+                team.DataType = dataType;
+                db.PostGameTeamInfos.Add(team);
+            }
+            if (dataType == PostGameDataType.PostGame)
+            {
+                await db.PlayerDeaths.Where(d => d.GameId == gameId).ExecuteDeleteAsync();
+                await db.PicksInGames.Where(k => k.GameId == gameId).ExecuteDeleteAsync();
+                foreach (var death in deaths ?? [])
+                {
+                    death.GameId = gameId;
+                    db.PlayerDeaths.Add(death);
+                }
+                foreach (var pick in picks ?? [])
+                {
+                    pick.GameId = gameId;
+                    db.PicksInGames.Add(pick);
+                }
+            }
+            await db.SaveChangesAsync();
+            db.ChangeTracker.Clear();
+        });
+        PostGameStatsUpdated?.Invoke(this, gameId);
+    }
+
+    /// <summary>The player and team rows of one record of the game; null when none is stored.</summary>
+    public Task<PostGameInfos?> GetPostGameInfosForGameAsync(uint gameId, PostGameDataType dataType) => _db.RunAsync(async db =>
+    {
+        var infos = new PostGameInfos
+        {
+            PlayerInfos = await db.PostGamePlayerInfos.AsNoTracking().Where(p => p.GameId == gameId && p.DataType == dataType).OrderBy(p => p.TeamSide).ThenBy(p => p.LaneIndex).ToListAsync(),
+            TeamInfos = await db.PostGameTeamInfos.AsNoTracking().Where(t => t.GameId == gameId && t.DataType == dataType).OrderBy(t => t.TeamSide).ToListAsync(),
+        };
+        return infos.PlayerInfos.Count == 0 && infos.TeamInfos.Count == 0 ? null : infos;
+    });
+
+    /// <summary>Deletes every stored game statistic (all records, deaths and picks) of every game.</summary>
+    public Task ClearAllPostGameDataAsync() => _db.RunAsync(async db =>
+    {
+        await db.PostGamePlayerInfos.ExecuteDeleteAsync();
+        await db.PostGameTeamInfos.ExecuteDeleteAsync();
+        await db.PlayerDeaths.ExecuteDeleteAsync();
+        await db.PicksInGames.ExecuteDeleteAsync();
+        _logger.LogInformation("Cleared all post-game data");
+    });
 }

@@ -1,6 +1,7 @@
 using MiviDex.Common.Database.Model.Game;
 using MiviDex.Common.Database.Model.Match;
 using MiviDex.Common.Database.Model.Member;
+using MiviDex.Common.Database.Model.PostGame;
 using MiviDex.Common.Database.Model.Season;
 using MiviDex.Common.Database.Model.Team;
 using Microsoft.EntityFrameworkCore;
@@ -26,6 +27,10 @@ public class MainDbContext : DbContext
     public DbSet<TeamInMatch> TeamsInMatches => Set<TeamInMatch>();
     public DbSet<GameData> Games => Set<GameData>();
     public DbSet<TeamInGame> TeamsInGames => Set<TeamInGame>();
+    public DbSet<PostGamePlayerInfo> PostGamePlayerInfos => Set<PostGamePlayerInfo>();
+    public DbSet<PostGameTeamInfo> PostGameTeamInfos => Set<PostGameTeamInfo>();
+    public DbSet<PlayerDeath> PlayerDeaths => Set<PlayerDeath>();
+    public DbSet<PickInGame> PicksInGames => Set<PickInGame>();
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
@@ -43,6 +48,10 @@ public class MainDbContext : DbContext
         modelBuilder.Entity<TeamInMatch>().ToTable("TeamsInMatches").HasKey(t => new { t.MatchId, t.TeamId });
         modelBuilder.Entity<GameData>().ToTable("Games").HasIndex(g => g.MatchId);
         modelBuilder.Entity<TeamInGame>().ToTable("TeamsInGames").HasKey(t => new { t.GameId, t.TeamId });
+        modelBuilder.Entity<PostGamePlayerInfo>().ToTable("PostGamePlayerInfos").HasIndex(p => new { p.GameId, p.DataType });
+        modelBuilder.Entity<PostGameTeamInfo>().ToTable("PostGameTeamInfos").HasIndex(p => new { p.GameId, p.DataType });
+        modelBuilder.Entity<PlayerDeath>().ToTable("PlayerDeaths").HasIndex(p => p.GameId);
+        modelBuilder.Entity<PickInGame>().ToTable("PicksInGames").HasIndex(p => p.GameId);
 
         modelBuilder.Entity<TeamData>().Property(t => t.TeamId).ValueGeneratedOnAdd();
         modelBuilder.Entity<TeamMember>().Property(t => t.MemberId).ValueGeneratedOnAdd();
