@@ -11,9 +11,9 @@ namespace MiviDex.Tests.Database;
 /// The database classes as the host registers them, over a database file in a temporary data
 /// folder.
 /// </summary>
+[Collection(DatabaseCollection.Name)]
 public sealed class DatabaseTests : IDisposable
 {
-    private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "mividex-db-" + Guid.NewGuid().ToString("N"));
     private readonly DatabaseController _controller;
     private readonly TeamDatabase _teams;
     private readonly MatchDatabase _matches;
@@ -22,7 +22,7 @@ public sealed class DatabaseTests : IDisposable
 
     public DatabaseTests()
     {
-        ConfigUtils.BaseAppDataPath = _dataPath;
+        DatabaseCollection.Reset();
         _controller = new DatabaseController(NullLogger<DatabaseController>.Instance);
         _teams = new TeamDatabase(_controller, NullLogger<TeamDatabase>.Instance);
         _matches = new MatchDatabase(_controller, NullLogger<MatchDatabase>.Instance);
@@ -33,8 +33,6 @@ public sealed class DatabaseTests : IDisposable
     public void Dispose()
     {
         _controller.Dispose();
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        try { Directory.Delete(_dataPath, true); } catch (IOException) { }
     }
 
     private Task<uint> AddTeam(string name) => _teams.AddTeamAsync(new TeamWithMembers
@@ -169,8 +167,8 @@ public sealed class DatabaseTests : IDisposable
         Assert.Equal($"cache/teams/{id}/icon.png", icon);
         Assert.Null(await TeamDatabase.SaveTeamIcon(id, "not an image"));
 
-        var snapshot = Path.Combine(_dataPath, "snapshot.sqlite");
-        var archive = Path.Combine(_dataPath, "backup.lbdb");
+        var snapshot = Path.Combine(ConfigUtils.DataPath, "snapshot.sqlite");
+        var archive = Path.Combine(ConfigUtils.DataPath, "backup.lbdb");
         await _controller.SnapshotLocalDatabaseFileAsync(snapshot);
         await DatabaseBackupArchive.PackAsync(snapshot, DatabaseBackupArchive.DefaultTeamAssetsRoot, archive);
         Assert.True(await DatabaseBackupArchive.IsArchiveAsync(archive));
@@ -189,5 +187,7 @@ public sealed class DatabaseTests : IDisposable
         Assert.True(reloaded);
         Assert.Equal("Blue", (await _teams.GetTeamAsync(id))!.Name);
         Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync(ConfigUtils.RelativeToAbsolutePath(icon!)));
+        File.Delete(snapshot);
+        File.Delete(archive);
     }
 }
