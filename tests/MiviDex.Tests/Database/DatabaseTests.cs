@@ -3,7 +3,9 @@ using MiviDex.Common.Config;
 using MiviDex.Common.Database;
 using MiviDex.Common.Database.Model.Match;
 using MiviDex.Common.Database.Model.Member;
+using MiviDex.Common.Database.Model.PostGame;
 using MiviDex.Common.Database.Model.Team;
+using Team = NordeTecIPC.LeagueBroadcast.Snapshot.Team;
 
 namespace MiviDex.Tests.Database;
 
@@ -189,5 +191,44 @@ public sealed class DatabaseTests : IDisposable
         Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync(ConfigUtils.RelativeToAbsolutePath(icon!)));
         File.Delete(snapshot);
         File.Delete(archive);
+    }
+
+    [Fact]
+    public async Task PostGameStatisticsGiveSeasonPlayerStatsUntilCleared()
+    {
+        var seasonId = (await _seasons.GetCurrentSeasonIdAsync())!.Value;
+        var blue = await AddTeam("Blue");
+        var red = await AddTeam("Red");
+        await _matches.AddMatchAsync(new MatchData { IsActive = true, Type = BestOfType.BO1, SeasonId = seasonId }, [blue, red]);
+        await _games.StartNextGameAsync();
+        var game = (await _games.GetCurrentGameAsync())!;
+        await _games.SetGameWinner(game, red);
+        await _games.FinishCurrentGameAsync();
+
+        var bluePlayer = (await _teams.GetTeamAsync(blue))!.Members[0].PUUID;
+        var redPlayer = (await _teams.GetTeamAsync(red))!.Members[0].PUUID;
+        uint? updated = null;
+        _games.PostGameStatsUpdated += (_, id) => updated = id;
+        await _games.SavePostGameInfosAsync(game.GameId, PostGameDataType.PostGame, new PostGameInfos
+        {
+            PlayerInfos =
+            [
+                new() { PUUID = bluePlayer, TeamSide = Team.Order, Kills = 1, Deaths = 4, Assists = 1, ChampionIdentifier = "Ahri" },
+                new() { PUUID = redPlayer, TeamSide = Team.Chaos, Kills = 4, Deaths = 0, Assists = 2, ChampionIdentifier = "Zed" },
+            ],
+            TeamInfos = [new() { TeamId = red, TeamSide = Team.Chaos, Kills = 4 }],
+        });
+        Assert.Equal(game.GameId, updated);
+
+        var stats = (await _seasons.GetPlayerStatsInSeasonAsync(seasonId)).ToDictionary(r => r.PUUID);
+        Assert.Equal((1, 0, "RedTop"), (stats[redPlayer].Wins, stats[bluePlayer].Wins, stats[redPlayer].Alias));
+        Assert.Equal(6f, stats[redPlayer].Kda);
+        Assert.Equal(0.5f, stats[bluePlayer].Kda);
+        Assert.Equal(4, (await _games.GetPostGameInfosForGameAsync(game.GameId, PostGameDataType.PostGame))!.TeamInfos.Single().Kills);
+        Assert.Null(await _games.GetPostGameInfosForGameAsync(game.GameId, PostGameDataType.Overview));
+
+        await _games.ClearAllPostGameDataAsync();
+        Assert.Null(await _games.GetPostGameInfosForGameAsync(game.GameId, PostGameDataType.PostGame));
+        Assert.Empty(await _seasons.GetPlayerStatsInSeasonAsync(seasonId));
     }
 }

@@ -1,4 +1,5 @@
 using MiviDex.Common.Database.Model.Match;
+using MiviDex.Common.Database.Model.PostGame;
 using MiviDex.Common.Database.Model.Season;
 using MiviDex.Common.Database.Model.Team;
 using Microsoft.EntityFrameworkCore;
@@ -331,5 +332,52 @@ public class SeasonDatabase
         for (var i = 0; i < ranked.Count; i++)
             ranked[i].Rank = i + 1;
         return ranked;
+    });
+
+    /// <summary>
+    /// Player totals over the season's finished games (only those of one match when matchId is
+    /// given), from their post-game records, most games first.
+    /// </summary>
+    public Task<List<PlayerSeasonStatsRow>> GetPlayerStatsInSeasonAsync(uint seasonId, uint? matchId = null) => _db.RunAsync(async db =>
+    {
+        var matchIds = await db.Matches.Where(m => m.SeasonId == seasonId && (matchId == null || m.MatchId == matchId)).Select(m => m.MatchId).ToListAsync();
+        var games = await db.Games.AsNoTracking().Where(g => matchIds.Contains(g.MatchId) && g.IsComplete).ToDictionaryAsync(g => g.GameId);
+        var gameIds = games.Keys.ToList();
+        var sides = (await db.TeamsInGames.AsNoTracking().Where(t => gameIds.Contains(t.GameId)).ToListAsync())
+            .ToDictionary(t => (t.GameId, t.Position), t => t.TeamId);
+        var players = await db.PostGamePlayerInfos.AsNoTracking()
+            .Where(p => gameIds.Contains(p.GameId) && p.DataType == PostGameDataType.PostGame).ToListAsync();
+        var puuids = players.Select(p => p.PUUID).Distinct().ToList();
+        var members = (await db.TeamMembers.AsNoTracking().Where(m => puuids.Contains(m.PUUID)).ToListAsync())
+            .GroupBy(m => m.PUUID).ToDictionary(g => g.Key, g => g.First());
+
+        return players.GroupBy(p => p.PUUID).Select(rows =>
+        {
+            var list = rows.ToList();
+            members.TryGetValue(rows.Key, out var member);
+            var wins = list.Count(p => sides.TryGetValue((p.GameId, (uint)p.TeamSide), out var teamId) && games[p.GameId].GameWinnerId == teamId);
+            var kills = list.Sum(p => p.Kills);
+            var deaths = list.Sum(p => p.Deaths);
+            var assists = list.Sum(p => p.Assists);
+            return new PlayerSeasonStatsRow
+            {
+                PUUID = rows.Key,
+                Alias = member?.Alias ?? "",
+                Tag = member?.Tag ?? "",
+                TeamId = member?.TeamId,
+                GamesPlayed = list.Count,
+                Wins = wins,
+                Kills = kills,
+                Deaths = deaths,
+                Assists = assists,
+                Kda = (kills + assists) / (float)Math.Max(deaths, 1),
+                AverageCreepScore = list.Average(p => p.CreepScore),
+                AverageGold = list.Average(p => p.Gold),
+                AverageDamageDealt = list.Average(p => p.DamageDealt),
+                AverageVisionScore = list.Average(p => p.VisionScore),
+                Champions = list.Where(p => !string.IsNullOrEmpty(p.ChampionIdentifier)).GroupBy(p => p.ChampionIdentifier!)
+                    .OrderByDescending(g => g.Count()).Select(g => g.Key).ToList(),
+            };
+        }).OrderByDescending(r => r.GamesPlayed).ThenBy(r => r.Alias).ToList();
     });
 }
