@@ -231,4 +231,32 @@ public sealed class DatabaseTests : IDisposable
         Assert.Null(await _games.GetPostGameInfosForGameAsync(game.GameId, PostGameDataType.PostGame));
         Assert.Empty(await _seasons.GetPlayerStatsInSeasonAsync(seasonId));
     }
+
+    [Fact]
+    public async Task FearlessSeriesBansTheChampionsLockedInByFinishedGames()
+    {
+        var blue = await AddTeam("Blue");
+        var red = await AddTeam("Red");
+        var matchId = await _matches.AddMatchAsync(
+            new MatchData { IsActive = true, Type = BestOfType.BO3, RuleSet = MatchRuleSet.Fearless }, [blue, red]);
+        await _games.StartNextGameAsync();
+        var game = (await _games.GetCurrentGameAsync())!;
+        await _games.SetPicksInLaneOrderInGameAsync(game.GameId, new() { [blue] = ["Ahri", "Zed"], [red] = ["Lux"] });
+        await _games.SetBansForTeamInGameAsync(game, red, ["Yasuo"]);
+        Assert.Equal(["Ahri", "Zed"], (await _games.GetPicksInLaneOrderInGameAsync(game))[blue].Select(c => c!.Alias));
+        Assert.Equal(["Yasuo"], (await _games.GetBansInGameAsync(game)).Select(c => c.Alias));
+        Assert.Empty(await _games.GetBansForTeamInGameAsync(game, blue));
+
+        // The running game's picks are not banned yet.
+        Assert.Empty((await _matches.GetFearlessBansInCurrentMatch())!);
+        await _games.SetGameWinner(game, blue);
+        await _games.FinishCurrentGameAsync();
+
+        var bans = (await _matches.GetFearlessBansInMatch(matchId))!;
+        var first = Assert.Single(bans);
+        Assert.Equal(1u, first.Key);
+        Assert.Equal(["Ahri", "Zed"], first.Value[blue].Select(c => c.Alias));
+        Assert.Equal(["Lux"], first.Value[red].Select(c => c.Alias));
+        Assert.Null(await _matches.GetFearlessBansInMatch(999));
+    }
 }

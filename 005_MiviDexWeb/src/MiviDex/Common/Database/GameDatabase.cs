@@ -1,6 +1,8 @@
+using MiviDex.Common.Data;
 using MiviDex.Common.Database.Model.Game;
 using MiviDex.Common.Database.Model.Match;
 using MiviDex.Common.Database.Model.PostGame;
+using MiviDex.Rpc.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 
@@ -278,4 +280,75 @@ public class GameDatabase
         await db.PicksInGames.ExecuteDeleteAsync();
         _logger.LogInformation("Cleared all post-game data");
     });
+
+    // ---------- draft: bans and picks, kept as champion select events ----------
+
+    internal static SimpleChampionData ToChampion(PreGameEvent e) =>
+        new() { Id = e.HeroId, Alias = e.HeroIdentifier ?? "", Name = e.HeroIdentifier ?? "" };
+
+    /// <summary>
+    /// Replaces the team's events of one kind in the game with the given champions, in order
+    /// (their event times follow the list).
+    /// </summary>
+    private static async Task ReplaceDraftAsync(MainDbContext db, uint gameId, uint teamId, HostedPickBanAction kind, IEnumerable<string> champions)
+    {
+        await db.PreGameEvents.Where(e => e.GameId == gameId && e.TeamId == teamId && e.EventType == kind).ExecuteDeleteAsync();
+        var time = DateTime.UtcNow;
+        foreach (var champion in champions)
+        {
+            db.PreGameEvents.Add(new PreGameEvent { GameId = gameId, TeamId = teamId, EventType = kind, HeroIdentifier = champion, EventTime = time });
+            time = time.AddTicks(1);
+        }
+        await db.SaveChangesAsync();
+        db.ChangeTracker.Clear();
+    }
+
+    private static async Task<List<SimpleChampionData>> DraftAsync(MainDbContext db, uint gameId, uint? teamId, HostedPickBanAction kind) =>
+        (await db.PreGameEvents.AsNoTracking()
+            .Where(e => e.GameId == gameId && e.EventType == kind && (teamId == null || e.TeamId == teamId))
+            .ToListAsync()).OrderBy(e => e.EventTime).ThenBy(e => e.PreGameEventId)
+        .Select(ToChampion).ToList();
+
+    /// <summary>Every ban of the game, in ban order.</summary>
+    public Task<List<SimpleChampionData>> GetBansInGameAsync(GameData game) =>
+        _db.RunAsync(db => DraftAsync(db, game.GameId, null, HostedPickBanAction.Ban));
+
+    public Task<List<SimpleChampionData>> GetBansForTeamInGameAsync(GameData game, uint teamId) =>
+        _db.RunAsync(db => DraftAsync(db, game.GameId, teamId, HostedPickBanAction.Ban));
+
+    /// <summary>Sets the bans of each team (by team id) to the given champions.</summary>
+    public Task SetBansInGameAsync(uint gameId, Dictionary<uint, List<string>> bans) => _db.RunAsync(async db =>
+    {
+        foreach (var (teamId, champions) in bans)
+            await ReplaceDraftAsync(db, gameId, teamId, HostedPickBanAction.Ban, champions);
+    });
+
+    public Task SetBansForTeamInGameAsync(GameData game, uint teamId, List<string> bans) =>
+        _db.RunAsync(db => ReplaceDraftAsync(db, game.GameId, teamId, HostedPickBanAction.Ban, bans));
+
+    /// <summary>
+    /// The locked-in champions of each of the game's teams, by team id, in lane order (the order
+    /// they were set in).
+    /// </summary>
+    public Task<Dictionary<uint, List<SimpleChampionData?>>> GetPicksInLaneOrderInGameAsync(GameData game) => _db.RunAsync(async db =>
+    {
+        var result = new Dictionary<uint, List<SimpleChampionData?>>();
+        var teamIds = await db.TeamsInGames.Where(t => t.GameId == game.GameId).OrderBy(t => t.Position).Select(t => t.TeamId).ToListAsync();
+        foreach (var teamId in teamIds)
+            result[teamId] = (await DraftAsync(db, game.GameId, teamId, HostedPickBanAction.LockIn)).Cast<SimpleChampionData?>().ToList();
+        return result;
+    });
+
+    public Task<List<SimpleChampionData>> GetPicksInLaneOrderForTeamInGameAsync(GameData game, uint teamId) =>
+        _db.RunAsync(db => DraftAsync(db, game.GameId, teamId, HostedPickBanAction.LockIn));
+
+    /// <summary>Sets the picks of each team (by team id), given in lane order.</summary>
+    public Task SetPicksInLaneOrderInGameAsync(uint gameId, Dictionary<uint, IEnumerable<string>> picks) => _db.RunAsync(async db =>
+    {
+        foreach (var (teamId, champions) in picks)
+            await ReplaceDraftAsync(db, gameId, teamId, HostedPickBanAction.LockIn, champions);
+    });
+
+    public Task SetPicksForTeamInLaneOrderInGameAsync(GameData game, uint teamId, List<string> picks) =>
+        _db.RunAsync(db => ReplaceDraftAsync(db, game.GameId, teamId, HostedPickBanAction.LockIn, picks));
 }

@@ -31,6 +31,7 @@ public class MainDbContext : DbContext
     public DbSet<PostGameTeamInfo> PostGameTeamInfos => Set<PostGameTeamInfo>();
     public DbSet<PlayerDeath> PlayerDeaths => Set<PlayerDeath>();
     public DbSet<PickInGame> PicksInGames => Set<PickInGame>();
+    public DbSet<PreGameEvent> PreGameEvents => Set<PreGameEvent>();
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
@@ -52,6 +53,7 @@ public class MainDbContext : DbContext
         modelBuilder.Entity<PostGameTeamInfo>().ToTable("PostGameTeamInfos").HasIndex(p => new { p.GameId, p.DataType });
         modelBuilder.Entity<PlayerDeath>().ToTable("PlayerDeaths").HasIndex(p => p.GameId);
         modelBuilder.Entity<PickInGame>().ToTable("PicksInGames").HasIndex(p => p.GameId);
+        modelBuilder.Entity<PreGameEvent>().ToTable("PreGameEvents").HasIndex(p => p.GameId);
 
         modelBuilder.Entity<TeamData>().Property(t => t.TeamId).ValueGeneratedOnAdd();
         modelBuilder.Entity<TeamMember>().Property(t => t.MemberId).ValueGeneratedOnAdd();

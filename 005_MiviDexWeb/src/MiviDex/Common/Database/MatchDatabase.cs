@@ -1,6 +1,8 @@
+using MiviDex.Common.Data;
 using MiviDex.Common.Database.Model.Game;
 using MiviDex.Common.Database.Model.Match;
 using MiviDex.Common.Database.Model.Team;
+using MiviDex.Rpc.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 
@@ -355,4 +357,41 @@ public class MatchDatabase
         var link = await db.TeamsInMatches.AsNoTracking().FirstOrDefaultAsync(t => t.MatchId == matchId && t.StagePosition == stagePosition);
         return link == null ? null : (await TeamDatabase.LoadTeamsAsync(db, db.Teams.Where(t => t.TeamId == link.TeamId))).FirstOrDefault();
     });
+
+    /// <summary>
+    /// Under the fearless rule sets, the champions each team locked in during the series'
+    /// finished games, by game number and then team id; empty for other rule sets, null when
+    /// there is no such series.
+    /// </summary>
+    public Task<Dictionary<uint, Dictionary<uint, List<SimpleChampionData>>>?> GetFearlessBansInMatch(uint matchId) =>
+        _db.RunAsync(db => FearlessBansAsync(db, matchId));
+
+    public Task<Dictionary<uint, Dictionary<uint, List<SimpleChampionData>>>?> GetFearlessBansInCurrentMatch() => _db.RunAsync(async db =>
+    {
+        var id = await db.Matches.Where(m => m.IsActive).OrderBy(m => m.MatchId).Select(m => (uint?)m.MatchId).FirstOrDefaultAsync();
+        return id == null ? null : await FearlessBansAsync(db, id.Value);
+    });
+
+    private static async Task<Dictionary<uint, Dictionary<uint, List<SimpleChampionData>>>?> FearlessBansAsync(MainDbContext db, uint matchId)
+    {
+        var match = await db.Matches.AsNoTracking().FirstOrDefaultAsync(m => m.MatchId == matchId);
+        if (match == null)
+            return null;
+        var result = new Dictionary<uint, Dictionary<uint, List<SimpleChampionData>>>();
+        if (match.RuleSet is not (MatchRuleSet.Fearless or MatchRuleSet.PartialFearless))
+            return result;
+        var games = await db.Games.AsNoTracking().Where(g => g.MatchId == matchId && g.IsComplete).OrderBy(g => g.GameNumber).ToListAsync();
+        foreach (var game in games)
+        {
+            var teamIds = await db.TeamsInGames.Where(t => t.GameId == game.GameId).OrderBy(t => t.Position).Select(t => t.TeamId).ToListAsync();
+            var locked = (await db.PreGameEvents.AsNoTracking()
+                    .Where(e => e.GameId == game.GameId && e.EventType == HostedPickBanAction.LockIn)
+                    .ToListAsync()).OrderBy(e => e.EventTime).ThenBy(e => e.PreGameEventId)
+                .ToLookup(e => e.TeamId);
+            result[(uint)game.GameNumber] = teamIds.ToDictionary(
+                teamId => teamId,
+                teamId => locked[teamId].Select(GameDatabase.ToChampion).ToList());
+        }
+        return result;
+    }
 }
