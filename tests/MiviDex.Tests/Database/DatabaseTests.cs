@@ -3,7 +3,10 @@ using MiviDex.Common.Config;
 using MiviDex.Common.Database;
 using MiviDex.Common.Database.Model.Match;
 using MiviDex.Common.Database.Model.Member;
+using MiviDex.Common.Database.Model.Game;
 using MiviDex.Common.Database.Model.PostGame;
+using MiviDex.Common.Database.Model.Season;
+using MiviDex.Rpc.Contracts;
 using MiviDex.Common.Database.Model.Team;
 using Team = NordeTecIPC.LeagueBroadcast.Snapshot.Team;
 
@@ -258,5 +261,55 @@ public sealed class DatabaseTests : IDisposable
         Assert.Equal(["Ahri", "Zed"], first.Value[blue].Select(c => c.Alias));
         Assert.Equal(["Lux"], first.Value[red].Select(c => c.Alias));
         Assert.Null(await _matches.GetFearlessBansInMatch(999));
+    }
+
+    [Fact]
+    public async Task DraftSnapshotFollowsLedgerAndManualAvailability()
+    {
+        var seasonId = (await _seasons.GetCurrentSeasonIdAsync())!.Value;
+        var blue = await AddTeam("Blue");
+        var red = await AddTeam("Red");
+        await _matches.AddMatchAsync(new MatchData { IsActive = true, Type = BestOfType.BO3, SeasonId = seasonId }, [blue, red]);
+        // Game 1 on 14.1: champion 9 picked. Game 2 on 14.2: champion 7 picked, 9 banned.
+        foreach (var (patch, drafted) in new[] { ("14.1", new[] { (9, HostedPickBanAction.LockIn) }), ("14.2", new[] { (7, HostedPickBanAction.LockIn), (9, HostedPickBanAction.Ban) }) })
+        {
+            await _games.StartNextGameAsync();
+            var game = (await _games.GetCurrentGameAsync())!;
+            await _games.SetGamePatch(game, patch);
+            await _controller.RunAsync(async db =>
+            {
+                foreach (var (hero, kind) in drafted)
+                    db.PreGameEvents.Add(new PreGameEvent { GameId = game.GameId, TeamId = blue, HeroId = hero, EventType = kind, EventTime = DateTime.UtcNow });
+                await db.SaveChangesAsync();
+            });
+            await _games.SetGameWinner(game, blue);
+            await _games.FinishCurrentGameAsync();
+        }
+
+        var availability = new ChampionAvailabilityDatabase(_controller);
+        await availability.RecordSeenAsync([(9, "Nine"), (7, "Seven")], "14.2");
+        await availability.RecordSeenAsync([(7, "Seven")], "13.20");
+        var ledger = await availability.GetLedgerAsync();
+        Assert.Equal("13.20", ledger[7].FirstSeenPatch);
+        Assert.Equal(new Version(13, 20), ChampionAvailabilityDatabase.GetOldestObservedPatch(ledger.Values));
+
+        // Champion 9 first appeared on 14.2, after the season began: its 14.1 pick conflicts.
+        var snapshot = await _seasons.GetDraftSnapshotAsync(seasonId);
+        Assert.Equal(["14.1", "14.2"], snapshot.Patches);
+        Assert.Equal(AvailabilitySource.ledger, snapshot.Availability.WindowsFor(9).Single().Source);
+        Assert.Equal(new ChampionDraftRates(1, 1, 1), snapshot.RatesFor(9));
+        Assert.Single(snapshot.ConflictingGameIds(9));
+        Assert.Empty(snapshot.ConflictingGameIds(7));
+
+        // A window set by hand for champion 7 (from 14.3 on) puts its 14.2 pick out of bounds.
+        var stored = await availability.SetWindowsAsync(seasonId, 7, [new ChampionAvailabilityWindow { FromPatch = "14.3" }]);
+        Assert.Equal(AvailabilitySource.manual, stored.Single().Source);
+        snapshot = await _seasons.GetDraftSnapshotAsync(seasonId);
+        Assert.Single(snapshot.ConflictingGameIds(7));
+        Assert.Equal(0, snapshot.RatesFor(7).EligibleGames);
+
+        await availability.ClearWindowsAsync(seasonId, 7);
+        _seasons.InvalidateDraftSnapshot(seasonId);
+        Assert.Empty((await _seasons.GetDraftSnapshotAsync(seasonId)).ConflictingGameIds(7));
     }
 }

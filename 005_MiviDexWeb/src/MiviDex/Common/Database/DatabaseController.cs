@@ -32,8 +32,21 @@ public class DatabaseController : IDisposable
 
     public Task? CreateTableTask { get; }
 
-    private static MainDbContext Open(string path) =>
-        new(new DbContextOptionsBuilder<MainDbContext>().UseSqlite("Data Source=" + path).Options);
+    /// <summary>
+    /// Counts the saved changes and database switches, so a result computed from the database can
+    /// tell whether it is still current.
+    /// </summary>
+    public long Version => Interlocked.Read(ref _version);
+
+    private long _version;
+
+    private MainDbContext Open(string path)
+    {
+        Interlocked.Increment(ref _version);
+        var context = new MainDbContext(new DbContextOptionsBuilder<MainDbContext>().UseSqlite("Data Source=" + path).Options);
+        context.SavedChanges += (_, _) => Interlocked.Increment(ref _version);
+        return context;
+    }
 
     private async Task CreateTablesAsync()
     {

@@ -32,6 +32,8 @@ public class MainDbContext : DbContext
     public DbSet<PlayerDeath> PlayerDeaths => Set<PlayerDeath>();
     public DbSet<PickInGame> PicksInGames => Set<PickInGame>();
     public DbSet<PreGameEvent> PreGameEvents => Set<PreGameEvent>();
+    public DbSet<ChampionAvailabilityWindow> ChampionAvailabilityWindows => Set<ChampionAvailabilityWindow>();
+    public DbSet<ChampionPatchLedgerEntry> ChampionPatchLedger => Set<ChampionPatchLedgerEntry>();
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
@@ -54,6 +56,8 @@ public class MainDbContext : DbContext
         modelBuilder.Entity<PlayerDeath>().ToTable("PlayerDeaths").HasIndex(p => p.GameId);
         modelBuilder.Entity<PickInGame>().ToTable("PicksInGames").HasIndex(p => p.GameId);
         modelBuilder.Entity<PreGameEvent>().ToTable("PreGameEvents").HasIndex(p => p.GameId);
+        modelBuilder.Entity<ChampionAvailabilityWindow>().ToTable("ChampionAvailabilityWindows").HasIndex(w => new { w.SeasonId, w.ChampionId });
+        modelBuilder.Entity<ChampionPatchLedgerEntry>().ToTable("ChampionPatchLedger");
 
         modelBuilder.Entity<TeamData>().Property(t => t.TeamId).ValueGeneratedOnAdd();
         modelBuilder.Entity<TeamMember>().Property(t => t.MemberId).ValueGeneratedOnAdd();

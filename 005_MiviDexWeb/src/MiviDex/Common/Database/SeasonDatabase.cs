@@ -380,4 +380,58 @@ public class SeasonDatabase
             };
         }).OrderByDescending(r => r.GamesPlayed).ThenBy(r => r.Alias).ToList();
     });
+
+    private readonly Dictionary<uint, (long Version, SeasonDraftSnapshot Snapshot)> _draftSnapshots = new();
+
+    /// <summary>Drops the season's cached draft snapshot, so the next request builds it anew.</summary>
+    public void InvalidateDraftSnapshot(uint seasonId)
+    {
+        lock (_draftSnapshots)
+            _draftSnapshots.Remove(seasonId);
+    }
+
+    /// <summary>
+    /// The drafts of the season's finished games with the champions' availability: the windows
+    /// set by hand, or else, for a champion first seen after the season's oldest patch, a window
+    /// from its first-seen patch on. Kept until the database changes or it is invalidated.
+    /// </summary>
+    public async Task<SeasonDraftSnapshot> GetDraftSnapshotAsync(uint seasonId)
+    {
+        lock (_draftSnapshots)
+        {
+            if (_draftSnapshots.TryGetValue(seasonId, out var cached) && cached.Version == _db.Version)
+                return cached.Snapshot;
+        }
+        var (version, snapshot) = await _db.RunAsync(async db =>
+        {
+            var version = _db.Version;
+            var matchIds = await db.Matches.Where(m => m.SeasonId == seasonId).Select(m => m.MatchId).ToListAsync();
+            var games = await db.Games.AsNoTracking().Where(g => matchIds.Contains(g.MatchId) && g.IsComplete).OrderBy(g => g.GameId).ToListAsync();
+            var gameIds = games.Select(g => g.GameId).ToList();
+            var events = await db.PreGameEvents.AsNoTracking().Where(e => gameIds.Contains(e.GameId)).ToListAsync();
+            var windows = await ChampionAvailabilityDatabase.GetWindowsAsync(db, seasonId);
+            var oldest = games.Select(g => ChampionAvailabilityDatabase.TryParsePatch(g.Patch, out var v) ? v : null).OfType<Version>().Min();
+            if (oldest != null)
+            {
+                foreach (var entry in await db.ChampionPatchLedger.AsNoTracking().ToListAsync())
+                {
+                    if (!windows.ContainsKey(entry.ChampionId)
+                        && ChampionAvailabilityDatabase.TryParsePatch(entry.FirstSeenPatch, out var firstSeen) && firstSeen > oldest)
+                    {
+                        windows[entry.ChampionId] = [new ChampionAvailabilityWindow
+                        {
+                            SeasonId = seasonId,
+                            ChampionId = entry.ChampionId,
+                            FromPatch = entry.FirstSeenPatch,
+                            Source = AvailabilitySource.ledger,
+                        }];
+                    }
+                }
+            }
+            return (version, new SeasonDraftSnapshot(games, events, new SeasonAvailability(windows)));
+        });
+        lock (_draftSnapshots)
+            _draftSnapshots[seasonId] = (version, snapshot);
+        return snapshot;
+    }
 }
