@@ -117,6 +117,11 @@ public sealed class DatabaseTests : IDisposable
         Assert.Equal([true, true, false], finished.Games.Select(g => g.IsComplete));
         Assert.Null(await _matches.GetCurrentMatchAsync());
         Assert.False(await _games.StartNextGameAsync());
+
+        var firstGame = finished.Games[0].GameId;
+        Assert.Single(await _matches.GetMatchesByFilterAsync(new DateTime(2026, 1, 1), new DateTime(2026, 1, 2), firstGame, firstGame, red, null));
+        Assert.Empty(await _matches.GetMatchesByFilterAsync(new DateTime(2026, 1, 2), new DateTime(2026, 1, 3), null, null, null, null));
+        Assert.Empty(await _matches.GetMatchesByFilterAsync(null, null, null, null, red + 100, null));
     }
 
     [Fact]

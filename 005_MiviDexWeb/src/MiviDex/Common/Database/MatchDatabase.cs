@@ -166,6 +166,29 @@ public class MatchDatabase
         return result;
     });
 
+    /// <summary>
+    /// The series (in id order) that match every given filter: dated within the dates (both
+    /// included), holding a game whose id is within the ids, with the team, in the season.
+    /// A date range needs both ends, as does an id range.
+    /// </summary>
+    public Task<List<MatchWithGamesAndTeams>> GetMatchesByFilterAsync(DateTime? startDate, DateTime? endDate,
+        uint? startGameId, uint? endGameId, uint? teamId, uint? seasonId) => _db.RunAsync(async db =>
+    {
+        var query = db.Matches.AsQueryable();
+        if (startDate != null && endDate != null)
+            query = query.Where(m => m.Date != null && m.Date >= startDate && m.Date <= endDate);
+        if (startGameId != null && endGameId != null)
+            query = query.Where(m => db.Games.Any(g => g.MatchId == m.MatchId && g.GameId >= startGameId && g.GameId <= endGameId));
+        if (teamId != null)
+            query = query.Where(m => db.TeamsInMatches.Any(t => t.MatchId == m.MatchId && t.TeamId == teamId));
+        if (seasonId != null)
+            query = query.Where(m => m.SeasonId == seasonId);
+        var result = new List<MatchWithGamesAndTeams>();
+        foreach (var id in await query.OrderBy(m => m.MatchId).Select(m => m.MatchId).ToListAsync())
+            result.Add((await LoadMatchAsync(db, id))!);
+        return result;
+    });
+
     public Task<List<MatchData>> GetAllMatchDataInSeason(uint seasonId) =>
         _db.RunAsync(db => db.Matches.AsNoTracking().Where(m => m.SeasonId == seasonId).OrderBy(m => m.Date).ThenBy(m => m.MatchId).ToListAsync());
 
