@@ -1,5 +1,8 @@
+using MiviDex.Common.Data;
 using MiviDex.Common.Database.Model.Game;
 using MiviDex.Common.Database.Model.Match;
+using MiviDex.Common.Database.Model.PostGame;
+using MiviDex.Rpc.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 
@@ -35,6 +38,8 @@ public class GameDatabase
     public event EventHandler<GameWithTeams>? GameDeleted;
     public event EventHandler<GameWithTeams>? GameFinished;
     public event EventHandler<GameWithTeams>? TeamSidesSwapped;
+    /// <summary>Raised with the game id when a record of its statistics was stored.</summary>
+    public event EventHandler<uint>? PostGameStatsUpdated;
 
     internal static async Task<GameWithTeams?> LoadGameAsync(MainDbContext db, uint gameId)
     {
@@ -210,4 +215,140 @@ public class GameDatabase
         TeamSidesSwapped?.Invoke(this, reordered);
         return true;
     }
+
+    /// <summary>
+    /// Stores one record (DataType) of a game's statistics, replacing the earlier one; deaths and
+    /// picks belong to the post-game record and are replaced with it.
+    /// </summary>
+    public async Task SavePostGameInfosAsync(uint gameId, PostGameDataType dataType, PostGameInfos infos,
+        IEnumerable<PlayerDeath>? deaths = null, IEnumerable<PickInGame>? picks = null)
+    {
+        await _db.RunAsync(async db =>
+        {
+            await db.PostGamePlayerInfos.Where(p => p.GameId == gameId && p.DataType == dataType).ExecuteDeleteAsync();
+            await db.PostGameTeamInfos.Where(t => t.GameId == gameId && t.DataType == dataType).ExecuteDeleteAsync();
+            foreach (var player in infos.PlayerInfos)
+            {
+                player.GameId = gameId;
+                player.DataType = dataType;
+                db.PostGamePlayerInfos.Add(player);
+            }
+            foreach (var team in infos.TeamInfos)
+            {
+                team.GameId = gameId;
+                team.DataType = dataType;
+                db.PostGameTeamInfos.Add(team);
+            }
+            if (dataType == PostGameDataType.PostGame)
+            {
+                await db.PlayerDeaths.Where(d => d.GameId == gameId).ExecuteDeleteAsync();
+                await db.PicksInGames.Where(k => k.GameId == gameId).ExecuteDeleteAsync();
+                foreach (var death in deaths ?? [])
+                {
+                    death.GameId = gameId;
+                    db.PlayerDeaths.Add(death);
+                }
+                foreach (var pick in picks ?? [])
+                {
+                    pick.GameId = gameId;
+                    db.PicksInGames.Add(pick);
+                }
+            }
+            await db.SaveChangesAsync();
+            db.ChangeTracker.Clear();
+        });
+        PostGameStatsUpdated?.Invoke(this, gameId);
+    }
+
+    /// <summary>The player and team rows of one record of the game; null when none is stored.</summary>
+    public Task<PostGameInfos?> GetPostGameInfosForGameAsync(uint gameId, PostGameDataType dataType) => _db.RunAsync(async db =>
+    {
+        var infos = new PostGameInfos
+        {
+            PlayerInfos = await db.PostGamePlayerInfos.AsNoTracking().Where(p => p.GameId == gameId && p.DataType == dataType).OrderBy(p => p.TeamSide).ThenBy(p => p.LaneIndex).ToListAsync(),
+            TeamInfos = await db.PostGameTeamInfos.AsNoTracking().Where(t => t.GameId == gameId && t.DataType == dataType).OrderBy(t => t.TeamSide).ToListAsync(),
+        };
+        return infos.PlayerInfos.Count == 0 && infos.TeamInfos.Count == 0 ? null : infos;
+    });
+
+    /// <summary>Deletes every stored game statistic (all records, deaths and picks) of every game.</summary>
+    public Task ClearAllPostGameDataAsync() => _db.RunAsync(async db =>
+    {
+        await db.PostGamePlayerInfos.ExecuteDeleteAsync();
+        await db.PostGameTeamInfos.ExecuteDeleteAsync();
+        await db.PlayerDeaths.ExecuteDeleteAsync();
+        await db.PicksInGames.ExecuteDeleteAsync();
+        _logger.LogInformation("Cleared all post-game data");
+    });
+
+    // ---------- draft: bans and picks, kept as champion select events ----------
+
+    internal static SimpleChampionData ToChampion(PreGameEvent e) =>
+        new() { Id = e.HeroId, Alias = e.HeroIdentifier ?? "", Name = e.HeroIdentifier ?? "" };
+
+    /// <summary>
+    /// Replaces the team's events of one kind in the game with the given champions, in order
+    /// (their event times follow the list).
+    /// </summary>
+    private static async Task ReplaceDraftAsync(MainDbContext db, uint gameId, uint teamId, HostedPickBanAction kind, IEnumerable<string> champions)
+    {
+        await db.PreGameEvents.Where(e => e.GameId == gameId && e.TeamId == teamId && e.EventType == kind).ExecuteDeleteAsync();
+        var time = DateTime.UtcNow;
+        foreach (var champion in champions)
+        {
+            db.PreGameEvents.Add(new PreGameEvent { GameId = gameId, TeamId = teamId, EventType = kind, HeroIdentifier = champion, EventTime = time });
+            time = time.AddTicks(1);
+        }
+        await db.SaveChangesAsync();
+        db.ChangeTracker.Clear();
+    }
+
+    private static async Task<List<SimpleChampionData>> DraftAsync(MainDbContext db, uint gameId, uint? teamId, HostedPickBanAction kind) =>
+        (await db.PreGameEvents.AsNoTracking()
+            .Where(e => e.GameId == gameId && e.EventType == kind && (teamId == null || e.TeamId == teamId))
+            .ToListAsync()).OrderBy(e => e.EventTime).ThenBy(e => e.PreGameEventId)
+        .Select(ToChampion).ToList();
+
+    /// <summary>Every ban of the game, in ban order.</summary>
+    public Task<List<SimpleChampionData>> GetBansInGameAsync(GameData game) =>
+        _db.RunAsync(db => DraftAsync(db, game.GameId, null, HostedPickBanAction.Ban));
+
+    public Task<List<SimpleChampionData>> GetBansForTeamInGameAsync(GameData game, uint teamId) =>
+        _db.RunAsync(db => DraftAsync(db, game.GameId, teamId, HostedPickBanAction.Ban));
+
+    /// <summary>Sets the bans of each team (by team id) to the given champions.</summary>
+    public Task SetBansInGameAsync(uint gameId, Dictionary<uint, List<string>> bans) => _db.RunAsync(async db =>
+    {
+        foreach (var (teamId, champions) in bans)
+            await ReplaceDraftAsync(db, gameId, teamId, HostedPickBanAction.Ban, champions);
+    });
+
+    public Task SetBansForTeamInGameAsync(GameData game, uint teamId, List<string> bans) =>
+        _db.RunAsync(db => ReplaceDraftAsync(db, game.GameId, teamId, HostedPickBanAction.Ban, bans));
+
+    /// <summary>
+    /// The locked-in champions of each of the game's teams, by team id, in lane order (the order
+    /// they were set in).
+    /// </summary>
+    public Task<Dictionary<uint, List<SimpleChampionData?>>> GetPicksInLaneOrderInGameAsync(GameData game) => _db.RunAsync(async db =>
+    {
+        var result = new Dictionary<uint, List<SimpleChampionData?>>();
+        var teamIds = await db.TeamsInGames.Where(t => t.GameId == game.GameId).OrderBy(t => t.Position).Select(t => t.TeamId).ToListAsync();
+        foreach (var teamId in teamIds)
+            result[teamId] = (await DraftAsync(db, game.GameId, teamId, HostedPickBanAction.LockIn)).Cast<SimpleChampionData?>().ToList();
+        return result;
+    });
+
+    public Task<List<SimpleChampionData>> GetPicksInLaneOrderForTeamInGameAsync(GameData game, uint teamId) =>
+        _db.RunAsync(db => DraftAsync(db, game.GameId, teamId, HostedPickBanAction.LockIn));
+
+    /// <summary>Sets the picks of each team (by team id), given in lane order.</summary>
+    public Task SetPicksInLaneOrderInGameAsync(uint gameId, Dictionary<uint, IEnumerable<string>> picks) => _db.RunAsync(async db =>
+    {
+        foreach (var (teamId, champions) in picks)
+            await ReplaceDraftAsync(db, gameId, teamId, HostedPickBanAction.LockIn, champions);
+    });
+
+    public Task SetPicksForTeamInLaneOrderInGameAsync(GameData game, uint teamId, List<string> picks) =>
+        _db.RunAsync(db => ReplaceDraftAsync(db, game.GameId, teamId, HostedPickBanAction.LockIn, picks));
 }

@@ -1,4 +1,5 @@
 using MiviDex.Common.Database.Model.Match;
+using MiviDex.Common.Database.Model.PostGame;
 using MiviDex.Common.Database.Model.Season;
 using MiviDex.Common.Database.Model.Team;
 using Microsoft.EntityFrameworkCore;
@@ -332,4 +333,105 @@ public class SeasonDatabase
             ranked[i].Rank = i + 1;
         return ranked;
     });
+
+    /// <summary>
+    /// Player totals over the season's finished games (only those of one match when matchId is
+    /// given), from their post-game records, most games first.
+    /// </summary>
+    public Task<List<PlayerSeasonStatsRow>> GetPlayerStatsInSeasonAsync(uint seasonId, uint? matchId = null) => _db.RunAsync(async db =>
+    {
+        var matchIds = await db.Matches.Where(m => m.SeasonId == seasonId && (matchId == null || m.MatchId == matchId)).Select(m => m.MatchId).ToListAsync();
+        var games = await db.Games.AsNoTracking().Where(g => matchIds.Contains(g.MatchId) && g.IsComplete).ToDictionaryAsync(g => g.GameId);
+        var gameIds = games.Keys.ToList();
+        var sides = (await db.TeamsInGames.AsNoTracking().Where(t => gameIds.Contains(t.GameId)).ToListAsync())
+            .ToDictionary(t => (t.GameId, t.Position), t => t.TeamId);
+        var players = await db.PostGamePlayerInfos.AsNoTracking()
+            .Where(p => gameIds.Contains(p.GameId) && p.DataType == PostGameDataType.PostGame).ToListAsync();
+        var puuids = players.Select(p => p.PUUID).Distinct().ToList();
+        var members = (await db.TeamMembers.AsNoTracking().Where(m => puuids.Contains(m.PUUID)).ToListAsync())
+            .GroupBy(m => m.PUUID).ToDictionary(g => g.Key, g => g.First());
+
+        return players.GroupBy(p => p.PUUID).Select(rows =>
+        {
+            var list = rows.ToList();
+            members.TryGetValue(rows.Key, out var member);
+            var wins = list.Count(p => sides.TryGetValue((p.GameId, (uint)p.TeamSide), out var teamId) && games[p.GameId].GameWinnerId == teamId);
+            var kills = list.Sum(p => p.Kills);
+            var deaths = list.Sum(p => p.Deaths);
+            var assists = list.Sum(p => p.Assists);
+            return new PlayerSeasonStatsRow
+            {
+                PUUID = rows.Key,
+                Alias = member?.Alias ?? "",
+                Tag = member?.Tag ?? "",
+                TeamId = member?.TeamId,
+                GamesPlayed = list.Count,
+                Wins = wins,
+                Kills = kills,
+                Deaths = deaths,
+                Assists = assists,
+                Kda = (kills + assists) / (float)Math.Max(deaths, 1),
+                AverageCreepScore = list.Average(p => p.CreepScore),
+                AverageGold = list.Average(p => p.Gold),
+                AverageDamageDealt = list.Average(p => p.DamageDealt),
+                AverageVisionScore = list.Average(p => p.VisionScore),
+                Champions = list.Where(p => !string.IsNullOrEmpty(p.ChampionIdentifier)).GroupBy(p => p.ChampionIdentifier!)
+                    .OrderByDescending(g => g.Count()).Select(g => g.Key).ToList(),
+            };
+        }).OrderByDescending(r => r.GamesPlayed).ThenBy(r => r.Alias).ToList();
+    });
+
+    private readonly Dictionary<uint, (long Version, SeasonDraftSnapshot Snapshot)> _draftSnapshots = new();
+
+    /// <summary>Drops the season's cached draft snapshot, so the next request builds it anew.</summary>
+    public void InvalidateDraftSnapshot(uint seasonId)
+    {
+        lock (_draftSnapshots)
+            _draftSnapshots.Remove(seasonId);
+    }
+
+    /// <summary>
+    /// The drafts of the season's finished games with the champions' availability: the windows
+    /// set by hand, or else, for a champion first seen after the season's oldest patch, a window
+    /// from its first-seen patch on. Kept until the database changes or it is invalidated.
+    /// </summary>
+    public async Task<SeasonDraftSnapshot> GetDraftSnapshotAsync(uint seasonId)
+    {
+        lock (_draftSnapshots)
+        {
+            if (_draftSnapshots.TryGetValue(seasonId, out var cached) && cached.Version == _db.Version)
+                return cached.Snapshot;
+        }
+        var (version, snapshot) = await _db.RunAsync(async db =>
+        {
+            var version = _db.Version;
+            var matchIds = await db.Matches.Where(m => m.SeasonId == seasonId).Select(m => m.MatchId).ToListAsync();
+            var games = await db.Games.AsNoTracking().Where(g => matchIds.Contains(g.MatchId) && g.IsComplete).OrderBy(g => g.GameId).ToListAsync();
+            var gameIds = games.Select(g => g.GameId).ToList();
+            var events = await db.PreGameEvents.AsNoTracking().Where(e => gameIds.Contains(e.GameId)).ToListAsync();
+            var windows = await ChampionAvailabilityDatabase.GetWindowsAsync(db, seasonId);
+            var oldest = games.Select(g => ChampionAvailabilityDatabase.TryParsePatch(g.Patch, out var v) ? v : null).OfType<Version>().Min();
+            if (oldest != null)
+            {
+                foreach (var entry in await db.ChampionPatchLedger.AsNoTracking().ToListAsync())
+                {
+                    if (!windows.ContainsKey(entry.ChampionId)
+                        && ChampionAvailabilityDatabase.TryParsePatch(entry.FirstSeenPatch, out var firstSeen) && firstSeen > oldest)
+                    {
+                        windows[entry.ChampionId] = [new ChampionAvailabilityWindow
+                        {
+                            SeasonId = seasonId,
+                            ChampionId = entry.ChampionId,
+                            FromPatch = entry.FirstSeenPatch,
+                            Source = AvailabilitySource.ledger,
+                        }];
+                    }
+                }
+            }
+            return (version, new SeasonDraftSnapshot(games, events, new SeasonAvailability(windows)));
+        });
+        lock (_draftSnapshots)
+            _draftSnapshots[seasonId] = (version, snapshot);
+        return snapshot;
+    }
 }
