@@ -249,13 +249,16 @@ public class TwitchAuthService : ITwitchAuthService
         // The lock is static, so every instance of this service shares it and only one refresh
         // runs at a time across the process. Each waiter re-checks the token after it gets the
         // lock.
+        var rejectedToken = CredentialsConfig.TwitchAuthToken?.AccessToken;
         await _tokenSemaphore.WaitAsync();
         try
         {
             // A caller that waited here may find that an earlier holder already stored a fresh
             // token. Returning true at that point stops a second refresh from using a refresh
-            // token that was just replaced.
+            // token that was just replaced. The token this caller found rejected does not count,
+            // even with time left: Twitch refused it.
             if (CredentialsConfig.TwitchAuthToken != null &&
+                CredentialsConfig.TwitchAuthToken.AccessToken != rejectedToken &&
                 CredentialsConfig.TwitchAuthToken.ValidUntil > DateTime.UtcNow)
             {
                 return true;
