@@ -14,15 +14,18 @@ namespace MiviDex.Tests.Ingame;
 public class BroadcastRuntimeTests
 {
     [Fact]
-    public async Task Inactive_mode_stops_broadcast_surfaces_and_external_effects()
+    public async Task Inactive_mode_stops_broadcast_surfaces_external_effects_and_the_mocked_game()
     {
         await using var host = await IngameTestHost.StartAsync();
+        var controller = host.Services.GetRequiredService<IngameController>();
+        controller.StartMocking();
 
         var state = await Put(host, "inactive", HttpStatusCode.OK);
         Assert.Equal("Inactive", state.Mode);
         Assert.False(state.AllowsBroadcastSurfaces);
         Assert.False(state.AllowsExternalEffects);
         Assert.False(host.Services.GetRequiredService<BroadcastRuntimeContext>().AllowsBroadcastSurfaces);
+        Assert.False(controller.IsInGame);
 
         state = await Put(host, "Broadcast", HttpStatusCode.OK);
         Assert.True(state.AllowsBroadcastSurfaces && state.AllowsExternalEffects && state.AllowsAutomaticCapture);
@@ -49,24 +52,19 @@ public class BroadcastRuntimeTests
         {
             LeagueConnector.Connect(new GameInfo { GameTime = 10f });
             await IngameControllerTests.WaitFor(() => controller.CurrentGameStatus.Value == GameState.Running);
-            await Refused_then_confirmed(host);
+            var refused = await host.Client.PutAsJsonAsync("/api/runtime", new SetBroadcastRuntimeModeDto("Inactive"));
+            Assert.Equal(HttpStatusCode.Conflict, refused.StatusCode);
+            var error = await refused.Content.ReadFromJsonAsync<BroadcastRuntimeTransitionErrorDto>(JsonSerializerOptions.Web);
+            Assert.Equal("Broadcast", error!.State.Mode);
+
+            var state = (await (await host.Client.PutAsJsonAsync("/api/runtime", new SetBroadcastRuntimeModeDto("Inactive", true)))
+                .Content.ReadFromJsonAsync<BroadcastRuntimeStateDto>(JsonSerializerOptions.Web))!;
+            Assert.Equal("Inactive", state.Mode);
         }
         finally
         {
             LeagueConnector.Disconnect();
         }
-    }
-
-    private static async Task Refused_then_confirmed(IngameTestHost host)
-    {
-        var refused = await host.Client.PutAsJsonAsync("/api/runtime", new SetBroadcastRuntimeModeDto("Inactive"));
-        Assert.Equal(HttpStatusCode.Conflict, refused.StatusCode);
-        var error = await refused.Content.ReadFromJsonAsync<BroadcastRuntimeTransitionErrorDto>(JsonSerializerOptions.Web);
-        Assert.Equal("Broadcast", error!.State.Mode);
-
-        var state = (await (await host.Client.PutAsJsonAsync("/api/runtime", new SetBroadcastRuntimeModeDto("Inactive", true)))
-            .Content.ReadFromJsonAsync<BroadcastRuntimeStateDto>(JsonSerializerOptions.Web))!;
-        Assert.Equal("Inactive", state.Mode);
     }
 
     [Fact]

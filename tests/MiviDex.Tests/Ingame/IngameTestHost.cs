@@ -48,6 +48,7 @@ public sealed class IngameTestHost : IAsyncDisposable
             builder.Services.AddSingleton(gameSession);
         builder.Services.AddSingleton<ITwitchApiService, NoTwitch>();
         builder.Services.AddSingleton<IngameController>();
+        builder.Services.AddHostedService<IngameRuntimeModeService>();
         builder.Services.AddSingleton<IngameSerializationManager>();
         builder.Services.AddHostedService(sp => sp.GetRequiredService<IngameSerializationManager>());
         builder.Services.AddTransient<IngameState>();

@@ -67,7 +67,7 @@ public sealed class IngameController : IDisposable
     {
         lock (_lock)
         {
-            _context = context;
+            _context = context ?? _context;
             if (_enabled)
                 return Task.CompletedTask;
             _enabled = true;
@@ -97,9 +97,10 @@ public sealed class IngameController : IDisposable
     }
 
     /// <summary>
-    /// Stops following the game; a running real game ends. Mocking is left as it is.
+    /// Stops following the game; a running real game ends. Mocking is left as it is. fromConfig
+    /// marks a stop that is not the user's choice (a runtime mode change), so the setting is kept.
     /// </summary>
-    public void Disable()
+    public void Disable(bool fromConfig = false)
     {
         lock (_lock)
         {
@@ -115,7 +116,7 @@ public sealed class IngameController : IDisposable
         }
 
         EndGame(GameEndCause.ComponentDisabled);
-        if (_config.ComponentEnabled)
+        if (!fromConfig && _config.ComponentEnabled)
         {
             _config.ComponentEnabled = false;
             ConfigUtils.SaveConfig(_config);
