@@ -4,7 +4,6 @@ using MiviDex.Common.Database.Model.Member;
 using MiviDex.Common.Database.Model.Team;
 using System.Drawing;
 using System.Text.Json.Serialization;
-using MiviDex.Common.Logging;
 using MiviDex.Common.JsonConverters;
 using Farsight.Auth;
 using NordeTecIPC.LeagueBroadcast.Commands;
