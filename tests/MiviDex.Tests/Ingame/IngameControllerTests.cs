@@ -6,6 +6,8 @@ using MiviDex.Common.GameDataSource;
 using MiviDex.GameLib.Ingame;
 using MiviDex.GameLib.Ingame.Config;
 using MiviDex.GameLib.Ingame.State;
+using MiviDex.GameLib.Ingame.State.Data;
+using MiviDex.GameLib.Ingame.State.Serialization;
 using MiviDex.GameLib.Ingame.State.Event;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 
@@ -53,6 +55,49 @@ public class IngameControllerTests
             Assert.Equal(GameEndCause.Disconnected, Assert.Single(ended).Cause);
             Assert.False(controller.IsInGame);
             Assert.Equal(GameState.None, controller.CurrentGameStatus.Value);
+        }
+        finally
+        {
+            LeagueConnector.Disconnect();
+        }
+    }
+
+    [Fact]
+    public async Task A_death_in_the_game_is_recorded_and_its_recap_handed_to_the_overlays()
+    {
+        using var services = new ServiceCollection()
+            .AddSingleton<IGameDataSource, LocalFarsightDataSource>()
+            .AddTransient<IngameState>()
+            .BuildServiceProvider();
+        var config = new IngameConfigFile { PollingIntervalInMilliseconds = 20 };
+        using var controller = new IngameController(services, config, new AppStateContext(), NullLogger<IngameController>.Instance);
+        var manager = new IngameSerializationManager(controller, config, NullLogger<IngameSerializationManager>.Instance);
+        await controller.Enable(null, fromConfig: true);
+        try
+        {
+            LeagueConnector.Connect(Snapshot(300f));
+            await WaitFor(() => controller.CurrentGameStatus.Value == GameState.Running);
+            controller.TryGetState(out var state);
+            var added = new List<DamageEventHistoryEntry>();
+            state!.TransitionData.DamageTracker.DamageEventAdded += (_, entry) => added.Add(entry);
+
+            var snapshot = Snapshot(305f);
+            snapshot.Heroes[1].Common.IsAlive = false;
+            LeagueConnector.FeedGameInfo(snapshot);
+            await WaitFor(() => added.Count > 0);
+            var death = state.TransitionData.DamageTracker.GetLatestEventByType(DamageEventType.Damage);
+            Assert.Equal((2u, 305f), (death!.NetworkId!.Value, death.GameTime));
+            Assert.Equal(new uint[] { 2 }, manager.PublishState()!.Events!.HeroDeaths);
+
+            manager.ShowDamageRecap(death.Id, ObjectiveRecapDisplayMode.Timeline, 306f);
+            var shown = manager.PublishState()!.State;
+            Assert.Contains("DamageRecap", shown.Overlays);
+            Assert.Equal(death.Id, shown.DamageRecap!.Id);
+
+            manager.HideDamageRecap(307f);
+            shown = manager.PublishState()!.State;
+            Assert.DoesNotContain("DamageRecap", shown.Overlays);
+            Assert.Null(shown.DamageRecap);
         }
         finally
         {

@@ -1,4 +1,5 @@
 using System.Reactive.Subjects;
+using MiviDex.GameLib.Ingame.State.Transition;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 
 namespace MiviDex.GameLib.Ingame.State;
@@ -20,4 +21,9 @@ public interface IStateDataSource
     BehaviorSubject<IngameStateUpdateData> GameUpdate { get; }
 
     IReadOnlyList<TabPlayer> Players { get; }
+
+    /// <summary>
+    /// What the game keeps from state to state: damage events and the teams' holdings.
+    /// </summary>
+    TransitionData TransitionData { get; }
 }

@@ -1,3 +1,5 @@
+using MiviDex.GameLib.Ingame.State.Data;
+
 namespace MiviDex.GameLib.Ingame.State;
 
 /// <summary>
@@ -16,4 +18,15 @@ public class IngameFrontendData
     public List<string> Overlays { get; set; } = new();
 
     public MockingConfiguration? Mocking { get; set; }
+
+    /// <summary>The event the damage recap shows, and how.</summary>
+    public DamageEventHistoryEntry? DamageRecap { get; set; }
+
+    public ObjectiveRecapDisplayMode? DamageRecapDisplayMode { get; set; }
+
+    /// <summary>The objective the objective damage overlay shows.</summary>
+    public DamageEventHistoryEntry? ObjectiveDps { get; set; }
+
+    /// <summary>The tracked teamfight the teamfight timeline shows.</summary>
+    public DamageEventHistoryEntry? TeamfightTimeline { get; set; }
 }

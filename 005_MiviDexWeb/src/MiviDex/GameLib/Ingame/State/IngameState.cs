@@ -1,5 +1,6 @@
 using System.Reactive.Subjects;
 using MiviDex.GameLib.Ingame.State.Serialization;
+using MiviDex.GameLib.Ingame.State.Data;
 using MiviDex.GameLib.Ingame.State.Transition;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 
@@ -24,6 +25,8 @@ public class IngameState : IStateDataSource
 
     public BehaviorSubject<IngameStateUpdateData> GameUpdate { get; }
 
+    public TransitionData TransitionData { get; } = new();
+
     public IReadOnlyList<TabPlayer> Players
     {
         get
@@ -44,6 +47,7 @@ public class IngameState : IStateDataSource
             .Select(ToPlayer)
             .ToList();
 
+        var deaths = new List<TabPlayer>();
         lock (_lock)
         {
             var before = _players.ToDictionary(player => player.NetworkId, player => player.IsAlive);
@@ -52,10 +56,15 @@ public class IngameState : IStateDataSource
                 if (!before.TryGetValue(player.NetworkId, out var wasAlive) || wasAlive == player.IsAlive)
                     continue;
                 (player.IsAlive ? _pendingEvents.HeroRespawns : _pendingEvents.HeroDeaths).Add(player.NetworkId);
+                if (!player.IsAlive)
+                    deaths.Add(player);
             }
 
             _players = players;
         }
+
+        foreach (var player in deaths)
+            TransitionData.DamageTracker.RecordPlayerDeath(player.NetworkId, player.Name, snapshot.GameTime);
 
         CurrentGameInfo.OnNext(snapshot);
     }
@@ -64,14 +73,19 @@ public class IngameState : IStateDataSource
     /// Hands the overlays a new update: the current state with the overlays that the given
     /// conditions show, and what happened since the last update.
     /// </summary>
-    public IngameStateUpdateData Publish(IngameStateSerializationData showing)
+    public IngameStateUpdateData Publish(IngameStateSerializationData showing, IngameEventSelection selection)
     {
         TransitionEvents events;
+        var tracker = TransitionData.DamageTracker;
         var data = new IngameFrontendData
         {
             GameTime = CurrentGameInfo.Value?.GameTime ?? 0f,
             Overlays = showing.GetActiveOverlays().ToList(),
-            Mocking = GetMockingConfiguration()
+            Mocking = GetMockingConfiguration(),
+            DamageRecap = selection.DamageRecapEventId is { } recapId ? tracker.GetEventById(recapId) : null,
+            DamageRecapDisplayMode = selection.DamageRecapDisplayMode,
+            ObjectiveDps = selection.ObjectiveDpsEventId is { } objectiveId ? tracker.GetEventById(objectiveId) : null,
+            TeamfightTimeline = selection.TeamfightEventId is { } teamfightId ? tracker.GetEventById(teamfightId) : null
         };
         lock (_lock)
         {

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using MiviDex.GameLib.Ingame.Config;
+using MiviDex.GameLib.Ingame.State.Data;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
@@ -18,12 +19,18 @@ public sealed class IngameSerializationManager : BackgroundService
     private readonly Lock _lock = new();
     private readonly ConcurrentDictionary<string, IngameStateSerializationData> _clientConditions = new();
     private readonly IngameStateSerializationData _common = new();
+    private IngameEventSelection _selection = new();
 
     public IngameSerializationManager(IngameController ingameController, IngameConfigFile config, ILogger<IngameSerializationManager> logger)
     {
         _ingameController = ingameController;
         _config = config;
         _logger = logger;
+        // Picked events belong to the game they were recorded in.
+        _ingameController.GameStarted += (_, _) =>
+        {
+            lock (_lock) _selection = new IngameEventSelection();
+        };
     }
 
     /// <summary>
@@ -53,6 +60,45 @@ public sealed class IngameSerializationManager : BackgroundService
         PublishState();
     }
 
+    /// <summary>
+    /// Shows the damage recap of the given event, in the given way.
+    /// </summary>
+    public void ShowDamageRecap(int eventId, ObjectiveRecapDisplayMode? displayMode, float gameTime) =>
+        Select(selection => selection with { DamageRecapEventId = eventId, DamageRecapDisplayMode = displayMode },
+            new IngameStateSerializationData { DamageRecap = new() { Show = true } }, gameTime);
+
+    public void HideDamageRecap(float gameTime) =>
+        Select(selection => selection with { DamageRecapEventId = null, DamageRecapDisplayMode = null },
+            new IngameStateSerializationData { DamageRecap = new() { Show = false } }, gameTime);
+
+    /// <summary>
+    /// Shows the damage done to the objective of the given event.
+    /// </summary>
+    public void ShowObjectiveDps(int eventId, float gameTime) =>
+        Select(selection => selection with { ObjectiveDpsEventId = eventId },
+            new IngameStateSerializationData { ObjectiveDps = new() { Show = true } }, gameTime);
+
+    public void HideObjectiveDps(float gameTime) =>
+        Select(selection => selection with { ObjectiveDpsEventId = null },
+            new IngameStateSerializationData { ObjectiveDps = new() { Show = false } }, gameTime);
+
+    /// <summary>
+    /// Shows the timeline of the given tracked teamfight.
+    /// </summary>
+    public void ShowTeamfightTimeline(int eventId, float gameTime) =>
+        Select(selection => selection with { TeamfightEventId = eventId },
+            new IngameStateSerializationData { TeamfightTimeline = new() { Show = true } }, gameTime);
+
+    public void HideTeamfightTimeline(float gameTime) =>
+        Select(selection => selection with { TeamfightEventId = null },
+            new IngameStateSerializationData { TeamfightTimeline = new() { Show = false } }, gameTime);
+
+    private void Select(Func<IngameEventSelection, IngameEventSelection> change, IngameStateSerializationData showing, float gameTime)
+    {
+        lock (_lock) _selection = change(_selection);
+        UpdateSerializationCondition(showing, gameTime);
+    }
+
     public bool TryAddSerializationCondition(string socketId, IngameStateSerializationData data)
     {
         if (string.IsNullOrWhiteSpace(socketId))
@@ -71,7 +117,9 @@ public sealed class IngameSerializationManager : BackgroundService
     {
         if (!_ingameController.TryGetState(out var source) || source is not IngameState state)
             return null;
-        return state.Publish(Common);
+        IngameEventSelection selection;
+        lock (_lock) selection = _selection;
+        return state.Publish(Common, selection);
     }
 
     protected override async Task ExecuteAsync(CancellationToken stoppingToken)

@@ -39,6 +39,7 @@ public class IngameStateSerializationData
     public IngameStateSettingsWrapper? DamageRecap { get; set; }
     public IngameStateSettingsWrapper? ObjectiveDamagePerTeam { get; set; }
     public IngameStateSettingsWrapper? ObjectiveRecap { get; set; }
+    public IngameStateSettingsWrapper? ObjectiveDps { get; set; }
     public IngameStateSettingsWrapper? TeamfightDamage { get; set; }
     public IngameStateSettingsWrapper? TeamfightTimeline { get; set; }
     public IngameStateSettingsWrapper? ChampionDetail { get; set; }
