@@ -19,6 +19,9 @@ public class IngameFrontendData
 
     public MockingConfiguration? Mocking { get; set; }
 
+    /// <summary>The pages of the side info panel.</summary>
+    public List<IngameSideInfoPage> InfoPages { get; set; } = new();
+
     /// <summary>The event the damage recap shows, and how.</summary>
     public DamageEventHistoryEntry? DamageRecap { get; set; }
 

@@ -15,6 +15,7 @@ public class IngameState : IStateDataSource
     private readonly Lock _lock = new();
     private List<TabPlayer> _players = new();
     private TransitionEvents _pendingEvents = new();
+    private readonly List<IngameSideInfoPage> _infoPages = new();
 
     public IngameState()
     {
@@ -90,6 +91,7 @@ public class IngameState : IStateDataSource
         lock (_lock)
         {
             data.Players = _players.ToList();
+            data.InfoPages = _infoPages.ToList();
             events = _pendingEvents;
             _pendingEvents = new TransitionEvents();
         }
@@ -97,6 +99,16 @@ public class IngameState : IStateDataSource
         var update = new IngameStateUpdateData(data, events.IsEmpty ? null : events);
         GameUpdate.OnNext(update);
         return update;
+    }
+
+    public void ClearInfoPages()
+    {
+        lock (_lock) _infoPages.Clear();
+    }
+
+    public void AddInfoPageType(IngameSideInfoPage.IngameSideInfoPageType type)
+    {
+        lock (_lock) _infoPages.Add(new IngameSideInfoPage(type));
     }
 
     /// <summary>

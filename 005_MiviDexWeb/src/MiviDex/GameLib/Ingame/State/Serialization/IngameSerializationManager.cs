@@ -20,6 +20,12 @@ public sealed class IngameSerializationManager : BackgroundService
     private readonly ConcurrentDictionary<string, IngameStateSerializationData> _clientConditions = new();
     private readonly IngameStateSerializationData _common = new();
     private IngameEventSelection _selection = new();
+    private HashSet<string> _disabledOverlays = new();
+
+    /// <summary>
+    /// Raised when the set of overlays that may not show changed.
+    /// </summary>
+    public event EventHandler<UpdatedDisabledOverlaysEventArgs>? UpdateDisabledOverlays;
 
     public IngameSerializationManager(IngameController ingameController, IngameConfigFile config, ILogger<IngameSerializationManager> logger)
     {
@@ -55,7 +61,11 @@ public sealed class IngameSerializationManager : BackgroundService
     /// </summary>
     public void UpdateSerializationCondition(IngameStateSerializationData data, float gameTime)
     {
-        lock (_lock) _common.Apply(data);
+        lock (_lock)
+        {
+            _common.Apply(data);
+            HideDisabled();
+        }
         _logger.LogDebug("Overlay conditions changed at game time {GameTime}", gameTime);
         PublishState();
     }
@@ -99,6 +109,57 @@ public sealed class IngameSerializationManager : BackgroundService
         UpdateSerializationCondition(showing, gameTime);
     }
 
+    /// <summary>
+    /// Sets the overlays that may not show (unknown names are left out): they are hidden now and
+    /// stay hidden until they are allowed again.
+    /// </summary>
+    public void SetDisabledOverlays(IEnumerable<string> overlayNames)
+    {
+        var names = overlayNames.Where(IngameStateSerializationData.OverlayNames.Contains).ToHashSet();
+        lock (_lock)
+        {
+            if (names.SetEquals(_disabledOverlays))
+                return;
+            _disabledOverlays = names;
+            HideDisabled();
+        }
+
+        var ordered = IngameStateSerializationData.OverlayNames.Where(names.Contains).ToList();
+        UpdateDisabledOverlays?.Invoke(this, new UpdatedDisabledOverlaysEventArgs(
+            ordered.Select(name => IngameStateSerializationData.OverlayNames.ToList().IndexOf(name)).ToList())
+        {
+            DisabledOverlayNames = ordered
+        });
+        PublishState();
+    }
+
+    private void HideDisabled()
+    {
+        var hide = new IngameStateSerializationData();
+        foreach (var name in _disabledOverlays)
+            typeof(IngameStateSerializationData).GetProperty(name)!.SetValue(hide, new IngameStateSerializationData.IngameStateSettingsWrapper { Show = false });
+        _common.Apply(hide);
+    }
+
+    /// <summary>
+    /// The side info page the shown side info overlay asks for; None when none shows.
+    /// </summary>
+    public IngameSideInfoPage.IngameSideInfoPageType GetActiveSideInfoType()
+    {
+        IngameStateSerializationData common;
+        lock (_lock) common = _common.Clone();
+        return common switch
+        {
+            { SideInfoRoleQuest.Show: true } => IngameSideInfoPage.IngameSideInfoPageType.RoleQuest,
+            { SideInfoCreepscore.Show: true } => IngameSideInfoPage.IngameSideInfoPageType.Creepscore,
+            { SideInfoGold.Show: true } => IngameSideInfoPage.IngameSideInfoPageType.Gold,
+            { SideInfoExp.Show: true } => IngameSideInfoPage.IngameSideInfoPageType.Exp,
+            { SideInfoDamage.Show: true } => IngameSideInfoPage.IngameSideInfoPageType.Damage,
+            { SideInfoTowerPlatings.Show: true } => IngameSideInfoPage.IngameSideInfoPageType.TowerPlatings,
+            _ => IngameSideInfoPage.IngameSideInfoPageType.None
+        };
+    }
+
     public bool TryAddSerializationCondition(string socketId, IngameStateSerializationData data)
     {
         if (string.IsNullOrWhiteSpace(socketId))
@@ -136,5 +197,25 @@ public sealed class IngameSerializationManager : BackgroundService
                 _logger.LogError(ex, "Failed to hand the in-game state to the overlays");
             }
         }
+    }
+
+    /// <summary>
+    /// The overlays that may not show, by number (their place in IngameStateSerializationData's
+    /// overlay list) and by name.
+    /// </summary>
+    public class UpdatedDisabledOverlaysEventArgs : EventArgs
+    {
+        public UpdatedDisabledOverlaysEventArgs()
+        {
+        }
+
+        public UpdatedDisabledOverlaysEventArgs(List<int> disabledOverlayIds)
+        {
+            DisabledOverlayIds = disabledOverlayIds;
+        }
+
+        public List<int> DisabledOverlayIds { get; set; } = new();
+
+        public List<string> DisabledOverlayNames { get; set; } = new();
     }
 }

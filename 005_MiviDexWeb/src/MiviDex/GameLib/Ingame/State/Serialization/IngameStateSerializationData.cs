@@ -55,6 +55,11 @@ public class IngameStateSerializationData
     public IngameStateSettingsWrapper? SideInfoTowerPlatings { get; set; }
 
     /// <summary>
+    /// Every overlay name, in the order that numbers them.
+    /// </summary>
+    public static IReadOnlyList<string> OverlayNames { get; } = OverlayProperties.Select(property => property.Name).ToArray();
+
+    /// <summary>
     /// Names of the overlays set to show.
     /// </summary>
     public IEnumerable<string> GetActiveOverlays() =>
