@@ -32,4 +32,7 @@ public class IngameFrontendData
 
     /// <summary>The tracked teamfight the teamfight timeline shows.</summary>
     public DamageEventHistoryEntry? TeamfightTimeline { get; set; }
+
+    /// <summary>The player (0 to 9) the caster pinned the champion detail overlay to.</summary>
+    public int? ChampionDetailPlayerIndex { get; set; }
 }

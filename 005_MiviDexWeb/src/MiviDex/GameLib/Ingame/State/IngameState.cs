@@ -86,7 +86,8 @@ public class IngameState : IStateDataSource
             DamageRecap = selection.DamageRecapEventId is { } recapId ? tracker.GetEventById(recapId) : null,
             DamageRecapDisplayMode = selection.DamageRecapDisplayMode,
             ObjectiveDps = selection.ObjectiveDpsEventId is { } objectiveId ? tracker.GetEventById(objectiveId) : null,
-            TeamfightTimeline = selection.TeamfightEventId is { } teamfightId ? tracker.GetEventById(teamfightId) : null
+            TeamfightTimeline = selection.TeamfightEventId is { } teamfightId ? tracker.GetEventById(teamfightId) : null,
+            ChampionDetailPlayerIndex = selection.ChampionDetailPlayerIndex
         };
         lock (_lock)
         {

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using MiviDex.GameLib.Ingame.Config;
 using MiviDex.GameLib.Ingame.State.Data;
+using MiviDex.GameLib.Ingame.State.Serialization.ChampionDetail;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
@@ -21,6 +22,14 @@ public sealed class IngameSerializationManager : BackgroundService
     private readonly IngameStateSerializationData _common = new();
     private IngameEventSelection _selection = new();
     private HashSet<string> _disabledOverlays = new();
+    private ChampionDetailMode _championDetailMode = ChampionDetailMode.Hidden;
+    private int? _championDetailManualIndex;
+    private int _rosterVersion;
+
+    /// <summary>
+    /// Raised with the new champion detail state whenever it changed.
+    /// </summary>
+    public event Action<ChampionDetailStateSnapshot>? ChampionDetailStateChanged;
 
     /// <summary>
     /// Raised when the set of overlays that may not show changed.
@@ -35,7 +44,12 @@ public sealed class IngameSerializationManager : BackgroundService
         // Picked events belong to the game they were recorded in.
         _ingameController.GameStarted += (_, _) =>
         {
-            lock (_lock) _selection = new IngameEventSelection();
+            lock (_lock)
+            {
+                _selection = new IngameEventSelection();
+                _rosterVersion++;
+            }
+            ChampionDetailStateChanged?.Invoke(GetChampionDetailStateSnapshot());
         };
     }
 
@@ -109,6 +123,66 @@ public sealed class IngameSerializationManager : BackgroundService
         UpdateSerializationCondition(showing, gameTime);
     }
 
+    public ChampionDetailStateSnapshot GetChampionDetailStateSnapshot()
+    {
+        lock (_lock)
+        {
+            var visible = _common.ChampionDetail?.Show == true;
+            var (resolved, rule) = _championDetailMode switch
+            {
+                ChampionDetailMode.Manual when _championDetailManualIndex is { } index => ((int?)index, "manual"),
+                ChampionDetailMode.Auto or ChampionDetailMode.Manual => (null, "auto"),
+                _ => ((int?)null, (string?)null)
+            };
+            return new ChampionDetailStateSnapshot(_championDetailMode, _championDetailManualIndex, resolved, rule, visible, _rosterVersion);
+        }
+    }
+
+    /// <summary>
+    /// Shows the champion detail overlay, its player picked on its own.
+    /// </summary>
+    public void ShowChampionDetailAuto(float gameTime) =>
+        ChangeChampionDetail(() =>
+        {
+            _championDetailMode = ChampionDetailMode.Auto;
+            _championDetailManualIndex = null;
+        }, true, gameTime);
+
+    /// <summary>
+    /// Shows the champion detail overlay for the player at the index (0 to 9).
+    /// </summary>
+    public void ShowChampionDetailManual(int playerIndex, float gameTime) =>
+        ChangeChampionDetail(() =>
+        {
+            _championDetailMode = ChampionDetailMode.Manual;
+            _championDetailManualIndex = playerIndex;
+        }, true, gameTime);
+
+    /// <summary>
+    /// Drops the pinned player; the overlay picks its player on its own again.
+    /// </summary>
+    public void ClearChampionDetailManual(float gameTime) =>
+        ChangeChampionDetail(() =>
+        {
+            _championDetailMode = ChampionDetailMode.Auto;
+            _championDetailManualIndex = null;
+        }, null, gameTime);
+
+    /// <summary>
+    /// Hides the champion detail overlay and keeps its mode.
+    /// </summary>
+    public void HideChampionDetail(float gameTime) => ChangeChampionDetail(() => { }, false, gameTime);
+
+    private void ChangeChampionDetail(Action change, bool? show, float gameTime)
+    {
+        lock (_lock) change();
+        UpdateSerializationCondition(new IngameStateSerializationData
+        {
+            ChampionDetail = show is { } visible ? new IngameStateSerializationData.IngameStateSettingsWrapper { Show = visible } : null
+        }, gameTime);
+        ChampionDetailStateChanged?.Invoke(GetChampionDetailStateSnapshot());
+    }
+
     /// <summary>
     /// Sets the overlays that may not show (unknown names are left out): they are hidden now and
     /// stay hidden until they are allowed again.
@@ -179,7 +253,13 @@ public sealed class IngameSerializationManager : BackgroundService
         if (!_ingameController.TryGetState(out var source) || source is not IngameState state)
             return null;
         IngameEventSelection selection;
-        lock (_lock) selection = _selection;
+        lock (_lock)
+        {
+            selection = _selection with
+            {
+                ChampionDetailPlayerIndex = _championDetailMode == ChampionDetailMode.Manual ? _championDetailManualIndex : null
+            };
+        }
         return state.Publish(Common, selection);
     }
 
