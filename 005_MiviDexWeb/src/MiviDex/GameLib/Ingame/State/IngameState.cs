@@ -28,6 +28,30 @@ public class IngameState : IStateDataSource
 
     public TransitionData TransitionData { get; } = new();
 
+    /// <summary>
+    /// The players' in-game names in the order the overlays show them (by team, then by position in
+    /// the game's hero list).
+    /// </summary>
+    public List<string> OrderedHeroNames
+    {
+        get
+        {
+            lock (_lock) return _players.Select(player => player.Name).ToList();
+        }
+    }
+
+    /// <summary>
+    /// The game's version as "major.minor" (the patch), or an empty string before the first
+    /// snapshot that names it.
+    /// </summary>
+    public string MajorMinorGameVersion =>
+        CurrentGameInfo.Value?.GameVersion is { } version ? string.Join('.', version.Split('.').Take(2)) : string.Empty;
+
+    /// <summary>
+    /// The name a player is shown by: the in-game name without its tag.
+    /// </summary>
+    public string ResolvePlayerDisplayName(string name, short team) => name.Split('#')[0];
+
     public IReadOnlyList<TabPlayer> Players
     {
         get
