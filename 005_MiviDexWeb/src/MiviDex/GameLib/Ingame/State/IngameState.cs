@@ -1,5 +1,6 @@
 using System.Reactive.Subjects;
 using MiviDex.GameLib.Ingame.State.Serialization;
+using MiviDex.GameLib.Ingame.State.Data;
 using MiviDex.GameLib.Ingame.State.Transition;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 
@@ -14,6 +15,7 @@ public class IngameState : IStateDataSource
     private readonly Lock _lock = new();
     private List<TabPlayer> _players = new();
     private TransitionEvents _pendingEvents = new();
+    private readonly List<IngameSideInfoPage> _infoPages = new();
 
     public IngameState()
     {
@@ -23,6 +25,32 @@ public class IngameState : IStateDataSource
     public BehaviorSubject<GameInfo?> CurrentGameInfo { get; } = new(null);
 
     public BehaviorSubject<IngameStateUpdateData> GameUpdate { get; }
+
+    public TransitionData TransitionData { get; } = new();
+
+    /// <summary>
+    /// The players' in-game names in the order the overlays show them (by team, then by position in
+    /// the game's hero list).
+    /// </summary>
+    public List<string> OrderedHeroNames
+    {
+        get
+        {
+            lock (_lock) return _players.Select(player => player.Name).ToList();
+        }
+    }
+
+    /// <summary>
+    /// The game's version as "major.minor" (the patch), or an empty string before the first
+    /// snapshot that names it.
+    /// </summary>
+    public string MajorMinorGameVersion =>
+        CurrentGameInfo.Value?.GameVersion is { } version ? string.Join('.', version.Split('.').Take(2)) : string.Empty;
+
+    /// <summary>
+    /// The name a player is shown by: the in-game name without its tag.
+    /// </summary>
+    public string ResolvePlayerDisplayName(string name, short team) => name.Split('#')[0];
 
     public IReadOnlyList<TabPlayer> Players
     {
@@ -44,6 +72,7 @@ public class IngameState : IStateDataSource
             .Select(ToPlayer)
             .ToList();
 
+        var deaths = new List<TabPlayer>();
         lock (_lock)
         {
             var before = _players.ToDictionary(player => player.NetworkId, player => player.IsAlive);
@@ -52,10 +81,15 @@ public class IngameState : IStateDataSource
                 if (!before.TryGetValue(player.NetworkId, out var wasAlive) || wasAlive == player.IsAlive)
                     continue;
                 (player.IsAlive ? _pendingEvents.HeroRespawns : _pendingEvents.HeroDeaths).Add(player.NetworkId);
+                if (!player.IsAlive)
+                    deaths.Add(player);
             }
 
             _players = players;
         }
+
+        foreach (var player in deaths)
+            TransitionData.DamageTracker.RecordPlayerDeath(player.NetworkId, player.Name, snapshot.GameTime);
 
         CurrentGameInfo.OnNext(snapshot);
     }
@@ -64,18 +98,25 @@ public class IngameState : IStateDataSource
     /// Hands the overlays a new update: the current state with the overlays that the given
     /// conditions show, and what happened since the last update.
     /// </summary>
-    public IngameStateUpdateData Publish(IngameStateSerializationData showing)
+    public IngameStateUpdateData Publish(IngameStateSerializationData showing, IngameEventSelection selection)
     {
         TransitionEvents events;
+        var tracker = TransitionData.DamageTracker;
         var data = new IngameFrontendData
         {
             GameTime = CurrentGameInfo.Value?.GameTime ?? 0f,
             Overlays = showing.GetActiveOverlays().ToList(),
-            Mocking = GetMockingConfiguration()
+            Mocking = GetMockingConfiguration(),
+            DamageRecap = selection.DamageRecapEventId is { } recapId ? tracker.GetEventById(recapId) : null,
+            DamageRecapDisplayMode = selection.DamageRecapDisplayMode,
+            ObjectiveDps = selection.ObjectiveDpsEventId is { } objectiveId ? tracker.GetEventById(objectiveId) : null,
+            TeamfightTimeline = selection.TeamfightEventId is { } teamfightId ? tracker.GetEventById(teamfightId) : null,
+            ChampionDetailPlayerIndex = selection.ChampionDetailPlayerIndex
         };
         lock (_lock)
         {
             data.Players = _players.ToList();
+            data.InfoPages = _infoPages.ToList();
             events = _pendingEvents;
             _pendingEvents = new TransitionEvents();
         }
@@ -83,6 +124,16 @@ public class IngameState : IStateDataSource
         var update = new IngameStateUpdateData(data, events.IsEmpty ? null : events);
         GameUpdate.OnNext(update);
         return update;
+    }
+
+    public void ClearInfoPages()
+    {
+        lock (_lock) _infoPages.Clear();
+    }
+
+    public void AddInfoPageType(IngameSideInfoPage.IngameSideInfoPageType type)
+    {
+        lock (_lock) _infoPages.Add(new IngameSideInfoPage(type));
     }
 
     /// <summary>
