@@ -6,7 +6,11 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using MiviDex.Common.AppState;
+using MiviDex.Common.Config;
 using MiviDex.Common.Data.AppState;
+using MiviDex.Common.Database;
+using MiviDex.Common.Database.Model.Match;
+using MiviDex.Common.Database.Model.Team;
 using MiviDex.GameLib.Pregame.Events;
 using MiviDex.GameLib.Pregame.Lcu;
 using MiviDex.GameLib.Pregame.State;
@@ -43,6 +47,9 @@ public sealed class PreGameControllerTests : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
+        ConfigUtils.BaseAppDataPath = _dataPath;
+        _database = new DatabaseController(NullLogger<DatabaseController>.Instance);
+
         var builder = WebApplication.CreateSlimBuilder();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
         _app = builder.Build();
@@ -68,7 +75,16 @@ public sealed class PreGameControllerTests : IAsyncLifetime
         _address = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
     }
 
-    public async Task DisposeAsync() => await _app.DisposeAsync();
+    public async Task DisposeAsync()
+    {
+        await _app.DisposeAsync();
+        _database.Dispose();
+        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        try { Directory.Delete(_dataPath, true); } catch (IOException) { }
+    }
+
+    private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "mividex-pregame-" + Guid.NewGuid().ToString("N"));
+    private DatabaseController _database = null!;
 
     private (PreGameController Controller, LcuState Lcu, ChampSelectState State, AppStateContext AppCtx) Create(string address)
     {
@@ -77,13 +93,22 @@ public sealed class PreGameControllerTests : IAsyncLifetime
         var state = new ChampSelectState();
         var appCtx = new AppStateContext();
         var controller = new PreGameController(NullLogger<PreGameController>.Instance,
-            new LeagueClientApi(config, NullLogger<LeagueClientApi>.Instance), lcu, state, appCtx);
+            new LeagueClientApi(config, NullLogger<LeagueClientApi>.Instance), lcu, state, appCtx,
+            new GameDatabase(_database, NullLogger<GameDatabase>.Instance));
         return (controller, lcu, state, appCtx);
     }
 
     [Fact]
     public async Task ClientChampionSelectIsReadAndEndsWithTheGame()
     {
+        // A series between two teams with its first game running: its teams play blue and red.
+        var teams = new TeamDatabase(_database, NullLogger<TeamDatabase>.Instance);
+        var blueId = await teams.AddTeamAsync(new TeamWithMembers { Name = "Blue Side", Tag = "BS" });
+        var redId = await teams.AddTeamAsync(new TeamWithMembers { Name = "Red Side", Tag = "RS" });
+        var matches = new MatchDatabase(_database, NullLogger<MatchDatabase>.Instance);
+        await matches.SetCurrentMatchAsync(await matches.AddMatchAsync(new MatchData(), [blueId, redId]));
+        Assert.True(await new GameDatabase(_database, NullLogger<GameDatabase>.Instance).StartNextGameAsync());
+
         var (controller, lcu, state, _) = Create(_address);
         var started = new List<ChampSelectStartedEventArgs>();
         var actions = new List<PickBanActionEventArgs>();
@@ -102,6 +127,8 @@ public sealed class PreGameControllerTests : IAsyncLifetime
         Assert.Equal(5, current.RedTeam.Slots.Count);
         Assert.Equal("BAN_PICK", current.Phase);
 
+        Assert.Equal(("Blue Side", redId), (current.BlueTeam.MetaData?.Name, current.RedTeam.MetaData?.TeamId));
+
         var annie = current.BlueTeam.Slots[0];
         Assert.Equal(("blue-0", "Annie", true), (annie.Player, annie.Champion?.Name, annie.IsLocked));
         var ashe = current.RedTeam.Slots[0];
@@ -111,7 +138,7 @@ public sealed class PreGameControllerTests : IAsyncLifetime
 
         Assert.Contains(actions, a => a is { Action: PickBanAction.LockIn, IsBlueSide: true, Index: 0 } && a.Champion.Id == 1);
         Assert.Contains(actions, a => a is { Action: PickBanAction.Pick, IsBlueSide: false } && a.Champion.Id == 22);
-        Assert.Contains(actions, a => a is { Action: PickBanAction.Ban, IsBlueSide: false } && a.Champion.Id == 17);
+        Assert.Contains(actions, a => a is { Action: PickBanAction.Ban, IsBlueSide: false } && a.TeamId == redId && a.Champion.Id == 17);
 
         // The same session again raises no new action.
         var count = actions.Count;

@@ -2,6 +2,8 @@ using System.Text.Json;
 using MiviDex.Common;
 using MiviDex.Common.Data;
 using MiviDex.Common.Data.AppState;
+using MiviDex.Common.Database;
+using MiviDex.Common.Database.Model.Team;
 using MiviDex.GameLib.Pregame.Data;
 using MiviDex.GameLib.Pregame.Lcu;
 using Microsoft.Extensions.Logging;
@@ -22,12 +24,14 @@ public class PreGameController : IDisposable
     private readonly LcuState _lcuState;
     private readonly ChampSelectState _champSelectState;
     private readonly AppStateContext _appCtx;
+    private readonly GameDatabase _gameDb;
     private readonly object _lock = new();
     private CancellationTokenSource? _cts;
     private Dictionary<int, SimpleChampionData>? _champions;
 
-    public PreGameController(ILogger<PreGameController> logger, LeagueClientApi client, LcuState lcuState, ChampSelectState champSelectState, AppStateContext appCtx)
+    public PreGameController(ILogger<PreGameController> logger, LeagueClientApi client, LcuState lcuState, ChampSelectState champSelectState, AppStateContext appCtx, GameDatabase gameDb)
     {
+        _gameDb = gameDb;
         _logger = logger;
         _client = client;
         _lcuState = lcuState;
@@ -107,7 +111,12 @@ public class PreGameController : IDisposable
             if (session is { ValueKind: JsonValueKind.Object } && !_appCtx.IsMockingChampionSelect())
             {
                 _champions ??= await _client.GetChampionsAsync(ct);
-                _champSelectState.Update(ReadSession(session.Value), false);
+                var state = ReadSession(session.Value);
+                // The current game's teams play blue (its first team) and red (its second).
+                var game = await _gameDb.GetCurrentGameAsync();
+                state.BlueTeam.MetaData = ToMetaData(game?.Teams.ElementAtOrDefault(0));
+                state.RedTeam.MetaData = ToMetaData(game?.Teams.ElementAtOrDefault(1));
+                _champSelectState.Update(state, false);
             }
             return;
         }
@@ -199,6 +208,10 @@ public class PreGameController : IDisposable
 
         return state;
     }
+
+    private static ChampionSelectTeamMetaData? ToMetaData(TeamData? team) => team is null
+        ? null
+        : new ChampionSelectTeamMetaData { TeamId = team.TeamId, Name = team.Name, Tag = team.Tag };
 
     private SimpleChampionData? GetChampion(int championId)
     {
