@@ -22,4 +22,9 @@ public class CommunityDragonConfig : ConfigFile
     /// </summary>
     public int PatchRetentionDays { get; set; } = 14;
     public string FallbackRealm { get; set; } = "EUW1";
+    /// <summary>
+    /// Where a realm's current game version is read ({0} is the realm, lower case); the answer is
+    /// JSON with the version in "v".
+    /// </summary>
+    public string RealmVersionUrl { get; set; } = "https://ddragon.leagueoflegends.com/realms/{0}.json";
 }

@@ -1,0 +1,9 @@
+namespace MiviDex.Common.CommunityDragon.V2;
+
+public enum CacheJobState
+{
+    Idle,
+    Running,
+    Completed,
+    Failed
+}

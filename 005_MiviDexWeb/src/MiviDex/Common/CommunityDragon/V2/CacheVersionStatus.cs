@@ -1,0 +1,12 @@
+namespace MiviDex.Common.CommunityDragon.V2;
+
+/// <summary>
+/// The state of one cached game version.
+/// </summary>
+public enum CacheVersionStatus
+{
+    NotCached,
+    Downloading,
+    Verified,
+    Failed
+}
