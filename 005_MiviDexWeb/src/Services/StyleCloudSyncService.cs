@@ -32,8 +32,10 @@ public sealed class StyleCloudSyncService
     private const string SERVICE_EXECUTE_API = "execute-api";
     private static readonly RegionEndpoint SERVICE_REGION = RegionEndpoint.EUCentral1;
 
-    // Style sync endpoint
-    private const string BASE_URL = "https://style-sync-api.example/";
+    /// <summary>
+    /// The style sync endpoint of the cloud registry; a run or a test may point it elsewhere.
+    /// </summary>
+    public static string BaseUrl { get; set; } = "https://style-sync-api.example/";
     private const string STYLE_SYNC_PATH = "style-sync/";
 
     /// <summary>
@@ -80,7 +82,7 @@ public sealed class StyleCloudSyncService
         using var client = _httpClientFactory.CreateClient("aws-execute-api");
         try
         {
-            var uri = new Uri($"{BASE_URL}{STYLE_SYNC_PATH}list");
+            var uri = new Uri($"{BaseUrl}{STYLE_SYNC_PATH}list");
             var response = await client.GetAsync(uri, SERVICE_REGION.SystemName, SERVICE_EXECUTE_API, _awsCredentials, cancellationToken);
 
             if (!response.IsSuccessStatusCode)
@@ -114,7 +116,7 @@ public sealed class StyleCloudSyncService
         using var client = _httpClientFactory.CreateClient("aws-execute-api");
         try
         {
-            var uri = new Uri($"{BASE_URL}{STYLE_SYNC_PATH}metadata/{cloudId}");
+            var uri = new Uri($"{BaseUrl}{STYLE_SYNC_PATH}metadata/{cloudId}");
             var response = await client.GetAsync(uri, SERVICE_REGION.SystemName, SERVICE_EXECUTE_API, _awsCredentials, cancellationToken);
 
             if (!response.IsSuccessStatusCode)
@@ -194,7 +196,7 @@ public sealed class StyleCloudSyncService
 
                 using var client = _httpClientFactory.CreateClient("aws-execute-api");
                 var uploadUrlResponse = await client.PostAsync(
-                    new Uri($"{BASE_URL}{STYLE_SYNC_PATH}upload"),
+                    new Uri($"{BaseUrl}{STYLE_SYNC_PATH}upload"),
                     new StringContent(JsonSerializer.Serialize(uploadRequest, s_jsonOptions), System.Text.Encoding.UTF8, "application/json"),
                     SERVICE_REGION.SystemName,
                     SERVICE_EXECUTE_API,
@@ -233,7 +235,7 @@ public sealed class StyleCloudSyncService
 
                 // Step 4: Confirm upload
                 var confirmResponse = await client.PostAsync(
-                    new Uri($"{BASE_URL}{STYLE_SYNC_PATH}confirm/{uploadResponse.Id}"),
+                    new Uri($"{BaseUrl}{STYLE_SYNC_PATH}confirm/{uploadResponse.Id}"),
                     new StringContent("{}", System.Text.Encoding.UTF8, "application/json"),
                     SERVICE_REGION.SystemName,
                     SERVICE_EXECUTE_API,
@@ -311,7 +313,7 @@ public sealed class StyleCloudSyncService
             // Step 1: Get download URL (authenticated)
             using var client = _httpClientFactory.CreateClient("aws-execute-api");
             var downloadUrlResponse = await client.GetAsync(
-                new Uri($"{BASE_URL}{STYLE_SYNC_PATH}download/{cloudId}"),
+                new Uri($"{BaseUrl}{STYLE_SYNC_PATH}download/{cloudId}"),
                 SERVICE_REGION.SystemName,
                 SERVICE_EXECUTE_API,
                 _awsCredentials,
@@ -394,7 +396,7 @@ public sealed class StyleCloudSyncService
         try
         {
             using var client = _httpClientFactory.CreateClient("aws-execute-api");
-            var uri = new Uri($"{BASE_URL}{STYLE_SYNC_PATH}delete/{cloudId}");
+            var uri = new Uri($"{BaseUrl}{STYLE_SYNC_PATH}delete/{cloudId}");
             var response = await client.DeleteAsync(uri, SERVICE_REGION.SystemName, SERVICE_EXECUTE_API, _awsCredentials, cancellationToken);
 
             if (!response.IsSuccessStatusCode)
