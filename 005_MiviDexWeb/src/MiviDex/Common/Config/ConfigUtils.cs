@@ -27,10 +27,11 @@ public static class ConfigUtils
     }
 
     /// <summary>
-    /// Machine-wide folder; under an overridden base path it stays inside that path.
+    /// Machine-wide folder on Windows; under an overridden base path, and where the machine-wide
+    /// folder is not writable by users (Linux's /usr/share), it lies inside BaseAppDataPath.
     /// </summary>
-    public static string CommonAppDataPath => _baseAppDataPath != null
-        ? Path.Combine(_baseAppDataPath, "Common")
+    public static string CommonAppDataPath => _baseAppDataPath != null || !OperatingSystem.IsWindows()
+        ? Path.Combine(BaseAppDataPath, "Common")
         : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MiviDex");
 
     public static string DataPath => Path.Combine(BaseAppDataPath, "Data");
