@@ -1,3 +1,4 @@
+using System.Text.Json.Serialization;
 using NordeTecIPC.LeagueBroadcast.Common;
 
 namespace MiviDex.Common.Config;
@@ -51,18 +52,21 @@ public class TelestratorConfig : IConfigFile
     /// <summary>
     /// DefaultVanishTime, or 0 where it is negative or not a number.
     /// </summary>
+    [JsonIgnore]
     public float ResolvedDefaultVanishTime =>
         float.IsFinite(DefaultVanishTime) && DefaultVanishTime >= 0 ? DefaultVanishTime : 0f;
 
     /// <summary>
     /// DefaultTimeMode as a StrokeTimeMode (ignoring case); wall clock where it names none.
     /// </summary>
+    [JsonIgnore]
     public StrokeTimeMode ResolvedDefaultTimeMode =>
         Enum.TryParse<StrokeTimeMode>(DefaultTimeMode, true, out var mode) && Enum.IsDefined(mode) ? mode : StrokeTimeMode.WallClock;
 
     /// <summary>
     /// PenPressureMinScale held to 0..1; the default where it is not a number.
     /// </summary>
+    [JsonIgnore]
     public float ResolvedPenPressureMinScale =>
         float.IsFinite(PenPressureMinScale) ? Math.Clamp(PenPressureMinScale, 0f, 1f) : DefaultPenPressureMinScale;
 
@@ -70,6 +74,7 @@ public class TelestratorConfig : IConfigFile
     /// The stored curve ordered by X, or the straight line from (0,0) to (1,1) when fewer than two
     /// points are stored.
     /// </summary>
+    [JsonIgnore]
     public List<TelestratorPressureCurvePoint> ResolvedPenPressureCurve =>
         PenPressureCurve.Count >= 2
             ? [.. PenPressureCurve.OrderBy(p => p.X)]
