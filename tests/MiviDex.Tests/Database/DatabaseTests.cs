@@ -3,7 +3,12 @@ using MiviDex.Common.Config;
 using MiviDex.Common.Database;
 using MiviDex.Common.Database.Model.Match;
 using MiviDex.Common.Database.Model.Member;
+using MiviDex.Common.Database.Model.Game;
+using MiviDex.Common.Database.Model.PostGame;
+using MiviDex.Common.Database.Model.Season;
+using MiviDex.Rpc.Contracts;
 using MiviDex.Common.Database.Model.Team;
+using Team = NordeTecIPC.LeagueBroadcast.Snapshot.Team;
 
 namespace MiviDex.Tests.Database;
 
@@ -11,9 +16,9 @@ namespace MiviDex.Tests.Database;
 /// The database classes as the host registers them, over a database file in a temporary data
 /// folder.
 /// </summary>
+[Collection(DatabaseCollection.Name)]
 public sealed class DatabaseTests : IDisposable
 {
-    private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "mividex-db-" + Guid.NewGuid().ToString("N"));
     private readonly DatabaseController _controller;
     private readonly TeamDatabase _teams;
     private readonly MatchDatabase _matches;
@@ -22,7 +27,7 @@ public sealed class DatabaseTests : IDisposable
 
     public DatabaseTests()
     {
-        ConfigUtils.BaseAppDataPath = _dataPath;
+        DatabaseCollection.Reset();
         _controller = new DatabaseController(NullLogger<DatabaseController>.Instance);
         _teams = new TeamDatabase(_controller, NullLogger<TeamDatabase>.Instance);
         _matches = new MatchDatabase(_controller, NullLogger<MatchDatabase>.Instance);
@@ -33,8 +38,6 @@ public sealed class DatabaseTests : IDisposable
     public void Dispose()
     {
         _controller.Dispose();
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        try { Directory.Delete(_dataPath, true); } catch (IOException) { }
     }
 
     private Task<uint> AddTeam(string name) => _teams.AddTeamAsync(new TeamWithMembers
@@ -114,6 +117,11 @@ public sealed class DatabaseTests : IDisposable
         Assert.Equal([true, true, false], finished.Games.Select(g => g.IsComplete));
         Assert.Null(await _matches.GetCurrentMatchAsync());
         Assert.False(await _games.StartNextGameAsync());
+
+        var firstGame = finished.Games[0].GameId;
+        Assert.Single(await _matches.GetMatchesByFilterAsync(new DateTime(2026, 1, 1), new DateTime(2026, 1, 2), firstGame, firstGame, red, null));
+        Assert.Empty(await _matches.GetMatchesByFilterAsync(new DateTime(2026, 1, 2), new DateTime(2026, 1, 3), null, null, null, null));
+        Assert.Empty(await _matches.GetMatchesByFilterAsync(null, null, null, null, red + 100, null));
     }
 
     [Fact]
@@ -169,8 +177,8 @@ public sealed class DatabaseTests : IDisposable
         Assert.Equal($"cache/teams/{id}/icon.png", icon);
         Assert.Null(await TeamDatabase.SaveTeamIcon(id, "not an image"));
 
-        var snapshot = Path.Combine(_dataPath, "snapshot.sqlite");
-        var archive = Path.Combine(_dataPath, "backup.lbdb");
+        var snapshot = Path.Combine(ConfigUtils.DataPath, "snapshot.sqlite");
+        var archive = Path.Combine(ConfigUtils.DataPath, "backup.lbdb");
         await _controller.SnapshotLocalDatabaseFileAsync(snapshot);
         await DatabaseBackupArchive.PackAsync(snapshot, DatabaseBackupArchive.DefaultTeamAssetsRoot, archive);
         Assert.True(await DatabaseBackupArchive.IsArchiveAsync(archive));
@@ -189,5 +197,124 @@ public sealed class DatabaseTests : IDisposable
         Assert.True(reloaded);
         Assert.Equal("Blue", (await _teams.GetTeamAsync(id))!.Name);
         Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync(ConfigUtils.RelativeToAbsolutePath(icon!)));
+        File.Delete(snapshot);
+        File.Delete(archive);
+    }
+
+    [Fact]
+    public async Task PostGameStatisticsGiveSeasonPlayerStatsUntilCleared()
+    {
+        var seasonId = (await _seasons.GetCurrentSeasonIdAsync())!.Value;
+        var blue = await AddTeam("Blue");
+        var red = await AddTeam("Red");
+        await _matches.AddMatchAsync(new MatchData { IsActive = true, Type = BestOfType.BO1, SeasonId = seasonId }, [blue, red]);
+        await _games.StartNextGameAsync();
+        var game = (await _games.GetCurrentGameAsync())!;
+        await _games.SetGameWinner(game, red);
+        await _games.FinishCurrentGameAsync();
+
+        var bluePlayer = (await _teams.GetTeamAsync(blue))!.Members[0].PUUID;
+        var redPlayer = (await _teams.GetTeamAsync(red))!.Members[0].PUUID;
+        uint? updated = null;
+        _games.PostGameStatsUpdated += (_, id) => updated = id;
+        await _games.SavePostGameInfosAsync(game.GameId, PostGameDataType.PostGame, new PostGameInfos
+        {
+            PlayerInfos =
+            [
+                new() { PUUID = bluePlayer, TeamSide = Team.Order, Kills = 1, Deaths = 4, Assists = 1, ChampionIdentifier = "Ahri" },
+                new() { PUUID = redPlayer, TeamSide = Team.Chaos, Kills = 4, Deaths = 0, Assists = 2, ChampionIdentifier = "Zed" },
+            ],
+            TeamInfos = [new() { TeamId = red, TeamSide = Team.Chaos, Kills = 4 }],
+        });
+        Assert.Equal(game.GameId, updated);
+
+        var stats = (await _seasons.GetPlayerStatsInSeasonAsync(seasonId)).ToDictionary(r => r.PUUID);
+        Assert.Equal((1, 0, "RedTop"), (stats[redPlayer].Wins, stats[bluePlayer].Wins, stats[redPlayer].Alias));
+        Assert.Equal(6f, stats[redPlayer].Kda);
+        Assert.Equal(0.5f, stats[bluePlayer].Kda);
+        Assert.Equal(4, (await _games.GetPostGameInfosForGameAsync(game.GameId, PostGameDataType.PostGame))!.TeamInfos.Single().Kills);
+        Assert.Null(await _games.GetPostGameInfosForGameAsync(game.GameId, PostGameDataType.Overview));
+
+        await _games.ClearAllPostGameDataAsync();
+        Assert.Null(await _games.GetPostGameInfosForGameAsync(game.GameId, PostGameDataType.PostGame));
+        Assert.Empty(await _seasons.GetPlayerStatsInSeasonAsync(seasonId));
+    }
+
+    [Fact]
+    public async Task FearlessSeriesBansTheChampionsLockedInByFinishedGames()
+    {
+        var blue = await AddTeam("Blue");
+        var red = await AddTeam("Red");
+        var matchId = await _matches.AddMatchAsync(
+            new MatchData { IsActive = true, Type = BestOfType.BO3, RuleSet = MatchRuleSet.Fearless }, [blue, red]);
+        await _games.StartNextGameAsync();
+        var game = (await _games.GetCurrentGameAsync())!;
+        await _games.SetPicksInLaneOrderInGameAsync(game.GameId, new() { [blue] = ["Ahri", "Zed"], [red] = ["Lux"] });
+        await _games.SetBansForTeamInGameAsync(game, red, ["Yasuo"]);
+        Assert.Equal(["Ahri", "Zed"], (await _games.GetPicksInLaneOrderInGameAsync(game))[blue].Select(c => c!.Alias));
+        Assert.Equal(["Yasuo"], (await _games.GetBansInGameAsync(game)).Select(c => c.Alias));
+        Assert.Empty(await _games.GetBansForTeamInGameAsync(game, blue));
+
+        // The running game's picks are not banned yet.
+        Assert.Empty((await _matches.GetFearlessBansInCurrentMatch())!);
+        await _games.SetGameWinner(game, blue);
+        await _games.FinishCurrentGameAsync();
+
+        var bans = (await _matches.GetFearlessBansInMatch(matchId))!;
+        var first = Assert.Single(bans);
+        Assert.Equal(1u, first.Key);
+        Assert.Equal(["Ahri", "Zed"], first.Value[blue].Select(c => c.Alias));
+        Assert.Equal(["Lux"], first.Value[red].Select(c => c.Alias));
+        Assert.Null(await _matches.GetFearlessBansInMatch(999));
+    }
+
+    [Fact]
+    public async Task DraftSnapshotFollowsLedgerAndManualAvailability()
+    {
+        var seasonId = (await _seasons.GetCurrentSeasonIdAsync())!.Value;
+        var blue = await AddTeam("Blue");
+        var red = await AddTeam("Red");
+        await _matches.AddMatchAsync(new MatchData { IsActive = true, Type = BestOfType.BO3, SeasonId = seasonId }, [blue, red]);
+        // Game 1 on 14.1: champion 9 picked. Game 2 on 14.2: champion 7 picked, 9 banned.
+        foreach (var (patch, drafted) in new[] { ("14.1", new[] { (9, HostedPickBanAction.LockIn) }), ("14.2", new[] { (7, HostedPickBanAction.LockIn), (9, HostedPickBanAction.Ban) }) })
+        {
+            await _games.StartNextGameAsync();
+            var game = (await _games.GetCurrentGameAsync())!;
+            await _games.SetGamePatch(game, patch);
+            await _controller.RunAsync(async db =>
+            {
+                foreach (var (hero, kind) in drafted)
+                    db.PreGameEvents.Add(new PreGameEvent { GameId = game.GameId, TeamId = blue, HeroId = hero, EventType = kind, EventTime = DateTime.UtcNow });
+                await db.SaveChangesAsync();
+            });
+            await _games.SetGameWinner(game, blue);
+            await _games.FinishCurrentGameAsync();
+        }
+
+        var availability = new ChampionAvailabilityDatabase(_controller);
+        await availability.RecordSeenAsync([(9, "Nine"), (7, "Seven")], "14.2");
+        await availability.RecordSeenAsync([(7, "Seven")], "13.20");
+        var ledger = await availability.GetLedgerAsync();
+        Assert.Equal("13.20", ledger[7].FirstSeenPatch);
+        Assert.Equal(new Version(13, 20), ChampionAvailabilityDatabase.GetOldestObservedPatch(ledger.Values));
+
+        // Champion 9 first appeared on 14.2, after the season began: its 14.1 pick conflicts.
+        var snapshot = await _seasons.GetDraftSnapshotAsync(seasonId);
+        Assert.Equal(["14.1", "14.2"], snapshot.Patches);
+        Assert.Equal(AvailabilitySource.ledger, snapshot.Availability.WindowsFor(9).Single().Source);
+        Assert.Equal(new ChampionDraftRates(1, 1, 1), snapshot.RatesFor(9));
+        Assert.Single(snapshot.ConflictingGameIds(9));
+        Assert.Empty(snapshot.ConflictingGameIds(7));
+
+        // A window set by hand for champion 7 (from 14.3 on) puts its 14.2 pick out of bounds.
+        var stored = await availability.SetWindowsAsync(seasonId, 7, [new ChampionAvailabilityWindow { FromPatch = "14.3" }]);
+        Assert.Equal(AvailabilitySource.manual, stored.Single().Source);
+        snapshot = await _seasons.GetDraftSnapshotAsync(seasonId);
+        Assert.Single(snapshot.ConflictingGameIds(7));
+        Assert.Equal(0, snapshot.RatesFor(7).EligibleGames);
+
+        await availability.ClearWindowsAsync(seasonId, 7);
+        _seasons.InvalidateDraftSnapshot(seasonId);
+        Assert.Empty((await _seasons.GetDraftSnapshotAsync(seasonId)).ConflictingGameIds(7));
     }
 }
