@@ -1,3 +1,5 @@
+using MiviDex.GameLib.Ingame.State.Data;
+
 namespace MiviDex.GameLib.Ingame.State;
 
 /// <summary>
@@ -16,4 +18,21 @@ public class IngameFrontendData
     public List<string> Overlays { get; set; } = new();
 
     public MockingConfiguration? Mocking { get; set; }
+
+    /// <summary>The pages of the side info panel.</summary>
+    public List<IngameSideInfoPage> InfoPages { get; set; } = new();
+
+    /// <summary>The event the damage recap shows, and how.</summary>
+    public DamageEventHistoryEntry? DamageRecap { get; set; }
+
+    public ObjectiveRecapDisplayMode? DamageRecapDisplayMode { get; set; }
+
+    /// <summary>The objective the objective damage overlay shows.</summary>
+    public DamageEventHistoryEntry? ObjectiveDps { get; set; }
+
+    /// <summary>The tracked teamfight the teamfight timeline shows.</summary>
+    public DamageEventHistoryEntry? TeamfightTimeline { get; set; }
+
+    /// <summary>The player (0 to 9) the caster pinned the champion detail overlay to.</summary>
+    public int? ChampionDetailPlayerIndex { get; set; }
 }

@@ -39,6 +39,7 @@ public class IngameStateSerializationData
     public IngameStateSettingsWrapper? DamageRecap { get; set; }
     public IngameStateSettingsWrapper? ObjectiveDamagePerTeam { get; set; }
     public IngameStateSettingsWrapper? ObjectiveRecap { get; set; }
+    public IngameStateSettingsWrapper? ObjectiveDps { get; set; }
     public IngameStateSettingsWrapper? TeamfightDamage { get; set; }
     public IngameStateSettingsWrapper? TeamfightTimeline { get; set; }
     public IngameStateSettingsWrapper? ChampionDetail { get; set; }
@@ -52,6 +53,11 @@ public class IngameStateSerializationData
     public IngameStateSettingsWrapper? SideInfoDamage { get; set; }
     public IngameStateSettingsWrapper? SideInfoRoleQuest { get; set; }
     public IngameStateSettingsWrapper? SideInfoTowerPlatings { get; set; }
+
+    /// <summary>
+    /// Every overlay name, in the order that numbers them.
+    /// </summary>
+    public static IReadOnlyList<string> OverlayNames { get; } = OverlayProperties.Select(property => property.Name).ToArray();
 
     /// <summary>
     /// Names of the overlays set to show.
