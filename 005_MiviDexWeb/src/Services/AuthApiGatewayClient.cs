@@ -50,11 +50,8 @@ public class AuthApiGatewayClient : IAuthApiGateway
     public Task<SubscriptionLookup> GetSubscriptionLookupAsync(CancellationToken ct = default)
         => SendAsync<SubscriptionLookup>(HttpMethod.Get, "subscription-status/lookup", null, ct);
 
-    public async Task<string> CreatePortalSessionAsync(CancellationToken ct = default)
-    {
-        var response = await SendAsync<PortalSession>(HttpMethod.Post, "portal/session", new { }, ct);
-        return response.Url ?? throw new InvalidOperationException("The portal session answer holds no url.");
-    }
+    public async Task<string?> CreatePortalSessionAsync(CancellationToken ct = default)
+        => (await SendAsync<PortalSession>(HttpMethod.Post, "portal/session", new { }, ct)).Url;
 
     public Task<CodeChallengeFeaturesResponseDto> RequestCodeChallengeWithFeatures(string challengeString, CancellationToken ct = default)
         => SendAsync<CodeChallengeFeaturesResponseDto>(HttpMethod.Post, "features/code-challenge", new { challenge = challengeString }, ct);

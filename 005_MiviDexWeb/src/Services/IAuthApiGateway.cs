@@ -11,7 +11,10 @@ public interface IAuthApiGateway
     Task<SessionAuthResponse> GetSessionAuthToken(CancellationToken ct = default);
     Task<SubscriptionStatusResponse> GetSubscriptionStatus(CancellationToken ct = default);
     Task<SubscriptionLookup> GetSubscriptionLookupAsync(CancellationToken ct = default);
-    Task<string> CreatePortalSessionAsync(CancellationToken ct = default);
+    /// <summary>
+    /// Null when the gateway answers without a url.
+    /// </summary>
+    Task<string?> CreatePortalSessionAsync(CancellationToken ct = default);
     Task<CodeChallengeFeaturesResponseDto> RequestCodeChallengeWithFeatures(string challengeString, CancellationToken ct = default);
     Task<CheckoutResponse> CreateCheckoutSessionAsync(string planId, string interval, string? referralCode, CancellationToken ct = default);
 }
