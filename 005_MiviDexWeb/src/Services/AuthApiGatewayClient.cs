@@ -56,15 +56,19 @@ public class AuthApiGatewayClient : IAuthApiGateway
     public Task<CodeChallengeFeaturesResponseDto> RequestCodeChallengeWithFeatures(string challengeString, CancellationToken ct = default)
         => SendAsync<CodeChallengeFeaturesResponseDto>(HttpMethod.Post, "features/code-challenge", new { challenge = challengeString }, ct);
 
+    /// <summary>
+    /// A refused checkout comes back with its Error, not as an exception.
+    /// </summary>
     public Task<CheckoutResponse> CreateCheckoutSessionAsync(string planId, string interval, string? referralCode, CancellationToken ct = default)
         => SendAsync<CheckoutResponse>(HttpMethod.Post, "checkout/session", new
         {
             planId,
             interval,
             referralCode = referralCode ?? string.Empty
-        }, ct);
+        }, ct, errorBodyIsAnswer: true);
 
-    private async Task<T> SendAsync<T>(HttpMethod method, string path, object? payload, CancellationToken ct)
+    private async Task<T> SendAsync<T>(HttpMethod method, string path, object? payload, CancellationToken ct,
+        bool errorBodyIsAnswer = false)
     {
         if (!await _validateCredentials(ct))
             throw new UnauthorizedAccessException("Could not validate AWS credentials.");
@@ -75,7 +79,7 @@ public class AuthApiGatewayClient : IAuthApiGateway
 
         using var client = _clientFactory();
         using var response = await client.SendAsync(request, ct);
-        if (!response.IsSuccessStatusCode)
+        if (!response.IsSuccessStatusCode && !(errorBodyIsAnswer && (int)response.StatusCode < 500))
         {
             _logger.LogWarning("Auth gateway {Method} {Path} answered {StatusCode}", method, path, response.StatusCode);
             throw new HttpRequestException($"Auth gateway {path} answered {(int)response.StatusCode}.", null, response.StatusCode);
