@@ -50,24 +50,25 @@ public class AuthApiGatewayClient : IAuthApiGateway
     public Task<SubscriptionLookup> GetSubscriptionLookupAsync(CancellationToken ct = default)
         => SendAsync<SubscriptionLookup>(HttpMethod.Get, "subscription-status/lookup", null, ct);
 
-    public async Task<string> CreatePortalSessionAsync(CancellationToken ct = default)
-    {
-        var response = await SendAsync<PortalSession>(HttpMethod.Post, "portal/session", new { }, ct);
-        return response.Url ?? throw new InvalidOperationException("The portal session answer holds no url.");
-    }
+    public async Task<string?> CreatePortalSessionAsync(CancellationToken ct = default)
+        => (await SendAsync<PortalSession>(HttpMethod.Post, "portal/session", new { }, ct)).Url;
 
     public Task<CodeChallengeFeaturesResponseDto> RequestCodeChallengeWithFeatures(string challengeString, CancellationToken ct = default)
         => SendAsync<CodeChallengeFeaturesResponseDto>(HttpMethod.Post, "features/code-challenge", new { challenge = challengeString }, ct);
 
+    /// <summary>
+    /// A refused checkout comes back with its Error, not as an exception.
+    /// </summary>
     public Task<CheckoutResponse> CreateCheckoutSessionAsync(string planId, string interval, string? referralCode, CancellationToken ct = default)
         => SendAsync<CheckoutResponse>(HttpMethod.Post, "checkout/session", new
         {
             planId,
             interval,
             referralCode = referralCode ?? string.Empty
-        }, ct);
+        }, ct, errorBodyIsAnswer: true);
 
-    private async Task<T> SendAsync<T>(HttpMethod method, string path, object? payload, CancellationToken ct)
+    private async Task<T> SendAsync<T>(HttpMethod method, string path, object? payload, CancellationToken ct,
+        bool errorBodyIsAnswer = false)
     {
         if (!await _validateCredentials(ct))
             throw new UnauthorizedAccessException("Could not validate AWS credentials.");
@@ -78,7 +79,7 @@ public class AuthApiGatewayClient : IAuthApiGateway
 
         using var client = _clientFactory();
         using var response = await client.SendAsync(request, ct);
-        if (!response.IsSuccessStatusCode)
+        if (!response.IsSuccessStatusCode && !(errorBodyIsAnswer && (int)response.StatusCode < 500))
         {
             _logger.LogWarning("Auth gateway {Method} {Path} answered {StatusCode}", method, path, response.StatusCode);
             throw new HttpRequestException($"Auth gateway {path} answered {(int)response.StatusCode}.", null, response.StatusCode);
