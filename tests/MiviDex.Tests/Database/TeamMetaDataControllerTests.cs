@@ -2,53 +2,25 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
-using Farsight.Auth;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.TestHost;
-using Microsoft.Extensions.DependencyInjection;
-using MiviDex.Common.Auth.Config;
-using MiviDex.Common.Database;
-using MiviDex.Common.JsonConverters;
-using MiviDex.Web.Controllers;
 
 namespace MiviDex.Tests.Database;
 
 /// <summary>
-/// The teams API (TeamMetaDataController) over HTTP, on the team database in a temporary data
-/// folder, with a free account's features.
+/// The teams API (TeamMetaDataController) over HTTP, with a free account's features.
 /// </summary>
 [Collection(DatabaseCollection.Name)]
 public sealed class TeamMetaDataControllerTests : IAsyncLifetime
 {
-    private WebApplication _app = null!;
+    private DatabaseTestHost _host = null!;
     private HttpClient _client = null!;
 
     public async Task InitializeAsync()
     {
-        DatabaseCollection.Reset();
-        var builder = WebApplication.CreateSlimBuilder();
-        builder.WebHost.UseTestServer();
-        builder.Services.AddSingleton<DatabaseController>();
-        builder.Services.AddSingleton<TeamDatabase>();
-        builder.Services.AddSingleton<IFeatureProvider>(new CredentialsConfig());
-        builder.Services.AddControllers()
-            .AddApplicationPart(typeof(TeamMetaDataController).Assembly)
-            .AddJsonOptions(o =>
-            {
-                o.JsonSerializerOptions.Converters.Add(new JsonColorConverter());
-                o.JsonSerializerOptions.Converters.Add(new GuidJsonConverter());
-            });
-        _app = builder.Build();
-        _app.MapControllers();
-        await _app.StartAsync();
-        _client = _app.GetTestClient();
+        _host = await DatabaseTestHost.StartAsync();
+        _client = _host.Client;
     }
 
-    public async Task DisposeAsync()
-    {
-        await _app.DisposeAsync();
-    }
+    public async Task DisposeAsync() => await _host.DisposeAsync();
 
     private static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
 
