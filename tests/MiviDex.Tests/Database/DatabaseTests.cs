@@ -30,8 +30,8 @@ public sealed class DatabaseTests : IDisposable
         DatabaseCollection.Reset();
         _controller = new DatabaseController(NullLogger<DatabaseController>.Instance);
         _teams = new TeamDatabase(_controller, NullLogger<TeamDatabase>.Instance);
-        _matches = new MatchDatabase(_controller, NullLogger<MatchDatabase>.Instance);
         _games = new GameDatabase(_controller, NullLogger<GameDatabase>.Instance);
+        _matches = new MatchDatabase(_controller, NullLogger<MatchDatabase>.Instance, games: _games);
         _seasons = new SeasonDatabase(_controller, NullLogger<SeasonDatabase>.Instance);
     }
 
@@ -86,9 +86,12 @@ public sealed class DatabaseTests : IDisposable
     {
         var blue = await AddTeam("Blue");
         var red = await AddTeam("Red");
+        var added = new List<int>();
+        _games.GameAdded += (_, g) => added.Add(g.GameNumber);
         var matchId = await _matches.AddMatchAsync(
             new MatchData { IsActive = true, Type = BestOfType.BO3, Date = new DateTime(2026, 1, 1, 18, 0, 0) },
             [blue, red], TimeSpan.FromMinutes(45));
+        Assert.Equal([1, 2, 3], added);
 
         var match = await _matches.GetMatchAsync(matchId);
         Assert.Equal(MatchLifecycleState.Current, match!.LifecycleState);
@@ -122,6 +125,13 @@ public sealed class DatabaseTests : IDisposable
         Assert.Single(await _matches.GetMatchesByFilterAsync(new DateTime(2026, 1, 1), new DateTime(2026, 1, 2), firstGame, firstGame, red, null));
         Assert.Empty(await _matches.GetMatchesByFilterAsync(new DateTime(2026, 1, 2), new DateTime(2026, 1, 3), null, null, null, null));
         Assert.Empty(await _matches.GetMatchesByFilterAsync(null, null, null, null, red + 100, null));
+
+        // Shortening the series removes only its game that never started.
+        var removed = new List<int>();
+        _games.GameDeleted += (_, g) => removed.Add(g.GameNumber);
+        Assert.True(await _matches.UpdateMatchBestOfType(finished, BestOfType.BO1, null));
+        Assert.Equal([3], removed);
+        Assert.Equal(2, (await _matches.GetMatchAsync(matchId))!.Games.Count);
     }
 
     [Fact]

@@ -41,6 +41,15 @@ public class GameDatabase
     /// <summary>Raised with the game id when a record of its statistics was stored.</summary>
     public event EventHandler<uint>? PostGameStatsUpdated;
 
+    /// <summary>Reports the games a change of their series added and removed.</summary>
+    internal void RaiseGameChanges(IEnumerable<GameWithTeams> added, IEnumerable<GameWithTeams> removed)
+    {
+        foreach (var game in added)
+            GameAdded?.Invoke(this, game);
+        foreach (var game in removed)
+            GameDeleted?.Invoke(this, game);
+    }
+
     internal static async Task<GameWithTeams?> LoadGameAsync(MainDbContext db, uint gameId)
     {
         var row = await db.Games.AsNoTracking().FirstOrDefaultAsync(g => g.GameId == gameId);

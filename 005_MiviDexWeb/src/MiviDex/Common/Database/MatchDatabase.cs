@@ -17,13 +17,31 @@ public class MatchDatabase
     private readonly DatabaseController _db;
     private readonly ILogger<MatchDatabase> _logger;
     private readonly IHostedManualGateway? _hosted;
+    private readonly GameDatabase? _games;
 
-    public MatchDatabase(DatabaseController db, ILogger<MatchDatabase> logger, IHostedManualGateway? hosted = null)
+    public MatchDatabase(DatabaseController db, ILogger<MatchDatabase> logger, IHostedManualGateway? hosted = null, GameDatabase? games = null)
     {
         _db = db;
         _logger = logger;
         _hosted = hosted;
+        _games = games;
     }
+
+    /// <summary>The games a change of series added and removed, for the game events.</summary>
+    private sealed class GameChanges
+    {
+        public List<uint> AddedIds { get; } = new();
+        public List<GameWithTeams> Added { get; } = new();
+        public List<GameWithTeams> Removed { get; } = new();
+
+        public async Task LoadAddedAsync(MainDbContext db)
+        {
+            foreach (var id in AddedIds)
+                Added.Add((await GameDatabase.LoadGameAsync(db, id))!);
+        }
+    }
+
+    private void Raise(GameChanges changes) => _games?.RaiseGameChanges(changes.Added, changes.Removed);
 
     /// <summary>
     /// While a hosted workspace is focused, writes go to it (and come back through its cache)
@@ -49,6 +67,7 @@ public class MatchDatabase
         var teams = teamIds.ToList();
         if (IsHosted)
             return match.MatchId = await _hosted!.RouteCreateMatchAsync(match, teams);
+        var changes = new GameChanges();
         var added = await _db.RunAsync(async db =>
         {
             var row = new MatchData();
@@ -63,10 +82,12 @@ public class MatchDatabase
             match.MatchId = row.MatchId;
             for (var i = 0; i < teams.Count; i++)
                 db.TeamsInMatches.Add(new TeamInMatch { MatchId = row.MatchId, TeamId = teams[i], StagePosition = (uint)(i + 1) });
-            await SyncGamesAsync(db, row, teams, timePerGame);
+            await SyncGamesAsync(db, row, teams, timePerGame, changes);
             await db.SaveChangesAsync();
+            await changes.LoadAddedAsync(db);
             return await LoadMatchAsync(db, row.MatchId);
         });
+        Raise(changes);
         _logger.LogInformation("Added match {MatchId} ({Type}) with teams {Teams}", added!.MatchId, added.Type, teams);
         MatchAdded?.Invoke(this, added);
         if (added.IsActive)
@@ -78,13 +99,14 @@ public class MatchDatabase
     /// Makes the series' game list match its best-of: missing games are added (teams in stage
     /// order, dated when a time per game is given), surplus games that never started are removed.
     /// </summary>
-    private static async Task SyncGamesAsync(MainDbContext db, MatchData match, List<uint>? teams, TimeSpan? timePerGame)
+    private static async Task SyncGamesAsync(MainDbContext db, MatchData match, List<uint>? teams, TimeSpan? timePerGame, GameChanges changes)
     {
         var games = await db.Games.Where(g => g.MatchId == match.MatchId).OrderBy(g => g.GameNumber).ToListAsync();
         teams ??= await db.TeamsInMatches.Where(t => t.MatchId == match.MatchId).OrderBy(t => t.StagePosition).Select(t => t.TeamId).ToListAsync();
         var count = (int)match.Type;
         foreach (var game in games.Where(g => g.GameNumber > count && !g.IsActive && !g.IsComplete))
         {
+            changes.Removed.Add((await GameDatabase.LoadGameAsync(db, game.GameId))!);
             await db.TeamsInGames.Where(t => t.GameId == game.GameId).ExecuteDeleteAsync();
             db.Games.Remove(game);
         }
@@ -99,6 +121,7 @@ public class MatchDatabase
             };
             db.Games.Add(game);
             await db.SaveChangesAsync();
+            changes.AddedIds.Add(game.GameId);
             for (var i = 0; i < teams.Count; i++)
                 db.TeamsInGames.Add(new TeamInGame { GameId = game.GameId, TeamId = teams[i], Position = (uint)(i + 1) });
         }
@@ -260,6 +283,7 @@ public class MatchDatabase
             await _hosted!.RouteUpdateMatchAsync(hostedMatch);
             return true;
         }
+        var changes = new GameChanges();
         var updated = await _db.RunAsync(async db =>
         {
             var row = await db.Matches.FindAsync(match.MatchId);
@@ -270,15 +294,17 @@ public class MatchDatabase
             row.CopyMatchFrom(match);
             if (updateGroup)
             {
-                await SyncGamesAsync(db, row, null, null);
+                await SyncGamesAsync(db, row, null, null, changes);
                 foreach (var game in await db.Games.Where(g => g.MatchId == row.MatchId && !g.IsComplete).ToListAsync())
                     game.RuleSet = row.RuleSet;
             }
             await db.SaveChangesAsync();
+            await changes.LoadAddedAsync(db);
             return await LoadMatchAsync(db, row.MatchId);
         });
         if (updated == null)
             return false;
+        Raise(changes);
         MatchUpdated?.Invoke(this, updated);
         return true;
     }
@@ -294,6 +320,7 @@ public class MatchDatabase
             await _hosted!.RouteUpdateMatchFormatAsync(hostedMatch, (int)type);
             return true;
         }
+        var changes = new GameChanges();
         var updated = await _db.RunAsync(async db =>
         {
             var row = await db.Matches.FindAsync(match.MatchId);
@@ -301,12 +328,14 @@ public class MatchDatabase
                 return null;
             row.Type = type;
             match.Type = type;
-            await SyncGamesAsync(db, row, null, timePerGame);
+            await SyncGamesAsync(db, row, null, timePerGame, changes);
             await db.SaveChangesAsync();
+            await changes.LoadAddedAsync(db);
             return await LoadMatchAsync(db, row.MatchId);
         });
         if (updated == null)
             return false;
+        Raise(changes);
         MatchUpdated?.Invoke(this, updated);
         return true;
     }
@@ -355,12 +384,15 @@ public class MatchDatabase
             await _hosted!.RouteDeleteMatchAsync(match.MatchId);
             return true;
         }
+        var changes = new GameChanges();
         var deleted = await _db.RunAsync(async db =>
         {
             var row = await db.Matches.FindAsync(match.MatchId);
             if (row == null)
                 return false;
             var gameIds = await db.Games.Where(g => g.MatchId == match.MatchId).Select(g => g.GameId).ToListAsync();
+            foreach (var gameId in gameIds)
+                changes.Removed.Add((await GameDatabase.LoadGameAsync(db, gameId))!);
             await db.TeamsInGames.Where(t => gameIds.Contains(t.GameId)).ExecuteDeleteAsync();
             await db.TeamsInMatches.Where(t => t.MatchId == match.MatchId).ExecuteDeleteAsync();
             foreach (var game in await db.Games.Where(g => g.MatchId == match.MatchId).ToListAsync())
@@ -370,7 +402,10 @@ public class MatchDatabase
             return true;
         });
         if (deleted)
+        {
+            Raise(changes);
             MatchRemoved?.Invoke(this, match);
+        }
         return deleted;
     }
 
