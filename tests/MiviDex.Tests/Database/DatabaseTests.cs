@@ -175,6 +175,12 @@ public sealed class DatabaseTests : IDisposable
 
         var blue = await AddTeam("Blue");
         var matchId = await _matches.AddMatchAsync(new MatchData { Type = BestOfType.BO1 }, [blue]);
+        // Setting the same links again replaces them.
+        Assert.True(await _matches.UpdateTeamsInMatchAsync(matchId, [blue]));
+        Assert.True(await _matches.UpdateTeamsInMatchAsync(matchId, [blue]));
+        Assert.True(await _seasons.UpdateSeasonAsync(new() { SeasonId = other, SeasonName = "Spring", TeamIds = [blue] }));
+        Assert.True(await _seasons.UpdateSeasonAsync(new() { SeasonId = other, SeasonName = "Spring", TeamIds = [blue] }));
+        Assert.Equal([blue], (await _seasons.GetAllTeamsInSeasonAsync(other)).Select(t => t.TeamId));
         Assert.False(await _matches.UpdateTeamsInMatchAsync(matchId, [blue, 999]));
         Assert.False(await _matches.SetCurrentMatchAsync(999));
         Assert.Null(await _games.GetGameAsync(999));

@@ -71,7 +71,8 @@ public class DatabaseController : IDisposable
     }
 
     /// <summary>
-    /// Runs one unit of work on the context once the tables exist; calls never overlap.
+    /// Runs one unit of work on the context once the tables exist; calls never overlap. No row
+    /// stays bound to the context afterwards, so each unit reads what is stored.
     /// </summary>
     public async Task<T> RunAsync<T>(Func<MainDbContext, Task<T>> work)
     {
@@ -84,6 +85,7 @@ public class DatabaseController : IDisposable
         }
         finally
         {
+            _context.ChangeTracker.Clear();
             _gate.Release();
         }
     }

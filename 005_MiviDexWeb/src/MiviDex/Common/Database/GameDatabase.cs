@@ -264,7 +264,6 @@ public class GameDatabase
                 }
             }
             await db.SaveChangesAsync();
-            db.ChangeTracker.Clear();
         });
         PostGameStatsUpdated?.Invoke(this, gameId);
     }

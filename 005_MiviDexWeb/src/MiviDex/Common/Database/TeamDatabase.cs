@@ -15,6 +15,9 @@ public class TeamDatabase
     private readonly DatabaseController _db;
     private readonly ILogger<TeamDatabase> _logger;
     private readonly IHostedManualGateway? _hosted;
+    // Members added since their team was last updated: the caller may still change them (a PATCH
+    // sets a new member's icon after adding it), and the team's next update writes them too.
+    private readonly Dictionary<uint, TeamMember> _addedMembers = new();
 
     public TeamDatabase(DatabaseController db, ILogger<TeamDatabase> logger, IHostedManualGateway? hosted = null)
     {
@@ -110,8 +113,9 @@ public class TeamDatabase
     }
 
     /// <summary>
-    /// Writes the team's fields and those of its listed members that still exist. Members are
-    /// added and removed with AddTeamMemberAsync and RemoveTeamMemberAsync.
+    /// Writes the team's fields and those of its listed members that still exist, and of the
+    /// members added to it since its last update. Members are added and removed with
+    /// AddTeamMemberAsync and RemoveTeamMemberAsync.
     /// </summary>
     public async Task<bool> UpdateTeamAsync(TeamWithMembers team)
     {
@@ -128,13 +132,19 @@ public class TeamDatabase
             if (row == null)
                 return false;
             row.CopyTeamFrom(team);
-            foreach (var member in team.Members)
+            List<TeamMember> added;
+            lock (_addedMembers)
+            {
+                added = _addedMembers.Values.Where(m => m.TeamId == team.TeamId).ToList();
+                foreach (var member in added)
+                    _addedMembers.Remove(member.MemberId);
+            }
+            foreach (var member in added.Concat(team.Members))
             {
                 var memberRow = await db.TeamMembers.FindAsync(member.MemberId).ConfigureAwait(false);
                 if (memberRow == null || memberRow.TeamId != team.TeamId)
                     continue;
-                if (!ReferenceEquals(memberRow, member))
-                    memberRow.CopyFrom(member);
+                memberRow.CopyFrom(member);
             }
             await db.SaveChangesAsync().ConfigureAwait(false);
             return true;
@@ -145,8 +155,8 @@ public class TeamDatabase
     }
 
     /// <summary>
-    /// Adds the member (to member.TeamId) and sets its new MemberId. The added member stays
-    /// bound to the database, so a later UpdateTeamAsync also writes changes made to it.
+    /// Adds the member (to member.TeamId) and sets its new MemberId. The team's next
+    /// UpdateTeamAsync also writes the changes made to this member after adding it.
     /// </summary>
     public async Task AddTeamMemberAsync(TeamMember member)
     {
@@ -162,6 +172,8 @@ public class TeamDatabase
             db.TeamMembers.Add(member);
             await db.SaveChangesAsync().ConfigureAwait(false);
         });
+        lock (_addedMembers)
+            _addedMembers[member.MemberId] = member;
     }
 
     public async Task<bool> RemoveTeamMemberAsync(uint memberId)
