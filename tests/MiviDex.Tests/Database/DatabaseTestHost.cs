@@ -35,7 +35,7 @@ public sealed class DatabaseTestHost : IAsyncDisposable
 
     public IServiceProvider Services => _app.Services;
 
-    public static async Task<DatabaseTestHost> StartAsync()
+    public static async Task<DatabaseTestHost> StartAsync(Action<IServiceCollection>? configure = null)
     {
         DatabaseCollection.Reset();
         var builder = WebApplication.CreateSlimBuilder();
@@ -64,6 +64,7 @@ public sealed class DatabaseTestHost : IAsyncDisposable
         builder.Services.AddSingleton<ChampSelectState>();
         builder.Services.AddSingleton<PreGameController>();
         builder.Services.AddSingleton<ChampSelectStateMock>();
+        configure?.Invoke(builder.Services);
         var app = builder.Build();
         app.MapControllers();
         await app.StartAsync();

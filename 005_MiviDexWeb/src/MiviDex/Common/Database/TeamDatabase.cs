@@ -18,6 +18,8 @@ public class TeamDatabase
     // Members added since their team was last updated: the caller may still change them (a PATCH
     // sets a new member's icon after adding it), and the team's next update writes them too.
     private readonly Dictionary<uint, TeamMember> _addedMembers = new();
+    // Members removed from a hosted workspace; a team update that still lists them skips them.
+    private readonly HashSet<uint> _removedHostedMembers = new();
 
     public TeamDatabase(DatabaseController db, ILogger<TeamDatabase> logger, IHostedManualGateway? hosted = null)
     {
@@ -123,7 +125,14 @@ public class TeamDatabase
         {
             await _hosted!.RouteUpdateTeamAsync(team);
             foreach (var member in team.Members)
+            {
+                lock (_removedHostedMembers)
+                {
+                    if (_removedHostedMembers.Contains(member.MemberId))
+                        continue;
+                }
                 await _hosted.RouteUpdateMemberAsync(member);
+            }
             return true;
         }
         var found = await _db.RunAsync(async db =>
@@ -181,6 +190,8 @@ public class TeamDatabase
         if (IsHosted)
         {
             await _hosted!.RouteDeleteMemberAsync(memberId);
+            lock (_removedHostedMembers)
+                _removedHostedMembers.Add(memberId);
             return true;
         }
         return await _db.RunAsync(async db =>
