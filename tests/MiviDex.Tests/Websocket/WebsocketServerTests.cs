@@ -9,32 +9,51 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
+using Farsight;
+using MiviDex.Common.Data.AppState;
+using MiviDex.Common.GameDataSource;
 using MiviDex.Common.Http.WS;
-using MiviDex.Web.Websocket.Messages.PostGame;
+using MiviDex.GameLib.Ingame;
+using MiviDex.GameLib.Ingame.Config;
+using MiviDex.GameLib.Ingame.State;
+using MiviDex.Tests.Ingame;
+using MiviDex.Web.Websocket;
 using MiviDex.Web.Websocket.Messages.UI;
+using NordeTecIPC.LeagueBroadcast.Snapshot;
 
 namespace MiviDex.Tests.Websocket;
 
 /// <summary>
-/// A socket server behind Kestrel on a free loopback port, its connections accepted the way
+/// The /ws/minion server behind Kestrel on a free loopback port, its connections accepted the way
 /// Startup's AcceptSocketConnection does, and a real WebSocket client.
 /// </summary>
+[Collection(LeagueConnectorCollection.Name)]
 public sealed class WebsocketServerTests : IAsyncLifetime
 {
-    private readonly DefaultWebComponentSocketServer<WebsocketServerTests> _server = new(NullLogger<WebsocketServerTests>.Instance);
+    private ServiceProvider _services = null!;
+    private IngameController _ingame = null!;
+    private MinionWebSocketServer _server = null!;
     private WebApplication _app = null!;
     private Uri _url = null!;
 
     public async Task InitializeAsync()
     {
+        _services = new ServiceCollection()
+            .AddSingleton<IGameDataSource, LocalFarsightDataSource>()
+            .AddTransient<IngameState>()
+            .BuildServiceProvider();
+        _ingame = new IngameController(_services, new IngameConfigFile { PollingIntervalInMilliseconds = 20 },
+            new AppStateContext(), NullLogger<IngameController>.Instance);
+        _server = new MinionWebSocketServer(NullLogger<MinionWebSocketServer>.Instance, _ingame);
+
         var builder = WebApplication.CreateSlimBuilder();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
         _app = builder.Build();
         _app.UseWebSockets();
-        _app.Map("/ws/ui", Accept);
+        _app.Map("/ws/minion", Accept);
         await _app.StartAsync();
         var address = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
-        _url = new Uri(address.Replace("http://", "ws://") + "/ws/ui");
+        _url = new Uri(address.Replace("http://", "ws://") + "/ws/minion");
     }
 
     private async Task Accept(HttpContext context)
@@ -47,7 +66,12 @@ public sealed class WebsocketServerTests : IAsyncLifetime
         connection.Dispose();
     }
 
-    public async Task DisposeAsync() => await _app.DisposeAsync();
+    public async Task DisposeAsync()
+    {
+        await _app.DisposeAsync();
+        _ingame.Dispose();
+        await _services.DisposeAsync();
+    }
 
     private async Task<ClientWebSocket> ConnectAsync()
     {
@@ -69,15 +93,22 @@ public sealed class WebsocketServerTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task A_broadcast_reaches_the_client_as_json_with_its_type()
+    public async Task A_started_game_sends_its_clock_to_the_client_as_json_with_its_type()
     {
         using var client = await ConnectAsync();
+        await _ingame.Enable(null, fromConfig: true);
+        try
+        {
+            LeagueConnector.Connect(new GameInfo { GameTime = 120f, Heroes = [] });
 
-        await _server.BroadcastAsync(new PostGameStatsAvailableMessage(7));
-
-        var json = await ReceiveJsonAsync(client);
-        Assert.Equal("postgame-stats-available", json.GetProperty("type").GetString());
-        Assert.Equal(7u, json.GetProperty("gameId").GetUInt32());
+            var json = await ReceiveJsonAsync(client);
+            Assert.Equal("game-resumed", json.GetProperty("type").GetString());
+            Assert.Equal(120f, json.GetProperty("gameTime").GetSingle());
+        }
+        finally
+        {
+            LeagueConnector.Disconnect();
+        }
     }
 
     [Fact]
