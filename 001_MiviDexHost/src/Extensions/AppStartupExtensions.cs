@@ -18,6 +18,7 @@ public static class AppStartupExtensions
         // by registering first.
         services.TryAddSingleton<IUiDispatcher, WpfUiDispatcher>();
         services.TryAddSingleton<IStartupSplash, WpfStartupSplash>();
+        services.TryAddSingleton<IUpdateUIProvider, WpfUpdateUIProvider>();
         services.AddSingleton<StartupService>();
         // The hosted service resolves the same StartupService singleton, so injecting
         // StartupService elsewhere shares its state.

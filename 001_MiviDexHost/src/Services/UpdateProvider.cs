@@ -21,15 +21,18 @@ namespace MiviDex.Host.Services;
 internal class UpdateProvider : IUpdateProvider, IHostedService
 {
     private readonly ILogger<UpdateProvider> _logger;
-    private readonly IUpdateUIProvider _updateUIProvider;
+    private readonly IUpdateUIProvider? _updateUIProvider;
     private readonly AppConfig _appConfig;
     private readonly UpdateFeedDescriptor _feedConfig;
     private readonly IAppLifecycleEvents? _appLifecycle;
 
+    /// <summary>
+    /// A host without a UI (the headless server) has no update window to show.
+    /// </summary>
     public UpdateProvider(ILogger<UpdateProvider> logger, 
-        IUpdateUIProvider updateUIProvider, 
         AppConfig appConfig,
         UpdateFeedDescriptor feedConfig,
+        IUpdateUIProvider? updateUIProvider = null, 
         IAppLifecycleEvents? appLifecycle = null)
     {
         _logger = logger;
@@ -117,6 +120,12 @@ internal class UpdateProvider : IUpdateProvider, IHostedService
 
         // Notes failures are handled inside, so a reachable update always shows its window.
         releaseMarkdown = await GetReleaseNotesForUpdateAsync(updateManager, newVersion);
+        if (_updateUIProvider == null)
+        {
+            _logger?.LogInformation("Update {version} available; this host has no update window to offer it", newVersion.TargetFullRelease.Version);
+            return false;
+        }
+
         await _updateUIProvider.ShowUpdateWindowAsync(updateManager, newVersion, releaseMarkdown, CancellationToken.None);
         return true;
     }
