@@ -69,8 +69,12 @@ public static class HostServiceExtensions
         services.AddSingleton<CrashReportGenerator>();
         // TryAdd keeps any IExceptionHandler registered earlier, so a host can replace the default
         // handler.
-        services.TryAddSingleton<IExceptionHandler, DefaultExceptionHandler>();
+        services.TryAddSingleton<MiviDex.Host.Abstractions.IExceptionHandler, DefaultExceptionHandler>();
         services.AddHostedService<AppCrashHandler>();
+        // One UpdateProvider answers IUpdateProvider and runs the update check.
+        services.AddSingleton<UpdateProvider>();
+        services.AddSingleton<IUpdateProvider>(sp => sp.GetRequiredService<UpdateProvider>());
+        services.AddHostedService(sp => sp.GetRequiredService<UpdateProvider>());
         services.AddSingleton<IAppStoragePaths>(ConfigUtils.StoragePaths);
         ConfigUtils.RegisterAllConfigs(services);
         services.AddSingleton<AppStateContext>();
