@@ -21,6 +21,11 @@ public class IngameConfigFile : ConfigFile
     /// </summary>
     public TimeSpan DefaultTimePerGame { get; set; } = TimeSpan.FromMinutes(45);
 
+    /// <summary>
+    /// Where the running game serves its local replay API (playback and interface rendering).
+    /// </summary>
+    public string ReplayApiAddress { get; set; } = "https://127.0.0.1:2999/";
+
     public override void UpdateFileVersion(Version previous)
     {
     }
