@@ -8,21 +8,11 @@ using MiviDex.GameLib.Ingame;
 using MiviDex.GameLib.Ingame.State;
 using MiviDex.GameLib.Ingame.State.Serialization;
 using MiviDex.GameLib.Ingame.State.Data;
-using MiviDex.GameLib.Ingame.State.Data.Attachments.Layout;
-using MiviDex.GameLib.Ingame.State.Data.Attachments.Layout.InputLayout;
-using MiviDex.GameLib.Ingame.State.Data.Attachments;
-using MiviDex.GameLib.Ingame.State.Data.PerkDuelSpecific;
 using MiviDex.Web.Services;
 using MiviDex.Web.Services.Telemetry;
 using MiviDex.Web.Utils;
-using NordeTecIPC.Catalog;
-using NordeTecIPC.Catalog.ImportExport;
-using NordeTecIPC.Catalog.Patch;
-using NordeTecIPC.Catalog.Storage;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
-using NordeTecIPC.LeagueBroadcast.Snapshot.BlueBottle;
 using NordeTecIPC.LeagueBroadcast.Commands;
-using NordeTecIPC.Teamfight;
 using MiviDex.Common;
 using Microsoft.AspNetCore.Mvc;
 using Swashbuckle.AspNetCore.Annotations;
@@ -473,9 +463,9 @@ public class IngameWebController : Controller
             return NotFound();
         }
 
-        // The hero is matched by its identifier string. When the ordered name list and the live
-        // hero list disagree, or Heroes is null, the result is 404.
-        var matchingHero = gameInfo.Heroes?.FirstOrDefault(hero => hero.Common.Identifier == heroName);
+        // The hero is matched by its player's name. When the ordered name list and the live hero
+        // list disagree, or Heroes is null, the result is 404.
+        var matchingHero = gameInfo.Heroes?.FirstOrDefault(hero => hero.Info.Name == heroName);
         if (matchingHero == null)
         {
             return NotFound();

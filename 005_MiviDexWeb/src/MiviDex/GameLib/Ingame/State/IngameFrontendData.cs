@@ -19,6 +19,13 @@ public class IngameFrontendData
 
     public MockingConfiguration? Mocking { get; set; }
 
+    /// <summary>Whether the teamfight view is on, and the damage window the damage overlays count.</summary>
+    public bool IsTeamfight { get; set; }
+
+    public float? DamageTrackingStart { get; set; }
+
+    public float? DamageTrackingEnd { get; set; }
+
     /// <summary>The pages of the side info panel.</summary>
     public List<IngameSideInfoPage> InfoPages { get; set; } = new();
 

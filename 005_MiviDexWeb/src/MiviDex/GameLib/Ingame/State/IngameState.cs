@@ -41,6 +41,22 @@ public class IngameState : IStateDataSource
     }
 
     /// <summary>
+    /// The same names by team (Order, Chaos), each in the order the overlays show them.
+    /// </summary>
+    public Dictionary<Team, List<string>> OrderedHeroNamesByTeam
+    {
+        get
+        {
+            lock (_lock)
+            {
+                return _players
+                    .GroupBy(player => (Team)player.Team)
+                    .ToDictionary(team => team.Key, team => team.Select(player => player.Name).ToList());
+            }
+        }
+    }
+
+    /// <summary>
     /// The game's version as "major.minor" (the patch), or an empty string before the first
     /// snapshot that names it.
     /// </summary>
@@ -106,6 +122,9 @@ public class IngameState : IStateDataSource
         {
             GameTime = CurrentGameInfo.Value?.GameTime ?? 0f,
             Overlays = showing.GetActiveOverlays().ToList(),
+            IsTeamfight = showing.IsTeamfight,
+            DamageTrackingStart = showing.DamageTrackingStart,
+            DamageTrackingEnd = showing.DamageTrackingEnd,
             Mocking = GetMockingConfiguration(),
             DamageRecap = selection.DamageRecapEventId is { } recapId ? tracker.GetEventById(recapId) : null,
             DamageRecapDisplayMode = selection.DamageRecapDisplayMode,

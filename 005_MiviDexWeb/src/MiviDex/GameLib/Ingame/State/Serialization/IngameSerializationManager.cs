@@ -54,15 +54,10 @@ public sealed class IngameSerializationManager : BackgroundService
     }
 
     /// <summary>
-    /// The conditions every overlay client follows.
+    /// The conditions every overlay client follows. Callers change the teamfight view and the
+    /// damage window on it directly; the next state handed to the overlays follows them.
     /// </summary>
-    public IngameStateSerializationData Common
-    {
-        get
-        {
-            lock (_lock) return _common.Clone();
-        }
-    }
+    public IngameStateSerializationData Common => _common;
 
     public bool IsOverlayVisible(string overlayName)
     {
@@ -253,14 +248,16 @@ public sealed class IngameSerializationManager : BackgroundService
         if (!_ingameController.TryGetState(out var source) || source is not IngameState state)
             return null;
         IngameEventSelection selection;
+        IngameStateSerializationData common;
         lock (_lock)
         {
+            common = _common.Clone();
             selection = _selection with
             {
                 ChampionDetailPlayerIndex = _championDetailMode == ChampionDetailMode.Manual ? _championDetailManualIndex : null
             };
         }
-        return state.Publish(Common, selection);
+        return state.Publish(common, selection);
     }
 
     protected override async Task ExecuteAsync(CancellationToken stoppingToken)

@@ -54,6 +54,68 @@ public class IngameStateSerializationData
     public IngameStateSettingsWrapper? SideInfoRoleQuest { get; set; }
     public IngameStateSettingsWrapper? SideInfoTowerPlatings { get; set; }
 
+    private IngameStateSerializationData? _beforeTeamfight;
+
+    /// <summary>
+    /// Whether the teamfight view is on.
+    /// </summary>
+    public bool IsTeamfight { get; set; }
+
+    /// <summary>
+    /// The game time from which the damage overlays count damage; null while no window is open.
+    /// </summary>
+    public float? DamageTrackingStart { get; set; }
+
+    /// <summary>
+    /// The game time the damage window ends at; null for a window that runs on.
+    /// </summary>
+    public float? DamageTrackingEnd { get; set; }
+
+    /// <summary>
+    /// Turns the teamfight view on: the overlays as they are now are kept to come back to, and the
+    /// teamfight damage overlay shows.
+    /// </summary>
+    public void EnterTeamfight()
+    {
+        if (!IsTeamfight)
+            _beforeTeamfight = Clone();
+        IsTeamfight = true;
+        TeamfightDamage = new IngameStateSettingsWrapper { Show = true };
+    }
+
+    /// <summary>
+    /// Turns the teamfight view off and brings back the overlays as they were before it.
+    /// </summary>
+    public void ExitTeamfight()
+    {
+        if (!IsTeamfight)
+            return;
+        IsTeamfight = false;
+        if (_beforeTeamfight is { } before)
+        {
+            foreach (var property in OverlayProperties)
+                property.SetValue(this, property.GetValue(before) is IngameStateSettingsWrapper wrapper
+                    ? new IngameStateSettingsWrapper { Show = wrapper.Show }
+                    : null);
+        }
+        _beforeTeamfight = null;
+    }
+
+    /// <summary>
+    /// Opens a damage window from the game time, up to the given end or running on.
+    /// </summary>
+    public void StartDamageTracking(float gameTime, float? customEndTime)
+    {
+        DamageTrackingStart = gameTime;
+        DamageTrackingEnd = customEndTime;
+    }
+
+    public void StopDamageTracking()
+    {
+        DamageTrackingStart = null;
+        DamageTrackingEnd = null;
+    }
+
     /// <summary>
     /// Every overlay name, in the order that numbers them.
     /// </summary>
@@ -81,7 +143,12 @@ public class IngameStateSerializationData
 
     public IngameStateSerializationData Clone()
     {
-        var copy = new IngameStateSerializationData();
+        var copy = new IngameStateSerializationData
+        {
+            IsTeamfight = IsTeamfight,
+            DamageTrackingStart = DamageTrackingStart,
+            DamageTrackingEnd = DamageTrackingEnd
+        };
         copy.Apply(this);
         return copy;
     }
