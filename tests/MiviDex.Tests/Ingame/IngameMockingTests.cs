@@ -48,6 +48,31 @@ public class IngameMockingTests
     }
 
     [Fact]
+    public async Task The_teamfight_view_shows_its_overlay_and_leaving_it_brings_back_the_overlays_before_it()
+    {
+        await using var host = await IngameTestHost.StartAsync();
+        var controller = host.Services.GetRequiredService<IngameController>();
+        var manager = host.Services.GetRequiredService<IngameSerializationManager>();
+        controller.StartMocking();
+        manager.UpdateSerializationCondition(new IngameStateSerializationData { Scoreboard = new() { Show = true } }, 0f);
+
+        manager.Common.EnterTeamfight();
+        manager.Common.StartDamageTracking(gameTime: 42f, customEndTime: null);
+        manager.UpdateSerializationCondition(new IngameStateSerializationData { Scoreboard = new() { Show = false } }, 43f);
+        var during = manager.PublishState()!.State;
+        Assert.Equal(new[] { "TeamfightDamage" }, during.Overlays);
+        Assert.True(during.IsTeamfight);
+        Assert.Equal(42f, during.DamageTrackingStart);
+
+        manager.Common.ExitTeamfight();
+        manager.Common.StopDamageTracking();
+        var after = manager.PublishState()!.State;
+        Assert.Equal(new[] { "Scoreboard" }, after.Overlays);
+        Assert.False(after.IsTeamfight);
+        Assert.Null(after.DamageTrackingStart);
+    }
+
+    [Fact]
     public async Task Mocking_endpoints_refuse_without_mocking_and_change_one_flag_or_the_whole_config()
     {
         await using var host = await IngameTestHost.StartAsync();
