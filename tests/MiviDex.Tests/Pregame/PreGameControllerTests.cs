@@ -107,7 +107,8 @@ public sealed class PreGameControllerTests : IAsyncLifetime
         var redId = await teams.AddTeamAsync(new TeamWithMembers { Name = "Red Side", Tag = "RS" });
         var matches = new MatchDatabase(_database, NullLogger<MatchDatabase>.Instance);
         await matches.SetCurrentMatchAsync(await matches.AddMatchAsync(new MatchData(), [blueId, redId]));
-        Assert.True(await new GameDatabase(_database, NullLogger<GameDatabase>.Instance).StartNextGameAsync());
+        var games = new GameDatabase(_database, NullLogger<GameDatabase>.Instance);
+        Assert.True(await games.StartNextGameAsync());
 
         var (controller, lcu, state, _) = Create(_address);
         var started = new List<ChampSelectStartedEventArgs>();
@@ -151,6 +152,11 @@ public sealed class PreGameControllerTests : IAsyncLifetime
         Assert.Null(state.Current);
         Assert.True(Assert.Single(ended).ChampSelectCompleted);
         Assert.Equal("InProgress", lcu.CurrentState);
+
+        // The completed draft is the current game's: locked picks in lane order and the bans.
+        var game = (await games.GetCurrentGameAsync())!;
+        Assert.Equal(["Annie"], (await games.GetPicksInLaneOrderForTeamInGameAsync(game, blueId)).Select(c => c.Alias));
+        Assert.Equal(["Teemo"], (await games.GetBansForTeamInGameAsync(game, redId)).Select(c => c.Alias));
     }
 
     [Fact]

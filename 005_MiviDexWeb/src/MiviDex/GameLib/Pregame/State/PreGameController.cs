@@ -122,10 +122,48 @@ public class PreGameController : IDisposable
         }
 
         // Leaving champion select ends the client's state; the mock ends only by StopMocking.
-        if (_champSelectState.Current is not null && !_champSelectState.IsMock)
+        if (_champSelectState.Current is { } last && !_champSelectState.IsMock)
         {
-            _champSelectState.End(phase is "GameStart" or "InProgress");
+            bool completed = phase is "GameStart" or "InProgress";
+            _champSelectState.End(completed);
+            if (completed)
+            {
+                await SaveDraftAsync(last);
+            }
         }
+    }
+
+    /// <summary>
+    /// Stores the picks (in lane order) and bans of a completed champion select as the draft of
+    /// the current game, for each side whose team plays in that game.
+    /// </summary>
+    private async Task SaveDraftAsync(ChampSelectStateData draft)
+    {
+        var game = await _gameDb.GetCurrentGameAsync();
+        if (game is null)
+        {
+            return;
+        }
+
+        var picks = new Dictionary<uint, IEnumerable<string>>();
+        var bans = new Dictionary<uint, List<string>>();
+        foreach (var team in new[] { draft.BlueTeam, draft.RedTeam })
+        {
+            if (team.MetaData is not { } meta || game.Teams.All(t => t.TeamId != meta.TeamId))
+            {
+                continue;
+            }
+            picks[meta.TeamId] = team.Slots.Where(s => s.IsLocked && s.Champion is not null).Select(s => s.Champion!.Alias).ToList();
+            bans[meta.TeamId] = team.Bans.Where(b => b.Champion is not null).Select(b => b.Champion!.Alias).ToList();
+        }
+
+        if (picks.Count == 0)
+        {
+            return;
+        }
+        await _gameDb.SetPicksInLaneOrderInGameAsync(game.GameId, picks);
+        await _gameDb.SetBansInGameAsync(game.GameId, bans);
+        _logger.LogInformation("Stored the draft of game {GameId}", game.GameId);
     }
 
     /// <summary>
