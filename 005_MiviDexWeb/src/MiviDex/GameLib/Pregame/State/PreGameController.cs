@@ -13,7 +13,8 @@ namespace MiviDex.GameLib.Pregame.State;
 /// <summary>
 /// Follows the League client once enabled: keeps LcuState current and, while the client is in
 /// champion select, feeds its session into ChampSelectState. While champion select is mocked the
-/// client's session is not applied.
+/// client's session is not applied. A completed champion select is stored as the current game's
+/// draft.
 /// </summary>
 public class PreGameController : IDisposable
 {
