@@ -1,5 +1,7 @@
 using Microsoft.Extensions.Logging.Abstractions;
+using MiviDex.Common;
 using MiviDex.Common.Config;
+using MiviDex.Common.Data;
 using MiviDex.Common.Database;
 using MiviDex.Common.Database.Model.Match;
 using MiviDex.Common.Database.Model.Member;
@@ -332,5 +334,32 @@ public sealed class DatabaseTests : IDisposable
         await availability.ClearWindowsAsync(seasonId, 7);
         _seasons.InvalidateDraftSnapshot(seasonId);
         Assert.Empty((await _seasons.GetDraftSnapshotAsync(seasonId)).ConflictingGameIds(7));
+    }
+
+    [Fact]
+    public async Task PatchLedgerNotesTheOldestCachedVersionOfEachChampion()
+    {
+        var availability = new ChampionAvailabilityDatabase(_controller);
+        var ledgerService = new ChampionPatchLedgerService(availability, NullLogger<ChampionPatchLedgerService>.Instance);
+        StringVersion older = new(90, 1, 1), newer = new(90, 3, 1);
+        // Versions other tests left in the cache are noted first.
+        await ledgerService.RecordNewVersionsAsync();
+        try
+        {
+            ChampionDataCache.SetVersion(newer, [new ChampionData { Id = 9001, Alias = "Old" }, new ChampionData { Id = 9002, Alias = "New" }]);
+            Assert.Equal(2, await ledgerService.RecordNewVersionsAsync());
+            ChampionDataCache.SetVersion(older, [new ChampionData { Id = 9001, Alias = "Old" }]);
+            Assert.Equal(1, await ledgerService.RecordNewVersionsAsync());
+            Assert.Equal(0, await ledgerService.RecordNewVersionsAsync());
+
+            var ledger = await availability.GetLedgerAsync();
+            Assert.Equal("90.1", ledger[9001].FirstSeenPatch);
+            Assert.Equal("90.3", ledger[9002].FirstSeenPatch);
+        }
+        finally
+        {
+            ChampionDataCache.RemoveVersion(older);
+            ChampionDataCache.RemoveVersion(newer);
+        }
     }
 }
