@@ -1,5 +1,6 @@
 using System.Text.Json;
 using Microsoft.Extensions.Logging;
+using MiviDex.Common.JsonConverters;
 
 namespace MiviDex.Common.Http.WS;
 
@@ -10,7 +11,7 @@ namespace MiviDex.Common.Http.WS;
 /// </summary>
 public class DefaultWebComponentSocketServer<T> : IWebComponentSocketServer
 {
-    private static readonly JsonSerializerOptions SerializerOptions = new(JsonSerializerDefaults.Web);
+    private static readonly JsonSerializerOptions SerializerOptions = JsonSerializerOptionsFactory.Create(null);
 
     protected readonly ILogger<T> _logger;
     protected readonly Dictionary<string, WebsocketConnection> _connections = new();

@@ -1,6 +1,7 @@
 using System.Net.WebSockets;
 using System.Text.Json;
 using Microsoft.Extensions.Logging;
+using MiviDex.Common.JsonConverters;
 
 namespace MiviDex.Common.Http.WS;
 
@@ -15,9 +16,9 @@ public class WebsocketConnection : IDisposable
     private const int ReceiveBufferSize = 4096;
 
     /// <summary>
-    /// camelCase keys, matched without regard to case when reading, as the web clients send them.
+    /// The servers' message options: camelCase keys, matched without regard to case when reading.
     /// </summary>
-    private static readonly JsonSerializerOptions SerializerOptions = new(JsonSerializerDefaults.Web);
+    private static readonly JsonSerializerOptions SerializerOptions = JsonSerializerOptionsFactory.Create(null);
 
     private readonly IWebComponentSocketServer _server;
     private readonly WebSocket _socket;
