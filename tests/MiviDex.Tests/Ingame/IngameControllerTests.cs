@@ -87,7 +87,8 @@ public class IngameControllerTests
             await WaitFor(() => added.Count > 0);
             var death = state.TransitionData.DamageTracker.GetLatestEventByType(DamageEventType.Damage);
             Assert.Equal((2u, 305f), (death!.NetworkId!.Value, death.GameTime));
-            Assert.Equal(new uint[] { 2 }, manager.PublishState()!.Events!.HeroDeaths);
+            var kill = Assert.Single(manager.PublishState()!.Events!.KillFeed!);
+            Assert.Equal(("Beta#EUW", "Jinx", 305f), (kill.VictimName, kill.VictimChampion, kill.GameTime));
 
             manager.ShowDamageRecap(death.Id, ObjectiveRecapDisplayMode.Timeline, 306f);
             var shown = manager.PublishState()!.State;

@@ -1,6 +1,7 @@
 using System.Reactive.Subjects;
 using MiviDex.GameLib.Ingame.State.Serialization;
 using MiviDex.GameLib.Ingame.State.Data;
+using MiviDex.GameLib.Ingame.State.Event;
 using MiviDex.GameLib.Ingame.State.Transition;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 
@@ -77,8 +78,8 @@ public class IngameState : IStateDataSource
     }
 
     /// <summary>
-    /// Takes a new snapshot: the players are rebuilt from its heroes and every hero that died or
-    /// came back since the previous snapshot is kept for the next update.
+    /// Takes a new snapshot: the players are rebuilt from its heroes, and every hero that died
+    /// since the previous snapshot goes to the kill feed of the next update and to the damage events.
     /// </summary>
     public void Update(GameInfo snapshot)
     {
@@ -96,9 +97,17 @@ public class IngameState : IStateDataSource
             {
                 if (!before.TryGetValue(player.NetworkId, out var wasAlive) || wasAlive == player.IsAlive)
                     continue;
-                (player.IsAlive ? _pendingEvents.HeroRespawns : _pendingEvents.HeroDeaths).Add(player.NetworkId);
-                if (!player.IsAlive)
-                    deaths.Add(player);
+                if (player.IsAlive)
+                    continue;
+                deaths.Add(player);
+                (_pendingEvents.KillFeed ??= new()).Add(new KillFeedEvent
+                {
+                    VictimNetworkId = player.NetworkId,
+                    VictimName = player.Name,
+                    VictimTeam = player.Team,
+                    VictimChampion = player.Champion,
+                    GameTime = snapshot.GameTime
+                });
             }
 
             _players = players;

@@ -1,14 +1,20 @@
+using MiviDex.GameLib.Ingame.State.Event;
+using MiviDex.GameLib.Ingame.State.Internal;
+
 namespace MiviDex.GameLib.Ingame.State.Transition;
 
 /// <summary>
-/// What happened between two states handed to the overlays, for their transitions: the heroes
-/// (by network id) that died or came back to life.
+/// What happened between two states handed to the overlays, for their transitions and for the
+/// webhooks: the kills, the objectives taken and the team that took the first tower. Each is null
+/// when nothing of its kind happened.
 /// </summary>
 public sealed class TransitionEvents
 {
-    public List<uint> HeroDeaths { get; } = new();
+    public List<KillFeedEvent>? KillFeed { get; set; }
 
-    public List<uint> HeroRespawns { get; } = new();
+    public List<IngameObjectiveEvent>? Objective { get; set; }
 
-    public bool IsEmpty => HeroDeaths.Count == 0 && HeroRespawns.Count == 0;
+    public byte? FirstTower { get; set; }
+
+    public bool IsEmpty => KillFeed is null && Objective is null && FirstTower is null;
 }
