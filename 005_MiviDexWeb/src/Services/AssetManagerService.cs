@@ -116,7 +116,7 @@ public class AssetManagerService : IAssetManager, IHostedService
             var guid = Guid.NewGuid().ToString();
             fileName = $"{guid}.{format}";
         }
-        var dirInfo = Path.Combine(_rootAssetPath, logicalPath.Replace("/", "\\"));
+        var dirInfo = Path.Combine(_rootAssetPath, logicalPath.Replace('/', Path.DirectorySeparatorChar));
         Directory.CreateDirectory(dirInfo);
             
         var localFilePath = Path.Combine(dirInfo, fileName);
@@ -144,7 +144,7 @@ public class AssetManagerService : IAssetManager, IHostedService
         var format = parsed.Format;
         if (bytes == null || format == null) return (false, "");
         
-        var dirInfo = Path.Combine(_rootAssetPath, logicalPath.Replace("/", "\\"));
+        var dirInfo = Path.Combine(_rootAssetPath, logicalPath.Replace('/', Path.DirectorySeparatorChar));
         Directory.CreateDirectory(dirInfo);
         
         var nameWithoutExt = Path.GetFileNameWithoutExtension(assetName);
@@ -252,7 +252,7 @@ public class AssetManagerService : IAssetManager, IHostedService
             ? relativeUrl.Substring(_relativeAssetRoot.Length) 
             : relativeUrl;
 
-        var pathPart = cleanUrl.TrimStart('/').Replace("/", "\\");
+        var pathPart = cleanUrl.TrimStart('/').Replace('/', Path.DirectorySeparatorChar);
         
         return Path.Combine(_rootAssetPath, pathPart);
     }
