@@ -92,6 +92,14 @@ public sealed class AssetCacheTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task Realm_patch_answers_the_realm_version_or_not_found()
+    {
+        var patch = JsonNode.Parse(await _client.GetStringAsync("/api/realms/EUW1/patch"))!;
+        Assert.Equal("14.23.1", patch["version"]!.GetValue<string>());
+        Assert.Equal(HttpStatusCode.NotFound, (await _client.GetAsync("/api/realms/XX1/patch")).StatusCode);
+    }
+
+    [Fact]
     public async Task Version_missing_a_file_is_failed_until_a_later_job_completes_it()
     {
         var version = new StringVersion(14, 23, 0);
