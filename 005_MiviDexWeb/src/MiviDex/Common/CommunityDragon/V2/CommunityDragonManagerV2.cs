@@ -196,7 +196,7 @@ public sealed class CommunityDragonManagerV2 : IHostedService
             });
             return failed == 0;
         }
-        catch (Exception ex) when (ex is HttpRequestException or IOException or JsonException)
+        catch (Exception ex) when (ex is HttpRequestException or IOException or JsonException or OperationCanceledException)
         {
             _logger.LogError(ex, "Failed to cache game version {Version}", VersionKey(key));
             _status[key] = File.Exists(Path.Combine(VersionFolder(key), SummaryFileName))
@@ -205,7 +205,7 @@ public sealed class CommunityDragonManagerV2 : IHostedService
             Update(s => s with
             {
                 State = CacheJobState.Failed, Phase = CacheJobPhase.None, Readiness = CacheReadiness.Missing,
-                ErrorCode = ex.GetType().Name, ErrorDetail = ex.Message, Retryable = ex is HttpRequestException
+                ErrorCode = ex.GetType().Name, ErrorDetail = ex.Message, Retryable = ex is HttpRequestException or OperationCanceledException
             });
             return false;
         }
