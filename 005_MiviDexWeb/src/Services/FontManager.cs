@@ -16,7 +16,10 @@ namespace MiviDex.Web.Services;
 public class FontManager(
     ILogger<FontManager> logger) : IHostedService
 {
-    private const string GOOGLE_FONTS_API = "https://www.googleapis.com/webfonts/v1/webfonts?key=YOUR_GOOGLE_FONTS_API_KEY";
+    /// <summary>
+    /// The Google Fonts catalogue address (with the API key); a run or a test may point it elsewhere.
+    /// </summary>
+    public static string GoogleFontsApi { get; set; } = "https://www.googleapis.com/webfonts/v1/webfonts?key=YOUR_GOOGLE_FONTS_API_KEY";
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Naming Styles", Justification = "<Pending>")]
     public record FontFamilies(
@@ -74,7 +77,7 @@ public class FontManager(
 
         try
         {
-            var response = await httpClient.GetAsync(GOOGLE_FONTS_API, ct);
+            var response = await httpClient.GetAsync(GoogleFontsApi, ct);
             // On a non-success status, the previous catalogue stays in place and no event is
             // raised.
             if (!response.IsSuccessStatusCode)
