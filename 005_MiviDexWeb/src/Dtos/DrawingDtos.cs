@@ -8,7 +8,7 @@ namespace MiviDex.Web.Dtos;
 /// Full drawing-tool property bag served to local telestrator tool
 /// clients.
 /// </summary>
-public class DrawingPropertiesDto : IRpcSerializable<DrawingPropertiesDto>
+public partial class DrawingPropertiesDto : IRpcSerializable<DrawingPropertiesDto>
 {
     /// <summary>
     /// Ignores the config for everything except the vanish time and time mode, so a fresh tool
@@ -77,7 +77,7 @@ public class DrawingPropertiesDto : IRpcSerializable<DrawingPropertiesDto>
 /// One candidate anchor/look-at target listed in
 /// <see cref="DrawingPropertiesDto.AnchorTargets"/>.
 /// </summary>
-public class DrawingAnchorTargetDto : IRpcSerializable<DrawingAnchorTargetDto>
+public partial class DrawingAnchorTargetDto : IRpcSerializable<DrawingAnchorTargetDto>
 {
     /// <summary>
     /// Matched against SelectedAnchorNetworkId and CameraLockNetworkId, where 0 means no target.
