@@ -33,13 +33,17 @@ public sealed class RpcLoopbackServer : IAsyncDisposable
 
     public RpcPairingTokenStore PairingTokens => _app.Services.GetRequiredService<RpcPairingTokenStore>();
 
-    public static async Task<RpcLoopbackServer> StartAsync()
+    public RpcWebSocketServer RpcServer => _app.Services.GetRequiredService<RpcWebSocketServer>();
+
+    /// <param name="register">Adds further services and registers their dispatchers on the router.</param>
+    public static async Task<RpcLoopbackServer> StartAsync(Action<IServiceCollection>? services = null, Action<RpcRouter>? register = null)
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
         builder.Services.AddSingleton<IRpcSerializerProvider>(new HybridRpcSerializerProvider());
         builder.Services.AddFlatBuffersRpc();
         builder.Services.AddScoped<IPingRpc, PingRpcImpl>();
+        services?.Invoke(builder.Services);
         var app = builder.Build();
         app.UseWebSockets();
         app.Map("/ws/rpc", context => context.RequestServices.GetRequiredService<RpcWebSocketServer>().AcceptAsync(context));
@@ -51,6 +55,7 @@ public sealed class RpcLoopbackServer : IAsyncDisposable
         router.RegisterDispatcher<IPingRpc>(PingRpcDispatcher.Instance);
         router.RegisterDispatcher<IDrawingRpc>(DrawingRpcDispatcher.Instance);
         router.RegisterImplementationFactory(typeof(IDrawingRpc), _ => server.Drawing);
+        register?.Invoke(router);
         return server;
     }
 
