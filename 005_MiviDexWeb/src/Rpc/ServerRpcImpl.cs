@@ -10,6 +10,7 @@ using MiviDex.Common.Config;
 using MiviDex.Web.Rpc.Generated;
 using MiviDex.Web.Services;
 using Serilog;
+using ILogger = Serilog.ILogger;
 
 namespace MiviDex.Web.Rpc;
 
@@ -599,7 +600,7 @@ public class ServerRpcImpl : IServerRpc
             throw new RpcException(503, "Not connected to server");
         }
 
-        var args = new ClaimHost_Args { RoomName = roomName };
+        var args = new MiviDex.Rpc.Contracts.Generated.ClaimHost_Args { RoomName = roomName };
         var bytes = _serializer.Serialize(args).ToArrayAndDispose();
         await rpcClient.CallRawAsync("room.claim_host", bytes);
 
@@ -622,7 +623,7 @@ public class ServerRpcImpl : IServerRpc
             throw new RpcException(503, "Not connected to server");
         }
 
-        var args = new ReleaseHost_Args { RoomName = roomName };
+        var args = new MiviDex.Rpc.Contracts.Generated.ReleaseHost_Args { RoomName = roomName };
         var bytes = _serializer.Serialize(args).ToArrayAndDispose();
         await rpcClient.CallRawAsync("room.release_host", bytes);
 

@@ -80,7 +80,7 @@ public class RoomRoleReconciler
     private void ApplyHostCameraBroadcast(RoomMemberDto? activeHost)
     {
         // Only the active host's camera-broadcast state matters here — never our own.
-        var hostCameraBroadcast = activeHost?.CameraBroadcast ?? RoomCameraBroadcast.None;
+        var hostCameraBroadcast = (RoomCameraBroadcast)(activeHost?.CameraBroadcast ?? (int)RoomCameraBroadcast.Unknown);
         _ = SetHostCameraBroadcastAsync(hostCameraBroadcast);
     }
 
