@@ -16,12 +16,10 @@ using MiviDex.Web.Websocket;
 using MiviDex.Web.Websocket.Messages;
 using MiviDex.Web.Websocket.Messages.PostGame;
 using MiviDex.Web.Websocket.Messages.ChampionSelect;
-using MiviDex.Web.Websocket.Messages.ChampionSelect.V3;
 using MiviDex.Web.Services;
 using MiviDex.Web.Services.Telemetry;
 using MiviDex.Web.Utils;
 using MiviDex.GameLib.PostGame.Stats;
-using MiviDex.GameLib.ChampionSelect;
 using Microsoft.AspNetCore.Mvc;
 
 namespace MiviDex.Web.Controllers.PostGame;
