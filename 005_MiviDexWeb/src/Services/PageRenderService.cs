@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using PuppeteerSharp;
 
@@ -7,12 +8,19 @@ public class PageRenderService : IAsyncDisposable
 {
     private readonly ILogger<PageRenderService> _logger;
     private readonly SemaphoreSlim _browserLock;
+    private readonly string? _configuredBrowserPath;
     private IBrowser? _browser;
 
-    public PageRenderService(ILogger<PageRenderService> logger)
+    /// <summary>
+    /// The setting "PageRender:BrowserPath" names the browser to drive; off Windows it defaults to
+    /// Debian's /usr/bin/chromium.
+    /// </summary>
+    public PageRenderService(ILogger<PageRenderService> logger, IConfiguration? configuration = null)
     {
         _logger = logger;
         _browserLock = new SemaphoreSlim(1, 1);
+        _configuredBrowserPath = configuration?["PageRender:BrowserPath"]
+            ?? (OperatingSystem.IsWindows() ? null : "/usr/bin/chromium");
     }
 
     private async Task<IBrowser> GetBrowserAsync()
@@ -33,7 +41,7 @@ public class PageRenderService : IAsyncDisposable
             // A closed browser is disposed before it is replaced.
             _browser?.Dispose();
 
-            var systemBrowser = FindSystemBrowser();
+            var systemBrowser = FindSystemBrowser(_configuredBrowserPath);
             if (systemBrowser != null)
             {
                 _logger.LogInformation("Using system browser at: {Path}", systemBrowser);
@@ -67,17 +75,18 @@ public class PageRenderService : IAsyncDisposable
         }
     }
 
-    private static string? FindSystemBrowser()
+    private static string? FindSystemBrowser(string? configuredPath)
     {
         string[] candidates =
         [
+            .. configuredPath is null ? Array.Empty<string>() : [configuredPath],
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Microsoft", "Edge", "Application", "msedge.exe"),
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Microsoft", "Edge", "Application", "msedge.exe"),
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Google", "Chrome", "Application", "chrome.exe"),
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Google", "Chrome", "Application", "chrome.exe")
         ];
 
-        // The first existing path wins, so the Edge locations are tried before the Chrome ones.
+        // The first existing path wins: the configured browser, then Edge, then Chrome.
         return candidates.FirstOrDefault(File.Exists);
     }
 
