@@ -261,8 +261,8 @@ public sealed partial class CompanionRpcImpl : ICompanionRpc
                 componentType,
                 matchId: matchId,
                 gameId: gameId,
-                team: normalizedScope == "team" ? team : normalizedScope == "player" ? Team.Blue : null,
-                playerPosition: normalizedScope == "player" ? (byte)playerIndex : null);
+                teamSide: normalizedScope == "team" ? team : normalizedScope == "player" ? Team.Blue : null,
+                playerIndex: normalizedScope == "player" ? (byte)playerIndex : null);
             // Pinning stops the mock rotation from replacing the component the remote just chose.
             // ClearPostgameComponent unpins it again.
             _postgameMockRotation.PinExternal(componentType);
@@ -285,7 +285,7 @@ public sealed partial class CompanionRpcImpl : ICompanionRpc
                     componentType,
                     matchId: previousGame.MatchId,
                     gameId: previousGame.GameId,
-                    team: normalizedScope == "team" ? team : null);
+                    teamSide: normalizedScope == "team" ? team : null);
             }
         }
 
