@@ -12,6 +12,7 @@ using MiviDex.Common.Database.Model.Team;
 using MiviDex.Common.Style;
 using MiviDex.Common.Style.Serialization;
 using MiviDex.GameLib;
+using MiviDex.GameLib.PostGame.State;
 using MiviDex.Tests.Database;
 using MiviDex.Web.Services;
 using MiviDex.Web.Websocket;
@@ -130,6 +131,29 @@ public sealed class PostGameWebControllerTests : IAsyncLifetime
         Assert.Equal(HttpStatusCode.OK, cleared.StatusCode);
         Assert.Equal("", await cleared.Content.ReadAsStringAsync());
         Assert.Equal("", (await GetJson("api/postgame/mock/component")).GetProperty("pinnedComponent").GetString());
+    }
+
+    [Fact]
+    public async Task The_mock_rotation_puts_the_post_game_overlays_on_air_in_turn_until_one_is_pinned()
+    {
+        GrantPostGameView();
+        var rotation = _host.Get<PostGameMockRotationService>();
+        Assert.False(rotation.RotateNext());
+
+        await _client.PostAsync("api/postgame/mock/true", null);
+        Assert.True(rotation.RotateNext());
+        var first = (await GetJson("api/postgame/active-component")).GetProperty("componentName").GetString();
+        Assert.True(rotation.RotateNext());
+        var second = (await GetJson("api/postgame/active-component")).GetProperty("componentName").GetString();
+        Assert.NotEqual(first, second);
+
+        Assert.Equal(HttpStatusCode.OK, (await _client.PostAsync($"api/postgame/mock/component/{first}/true", null)).StatusCode);
+        Assert.False(rotation.RotateNext());
+        Assert.Equal(first, (await GetJson("api/postgame/active-component")).GetProperty("componentName").GetString());
+
+        // Pinning is refused once mocking is off.
+        await _client.PostAsync("api/postgame/mock/false", null);
+        Assert.Equal(HttpStatusCode.BadRequest, (await _client.PostAsync($"api/postgame/mock/component/{second}/true", null)).StatusCode);
     }
 
     [Fact]
