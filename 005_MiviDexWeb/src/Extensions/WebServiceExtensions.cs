@@ -247,6 +247,7 @@ public static class WebServiceExtensions
             .ConfigurePrimaryHttpMessageHandler(_ => new HttpClientHandler { AllowAutoRedirect = false })
             .ConfigureHttpClient((_, client) => client.Timeout = TimeSpan.FromSeconds(10));
         services.AddSingleton<WebhookDeliveryService>();
+        services.AddSingleton<IWebhookService>(static sp => sp.GetRequiredService<WebhookDeliveryService>());
         services.AddSingleton<WebhookDispatchService>();
         // The dispatcher registered as a singleton is the same instance the host runs, so callers
         // enqueue into the running service.

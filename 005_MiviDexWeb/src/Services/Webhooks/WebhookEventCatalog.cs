@@ -22,7 +22,7 @@ public static class WebhookEventCatalog
     public const string TestEvent = "webhook.test";
 
     /// <summary>
-    /// The prefix is not used by IsSubscribed, which matches bare category tokens.
+    /// Every category token starts with this prefix (WebhookEventCategory.Token).
     /// </summary>
     public const string CategoryPrefix = "category:";
 
@@ -47,13 +47,13 @@ public static class WebhookEventCatalog
     public static readonly WebhookEventCategory[] Categories =
     {
         new(
-            Token: "champselect",
+            Id: "champselect",
             Events: new[] { ChampSelectStarted, ChampSelectAction, ChampSelectEnded }),
         new(
-            Token: "game-lifecycle",
+            Id: "game-lifecycle",
             Events: new[] { GameStarted, GamePaused, GameResumed, GameEnded, GameFinished }),
         new(
-            Token: "game-action",
+            Id: "game-action",
             Events: new[] { GameKill, GameObjective, GameFirstTower }),
     };
 
@@ -81,7 +81,7 @@ public static class WebhookEventCatalog
             return true;
         }
 
-        // Only bare tokens match here, for example "game-action" covers "game.kill"; an event in
+        // Category tokens match here, for example "category:game-action" covers "game.kill"; an event in
         // no category can only match by exact name.
         return CategoryTokenByEvent.TryGetValue(eventName, out string? token)
                && subscription.Contains(token);
