@@ -3,7 +3,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using MiviDex.Common.CustomOverlay;
 using MiviDex.Web.Services;
-using MiviDex.Web.Utility;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.Primitives;
 
@@ -68,7 +67,7 @@ public partial class CustomOverlayRoutingMiddleware
         CustomOverlayManager.CustomOverlayChanged += static (_, e) =>
         {
             var activePaths = e.Overlays
-                .Where(o => o.Mode != CustomOverlayMode.DevServer && Directory.Exists(o.SourcePath))
+                .Where(o => o.Mode != CustomOverlayMode.Dev && Directory.Exists(o.SourcePath))
                 .Select(o => Path.GetFullPath(o.SourcePath))
                 .ToHashSet(StringComparer.OrdinalIgnoreCase);
 
@@ -86,7 +85,7 @@ public partial class CustomOverlayRoutingMiddleware
                 s_watchers.TryAdd(watchedPath, CreateWatcher(watchedPath));
 
             foreach (var stalePrefix in s_rewriteCache.Keys.Where(k => !activePaths.Any(p => k.StartsWith(p, StringComparison.OrdinalIgnoreCase))).ToList())
-                s_rewriteCache.TryRemove(stalePrefix, out _);
+                s_rewriteCache.TryRemove(stalePrefix, out var _);
         };
     }
 
@@ -139,7 +138,7 @@ public partial class CustomOverlayRoutingMiddleware
         s_staticLogger = _logger; // Share logger with static callbacks running outside request scope
         var started = 0;
         foreach (var overlay in _overlayManager.GetAll()
-            .Where(o => o.Mode != CustomOverlayMode.DevServer && Directory.Exists(o.SourcePath)))
+            .Where(o => o.Mode != CustomOverlayMode.Dev && Directory.Exists(o.SourcePath)))
         {
             var sourcePath = Path.GetFullPath(overlay.SourcePath);
             if (s_watchers.TryAdd(sourcePath, CreateWatcher(sourcePath)))
@@ -179,7 +178,7 @@ public partial class CustomOverlayRoutingMiddleware
             return;
         }
 
-        if (overlay.Mode == CustomOverlayMode.DevServer)
+        if (overlay.Mode == CustomOverlayMode.Dev)
         {
             LogRoutingToDev(_logger, slug);
             await ProxyToDevServerAsync(context, overlay);

@@ -81,7 +81,7 @@ public class CustomOverlayDevServerManager : IHostedService, IDisposable
             // is only stored.
             var socket = _services.GetService<WebUISocketServer>();
             // Not awaited, so the try only catches synchronous failures.
-            socket?.BroadcastAsync(new CustomOverlayDevServerLogMessage(overlayId, entry));
+            socket?.BroadcastAsync(new CustomOverlayDevServerLogMessage { OverlayId = overlayId.ToString(), Entry = entry });
         }
         catch (Exception ex)
         {
