@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MiviDex.Rpc;
-using FlatSharp.Attributes;
 
 namespace MiviDex.Web.Rpc;
 
@@ -17,7 +16,7 @@ public class NotificationDto : IRpcSerializable<NotificationDto>
     public static IRpcSerializer<NotificationDto> Serializer { get; } = new NotificationDto__Serializer();
 
     /// <summary>
-    /// Field indices 1 to 5 must match between WriteFields and Deserialize.
+    /// Field indices 1 to 6 must match between WriteFields and Deserialize.
     /// </summary>
     sealed class NotificationDto__Serializer : IRpcSerializer<NotificationDto>
     {
@@ -25,8 +24,8 @@ public class NotificationDto : IRpcSerializable<NotificationDto>
         {
             var writer = new FlatBufferWriter();
             WriteFields(writer, value);
-            // 6 is one past the highest field index written, so it covers fields 1 to 5.
-            return writer.Finish(6);
+            // 7 is one past the highest field index written, so it covers fields 1 to 6.
+            return writer.Finish(7);
         }
 
         public void WriteFields(FlatBufferWriter writer, NotificationDto value)
@@ -41,6 +40,8 @@ public class NotificationDto : IRpcSerializable<NotificationDto>
                 writer.WriteString(4, value.DeclineLabel);
             }
             writer.WriteStringVector(5, value.Args);
+            // The id travels as text: the client answers Respond with it.
+            writer.WriteString(6, value.Id.ToString());
         }
 
         public NotificationDto Deserialize(FlatBufferReader reader)
@@ -52,6 +53,7 @@ public class NotificationDto : IRpcSerializable<NotificationDto>
             obj.DeclineLabel = reader.ReadString(4);
             // A missing Args vector becomes an empty list, so callers never see null.
             obj.Args = reader.ReadStringVector(5) ?? new List<string>();
+            obj.Id = Guid.TryParse(reader.ReadString(6), out var id) ? id : Guid.Empty;
             return obj;
         }
     }

@@ -148,13 +148,15 @@ public class NotificationRpcImpl: INotificationRpc, INotificationRelay {
                 _logger.LogWarning("Failed to write notification to subscriber channel {SubId}", subId);
         }
 
-        _uiSocket?.Broadcast(new ApplicationNotificationMessage(
+        var message = new ApplicationNotificationMessage(
             dto.Id,
             dto.Title,
             dto.Message,
             dto.AcceptLabel,
             dto.DeclineLabel,
-            [..dto.Args]));
+            [..dto.Args]);
+        lock (_allNotifications) _allNotifications.Add(message);
+        _uiSocket?.Broadcast(message);
     }
 
     private async IAsyncEnumerable<NotificationDto> ChannelToAsyncEnumerable(

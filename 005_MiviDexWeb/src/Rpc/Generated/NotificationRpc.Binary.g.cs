@@ -16,17 +16,19 @@ public sealed class Respond_Args : IRpcSerializable<Respond_Args>
         {
             var builder = new FlatBufferWriter();
             WriteFields(builder, value);
-            return builder.Finish(2);
+            return builder.Finish(3);
         }
 
         public void WriteFields(FlatBufferWriter writer, Respond_Args value)
         {
             writer.WriteBool(1, value.Accepted);
+            writer.WriteString(2, value.Id.ToString());
         }
 
         public Respond_Args Deserialize(FlatBufferReader reader) => new()
         {
             Accepted = reader.ReadBool(1),
+            Id = Guid.TryParse(reader.ReadString(2), out var id) ? id : Guid.Empty,
         };
     }
 }

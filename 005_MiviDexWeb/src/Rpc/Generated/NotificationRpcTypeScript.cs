@@ -10,7 +10,7 @@ import { RpcClient, FlatBufferReader, FlatBufferWriter } from '@nordetec/rpc';
 import type { RpcSubscription } from '@nordetec/rpc';
 
 export interface NotificationDto {
-  id: unknown;
+  id: string;
   title: string;
   message: string;
   acceptLabel: string;
@@ -20,7 +20,7 @@ export interface NotificationDto {
 
 function decodeNotificationDto(r: FlatBufferReader): NotificationDto {
   return {
-    id: undefined as any,
+    id: r.readString(6) ?? '',
     title: r.readString(1) ?? '',
     message: r.readString(2) ?? '',
     acceptLabel: r.readString(3) ?? '',
@@ -36,23 +36,25 @@ function buildNotificationDto_Args(v: NotificationDto): Uint8Array {
   writer.writeString(3, v.acceptLabel);
   writer.writeString(4, v.declineLabel);
   writer.writeStringVector(5, v.args);
-  return writer.finish(6);
+  writer.writeString(6, v.id);
+  return writer.finish(7);
 }
 
 export interface RespondParams {
-  id: unknown;
+  id: string;
   accepted: boolean;
 }
 
 function buildRespond_Args(v: RespondParams): Uint8Array {
   const writer = new FlatBufferWriter();
   writer.writeBool(1, v.accepted);
-  return writer.finish(2);
+  writer.writeString(2, v.id);
+  return writer.finish(3);
 }
 
 export interface NotifyRpc {
   subscribe(): Promise<RpcSubscription<NotificationDto>>;
-  respond(id: unknown, accepted: boolean): Promise<void>;
+  respond(id: string, accepted: boolean): Promise<void>;
 }
 
 export function createNotifyRpc(client: RpcClient): NotifyRpc {
