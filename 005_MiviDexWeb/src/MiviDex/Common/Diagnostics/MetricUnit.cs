@@ -1,0 +1,10 @@
+namespace MiviDex.Common.Diagnostics;
+
+public enum MetricUnit
+{
+    Count,
+    Milliseconds,
+    Bytes,
+    BytesPerSecond,
+    Percent,
+}
