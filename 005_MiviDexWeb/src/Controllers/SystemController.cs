@@ -31,7 +31,7 @@ public class SystemController : Controller
         try
         {
             var fullPath = Path.GetFullPath(folderPath);
-            if (File.Exists(fullPath))
+            if (System.IO.File.Exists(fullPath))
             {
                 fullPath = Path.GetDirectoryName(fullPath) ?? fullPath;
             }
@@ -72,7 +72,7 @@ public class SystemController : Controller
         try
         {
             var fullPath = Path.GetFullPath(filePath);
-            if (!File.Exists(fullPath))
+            if (!System.IO.File.Exists(fullPath))
             {
                 var dir = Path.GetDirectoryName(fullPath);
                 if (dir != null && Directory.Exists(dir))
