@@ -3,7 +3,7 @@ using MiviDex.Rpc;
 namespace MiviDex.Web.Rpc;
 
 [RpcTable]
-public class LocalizedTextDto
+public partial class LocalizedTextDto
 {
     /// <summary>
     /// Empty by default rather than null, so serialized tables never carry missing strings.
@@ -13,7 +13,7 @@ public class LocalizedTextDto
 }
 
 [RpcTable]
-public class AdvisoryDto
+public partial class AdvisoryDto
 {
     public string Id { get; set; } = "";
     /// <summary>
