@@ -6,7 +6,7 @@ namespace MiviDex.Web.Rpc;
 /// Result of a caster command as returned to the panel; a 401 failure is thrown instead of being
 /// returned here.
 /// </summary>
-public class CasterCommandResultDto : IRpcSerializable<CasterCommandResultDto>
+public partial class CasterCommandResultDto : IRpcSerializable<CasterCommandResultDto>
 {
     /// <summary>Whether the command was accepted.</summary>
     public bool Ok { get; set; }
