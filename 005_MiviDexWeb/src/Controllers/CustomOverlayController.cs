@@ -362,8 +362,8 @@ public class CustomOverlayController : Controller
     /// Export a static overlay as a .lboverlay package.
     /// </summary>
     [HttpGet("{id:guid}/export")]
-    [Produces("application/x.bb.lboverlay")]
-    [ProducesResponseType(200)]
+    // Only the file answer is a package; with [Produces] the JSON errors below came out as 406.
+    [ProducesResponseType(typeof(FileStreamResult), 200, "application/x.bb.lboverlay")]
     [ProducesResponseType(400)]
     [ProducesResponseType(404)]
     public async Task<IActionResult> Export(Guid id, CancellationToken cancellationToken)
