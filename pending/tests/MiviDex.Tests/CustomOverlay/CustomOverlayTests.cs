@@ -42,6 +42,7 @@ public sealed class CustomOverlayTests : IAsyncLifetime
         builder.Services.AddHttpClient();
         builder.Services.AddSingleton<AWSCredentials>(new AnonymousAWSCredentials());
         builder.Services.AddSingleton<ICredentialsValidationService, NoSession>();
+        builder.Services.AddSingleton(new CustomOverlaysConfig());
         builder.Services.AddSingleton<CustomOverlayManager>();
         builder.Services.AddSingleton<CustomOverlayPackageService>();
         builder.Services.AddSingleton<CustomOverlayCloudSyncService>();

@@ -8,7 +8,7 @@ namespace MiviDex.Common.CustomOverlay;
 /// Keeps the registered custom overlays in customoverlays.json and tells listeners (the UI
 /// socket, the /custom middleware, the dev server manager) after every change.
 /// </summary>
-public class CustomOverlayManager
+public class CustomOverlayManager(CustomOverlaysConfig config)
 {
     /// <summary>Raised with the whole list after an overlay is added, changed or removed.</summary>
     public static event EventHandler<CustomOverlayChangedEventArgs>? CustomOverlayChanged;
@@ -17,7 +17,7 @@ public class CustomOverlayManager
     public static string PackagesPath => Path.Combine(ConfigUtils.DataPath, "CustomOverlays");
 
     private readonly Lock _lock = new();
-    private readonly CustomOverlaysConfig _config = ConfigUtils.LoadConfig<CustomOverlaysConfig>();
+    private readonly CustomOverlaysConfig _config = config;
 
     public List<CustomOverlay> GetAll()
     {
