@@ -115,6 +115,13 @@ public sealed class WebhookDeliveryTests : IAsyncLifetime
         // /api/webhooks takes only https targets.
         var plain = new { name = "x", url = "http://example.com/hook", secret = "s", events = new string[0] };
         Assert.Equal(HttpStatusCode.BadRequest, (await _client.PostAsJsonAsync("/api/webhooks", plain)).StatusCode);
+        // A literal loopback address is refused even over https.
+        var loopback = new { name = "x", url = "https://127.0.0.1:9/hook", secret = "s", events = new string[0] };
+        Assert.Equal(HttpStatusCode.BadRequest, (await _client.PostAsJsonAsync("/api/webhooks", loopback)).StatusCode);
+        var accepted = await _client.PostAsJsonAsync("/api/webhooks", new { name = "x", url = "https://[2001:db8::1]/hook", secret = "s", events = new[] { "game.kill" } });
+        Assert.Equal(HttpStatusCode.Created, accepted.StatusCode);
+        var acceptedId = JsonDocument.Parse(await accepted.Content.ReadAsStringAsync()).RootElement.GetProperty("id").GetString();
+        Assert.Equal(HttpStatusCode.NoContent, (await _client.DeleteAsync($"/api/webhooks/{acceptedId}")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await _client.DeleteAsync("/api/webhooks/none")).StatusCode);
     }
 }

@@ -251,7 +251,28 @@ public class WebhookDeliveryService : IWebhookService, IDisposable
         {
             return "URL must be an absolute URL";
         }
-        return uri.Scheme == Uri.UriSchemeHttps ? null : "URL must use https";
+        if (uri.Scheme != Uri.UriSchemeHttps)
+        {
+            return "URL must use https";
+        }
+        // A literal address skips the controller's DNS check, so the private ranges are refused here.
+        return System.Net.IPAddress.TryParse(uri.Host.Trim('[', ']'), out var ip) && IsPrivateLiteral(ip)
+            ? $"URL host {uri.Host} is a private/loopback/link-local address; webhook targets must be publicly reachable."
+            : null;
+    }
+
+    private static bool IsPrivateLiteral(System.Net.IPAddress ip)
+    {
+        if (ip.IsIPv4MappedToIPv6) ip = ip.MapToIPv4();
+        if (System.Net.IPAddress.IsLoopback(ip) || ip.Equals(System.Net.IPAddress.Any) || ip.Equals(System.Net.IPAddress.IPv6Any) || ip.IsIPv6LinkLocal)
+        {
+            return true;
+        }
+        var b = ip.GetAddressBytes();
+        return b.Length == 16
+            ? (b[0] & 0xfe) == 0xfc
+            : b[0] is 0 or 10 || (b[0] == 172 && (b[1] & 0xf0) == 16) || (b[0] == 192 && b[1] == 168)
+              || (b[0] == 169 && b[1] == 254) || (b[0] == 100 && (b[1] & 0xc0) == 64);
     }
 
     private static string? ValidateEvents(List<string>? events)
