@@ -17,7 +17,10 @@ public sealed class CustomOverlayCloudSyncService
 {
 	private static readonly RegionEndpoint SERVICE_REGION = RegionEndpoint.EUCentral1;
 	private const string SERVICE_EXECUTE_API = "execute-api";
-	private const string BASE_URL = "https://overlay-sync-api.example/";
+	/// <summary>
+	/// The overlay sync endpoint of the cloud; a run or a test may point it elsewhere.
+	/// </summary>
+	public static string BaseUrl { get; set; } = "https://overlay-sync-api.example/";
 	private const string OVERLAY_SYNC_PATH = "overlay-sync/";
 	private const string AWS_EXECUTE_API_CLIENT_NAME = "aws-execute-api";
 
@@ -72,7 +75,7 @@ public sealed class CustomOverlayCloudSyncService
 
 		try
 		{
-			var url = new Uri(BASE_URL + OVERLAY_SYNC_PATH + "list");
+			var url = new Uri(BaseUrl + OVERLAY_SYNC_PATH + "list");
 
 			var response = await client.GetAsync(url, SERVICE_REGION.SystemName, SERVICE_EXECUTE_API, _awsCredentials, cancellationToken);
 
@@ -155,7 +158,7 @@ public sealed class CustomOverlayCloudSyncService
 			var content = new StringContent(json, Encoding.UTF8, "application/json");
 
 			var uploadUrlResponse = await client.PostAsync(
-				new Uri(BASE_URL + OVERLAY_SYNC_PATH + "upload"),
+				new Uri(BaseUrl + OVERLAY_SYNC_PATH + "upload"),
 				content,
 				SERVICE_REGION.SystemName,
 				SERVICE_EXECUTE_API,
@@ -192,7 +195,7 @@ public sealed class CustomOverlayCloudSyncService
 
 			// Step 5: Confirm upload
 			var confirmResponse = await client.PostAsync(
-				new Uri(BASE_URL + OVERLAY_SYNC_PATH + $"confirm/{uploadUrlResult.Id}"),
+				new Uri(BaseUrl + OVERLAY_SYNC_PATH + $"confirm/{uploadUrlResult.Id}"),
 				new StringContent("{}", Encoding.UTF8, "application/json"),
 				SERVICE_REGION.SystemName,
 				SERVICE_EXECUTE_API,
@@ -238,7 +241,7 @@ public sealed class CustomOverlayCloudSyncService
 
 			// Step 1: Get download URL
 			var downloadUrlResponse = await client.GetAsync(
-				new Uri(BASE_URL + OVERLAY_SYNC_PATH + $"download/{cloudId}"),
+				new Uri(BaseUrl + OVERLAY_SYNC_PATH + $"download/{cloudId}"),
 				SERVICE_REGION.SystemName,
 				SERVICE_EXECUTE_API,
 				_awsCredentials,
