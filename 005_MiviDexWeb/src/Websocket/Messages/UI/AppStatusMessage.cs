@@ -63,6 +63,8 @@ namespace MiviDex.Web.Websocket.Messages.UI
 
         public AppStatusPhaseSnapshot Postgame { get; init; } = new();
 
+        public AppStatusPhaseSnapshot Replay { get; init; } = new();
+
         public AppStatusAssetCacheSnapshot AssetCache { get; init; } = new();
 
         public AppStatusLifecycleSnapshot Lifecycle { get; init; } = new();
