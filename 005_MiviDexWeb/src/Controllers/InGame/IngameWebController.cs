@@ -1,14 +1,13 @@
 using Farsight.Auth;
 using MiviDex.Common.Data.AppState;
 using MiviDex.Common.Database;
-using MiviDex.Common.Definitions.Data;
-using MiviDex.Common.Definitions.Locale;
 using MiviDex.Common.Telemetry;
 using MiviDex.GameLib.Ingame;
 using MiviDex.GameLib.Ingame.State;
 using MiviDex.GameLib.Ingame.State.Serialization;
 using MiviDex.GameLib.Ingame.State.Data;
 using MiviDex.Web.Services;
+using Hotkey = MiviDex.Common.Hotkey;
 using MiviDex.Web.Services.Telemetry;
 using MiviDex.Web.Utils;
 using NordeTecIPC.LeagueBroadcast.Snapshot;

@@ -5,6 +5,7 @@ using System.Linq;
 using MiviDex.Common.Auth.Filters;
 using MiviDex.Common.Config;
 using MiviDex.Common.Style;
+using MiviDex.Common.Style.Set;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using MiviDex.Web.Utils;
@@ -34,9 +35,9 @@ public class LFrameController : Controller
     [HttpGet("icons")]
     public IActionResult GetIcons()
     {
-        _logger.LogTrace("Getting LFrame icons for active set {ActiveSet}", _activeSet.ActiveSets[Set.SetPhaseType.InGame]);
+        _logger.LogTrace("Getting LFrame icons for active set {ActiveSet}", _activeSet.ActiveSets[SetPhaseType.InGame]);
 
-        var activeSetName = _activeSet.ActiveSets[Set.SetPhaseType.InGame];
+        var activeSetName = _activeSet.ActiveSets[SetPhaseType.InGame];
         if (string.IsNullOrEmpty(activeSetName))
         {
             _logger.LogWarning("No active set configured during LFrame icon retrieval");

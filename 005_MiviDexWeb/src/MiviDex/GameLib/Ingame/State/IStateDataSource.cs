@@ -23,6 +23,11 @@ public interface IStateDataSource
     IReadOnlyList<TabPlayer> Players { get; }
 
     /// <summary>
+    /// The players' in-game names by team (Order, Chaos), each in the order the overlays show them.
+    /// </summary>
+    Dictionary<Team, List<string>> OrderedHeroNamesByTeam { get; }
+
+    /// <summary>
     /// What the game keeps from state to state: damage events and the teams' holdings.
     /// </summary>
     TransitionData TransitionData { get; }
