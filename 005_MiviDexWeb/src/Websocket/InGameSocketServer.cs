@@ -30,7 +30,7 @@ public class InGameSocketServer : IWebComponentSocketServer
     public event EventHandler<ConnectionEventArgs>? ClientConnected;
     public event EventHandler<ConnectionEventArgs>? ClientDisconnected;
 
-    private readonly ILogger<WebUISocketServer> _logger;
+    private readonly ILogger<InGameSocketServer> _logger;
     private readonly ConcurrentDictionary<string, WebsocketConnection> _connections = new();
     private readonly Lock _connectionsLock = new();
     private readonly IngameController _ingameController;
@@ -42,7 +42,7 @@ public class InGameSocketServer : IWebComponentSocketServer
     private readonly JsonSerializerOptions _frontendStateSerializationOptions;
     private long _lastPublishTimestamp;
 
-    public InGameSocketServer(ILogger<WebUISocketServer> logger, IngameController ingameController,
+    public InGameSocketServer(ILogger<InGameSocketServer> logger, IngameController ingameController,
         StyleVariantManager styleVariantManager, IFeatureProvider featureProvider)
     {
         _logger = logger;
