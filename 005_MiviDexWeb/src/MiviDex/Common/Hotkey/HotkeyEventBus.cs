@@ -17,6 +17,9 @@ public static class HotkeyEventBus
     public static event Action<string>? CinematicRandomGroupHotkeyEvent;
     public static event Action<GizmoHotkeyAction>? GizmoHotkeyActionEvent;
     public static event CasterPageSwitchHotkeyEventHandler? CasterPageSwitchEvent;
+    public static event Action<CastermodeConfig.OverlayButtonConfig, bool>? IngameHotkeyEvent;
+    public static event Action<CastermodeConfig.PostgameButtonConfig>? PostgameHotkeyEvent;
+    public static event Action<int>? ChampionDetailHotkeyEvent;
 
     public static void FireMirrorSyncResync() => MirrorSyncResyncHotkeyEvent?.Invoke();
 
@@ -38,4 +41,16 @@ public static class HotkeyEventBus
     /// origin names who switched (a hotkey, a remote caster); the listeners only need the page.
     /// </summary>
     public static void FireCasterPageSwitch(string pageId, string origin) => CasterPageSwitchEvent?.Invoke(pageId);
+
+    /// <summary>
+    /// An in-game overlay button fired: show (or hide) its overlay with the button's settings.
+    /// origin names who fired it (null for the program itself); the listeners only need the button.
+    /// </summary>
+    public static void FireIngameHotkey(CastermodeConfig.OverlayButtonConfig config, string? origin, bool show) =>
+        IngameHotkeyEvent?.Invoke(config, show);
+
+    public static void FirePostgameHotkey(CastermodeConfig.PostgameButtonConfig config, string origin) =>
+        PostgameHotkeyEvent?.Invoke(config);
+
+    public static void FireChampionDetailHotkey(int playerIndex) => ChampionDetailHotkeyEvent?.Invoke(playerIndex);
 }
