@@ -29,6 +29,12 @@ public static class CasterFeatureGate
     }
 
     /// <summary>
+    /// The feature an in-game caster button needs: that of its overlay.
+    /// </summary>
+    public static Feature? GetRequiredFeature(CastermodeConfig.OverlayButtonConfig button) =>
+        GetRequiredFeature(button.OverlayName);
+
+    /// <summary>
     /// True when no feature is required or the licence holds it.
     /// </summary>
     public static bool IsAllowed(IFeatureProvider featureProvider, Feature? requiredFeature) =>
