@@ -226,7 +226,7 @@ internal sealed class DrawingClientRpcImpl : IDrawingClientRpc
                     Slot = slotsByTeam.GetValueOrDefault(hero.Info.Team)?.GetValueOrDefault(networkId) ?? 0,
                     DisplayName = gameState.ResolvePlayerDisplayName(hero.Info.Name, (short)hero.Info.Team),
                     ChampionName = championData?.Name ?? hero.Common.Identifier ?? string.Empty,
-                    ChampionImageUrl = championData?.SquarePortraitPath ?? string.Empty,
+                    ChampionImageUrl = championData?.SquareImg ?? string.Empty,
                     ChampionAlias = championData?.Alias ?? hero.Common.Identifier ?? string.Empty,
                     IsAlive = hero.Common.IsAlive
                 });

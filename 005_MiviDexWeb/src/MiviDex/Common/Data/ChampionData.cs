@@ -14,7 +14,7 @@ public class ChampionData
 
     public string Name { get; set; } = "";
 
-    public string SquarePortraitPath { get; set; } = "";
+    public string SquareImg { get; set; } = "";
 
     public SimpleChampionData ToSimpleChampionData() => new() { Id = Id, Alias = Alias, Name = Name };
 }

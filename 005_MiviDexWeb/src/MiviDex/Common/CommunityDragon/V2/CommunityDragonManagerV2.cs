@@ -331,7 +331,7 @@ public sealed class CommunityDragonManagerV2 : IHostedService
                 Id = e.GetProperty("id").GetInt32(),
                 Alias = e.GetProperty("alias").GetString() ?? "",
                 Name = e.GetProperty("name").GetString() ?? "",
-                SquarePortraitPath = $"/{ConfigUtils.RelativeHostedData}/cdragon/{VersionKey(version)}/champion-icons/{e.GetProperty("id").GetInt32()}.png"
+                SquareImg = $"/{ConfigUtils.RelativeHostedData}/cdragon/{VersionKey(version)}/champion-icons/{e.GetProperty("id").GetInt32()}.png"
             })
             .Where(c => c.Id > 0)
             .ToList();
