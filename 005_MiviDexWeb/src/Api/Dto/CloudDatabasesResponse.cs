@@ -8,4 +8,5 @@ public class CloudDatabasesResponse
     public List<CloudDatabaseVersion> Databases { get; set; } = [];
     public long TotalStorageUsed { get; set; }
     public long MaxTotalStorage { get; set; }
+    public int MaxDatabases { get; set; }
 }
