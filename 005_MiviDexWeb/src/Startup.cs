@@ -225,6 +225,7 @@ namespace MiviDex.Web
 			services.AddHostedService<MiviDex.Web.Services.Advisories.AdvisorySignalBridge>();
 			services.AddSingleton<AppStatusService>();
 
+			services.AddSingleton<MiviDex.GameLib.Ingame.IngameHotkeyEventHandler>();
 			services.AddSingleton<WebUISocketServer>();
 			services.AddSingleton<IWebComponentSocketServer>(sp=>sp.GetRequiredService<WebUISocketServer>());
 			services.AddSingleton<PreGameSocketServer>();

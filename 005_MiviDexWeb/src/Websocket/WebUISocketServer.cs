@@ -18,7 +18,6 @@ using MiviDex.GameLib.Ingame.State;
 using MiviDex.GameLib.Ingame.State.Data;
 using MiviDex.GameLib.Ingame.State.Event;
 using MiviDex.GameLib.Ingame.State.Serialization;
-using MiviDex.GameLib.Ingame.State.Serialization.Model;
 using MiviDex.GameLib.Pregame.State;
 using MiviDex.GameLib.PostGame;
 using MiviDex.Web.Config;
