@@ -25,6 +25,7 @@ public sealed class IngameController : IDisposable
     private readonly Lock _lock = new();
     private SynchronizationContext? _context;
     private IngameState? _state;
+    private NordeTecIPC.LeagueBroadcast.Snapshot.GameInfo? _lastSnapshot;
     private IngameStateMocking? _mocking;
     private CancellationTokenSource? _loop;
     private bool _enabled;
@@ -228,7 +229,7 @@ public sealed class IngameController : IDisposable
         var started = CurrentGameStatus.Value == GameState.Running;
         CurrentGameStatus.OnNext(GameState.None);
         if (started)
-            Raise(() => GameEnded?.Invoke(this, new GameEndedEventArgs(cause, false)));
+            Raise(() => GameEnded?.Invoke(this, new GameEndedEventArgs(cause, false, _lastSnapshot)));
     }
 
     private void EnsureLoop()
@@ -298,6 +299,7 @@ public sealed class IngameController : IDisposable
                 return;
         }
 
+        _lastSnapshot = snapshot;
         TrackClock(snapshot.GameTime);
         state.Update(snapshot);
         if (CurrentGameStatus.Value == GameState.Starting)
