@@ -1,3 +1,5 @@
+using MiviDex.Common.Hotkey;
+
 namespace MiviDex.GameLib.Ingame;
 
 /// <summary>
@@ -6,6 +8,12 @@ namespace MiviDex.GameLib.Ingame;
 /// </summary>
 public class IngameHotkeyEventHandler
 {
+    public IngameHotkeyEventHandler()
+    {
+        // In-game overlay buttons carry no numeric overlay id (only post-game buttons do).
+        HotkeyEventBus.IngameHotkeyEvent += (button, show) => OnHotkeyTriggered(button.Id, button.OverlayName, null, show);
+    }
+
     public event EventHandler<HotkeyTriggeredEventArgs>? HotkeyTriggered;
 
     /// <summary>
