@@ -19,7 +19,7 @@ public sealed class DbCloudSyncService
     private readonly ILogger<DbCloudSyncService> _logger;
 
     private const string SERVICE_EXECUTE_API = "execute-api";
-    private const string BASE_URL = "https://sync-api.example/";
+    public static string BaseUrl { get; set; } = "https://sync-api.example/";
     private const string DB_SYNC_PATH = "db-sync/";
     private static readonly RegionEndpoint SERVICE_REGION = RegionEndpoint.EUCentral1;
 
@@ -66,7 +66,7 @@ public sealed class DbCloudSyncService
         try
         {
             var response = await client.GetAsync(
-                new Uri($"{BASE_URL}{DB_SYNC_PATH}list"),
+                new Uri($"{BaseUrl}{DB_SYNC_PATH}list"),
                 SERVICE_REGION.SystemName,
                 SERVICE_EXECUTE_API,
                 _awsCredentials,
@@ -108,7 +108,7 @@ public sealed class DbCloudSyncService
         try
         {
             var response = await client.GetAsync(
-                new Uri($"{BASE_URL}{DB_SYNC_PATH}metadata/{databaseId}"),
+                new Uri($"{BaseUrl}{DB_SYNC_PATH}metadata/{databaseId}"),
                 SERVICE_REGION.SystemName,
                 SERVICE_EXECUTE_API,
                 _awsCredentials,
@@ -179,7 +179,7 @@ public sealed class DbCloudSyncService
             using var requestContent = new StringContent(requestJson, Encoding.UTF8, "application/json");
 
             var uploadUrlResponse = await client.PostAsync(
-                new Uri($"{BASE_URL}{DB_SYNC_PATH}upload"),
+                new Uri($"{BaseUrl}{DB_SYNC_PATH}upload"),
                 requestContent,
                 SERVICE_REGION.SystemName,
                 SERVICE_EXECUTE_API,
@@ -222,7 +222,7 @@ public sealed class DbCloudSyncService
             // The confirm call reuses the signed client with an empty JSON object as its body. The
             // snapshot id comes from the upload response.
             var confirmResponse = await client.PostAsync(
-                new Uri($"{BASE_URL}{DB_SYNC_PATH}confirm/{uploadResponse.Id}"),
+                new Uri($"{BaseUrl}{DB_SYNC_PATH}confirm/{uploadResponse.Id}"),
                 new StringContent("{}", Encoding.UTF8, "application/json"),
                 SERVICE_REGION.SystemName,
                 SERVICE_EXECUTE_API,
@@ -284,7 +284,7 @@ public sealed class DbCloudSyncService
             using var client = _httpClientFactory.CreateClient("aws-execute-api");
 
             var urlResponse = await client.GetAsync(
-                new Uri($"{BASE_URL}{DB_SYNC_PATH}download/{databaseId}"),
+                new Uri($"{BaseUrl}{DB_SYNC_PATH}download/{databaseId}"),
                 SERVICE_REGION.SystemName,
                 SERVICE_EXECUTE_API,
                 _awsCredentials,
@@ -389,7 +389,7 @@ public sealed class DbCloudSyncService
             using var client = _httpClientFactory.CreateClient("aws-execute-api");
 
             var response = await client.DeleteAsync(
-                new Uri($"{BASE_URL}{DB_SYNC_PATH}delete/{databaseId}"),
+                new Uri($"{BaseUrl}{DB_SYNC_PATH}delete/{databaseId}"),
                 SERVICE_REGION.SystemName,
                 SERVICE_EXECUTE_API,
                 _awsCredentials,
