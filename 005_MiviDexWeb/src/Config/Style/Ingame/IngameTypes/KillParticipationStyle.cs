@@ -41,7 +41,7 @@ public class KillParticipationStyle : IStyleVariant
     public KillParticipationStyle() {
         Position = new GlobalPosition(contentAlign: ContentAlign.BottomRight, offsetY: "0px", offsetX: "0px");
         Layout = new LayoutStyle(
-            padding: "0px", border: new BorderStyle(width: "0px", style: "none", color: new ColorStyle("transparent"), radius: "0px"),
+            gap: "8px", padding: "0px", border: new BorderStyle(width: "0px", style: "none", color: new ColorStyle("transparent"), radius: "0px"),
             width: "270px", height: "40%", margin: "10px 10px 0px 0px"
         );
         Background = new ColorStyle("#000000");

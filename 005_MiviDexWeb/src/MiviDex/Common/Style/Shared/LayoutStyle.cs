@@ -11,13 +11,14 @@ public class LayoutStyle
     public string Width { get; set; } = "";
     public string Height { get; set; } = "";
     public string Align { get; set; } = "";
+    public string Gap { get; set; } = "";
 
     public LayoutStyle()
     {
     }
 
     public LayoutStyle(string padding = "", string margin = "", BorderStyle? border = null, string height = "", string width = "",
-        string align = "")
+        string align = "", string gap = "")
     {
         Padding = padding;
         Margin = margin;
@@ -25,5 +26,6 @@ public class LayoutStyle
         Width = width;
         Height = height;
         Align = align;
+        Gap = gap;
     }
 }
