@@ -3,6 +3,7 @@
 // unless a test connects it (Connect) and feeds it game snapshots (FeedGameInfo). While not connected
 // every command is refused (false) and no game event is raised.
 using NordeTecIPC.LeagueBroadcast.Commands;
+using NordeTecIPC.LeagueBroadcast.Commands.Cinematics;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 
 namespace Farsight;
@@ -100,6 +101,12 @@ public static class LeagueConnector
     public static Task<bool> SetSpectatorGoldFloatingTextFixEnabled(bool enabled) => Command();
 
     public static Task<bool> SetCinematicDemoEnabled(bool enabled) => Command();
+
+    public static Task<bool> PlayCinematic(PlayCinematicCommand command) => Command();
+
+    public static Task<bool> StopCinematic() => Command();
+
+    public static Task<bool> SeekCinematic(float time) => Command();
 
     public static Task<bool> SetEditorHotkeyOwnership(bool owned) => Command();
 

@@ -37,7 +37,7 @@ public class LeagueUiVisibilityTests
         var address = game.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
 
         var ingameConfig = new IngameConfigFile { ComponentEnabled = true, ReplayApiAddress = address + "/" };
-        using var replayApi = new LeagueReplayApiClient(ingameConfig, NullLogger<LeagueReplayApiClient>.Instance);
+        using var replayApi = new LeagueReplayApi(ingameConfig, NullLogger<LeagueReplayApi>.Instance);
         var runtime = new BroadcastRuntimeContext();
         var modes = new BroadcastRuntimeModeService(runtime);
         var applier = new LeagueUiVisibilityApplier(NullLogger<LeagueUiVisibilityApplier>.Instance, new LeagueUiConfig(),

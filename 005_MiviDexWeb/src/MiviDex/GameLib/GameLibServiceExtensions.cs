@@ -21,9 +21,8 @@ public static class GameLibServiceExtensions
     /// </summary>
     public static IServiceCollection AddGameLib(this IServiceCollection services)
     {
-        services.AddSingleton<LeagueReplayApiClient>();
-        services.AddSingleton<IReplayPlaybackEndpoint>(sp => sp.GetRequiredService<LeagueReplayApiClient>());
-        services.AddSingleton<IReplayRenderEndpoint>(sp => sp.GetRequiredService<LeagueReplayApiClient>());
+        services.AddSingleton<LeagueReplayApi>();
+        LeagueReplayApi.RegisterEndpoints(services);
         services.AddSingleton<LeagueClientApi>();
         services.AddSingleton<LcuState>();
         services.AddSingleton<ChampSelectState>();

@@ -2,6 +2,7 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using MiviDex.GameLib.Ingame.Config;
 using MiviDex.GameLib.Replay.Data;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace MiviDex.GameLib.Replay;
@@ -10,13 +11,13 @@ namespace MiviDex.GameLib.Replay;
 /// The game's local replay API (playback and render), at the address the in-game settings name.
 /// While no game answers, reads give the empty playback (length 0) and changes are dropped.
 /// </summary>
-public sealed class LeagueReplayApiClient : IReplayPlaybackEndpoint, IReplayRenderEndpoint, IDisposable
+public sealed class LeagueReplayApi : IReplayPlaybackEndpoint, IReplayRenderEndpoint, IDisposable
 {
     private static readonly JsonSerializerOptions JsonOptions = new(JsonSerializerDefaults.Web);
     private readonly HttpClient _http;
-    private readonly ILogger<LeagueReplayApiClient> _logger;
+    private readonly ILogger<LeagueReplayApi> _logger;
 
-    public LeagueReplayApiClient(IngameConfigFile config, ILogger<LeagueReplayApiClient> logger)
+    public LeagueReplayApi(IngameConfigFile config, ILogger<LeagueReplayApi> logger)
     {
         _logger = logger;
         // The game serves its API with a certificate of its own; it is taken from this machine only.
@@ -29,6 +30,16 @@ public sealed class LeagueReplayApiClient : IReplayPlaybackEndpoint, IReplayRend
             BaseAddress = new Uri(config.ReplayApiAddress),
             Timeout = TimeSpan.FromSeconds(2)
         };
+    }
+
+    /// <summary>
+    /// Serves the game's replay playback and interface rendering through the one LeagueReplayApi
+    /// registered beside this call.
+    /// </summary>
+    public static void RegisterEndpoints(IServiceCollection services)
+    {
+        services.AddSingleton<IReplayPlaybackEndpoint>(sp => sp.GetRequiredService<LeagueReplayApi>());
+        services.AddSingleton<IReplayRenderEndpoint>(sp => sp.GetRequiredService<LeagueReplayApi>());
     }
 
     public float Time
@@ -64,6 +75,45 @@ public sealed class LeagueReplayApiClient : IReplayPlaybackEndpoint, IReplayRend
         {
             _logger.LogDebug(ex, "The game's replay API did not take the interface visibility");
             return false;
+        }
+    }
+
+    /// <summary>
+    /// Hands the game a camera sequence to play on the replay clock, with the skybox placement kept
+    /// beside it; null clears the sequence. False when the game did not take it.
+    /// </summary>
+    public async Task<bool> SetSequenceAsync(ExtendedSequence? sequence, CancellationToken cancellationToken = default)
+    {
+        try
+        {
+            using var response = await _http.PostAsJsonAsync("replay/sequence", (object?)sequence?.Sequence ?? new { }, JsonOptions, cancellationToken);
+            if (!response.IsSuccessStatusCode || sequence is null)
+                return response.IsSuccessStatusCode;
+            using var skybox = await _http.PostAsJsonAsync("replay/render",
+                new { skyboxRotation = sequence.SkyboxRotation, skyboxOffset = sequence.SkyboxOffset }, JsonOptions, cancellationToken);
+            return skybox.IsSuccessStatusCode;
+        }
+        catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException)
+        {
+            _logger.LogDebug(ex, "The game's replay API did not take the camera sequence");
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// The game's live render state (camera, fog, depth of field, skybox) as its replay API answers
+    /// it; null while no game answers.
+    /// </summary>
+    public async Task<JsonElement?> ReadRenderAsync(CancellationToken cancellationToken = default)
+    {
+        try
+        {
+            return await _http.GetFromJsonAsync<JsonElement>("replay/render", JsonOptions, cancellationToken);
+        }
+        catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or JsonException)
+        {
+            _logger.LogDebug(ex, "The game's replay API did not answer the render state");
+            return null;
         }
     }
 
