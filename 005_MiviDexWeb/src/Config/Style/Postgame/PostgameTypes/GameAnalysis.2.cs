@@ -46,12 +46,14 @@ public class GameAnalysisV2 : IStyleVariant
                 Enabled: true,
                 Type: "fade",
                 Duration: "var(--lb-duration-slow)",
-                Easing: "var(--lb-easing-enter)"),
+                Easing: "var(--lb-easing-enter)",
+                IterationCount: "0"),
             new AnimationDirectionStyleV2(
                 Enabled: true,
                 Type: "fade",
                 Duration: "var(--lb-duration-normal)",
-                Easing: "var(--lb-easing-exit)")));
+                Easing: "var(--lb-easing-exit)",
+                IterationCount: "0")));
 
     public ContainerElementStyleV2 Content { get; set; } = GameAnalysisDefaultsV2.Element(
         "gameAnalysis.content",

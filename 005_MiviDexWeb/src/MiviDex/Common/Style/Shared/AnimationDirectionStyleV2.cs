@@ -2,7 +2,7 @@ namespace MiviDex.Common.Style.Shared;
 
 /// <summary>
 /// One direction (enter or exit) of an element's animation: its kind ("fade", "slide", "scale"),
-/// direction, timing and the distance, scale and opacity it starts from.
+/// direction, timing, repeat count and the distance, scale and opacity it starts from.
 /// </summary>
 public record AnimationDirectionStyleV2(
     bool Enabled = false,
@@ -16,7 +16,8 @@ public record AnimationDirectionStyleV2(
     string InitialScale = "",
     string InitialOpacity = "",
     string TransformOrigin = "",
-    string StaggerDelay = "")
+    string StaggerDelay = "",
+    string IterationCount = "")
 {
     public bool Enabled { get; set; } = Enabled;
     public string Type { get; set; } = Type;
@@ -30,4 +31,5 @@ public record AnimationDirectionStyleV2(
     public string InitialOpacity { get; set; } = InitialOpacity;
     public string TransformOrigin { get; set; } = TransformOrigin;
     public string StaggerDelay { get; set; } = StaggerDelay;
+    public string IterationCount { get; set; } = IterationCount;
 }
