@@ -1,8 +1,11 @@
 // Stand-in for the maker's NordeTecIPC library (not served): a cinematic as the game's module plays it,
 // its props and the camera sequence it flies.
+using System.Text.Json.Serialization;
+using FlatSharp;
+
 namespace NordeTecIPC.LeagueBroadcast.Cinematics;
 
-public class Cinematic
+public class Cinematic : IFlatBufferSerializable
 {
     public string? Id { get; set; }
     public string? Name { get; set; }
@@ -11,4 +14,7 @@ public class Cinematic
     public string? CameraSequenceName { get; set; }
 
     public IList<CinematicProp>? Props { get; set; }
+
+    [JsonIgnore]
+    public ISerializer Serializer => CinematicWireSerializer.Instance;
 }

@@ -1,8 +1,11 @@
 // Stand-in for the maker's NordeTecIPC library (not served): where cinematic playback stands, as the
 // desktop and the companion read it.
+using System.Text.Json.Serialization;
+using FlatSharp;
+
 namespace NordeTecIPC.LeagueBroadcast.Cinematics;
 
-public class CinematicPlayback
+public class CinematicPlayback : IFlatBufferSerializable
 {
     /// <summary>The cinematic armed or playing; empty when none.</summary>
     public string CinematicId { get; set; } = "";
@@ -13,4 +16,7 @@ public class CinematicPlayback
     /// <summary>Seconds on the cinematic's clock, and its length.</summary>
     public float Time { get; set; }
     public float Duration { get; set; }
+
+    [JsonIgnore]
+    public ISerializer Serializer => CinematicWireSerializer.Instance;
 }

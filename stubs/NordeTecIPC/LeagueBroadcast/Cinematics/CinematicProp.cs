@@ -1,8 +1,11 @@
 // Stand-in for the maker's NordeTecIPC library (not served): one prop of a cinematic (a bound text, a
 // logo billboard or a player video) with its keyframed tracks.
+using System.Text.Json.Serialization;
+using FlatSharp;
+
 namespace NordeTecIPC.LeagueBroadcast.Cinematics;
 
-public class CinematicProp
+public class CinematicProp : IFlatBufferSerializable
 {
     public string? Id { get; set; }
     public CinematicPropKind Kind { get; set; }
@@ -23,4 +26,7 @@ public class CinematicProp
     public byte PlayerSlot { get; set; }
 
     public IList<CinematicTrack>? Tracks { get; set; }
+
+    [JsonIgnore]
+    public ISerializer Serializer => CinematicWireSerializer.Instance;
 }
