@@ -69,7 +69,7 @@ public class CameraReceiveService : FeatureGatedHostedService, ICameraReceiveSer
 
     /// <summary>
     /// The follower is engaged only while following is requested and the host either
-    /// announces a LAN-capable broadcast or camera frames have already arrived.
+    /// announces its camera broadcast On or camera frames have already arrived.
     /// Internal and static so the rule is unit-testable.
     /// </summary>
     internal static bool ShouldEngageFollower(
@@ -78,7 +78,7 @@ public class CameraReceiveService : FeatureGatedHostedService, ICameraReceiveSer
         bool framesSeen)
     {
         // Once frames arrive, frames are the evidence that the host is streaming.
-        return followRequested && (hostBroadcast == RoomCameraBroadcast.LanCapable || framesSeen);
+        return followRequested && (hostBroadcast == RoomCameraBroadcast.On || framesSeen);
     }
 
     /// <summary>
@@ -154,9 +154,9 @@ public class CameraReceiveService : FeatureGatedHostedService, ICameraReceiveSer
 
         _hostBroadcast = state;
         _mirrorStatus.HostCameraBroadcast = (int)state;
-        if (state == RoomCameraBroadcast.Unsupported)
+        if (state == RoomCameraBroadcast.Off)
         {
-            // The host says it cannot broadcast: forget any frames observed before, so they
+            // The host says its broadcast is Off: forget any frames observed before, so they
             // cannot keep the follower engaged.
             _framesSeen = false;
         }
@@ -344,7 +344,7 @@ public class CameraReceiveService : FeatureGatedHostedService, ICameraReceiveSer
 
         // Frames are the receiving side's proof that the host is streaming. Act on the
         // first one so the follower does not wait for the host's next announcement.
-        if (!_framesSeen && _hostBroadcast != RoomCameraBroadcast.Unsupported)
+        if (!_framesSeen && _hostBroadcast != RoomCameraBroadcast.Off)
         {
             _framesSeen = true;
             // Not awaited so frame handling is not delayed; the engagement lock serializes it with

@@ -1,12 +1,6 @@
 using MiviDex.Common;
-using MiviDex.Common.Camera;
-using MiviDex.GameLib.Overlay;
 using MiviDex.Rpc.Contracts;
-using MiviDex.Web.Services.Service;
-using MiviDex.Web.Views;
-using MiviDex.Web.Services.StreamTextures.Adapters;
 using Farsight;
-using Farsight.Utils;
 using FlatSharp;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -15,7 +9,6 @@ using Microsoft.AspNetCore.Routing;
 using System.IO.Pipelines;
 using System.Threading.Channels;
 using System.Collections.Concurrent;
-using static MiviDex.Common.Logger;
 
 namespace MiviDex.Web.Services.StreamTextures;
 
