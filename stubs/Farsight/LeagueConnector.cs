@@ -37,6 +37,7 @@ public static class LeagueConnector
             if (_connected) return;
             _connected = true;
             _gameInfo = snapshot;
+            LastCameraTarget = null;
         }
         GameStarted?.Invoke(null, new NativeGameStartedEventArgs());
     }
@@ -123,8 +124,12 @@ public static class LeagueConnector
         float velX, float velY, float velZ,
         bool isTeleport, uint sequence)
     {
-        // Only a connected game moves its camera; the stand-in has no camera to move.
+        // Only a connected game moves its camera; the stand-in keeps where it was sent.
+        if (_connected) LastCameraTarget = (posX, posY, posZ, sequence);
     }
+
+    /// <summary>The last camera target the connected game took, with its sequence; null until one.</summary>
+    public static (float PosX, float PosY, float PosZ, uint Sequence)? LastCameraTarget { get; private set; }
 
     // A command reaches the game only while it is connected.
     private static Task<bool> Command() => Task.FromResult(_connected);
