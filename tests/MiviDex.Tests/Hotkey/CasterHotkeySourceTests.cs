@@ -1,6 +1,7 @@
-using MiviDex.Common.Auth.Config;
+using Farsight.Auth;
 using MiviDex.Common.Dtos;
 using MiviDex.Common.Hotkey;
+using NordeTecIPC.LeagueBroadcast.Commands;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 
 namespace MiviDex.Tests.Hotkey;
@@ -26,9 +27,9 @@ public class CasterHotkeySourceTests
                 },
             ],
         };
-        // The free account: the side info overlay needs a feature it does not hold.
-        var licence = new CredentialsConfig();
-        IHotkeySource[] sources = [new CasterOverlayHotkeySource(config, licence), new ChampionDetailHotkeySource(config)];
+        // The licence holds the statistics overlays but not the side info overlay's feature.
+        var licence = new Licence();
+        IHotkeySource[] sources = [new CasterOverlayHotkeySource(config, licence), new ChampionDetailHotkeySource(config, licence)];
         var fired = new List<string>();
         Action<CastermodeConfig.OverlayButtonConfig, bool> onOverlay = (button, _) => fired.Add(button.Id);
         CasterPageSwitchHotkeyEventHandler onPage = page => fired.Add(page);
@@ -56,5 +57,12 @@ public class CasterHotkeySourceTests
             HotkeyEventBus.CasterPageSwitchEvent -= onPage;
             HotkeyEventBus.ChampionDetailHotkeyEvent -= onDetail;
         }
+    }
+
+    private sealed class Licence : IFeatureProvider
+    {
+        public FeatureSet GetCurrentFeatures() => new([Feature.StatsOverlays]);
+
+        public bool HasFeature(Feature feature) => feature == Feature.StatsOverlays;
     }
 }
