@@ -41,7 +41,7 @@ public class SceneListResultDto : IRpcSerializable<SceneListResultDto>
 			var result = new SceneListResultDto();
 			// If the vector is missing from the buffer, Scenes becomes an empty list instead of
 			// null. Callers can then enumerate it without a null check.
-			result.Scenes = reader.ReadTableVector<SceneSummaryDto>(0, (r) => SceneSummaryDto.Serializer.Deserialize(r)) ?? new();
+			result.Scenes = reader.ReadTableVector<SceneSummaryDto>(0, (r) => SceneSummaryDto.Serializer.Deserialize(r)) ?? [];
 			return result;
 		}
 	}
@@ -74,7 +74,7 @@ public class ScriptErrorListResultDto : IRpcSerializable<ScriptErrorListResultDt
 		{
 			var result = new ScriptErrorListResultDto();
 			// If the error vector is missing, Errors becomes an empty list, never null.
-			result.Errors = reader.ReadTableVector<ScriptErrorDto>(0, (r) => ScriptErrorDto.Serializer.Deserialize(r)) ?? new();
+			result.Errors = reader.ReadTableVector<ScriptErrorDto>(0, (r) => ScriptErrorDto.Serializer.Deserialize(r)) ?? [];
 			return result;
 		}
 	}
@@ -106,7 +106,7 @@ public class ScriptLibraryResultDto : IRpcSerializable<ScriptLibraryResultDto>
 		{
 			var result = new ScriptLibraryResultDto();
 			// If the vector is missing, Assets becomes an empty list instead of null.
-			result.Assets = reader.ReadTableVector<ScriptAssetDto>(0, (r) => ScriptAssetDto.Serializer.Deserialize(r)) ?? new();
+			result.Assets = reader.ReadTableVector<ScriptAssetDto>(0, (r) => ScriptAssetDto.Serializer.Deserialize(r)) ?? [];
 			return result;
 		}
 	}
@@ -138,7 +138,7 @@ public class PrefabListResultDto : IRpcSerializable<PrefabListResultDto>
 		{
 			var result = new PrefabListResultDto();
 			// If the vector is missing, Prefabs becomes an empty list instead of null.
-			result.Prefabs = reader.ReadTableVector<PrefabDto>(0, (r) => PrefabDto.Serializer.Deserialize(r)) ?? new();
+			result.Prefabs = reader.ReadTableVector<PrefabDto>(0, (r) => PrefabDto.Serializer.Deserialize(r)) ?? [];
 			return result;
 		}
 	}

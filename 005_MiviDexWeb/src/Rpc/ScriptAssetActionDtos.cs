@@ -91,7 +91,7 @@ public class AssetListResultDto : IRpcSerializable<AssetListResultDto>
 		{
 			var result = new AssetListResultDto();
 			// If the vector is missing, Assets becomes an empty list instead of null.
-			result.Assets = reader.ReadTableVector<AssetInfoDto>(0, (r) => AssetInfoDto.Serializer.Deserialize(r)) ?? new();
+			result.Assets = reader.ReadTableVector<AssetInfoDto>(0, (r) => AssetInfoDto.Serializer.Deserialize(r)) ?? [];
 			return result;
 		}
 	}
@@ -125,7 +125,7 @@ public class AssetFolderListResultDto : IRpcSerializable<AssetFolderListResultDt
 		{
 			var result = new AssetFolderListResultDto();
 			// If the string vector is missing, Folders becomes an empty list, never null.
-			result.Folders = reader.ReadStringVector(0) ?? new();
+			result.Folders = reader.ReadStringVector(0) ?? [];
 			return result;
 		}
 	}
@@ -260,9 +260,9 @@ public class FontCatalogResultDto : IRpcSerializable<FontCatalogResultDto>
 			var result = new FontCatalogResultDto();
 			// Each group falls back to an empty list on its own, so one missing vector does not
 			// clear the others.
-			result.Google = reader.ReadTableVector<FontCatalogEntryDto>(0, (r) => FontCatalogEntryDto.Serializer.Deserialize(r)) ?? new();
-			result.Uploaded = reader.ReadTableVector<FontCatalogEntryDto>(1, (r) => FontCatalogEntryDto.Serializer.Deserialize(r)) ?? new();
-			result.System = reader.ReadTableVector<FontCatalogEntryDto>(2, (r) => FontCatalogEntryDto.Serializer.Deserialize(r)) ?? new();
+			result.Google = reader.ReadTableVector<FontCatalogEntryDto>(0, (r) => FontCatalogEntryDto.Serializer.Deserialize(r)) ?? [];
+			result.Uploaded = reader.ReadTableVector<FontCatalogEntryDto>(1, (r) => FontCatalogEntryDto.Serializer.Deserialize(r)) ?? [];
+			result.System = reader.ReadTableVector<FontCatalogEntryDto>(2, (r) => FontCatalogEntryDto.Serializer.Deserialize(r)) ?? [];
 			return result;
 		}
 	}
