@@ -129,6 +129,30 @@ public static class SceneEntityData
         return new EntityRecord { Name = String(root, "name", "Entity"), Components = components };
     }
 
+    /// <summary>
+    /// Reads one component from its editor JSON: for visibility the object holding visible and
+    /// intensity, for the other kinds the object that the entity JSON nests under the kind's key.
+    /// </summary>
+    public static Component ParseComponent(ComponentKind kind, string json)
+    {
+        string key = kind switch
+        {
+            ComponentKind.Transform => "transform",
+            ComponentKind.Visibility => "",
+            ComponentKind.Script => "script",
+            ComponentKind.MeshRenderer => "meshRenderer",
+            ComponentKind.DecalProjector => "decalProjector",
+            ComponentKind.TextRenderer => "textRenderer",
+            ComponentKind.StreamSource => "streamSource",
+            ComponentKind.SpriteRenderer => "spriteRenderer",
+            _ => throw new ArgumentException($"Component kind '{kind}' cannot be set from JSON.")
+        };
+        var record = ParseToEntityRecord(key.Length == 0 ? json : $"{{\"{key}\":{json}}}");
+        return (record.Components ?? []).FirstOrDefault(c => (byte)c.Kind == (byte)kind) is { Kind: not Component.ItemKind.NONE } component
+            ? component
+            : throw new ArgumentException($"The value does not define a '{kind}' component.");
+    }
+
     private static JsonElement? Get(JsonElement element, string name) =>
         element.ValueKind == JsonValueKind.Object && element.TryGetProperty(name, out var value) && value.ValueKind != JsonValueKind.Null ? value : null;
 

@@ -1,0 +1,3 @@
+namespace MiviDex.Common.Api.Scene;
+
+public sealed record SceneCreateRequest(string Name);
