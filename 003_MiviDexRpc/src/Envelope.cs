@@ -38,7 +38,6 @@ public interface IRpcSerializerProvider
 }
 
 public interface IRpcSerializable<T>
-    where T : new()
 {
     /// <summary>
     /// Each serializable type exposes its serializer statically, so no instance is needed to find

@@ -9,7 +9,7 @@ namespace MiviDex.Web.Dtos;
 /// them on subscriptions.
 /// </summary>
 [RpcTable]
-public class GameDataMessageDto : IRpcSerializable<GameDataMessageDto>
+public partial class GameDataMessageDto : IRpcSerializable<GameDataMessageDto>
 {
     /// <summary>
     /// Identifies which client / server pair owns this message.
@@ -59,7 +59,7 @@ public class GameDataMessageDto : IRpcSerializable<GameDataMessageDto>
 /// each rpc-socket method takes one typed args object.
 /// </summary>
 [RpcTable]
-public class GameDataPublishArgs : IRpcSerializable<GameDataPublishArgs>
+public partial class GameDataPublishArgs : IRpcSerializable<GameDataPublishArgs>
 {
     /// <summary>
     /// Nullable, so a publish call can arrive with no message at all, and the handler has to allow
@@ -73,7 +73,7 @@ public class GameDataPublishArgs : IRpcSerializable<GameDataPublishArgs>
 /// to keep the wire trivial.
 /// </summary>
 [RpcTable]
-public class GameDataClearArgs : IRpcSerializable<GameDataClearArgs>
+public partial class GameDataClearArgs : IRpcSerializable<GameDataClearArgs>
 {
     /// <summary>
     /// Uses the same key as GameDataMessageDto.RoomName, the key under which the single retained
@@ -89,7 +89,7 @@ public class GameDataClearArgs : IRpcSerializable<GameDataClearArgs>
 /// kickee-set should gain the (member, room) tuple.
 /// </summary>
 [RpcTable]
-public class RoomKickArgs : IRpcSerializable<RoomKickArgs>
+public partial class RoomKickArgs : IRpcSerializable<RoomKickArgs>
 {
     /// <summary>
     /// Names the room whose per-member snapshot is evicted. It keeps the same retention key as a
