@@ -6,4 +6,7 @@ public sealed class HeroCommon
 {
     public string? Identifier { get; set; }
     public bool IsAlive { get; set; }
+    public float Health { get; set; }
+    public float MaxHealth { get; set; }
+    public int Level { get; set; }
 }

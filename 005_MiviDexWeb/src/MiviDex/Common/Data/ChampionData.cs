@@ -16,5 +16,7 @@ public class ChampionData
 
     public string SquareImg { get; set; } = "";
 
+    public List<ChampionAbilityData> Spells { get; set; } = new();
+
     public SimpleChampionData ToSimpleChampionData() => new() { Id = Id, Alias = Alias, Name = Name };
 }

@@ -33,4 +33,10 @@ public sealed class GameChampionCache
     {
         lock (_lock) return _champions.GetValueOrDefault(identifier);
     }
+
+    /// <summary>
+    /// The champion's spell whose icon has that file name (case ignored), from the loaded champion.
+    /// </summary>
+    public ChampionAbilityData? FindAbilityAssetByIcon(string identifier, string iconName) =>
+        Get(identifier)?.Spells.FirstOrDefault(spell => spell.IconName.Equals(iconName, StringComparison.OrdinalIgnoreCase));
 }

@@ -1,4 +1,5 @@
 using System.Reactive.Subjects;
+using MiviDex.GameLib.Ingame.State.Data;
 using MiviDex.GameLib.Ingame.State.Transition;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 
@@ -26,6 +27,28 @@ public interface IStateDataSource
     /// The players' in-game names by team (Order, Chaos), each in the order the overlays show them.
     /// </summary>
     Dictionary<Team, List<string>> OrderedHeroNamesByTeam { get; }
+
+    /// <summary>
+    /// Every player's in-game name in the order the overlays show them.
+    /// </summary>
+    List<string> OrderedHeroNames { get; }
+
+    /// <summary>
+    /// Sets the order of OrderedHeroNames (the names of every player, once each).
+    /// </summary>
+    void SetHeroOrder(List<string> orderedNames);
+
+    /// <summary>
+    /// The game's version as "major.minor", or an empty string before the first snapshot names it.
+    /// </summary>
+    string MajorMinorGameVersion { get; }
+
+    /// <summary>
+    /// The champion data of this game's heroes.
+    /// </summary>
+    GameChampionCache? ChampionCache { get; }
+
+    ObjectiveBuffTracker ObjectiveBuffs { get; }
 
     /// <summary>
     /// What the game keeps from state to state: damage events and the teams' holdings.

@@ -3,6 +3,7 @@ using MiviDex.GameLib.Ingame.State.Serialization;
 using MiviDex.GameLib.Ingame.State.Data;
 using MiviDex.GameLib.Ingame.State.Event;
 using MiviDex.GameLib.Ingame.State.Transition;
+using MiviDex.GameLib.Ingame.Utility;
 using NordeTecIPC.LeagueBroadcast.Snapshot;
 
 namespace MiviDex.GameLib.Ingame.State;
@@ -15,6 +16,7 @@ public class IngameState : IStateDataSource
 {
     private readonly Lock _lock = new();
     private List<TabPlayer> _players = new();
+    private List<string>? _heroOrder;
     private TransitionEvents _pendingEvents = new();
     private readonly List<IngameSideInfoPage> _infoPages = new();
 
@@ -29,15 +31,32 @@ public class IngameState : IStateDataSource
 
     public TransitionData TransitionData { get; } = new();
 
+    public GameChampionCache? ChampionCache { get; } = new();
+
+    public ObjectiveBuffTracker ObjectiveBuffs { get; } = new();
+
     /// <summary>
-    /// The players' in-game names in the order the overlays show them (by team, then by position in
-    /// the game's hero list).
+    /// The players' in-game names in the order the overlays show them: the order the caster set
+    /// (SetHeroOrder), else by team, then by position in the game's hero list.
     /// </summary>
     public List<string> OrderedHeroNames
     {
         get
         {
             lock (_lock) return _players.Select(player => player.Name).ToList();
+        }
+    }
+
+    /// <summary>
+    /// Orders the players by the names given, now and in every later snapshot; names the game
+    /// does not know are kept for when such a player comes.
+    /// </summary>
+    public void SetHeroOrder(List<string> orderedNames)
+    {
+        lock (_lock)
+        {
+            _heroOrder = orderedNames.ToList();
+            _players = IngameUtils.OrderPlayers(_players, _heroOrder);
         }
     }
 
@@ -88,6 +107,11 @@ public class IngameState : IStateDataSource
             .ThenBy(hero => hero.HeroIndex)
             .Select(ToPlayer)
             .ToList();
+        lock (_lock)
+        {
+            if (_heroOrder != null)
+                players = IngameUtils.OrderPlayers(players, _heroOrder);
+        }
 
         var deaths = new List<TabPlayer>();
         lock (_lock)

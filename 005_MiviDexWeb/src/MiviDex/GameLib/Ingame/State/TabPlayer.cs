@@ -1,3 +1,7 @@
+using MiviDex.Common.CommunityDragon.V2;
+using MiviDex.Common.Data;
+using MiviDex.GameLib.Ingame.State.Data;
+
 namespace MiviDex.GameLib.Ingame.State;
 
 /// <summary>
@@ -16,4 +20,19 @@ public class TabPlayer
     public byte Team { get; set; }
     public string Champion { get; set; } = string.Empty;
     public bool IsAlive { get; set; }
+
+    // What the game state API (/api/game/state) adds for the tab overlays.
+    public SimpleChampionData? ChampionAssets { get; set; }
+    public List<IngameAbilityInfo> Abilities { get; set; } = new();
+    public List<PerkInfo> Perks { get; set; } = new();
+    public IngameHealthData? Health { get; set; }
+    public IngameResourceData? Resource { get; set; }
+    public ChampionStacksData? StacksData { get; set; }
+    public bool HasBaron { get; set; }
+    public bool HasElder { get; set; }
+    public byte Level { get; set; }
+    public IngameExperienceData? Experience { get; set; }
+
+    /// <summary>Game time at which a dead player respawns; 0 while alive.</summary>
+    public float RespawnAt { get; set; }
 }

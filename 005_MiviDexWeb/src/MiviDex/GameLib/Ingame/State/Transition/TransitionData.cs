@@ -16,6 +16,8 @@ public class TransitionData
 
     public DamageTracker DamageTracker { get; } = new();
 
+    public IEnumerable<byte> TeamIds => _teams.Keys;
+
     /// <summary>
     /// The team's data, or null for an id that names no team.
     /// </summary>
