@@ -9,7 +9,7 @@ using Microsoft.Extensions.Logging;
 
 namespace MiviDex.Web.Rpc;
 
-public class BrushSessionStatusDto
+public partial class BrushSessionStatusDto
 {
     public bool Active { get; set; }
     public bool Entitled { get; set; }

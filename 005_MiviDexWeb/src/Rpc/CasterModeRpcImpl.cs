@@ -1,6 +1,6 @@
 namespace MiviDex.Web.Rpc;
 
-public class CasterModeConfigJsonDto
+public partial class CasterModeConfigJsonDto
 {
     /// <summary>
     /// Carries the configuration as raw JSON text; empty by default.
@@ -8,7 +8,7 @@ public class CasterModeConfigJsonDto
     public string Json { get; set; } = "";
 }
 
-public class CasterActiveOverlaysDto
+public partial class CasterActiveOverlaysDto
 {
     /// <summary>
     /// Never null by default; an empty array means no overlays are active.

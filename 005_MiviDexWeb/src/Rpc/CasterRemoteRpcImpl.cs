@@ -11,7 +11,7 @@ using Farsight.Auth;
 
 namespace MiviDex.Web.Rpc;
 
-public class CasterSessionStatusDto : IRpcSerializable<CasterSessionStatusDto>
+public partial class CasterSessionStatusDto : IRpcSerializable<CasterSessionStatusDto>
 {
     public bool Active { get; set; }
     public bool Entitled { get; set; }
@@ -26,7 +26,7 @@ public class CasterSessionStatusDto : IRpcSerializable<CasterSessionStatusDto>
 }
 
 [RpcTable]
-public class CasterAccessProfileDto : IRpcSerializable<CasterAccessProfileDto>
+public partial class CasterAccessProfileDto : IRpcSerializable<CasterAccessProfileDto>
 {
     public string ProfileId { get; set; } = "";
     public string Name { get; set; } = "";
@@ -40,7 +40,7 @@ public class CasterAccessProfileDto : IRpcSerializable<CasterAccessProfileDto>
 }
 
 [RpcTable]
-public class CasterRemoteVisibilityDto : IRpcSerializable<CasterRemoteVisibilityDto>
+public partial class CasterRemoteVisibilityDto : IRpcSerializable<CasterRemoteVisibilityDto>
 {
     public bool ShowRoster { get; set; } = true;
     public bool ShowEventFeed { get; set; } = true;
