@@ -31,6 +31,8 @@ public sealed class RpcLoopbackServer : IAsyncDisposable
 
     public DrawingRoom Drawing { get; } = new();
 
+    public IServiceProvider Services => _app.Services;
+
     public RpcPairingTokenStore PairingTokens => _app.Services.GetRequiredService<RpcPairingTokenStore>();
 
     public RpcWebSocketServer RpcServer => _app.Services.GetRequiredService<RpcWebSocketServer>();
