@@ -1,7 +1,5 @@
 #nullable disable
 using MiviDex.Rpc;
-using MiviDex.Rpc.Codegen;
-using MiviDex.Web.Rpc.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
