@@ -51,7 +51,7 @@ public sealed class RemoteTestHost : IAsyncDisposable
                 s.AddSingleton<MirrorSyncStatus>();
                 s.AddSingleton<RoomRoleReconciler>();
                 s.AddSingleton<IMirrorReceiveService, MirrorReceiveService>();
-                s.AddSingleton<ICameraReceiveService, NoCameraReceive>();
+                s.AddSingleton<ICameraReceiveService, CameraReceiveService>();
                 s.AddSingleton<CameraSyncHostService>();
                 s.AddSingleton<ServerRpcImpl>();
                 services(s);
@@ -96,14 +96,5 @@ public sealed class RemoteTestHost : IAsyncDisposable
     {
         await Services.GetRequiredService<HubConnectionService>().DisconnectAsync();
         await Server.DisposeAsync();
-    }
-
-    /// <summary>No camera is received in these sessions (the host claims the room).</summary>
-    private sealed class NoCameraReceive : ICameraReceiveService
-    {
-        public Task<bool> StartReceiving(string roomName) => Task.FromResult(false);
-        public Task StopReceiving() => Task.CompletedTask;
-        public Task SetFollowEnabled(bool enabled) => Task.CompletedTask;
-        public Task SetHostCameraBroadcast(RoomCameraBroadcast state) => Task.CompletedTask;
     }
 }
