@@ -22,7 +22,8 @@ public class BrushRemoteRpcTests
             .AddSingleton<BrushCommandExecutor>()
             .AddSingleton<BrushRemoteBridge>()
             .AddSingleton<BrushRemoteRpcImpl>()
-            .AddSingleton<IBrushRemoteRpc>(sp => sp.GetRequiredService<BrushRemoteRpcImpl>()));
+            .AddSingleton<IBrushRemoteRpc>(sp => sp.GetRequiredService<BrushRemoteRpcImpl>())
+            .AddHostedService<BrushRemoteAutoStartService>());
         var router = host.Services.GetRequiredService<RpcRouter>();
         router.RegisterDispatcher<IBrushRemoteRpc>(BrushRemoteRpcDispatcher.Instance);
         router.RegisterImplementationFactory(typeof(IBrushRemoteRpc), sp => sp.GetRequiredService<IBrushRemoteRpc>());
@@ -53,5 +54,11 @@ public class BrushRemoteRpcTests
         var stopped = await client.CallRawAsync<BrushSessionStatusDto>("brush_remote.brush_status", []).WaitAsync(Timeout);
         Assert.False(stopped.Active);
         Assert.Empty(host.Relay.BrushStates);
+
+        // With auto-start on, joining the room again starts the session by itself.
+        await host.Services.GetRequiredService<ServerRpcImpl>().JoinRoom("finals stage", "p&w 1", null, true).WaitAsync(Timeout);
+        for (var wait = 0; wait < 100 && host.Relay.BrushStates.IsEmpty; wait++)
+            await Task.Delay(50);
+        Assert.True(host.Relay.BrushStates.ContainsKey("finals stage"));
     }
 }
