@@ -96,7 +96,7 @@ public sealed class HostedWorkspaceRpcImpl : IHostedWorkspaceRpc
         Available = true,
         Entitled = true,
         FocusedWorkspaceId = focused,
-        Workspaces = new(list.Workspaces.Select(w => new HostedWorkspaceSummaryDto
+        Workspaces = new List<HostedWorkspaceSummaryDto>(list.Workspaces.Select(w => new HostedWorkspaceSummaryDto
         {
           WorkspaceId = w.WorkspaceId,
           Name = w.Name,
@@ -198,7 +198,7 @@ public sealed class HostedWorkspaceRpcImpl : IHostedWorkspaceRpc
             Available = true,
     FocusedMatchId = focused ?? 0,
     };
-    dto.Matches = new(matches.Select(m =>
+    dto.Matches = new List<HostedWorkspaceMatchDto>(matches.Select(m =>
         {
           // A match missing from the probe result leaves flag at its default, which reads as not
           // captured elsewhere.

@@ -2,7 +2,7 @@ using NordeTecIPC.LeagueBroadcast.Commands;
 using MiviDex.Common.Auth;
 using MiviDex.Common.Auth.Config;
 using MiviDex.Common.Config;
-using MiviDex.Rpc.Clients;
+using MiviDex.Rpc.Client;
 using MiviDex.Rpc.Contracts;
 using MiviDex.Web.Services.StreamTextures;
 using Farsight.Auth;

@@ -1,7 +1,6 @@
 #nullable disable
 using MiviDex.Rpc;
-using MiviDex.Rpc.Codegen;
-using MiviDex.Web.Rpc.Contracts;
+using MiviDex.Rpc.Contracts;
 
 namespace MiviDex.Web.Rpc.Generated
 {

@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using MiviDex.Common.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace MiviDex.Web.Services.HostedData;

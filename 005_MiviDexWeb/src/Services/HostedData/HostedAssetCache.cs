@@ -341,5 +341,8 @@ public sealed class HostedAssetCache
 
 public sealed class HostedAssetUploadException : Exception
 {
+    public HostedAssetUploadException(string? conflictCode, string? message)
+        : base(string.IsNullOrEmpty(message) ? conflictCode : message) => ConflictCode = conflictCode;
+
     public string? ConflictCode { get; }
 }

@@ -726,7 +726,7 @@ public sealed class HostedCaptureCoordinator : IHostedCaptureGateway, IHostedSer
             new HostedStorePostGameDto
             {
                 GameId = gameId,
-                DataType = dataType,
+                DataType = (HostedPostGameDataType)dataType,
                 Players = players.Select(HostedPostGameMapping.ToPlayerDto).ToList(),
                 Teams = teams.Select(t => HostedPostGameMapping.ToTeamDto(t, t.TeamId)).ToList(),
                 Deaths = deaths.Select(HostedPostGameMapping.ToDeathDto).ToList(),

@@ -289,11 +289,11 @@ public sealed class HostedManualWriteGateway : IHostedManualGateway
             IdempotencyKey = ManualKey("match-create"),
             ExpectedRevision = -1,
             MatchId = 0,
-            SeasonId = match.SeasonId,
+            SeasonId = match.SeasonId ?? 0,
             BestOf = (int)match.Type,
             Name = match.Name ?? "",
             DateTicks = match.Date?.Ticks ?? 0,
-            RuleSet = match.RuleSet,
+            RuleSet = (HostedRuleSet)match.RuleSet,
             OnStage = match.OnStage,
             NextMatchId = (long)(match.NextMatchId ?? 0),
             WinnerNextMatchId = (long)(match.WinnerNextMatchId ?? 0),
@@ -332,11 +332,11 @@ public sealed class HostedManualWriteGateway : IHostedManualGateway
             IdempotencyKey = ManualKey(op),
             ExpectedRevision = current?.Revision ?? -1,
             MatchId = match.MatchId,
-            SeasonId = match.SeasonId,
+            SeasonId = match.SeasonId ?? 0,
             BestOf = newBestOf ?? current?.BestOf ?? (int)match.Type,
             Name = match.Name ?? "",
             DateTicks = match.Date?.Ticks ?? 0,
-            RuleSet = match.RuleSet,
+            RuleSet = (HostedRuleSet)match.RuleSet,
             OnStage = match.OnStage,
             NextMatchId = (long)(match.NextMatchId ?? 0),
             WinnerNextMatchId = (long)(match.WinnerNextMatchId ?? 0),
@@ -444,7 +444,7 @@ public sealed class HostedManualWriteGateway : IHostedManualGateway
             IsActive = member.IsActive,
             Tag = member.Tag,
             IconAssetId = iconAssetId,
-            Role = member.Role,
+            Role = (HostedTeamMemberRole)member.Role,
             FamilyName = member.FamilyName,
             GivenName = member.GivenName,
             DisplayName = member.DisplayName ?? "",
@@ -483,11 +483,11 @@ public sealed class HostedManualWriteGateway : IHostedManualGateway
             throw new HostedManualWriteException("error", "The hosted server could not be reached. The edit was not saved.");
         }
 
-        // Only the exact code "accepted" counts as success. Every other code, including unknown
-        // ones, becomes an exception.
-        if (dto.Code == "accepted")
+        // Only a successful result passes. Every refusal, including unknown conflict codes, becomes
+        // an exception.
+        if (dto.Success)
             return dto;
-        throw MapConflict(dto.Code, dto.Message, dto.LatestRevision);
+        throw MapConflict(dto.ConflictCode, dto.Message, dto.EntityRevision);
     }
 
     /// <summary>

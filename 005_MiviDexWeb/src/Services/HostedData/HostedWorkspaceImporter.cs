@@ -342,7 +342,7 @@ public sealed class HostedWorkspaceImporter
                     IsActive = member.IsActive,
                     Tag = member.Tag,
                     IconAssetId = memberIcon,
-                    Role = member.Role,
+                    Role = (HostedTeamMemberRole)member.Role,
                     FamilyName = member.FamilyName,
                     GivenName = member.GivenName,
                     DisplayName = member.DisplayName ?? "",
@@ -597,7 +597,7 @@ public sealed class HostedWorkspaceImporter
                     WorkspaceId = workspaceId,
                     IdempotencyKey = RunKey("postgame", $"{sourceGameId}:{(int)type}"),
                     GameId = hostedGameId,
-                    DataType = type,
+                    DataType = (HostedPostGameDataType)type,
                     Players = playersOfGame
                         .Where(p => p.DataType == type)
                         .Select(HostedPostGameMapping.ToPlayerDto).ToList(),
@@ -667,7 +667,7 @@ public sealed class HostedWorkspaceImporter
                 teamDtos.Add(new HostedMatchTeamDto
                 {
                     TeamId = hostedId,
-                    StagePosition = row.StagePosition.HasValue ? (int)row.StagePosition.Value : -1,
+                    StagePosition = (int)row.StagePosition,
                 });
             }
 
@@ -678,8 +678,8 @@ public sealed class HostedWorkspaceImporter
                 MatchId = matchId,
                 Name = match.Name ?? "",
                 DateTicks = match.Date?.Ticks ?? 0,
-                SeasonId = ResolveSeason(match.SeasonId),
-                RuleSet = match.RuleSet,
+                SeasonId = ResolveSeason(match.SeasonId ?? 0),
+                RuleSet = (HostedRuleSet)match.RuleSet,
                 BestOf = (int)match.Type,
                 OnStage = match.OnStage,
                 NextMatchId = withLinks ? ResolveMatch(match.NextMatchId) : 0,
