@@ -68,8 +68,10 @@ public class RpcClient : IAsyncDisposable
         await RequestAsync(method, buffer.Memory, RpcLaneRegistry.GetSendLane(method), null, ct);
     }
 
-    public async Task<T> CallAsync<T>(string method, object args, CancellationToken ct = default)
+    public async Task<T> CallAsync<T>(string method, object? args, CancellationToken ct = default)
     {
+        // A method without arguments (such as workspace.list) is called with null: an empty payload.
+        if (args is null) return await CallRawAsync<T>(method, [], ct);
         using var buffer = _serializer.Serialize(args);
         return Decode<T>(await RequestAsync(method, buffer.Memory, RpcLaneRegistry.GetSendLane(method), null, ct));
     }
