@@ -15,6 +15,7 @@ public sealed class HostedDataTokenProvider : IHostedDataTokenProvider
     private readonly ILogger<HostedDataTokenProvider> _logger;
     private readonly SemaphoreSlim _gate = new(1, 1);
     private string? _token;
+    private volatile bool _rejected;
 
     public HostedDataTokenProvider(
         CredentialsConfig credentials,
@@ -29,7 +30,7 @@ public sealed class HostedDataTokenProvider : IHostedDataTokenProvider
     public async Task<string> GetTokenAsync(CancellationToken ct = default)
     {
         // The cached token is reused while the session still holds it and needs no refresh.
-        if (_token is not null && _token == _credentials.IdToken && !_credentials.NeedsRefresh())
+        if (_token is not null && !_rejected && _token == _credentials.IdToken && !_credentials.NeedsRefresh())
             return _token;
 
         await _gate.WaitAsync(ct).ConfigureAwait(false);
@@ -42,13 +43,14 @@ public sealed class HostedDataTokenProvider : IHostedDataTokenProvider
             }
 
             // A token that is about to expire, or was rejected (Invalidate), is renewed first.
-            if (_token is null || _credentials.NeedsRefresh())
+            if (_rejected || _credentials.NeedsRefresh())
             {
                 if (!await _validationService.ValidateAndRefreshAsync(ct).ConfigureAwait(false))
                 {
                     _token = null;
                     return "";
                 }
+                _rejected = false;
             }
 
             _token = _credentials.IdToken;
@@ -66,5 +68,9 @@ public sealed class HostedDataTokenProvider : IHostedDataTokenProvider
         }
     }
 
-    public void Invalidate() => _token = null;
+    public void Invalidate()
+    {
+        _token = null;
+        _rejected = true;
+    }
 }
