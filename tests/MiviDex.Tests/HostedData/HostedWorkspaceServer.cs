@@ -8,7 +8,8 @@ namespace MiviDex.Tests.HostedData;
 /// <summary>
 /// The Broadcast Server's hosted data side as the desktop calls it: elevation, workspaces, their
 /// snapshot and change stream, and team and member writes (each write bumps the workspace seq and
-/// goes out on the change stream).
+/// goes out on the change stream; a subscription from a seq first replays the changes after it).
+/// An update names the revision it was made on and is refused as stale when the row moved on.
 /// </summary>
 public sealed class HostedWorkspaceServer : IWorkspaceRpc, IHostedDataRpc, IHostedTeamRpc, IHostedMemberRpc
 {
@@ -16,7 +17,11 @@ public sealed class HostedWorkspaceServer : IWorkspaceRpc, IHostedDataRpc, IHost
     private readonly object _gate = new();
     private readonly Dictionary<string, (WorkspaceDto Info, HostedSnapshotDto Data)> _workspaces = new();
     private readonly List<(string WorkspaceId, Channel<HostedChangeDto> Channel)> _subscribers = new();
+    private readonly List<HostedChangeDto> _history = new();
     private long _nextId = 100;
+
+    /// <summary>When set, the next write's change is lost on its way to the subscribers (it stays in the history).</summary>
+    public bool DropNextChange { get; set; }
 
     public int SubscriberCount
     {
@@ -64,13 +69,18 @@ public sealed class HostedWorkspaceServer : IWorkspaceRpc, IHostedDataRpc, IHost
     }
 
     public RpcSubscription<HostedChangeDto> SubscribeChanges(HostedSubscribeArgsDto args) =>
-        RpcSubscription<HostedChangeDto>.Create(() => Stream(args.WorkspaceId));
+        RpcSubscription<HostedChangeDto>.Create(() => Stream(args.WorkspaceId, args.SinceSeq));
 
-    private async IAsyncEnumerable<HostedChangeDto> Stream(string workspaceId,
+    private async IAsyncEnumerable<HostedChangeDto> Stream(string workspaceId, long sinceSeq,
         [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken ct = default)
     {
         var entry = (workspaceId, Channel.CreateUnbounded<HostedChangeDto>());
-        lock (_gate) _subscribers.Add(entry);
+        lock (_gate)
+        {
+            foreach (var change in _history.Where(c => c.WorkspaceId == workspaceId && c.Seq > sinceSeq))
+                entry.Item2.Writer.TryWrite(change);
+            _subscribers.Add(entry);
+        }
         try
         {
             await foreach (var change in entry.Item2.Reader.ReadAllAsync(ct))
@@ -83,7 +93,7 @@ public sealed class HostedWorkspaceServer : IWorkspaceRpc, IHostedDataRpc, IHost
     }
 
     /// <summary>Stores a write and sends it on the workspace's change stream.</summary>
-    private HostedMutationResultDto Commit<T>(string workspaceId, string entityType, long entityId, T payload, Action<HostedSnapshotDto> apply)
+    private HostedMutationResultDto Commit<T>(string workspaceId, string entityType, long entityId, long revision, T payload, Action<HostedSnapshotDto> apply)
     {
         lock (_gate)
         {
@@ -97,13 +107,18 @@ public sealed class HostedWorkspaceServer : IWorkspaceRpc, IHostedDataRpc, IHost
                 EntityType = entityType,
                 EntityId = entityId,
                 Operation = "upsert",
-                Revision = 1,
+                Revision = revision,
                 ActorUserId = "user-1",
                 PayloadJson = JsonSerializer.Serialize(payload, Json),
             };
-            foreach (var (ws, channel) in _subscribers.Where(s => s.WorkspaceId == workspaceId))
-                channel.Writer.TryWrite(change);
-            return new HostedMutationResultDto { Success = true, WorkspaceSeq = data.WorkspaceSeq, EntityId = entityId, EntityRevision = 1 };
+            _history.Add(change);
+            if (!DropNextChange)
+            {
+                foreach (var (_, channel) in _subscribers.Where(s => s.WorkspaceId == workspaceId))
+                    channel.Writer.TryWrite(change);
+            }
+            DropNextChange = false;
+            return new HostedMutationResultDto { Success = true, WorkspaceSeq = data.WorkspaceSeq, EntityId = entityId, EntityRevision = revision };
         }
     }
 
@@ -116,10 +131,27 @@ public sealed class HostedWorkspaceServer : IWorkspaceRpc, IHostedDataRpc, IHost
             WorkspaceId = command.WorkspaceId, TeamId = Interlocked.Increment(ref _nextId), Name = command.Name, Tag = command.Tag,
             Description = command.Description, IconAssetId = command.IconAssetId, IsActive = command.IsActive, Revision = 1,
         };
-        return Task.FromResult(Commit(command.WorkspaceId, "team", team.TeamId, team, d => d.Teams.Add(team)));
+        return Task.FromResult(Commit(command.WorkspaceId, "team", team.TeamId, 1, team, d => d.Teams.Add(team)));
     }
 
-    public Task<HostedMutationResultDto> UpdateTeam(HostedTeamCommandDto command) => throw new NotSupportedException();
+    public Task<HostedMutationResultDto> UpdateTeam(HostedTeamCommandDto command)
+    {
+        lock (_gate)
+        {
+            var teams = Data(command.WorkspaceId).Teams;
+            var current = teams.FirstOrDefault(t => t.TeamId == command.TeamId);
+            if (current is null)
+                return Task.FromResult(new HostedMutationResultDto { ConflictCode = "entity_deleted" });
+            if (command.ExpectedRevision >= 0 && command.ExpectedRevision != current.Revision)
+                return Task.FromResult(new HostedMutationResultDto { ConflictCode = "stale_revision", EntityRevision = current.Revision });
+            var team = new HostedTeamDto
+            {
+                WorkspaceId = command.WorkspaceId, TeamId = command.TeamId, Name = command.Name, Tag = command.Tag,
+                Description = command.Description, IconAssetId = command.IconAssetId, IsActive = command.IsActive, Revision = current.Revision + 1,
+            };
+            return Task.FromResult(Commit(command.WorkspaceId, "team", team.TeamId, team.Revision, team, d => d.Teams[d.Teams.IndexOf(current)] = team));
+        }
+    }
 
     public Task<HostedMutationResultDto> DeleteTeam(HostedTeamDeleteArgsDto command) => throw new NotSupportedException();
 
@@ -132,10 +164,27 @@ public sealed class HostedWorkspaceServer : IWorkspaceRpc, IHostedDataRpc, IHost
             WorkspaceId = command.WorkspaceId, MemberId = Interlocked.Increment(ref _nextId), TeamId = command.TeamId, Alias = command.Alias,
             Puuid = command.Puuid, IsActive = command.IsActive, Tag = command.Tag, Role = command.Role, Revision = 1,
         };
-        return Task.FromResult(Commit(command.WorkspaceId, "member", member.MemberId, member, d => d.Members.Add(member)));
+        return Task.FromResult(Commit(command.WorkspaceId, "member", member.MemberId, 1, member, d => d.Members.Add(member)));
     }
 
-    public Task<HostedMutationResultDto> UpdateMember(HostedMemberCommandDto command) => throw new NotSupportedException();
+    public Task<HostedMutationResultDto> UpdateMember(HostedMemberCommandDto command)
+    {
+        lock (_gate)
+        {
+            var members = Data(command.WorkspaceId).Members;
+            var current = members.FirstOrDefault(m => m.MemberId == command.MemberId);
+            if (current is null)
+                return Task.FromResult(new HostedMutationResultDto { ConflictCode = "entity_deleted" });
+            if (command.ExpectedRevision >= 0 && command.ExpectedRevision != current.Revision)
+                return Task.FromResult(new HostedMutationResultDto { ConflictCode = "stale_revision", EntityRevision = current.Revision });
+            var member = new HostedMemberDto
+            {
+                WorkspaceId = command.WorkspaceId, MemberId = command.MemberId, TeamId = command.TeamId, Alias = command.Alias,
+                Puuid = command.Puuid, IsActive = command.IsActive, Tag = command.Tag, Role = command.Role, Revision = current.Revision + 1,
+            };
+            return Task.FromResult(Commit(command.WorkspaceId, "member", member.MemberId, member.Revision, member, d => d.Members[d.Members.IndexOf(current)] = member));
+        }
+    }
 
     public Task<HostedMutationResultDto> DeleteMember(HostedMemberDeleteArgsDto command) => throw new NotSupportedException();
 

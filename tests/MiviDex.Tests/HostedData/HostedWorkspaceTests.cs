@@ -51,6 +51,8 @@ public sealed class HostedWorkspaceTests : IAsyncLifetime
         services.AddSingleton<IHostedDataTokenProvider, SignedInToken>();
         services.AddSingleton<BroadcastRuntimeContext>();
         services.AddSingleton<DatabaseController>();
+        services.AddSingleton<HostedManualWriteGateway>();
+        services.AddSingleton<IHostedManualGateway>(sp => sp.GetRequiredService<HostedManualWriteGateway>());
         services.AddSingleton<TeamDatabase>();
         services.AddSingleton<GameDatabase>();
         services.AddSingleton(sp => new HostedCacheDatabase(sp.GetRequiredService<DatabaseController>(), NullLogger<HostedCacheDatabase>.Instance, _cacheRoot));
@@ -133,6 +135,44 @@ public sealed class HostedWorkspaceTests : IAsyncLifetime
         Assert.False(status.HostedModeActive);
         Assert.Equal(["Local"], await TeamNamesAsync());
         await Eventually(() => Task.FromResult(_server.SubscriberCount == 0));
+    }
+
+    [Fact]
+    public async Task ChangesMissedOnTheStreamAreFetchedAgainFromTheLastAppliedSeq()
+    {
+        SeedWorkspace("ws-1", withMatch: false);
+        Assert.True(await Get<HostedWorkspaceClient>().ActivateWorkspaceAsync("ws-1"));
+
+        _server.DropNextChange = true;
+        await _server.CreateTeam(new HostedTeamCommandDto { WorkspaceId = "ws-1", Name = "Beta", IsActive = true });
+        await _server.CreateTeam(new HostedTeamCommandDto { WorkspaceId = "ws-1", Name = "Gamma", IsActive = true });
+
+        await Eventually(async () => (await TeamNamesAsync()).Count == 3);
+        Assert.Equal(["Alpha", "Beta", "Gamma"], await TeamNamesAsync());
+        Assert.Equal(7, Get<HostedWorkspaceMirror>().LastAppliedSeq);
+    }
+
+    [Fact]
+    public async Task ATeamEditedWhileHostingIsSavedOnTheServerAndAnEditOnAStaleRevisionIsRefused()
+    {
+        SeedWorkspace("ws-1", withMatch: false);
+        Assert.True(await Get<HostedWorkspaceClient>().ActivateWorkspaceAsync("ws-1"));
+        var teams = Get<TeamDatabase>();
+
+        var team = (await teams.GetTeamAsync(7))!;
+        team.Name = "Alpha Prime";
+        Assert.True(await teams.UpdateTeamAsync(team));
+        Assert.Equal(("Alpha Prime", 4), (_server.Data("ws-1").Teams.Single().Name, _server.Data("ws-1").Teams.Single().Revision));
+        await Eventually(async () => (await TeamNamesAsync()).SequenceEqual(["Alpha Prime"]));
+
+        // An edit made elsewhere whose change has not reached this machine yet.
+        _server.DropNextChange = true;
+        await _server.UpdateTeam(new HostedTeamCommandDto { WorkspaceId = "ws-1", TeamId = 7, Name = "Elsewhere", ExpectedRevision = -1 });
+
+        team.Name = "Mine";
+        var refused = await Assert.ThrowsAsync<HostedManualWriteException>(() => teams.UpdateTeamAsync(team));
+        Assert.Equal(("stale_revision", 5L), (refused.Code, refused.LatestRevision));
+        Assert.Equal("Elsewhere", _server.Data("ws-1").Teams.Single().Name);
     }
 
     [Fact]
