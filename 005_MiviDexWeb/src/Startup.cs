@@ -244,6 +244,7 @@ namespace MiviDex.Web
 			services.AddWebhookIntegration();
 			services.AddHostedWorkspaceRpcHost();
 			services.AddPerfDiagnostics();
+			services.AddGlobalHotkeys();
 		}
 
 		// This method gets called by the runtime. Use this method to configure the HTTP request pipeline.
@@ -423,6 +424,7 @@ namespace MiviDex.Web
 			Directory.CreateDirectory(Path.Combine(_contentRoot, "postgame"));
 			Directory.CreateDirectory(Path.Combine(_contentRoot, "cache"));
 			Directory.CreateDirectory(Path.Combine(_contentRoot, "custom"));
+			Directory.CreateDirectory(ConfigUtils.HostedDataPath);
 		}
 
 		private static async Task<bool> CheckFeatureRequirement(HttpContext context, Feature requiredFeature)

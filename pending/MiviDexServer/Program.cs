@@ -5,6 +5,7 @@ using MiviDex.Web;
 using MiviDex.Web.Config;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
+using Velopack;
 
 namespace MiviDex.Server;
 
@@ -25,7 +26,9 @@ public static class Program
 
     public static IHost BuildHost(string[] args)
     {
-        var builder = Host.CreateApplicationBuilder(args);
+        // Velopack's start hooks run first and set the locator the update services read.
+        VelopackApp.Build().Run();
+        var builder = Microsoft.Extensions.Hosting.Host.CreateApplicationBuilder(args);
         var mode = builder.Configuration.GetValue("mode", ServerMode.Broadcast);
         WebAppGlobals.Port = builder.Configuration.GetValue<uint?>("port") ?? (uint)ConfigUtils.LoadConfig<AppConfig>().Port;
         builder.Services.AddHostServices(mode);

@@ -18,9 +18,10 @@ namespace MiviDex.Host.Services;
 /// <summary>
 /// Serves the web back end on Kestrel at <see cref="WebAppGlobals.Port"/> inside the program's own
 /// host. The request pipeline is built by the configure callback (Startup.Configure) over the host's
-/// service provider, so controllers, sockets and RPC services share the host's singletons.
+/// service provider, so controllers, sockets and RPC services share the host's singletons. It is also
+/// the host's <see cref="IServer"/>: its Features are those of the Kestrel server that listens.
 /// </summary>
-public sealed class AppWebManager : IHostedService, IAsyncDisposable
+public sealed class AppWebManager : IHostedService, IServer, IAsyncDisposable
 {
     private readonly IServiceProvider _services;
     private readonly Action<IApplicationBuilder, IWebHostEnvironment> _configure;
@@ -41,12 +42,18 @@ public sealed class AppWebManager : IHostedService, IAsyncDisposable
         _logger = _loggerFactory.CreateLogger<AppWebManager>();
     }
 
-    public async Task StartAsync(CancellationToken cancellationToken)
+    public IFeatureCollection Features => _server?.Features ?? _noFeatures;
+    private readonly FeatureCollection _noFeatures = new();
+
+    public Task StartAsync(CancellationToken cancellationToken)
     {
         var app = new ApplicationBuilder(_services);
         _configure(app, _services.GetRequiredService<IWebHostEnvironment>());
-        var application = new PipelineApplication(app.Build(), new DefaultHttpContextFactory(_services));
+        return StartAsync(new PipelineApplication(app.Build(), new DefaultHttpContextFactory(_services)), cancellationToken);
+    }
 
+    public async Task StartAsync<TContext>(IHttpApplication<TContext> application, CancellationToken cancellationToken) where TContext : notnull
+    {
         while (true)
         {
             _server = CreateServer(WebAppGlobals.Port);
@@ -76,9 +83,11 @@ public sealed class AppWebManager : IHostedService, IAsyncDisposable
             await _server.StopAsync(cancellationToken);
     }
 
+    public void Dispose() => _server?.Dispose();
+
     public ValueTask DisposeAsync()
     {
-        _server?.Dispose();
+        Dispose();
         return ValueTask.CompletedTask;
     }
 

@@ -13,6 +13,7 @@ public static class HotkeyServiceExtensions
         services.AddHostedService<GlobalHotKeyRegistration>(sp => sp.GetRequiredService<GlobalHotKeyRegistration>());
 
         services.AddSingleton<CinematicEditorPresence>();
+        services.AddSingleton<TelestratorHotkeyHandler>();
         // Every source is registered against the same interface, so consumers receive all of them
         // as a collection in the order listed here.
         services.AddSingleton<IHotkeySource, OverlayModeHotkeySource>();

@@ -4,6 +4,7 @@ using MiviDex.Host.Services;
 using MiviDex.Web;
 using MiviDex.Web.Services;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 
@@ -25,6 +26,7 @@ public static class HostUtils
         services.TryAddSingleton<IWebHostEnvironment, AppWebHostEnvironment>();
 
         services.AddSingleton(sp => new AppWebManager(sp, startup.Configure));
+        services.AddSingleton<IServer>(sp => sp.GetRequiredService<AppWebManager>());
         // Registered after Startup's hosted services, so Kestrel starts once they have started.
         services.AddHostedService(sp => sp.GetRequiredService<AppWebManager>());
         return services;
