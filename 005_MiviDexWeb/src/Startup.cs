@@ -10,13 +10,10 @@ using MiviDex.Common.Api.Scene;
 using MiviDex.Common.Config;
 using MiviDex.Common.CustomOverlay;
 using MiviDex.Common.Database;
-using MiviDex.Common.Extensions;
 using MiviDex.Common.Http.WS;
 using MiviDex.Common.JsonConverters;
 using MiviDex.Common.Runtime;
 using MiviDex.Common.Style.Shared;
-using MiviDex.Common.Websocket;
-using MiviDex.Common.Updating;
 using MiviDex.Rpc;
 using MiviDex.Rpc.Generated;
 using MiviDex.Web.Config;
@@ -247,6 +244,7 @@ namespace MiviDex.Web
 			services.AddWebhookIntegration();
 			services.AddHostedWorkspaceRpcHost();
 			services.AddPerfDiagnostics();
+			services.AddGlobalHotkeys();
 		}
 
 		// This method gets called by the runtime. Use this method to configure the HTTP request pipeline.
@@ -426,6 +424,7 @@ namespace MiviDex.Web
 			Directory.CreateDirectory(Path.Combine(_contentRoot, "postgame"));
 			Directory.CreateDirectory(Path.Combine(_contentRoot, "cache"));
 			Directory.CreateDirectory(Path.Combine(_contentRoot, "custom"));
+			Directory.CreateDirectory(ConfigUtils.HostedDataPath);
 		}
 
 		private static async Task<bool> CheckFeatureRequirement(HttpContext context, Feature requiredFeature)
