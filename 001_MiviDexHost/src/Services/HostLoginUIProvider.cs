@@ -61,7 +61,7 @@ public class HostLoginUIProvider : ILoginUIProvider
         _logger.LogDebug("Opening login window at: {Path}", _loginBasePath);
 
         // Open the login window using the window service
-        TrackLoginWindow(_windowService.OpenWebWindow(WindowType.Login, path: _loginBasePath));
+        TrackLoginWindow(_windowService.OpenWebWindow(WindowType.Login, url: _loginBasePath));
     }
 
     /// <inheritdoc />
@@ -81,7 +81,7 @@ public class HostLoginUIProvider : ILoginUIProvider
             // Window not open - open it to the requested page
             _logger.LogWarning("Cannot navigate: login window not open. Opening new window for: {Path}", fullPath);
             await WaitForLocalEndpointAsync(ct).ConfigureAwait(false);
-            TrackLoginWindow(_windowService.OpenWebWindow(WindowType.Login, path: fullPath));
+            TrackLoginWindow(_windowService.OpenWebWindow(WindowType.Login, url: fullPath));
         }
     }
 

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Markup;
 using Microsoft.Extensions.Logging;
 using Microsoft.Web.WebView2.Core;
+using Microsoft.Web.WebView2.Wpf;
 using MiviDex.Common;
 using MiviDex.Host.Abstractions;
 using MiviDex.Host.Utils;

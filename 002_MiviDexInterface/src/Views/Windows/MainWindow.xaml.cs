@@ -20,6 +20,7 @@ using MiviDex.Web.Websocket;
 using MiviDex.Web.Websocket.Messages.UI;
 using Microsoft.Extensions.Logging;
 using Microsoft.Web.WebView2.Core;
+using Microsoft.Web.WebView2.Wpf;
 
 namespace MiviDex.Interface.Views.Windows
 {
