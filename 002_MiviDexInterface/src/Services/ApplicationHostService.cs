@@ -13,6 +13,7 @@ using MiviDex.Host.Abstractions;
 using MiviDex.Host.Services;
 using MiviDex.GameLib.Pregame.State;
 using MiviDex.Web;
+using MiviDex.Web.Api.Dto;
 using MiviDex.Web.Services;
 using MiviDex.Web.Websocket;
 using MiviDex.Web.Websocket.Messages.UI;
@@ -289,7 +290,7 @@ internal class ApplicationHostService : IAppStartupHandler, IAppLifecycleEvents
         try
         {
             Logger.LogDebug("Checking database active state integrity.");
-            var game = await GameDb.GetCurrentGameAsync(cancellationToken);
+            var game = await GameDb.GetCurrentGameAsync();
             if (game == null)
             {
                 return; // No active game in db

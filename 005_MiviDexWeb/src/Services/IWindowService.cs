@@ -41,5 +41,14 @@ public enum WindowType : byte
     Drawing,
     ScriptEditor,
     Console,
-    SceneEditor
+    SceneEditor,
+
+    // The shell's names for the windows above, and its own web view window.
+    MainWindow = Main,
+    Loading = Startup,
+    PowerSettings = Drawing,
+    Scripts = ScriptEditor,
+    ConsoleLogs = Console,
+    LiveGameWindow = SceneEditor,
+    WebView
 }

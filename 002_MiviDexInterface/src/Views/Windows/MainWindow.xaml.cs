@@ -13,7 +13,6 @@ using MiviDex.Host.Config;
 using MiviDex.Host.Shell;
 using MiviDex.Interface.ViewModels.Windows;
 using MiviDex.Web.Config;
-using MiviDex.Web.PostHog.Events;
 using MiviDex.Web.Services;
 using MiviDex.Web.Services.OverlayHealth;
 using MiviDex.Web.Websocket;

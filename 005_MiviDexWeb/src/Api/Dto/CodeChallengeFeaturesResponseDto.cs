@@ -1,10 +1,12 @@
 namespace MiviDex.Web.Api.Dto;
 
 /// <summary>
-/// Answer to a code challenge: the challenge echoed back with the features of the identity.
+/// Answer to a code challenge: the gateway's signature over the challenge and the feature words of
+/// the identity that the signature covers.
 /// </summary>
 public class CodeChallengeFeaturesResponseDto
 {
-    public string? Challenge { get; set; }
-    public string[]? Features { get; set; }
+    public bool IsSuccess { get; set; }
+    public string? SignatureBase64 { get; set; }
+    public uint[]? FeatureBits { get; set; }
 }
