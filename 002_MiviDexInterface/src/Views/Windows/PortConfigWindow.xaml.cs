@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Input;
+using MiviDex.Common.Config;
 using MiviDex.Web;
 using MiviDex.Web.Config;
 using Microsoft.Extensions.Logging;
@@ -82,6 +83,7 @@ namespace MiviDex.Interface.Views.Windows
             // restart callback, so the restarted server reads the new port. The cast is safe
             // because the port is already range-checked to 1 to 65535.
             _appConfig.Port = port;
+            ConfigUtils.SaveConfig(_appConfig);
             WebAppGlobals.Port = (uint)port;
             PortChanged = true;
 
