@@ -182,7 +182,7 @@ internal class ApplicationHostService : IAppStartupHandler, IAppLifecycleEvents
 
         if (App.TryGetService<DefaultFileService>(out var defaultFileService))
         {
-            tasks.Add(defaultFileService.DownloadDefaultAssets());
+            tasks.Add(defaultFileService.DownloadDefaultAssets(cancellationToken));
         }
 
         // CreateTableTask may be null; a null task would make Task.WhenAll throw, so it is added
