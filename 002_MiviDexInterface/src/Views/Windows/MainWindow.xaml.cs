@@ -13,13 +13,13 @@ using MiviDex.Host.Config;
 using MiviDex.Host.Shell;
 using MiviDex.Interface.ViewModels.Windows;
 using MiviDex.Web.Config;
-using MiviDex.Web.PostHog.Events;
 using MiviDex.Web.Services;
 using MiviDex.Web.Services.OverlayHealth;
 using MiviDex.Web.Websocket;
 using MiviDex.Web.Websocket.Messages.UI;
 using Microsoft.Extensions.Logging;
 using Microsoft.Web.WebView2.Core;
+using Microsoft.Web.WebView2.Wpf;
 
 namespace MiviDex.Interface.Views.Windows
 {
