@@ -10,7 +10,7 @@ namespace MiviDex.Web.Services;
 public class NordeTecMinionManager
 {
     private readonly ILogger<NordeTecMinionManager> _logger;
-    private readonly ConcurrentDictionary<IPAddress, DateTime> _minions = new();
+    private readonly ConcurrentDictionary<IPAddress, byte> _minions = new();
 
     public NordeTecMinionManager(ILogger<NordeTecMinionManager> logger)
     {
@@ -20,10 +20,10 @@ public class NordeTecMinionManager
     /// <summary>The registered minion addresses.</summary>
     public IReadOnlyCollection<IPAddress> Minions => _minions.Keys.ToList();
 
-    /// <summary>Registering an address again only renews its registration time.</summary>
+    /// <summary>Registering an address again keeps one entry for it.</summary>
     public void Register(IPAddress address)
     {
-        _minions[address] = DateTime.UtcNow;
+        _minions[address] = 0;
         _logger.LogInformation("Minion {Address} registered ({Count} registered)", address, _minions.Count);
     }
 
