@@ -10,6 +10,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using MiviDex.Common;
 using MiviDex.Common.CommunityDragon.V2;
+using MiviDex.Common.Data;
 using MiviDex.Web.Config;
 using MiviDex.Web.Controllers;
 
@@ -28,6 +29,10 @@ public sealed class AssetCacheTests : IAsyncLifetime
     private HttpClient _client = null!;
     private CommunityDragonManagerV2 _manager = null!;
     private bool _serveAnnieIcon = true;
+    private const string _noSpells = """{"spells":[]}""";
+    private string _summonerSpells = "[]";
+    private string _perks = "[]";
+    private string _annieSpells = _noSpells;
 
     public async Task InitializeAsync()
     {
@@ -41,6 +46,12 @@ public sealed class AssetCacheTests : IAsyncLifetime
             "application/json"));
         _dataServer.MapGet(DataPath + "/champion-icons/{id}.png", (int id) =>
             id == 1 && !_serveAnnieIcon ? Results.NotFound() : Results.Bytes([137, 80, 78, 71, (byte)id], "image/png"));
+        _dataServer.MapGet(DataPath + "/summoner-spells.json", () => Results.Content(_summonerSpells, "application/json"));
+        _dataServer.MapGet(DataPath + "/perks.json", () => Results.Content(_perks, "application/json"));
+        _dataServer.MapGet(DataPath + "/champions/{id}.json", (int id) => Results.Content(id == 1 ? _annieSpells : _noSpells, "application/json"));
+        // Community Dragon serves its files lower case only.
+        _dataServer.MapGet("/14.23/plugins/rcp-be-lol-game-data/global/default/{**path}", (string path) =>
+            path == path.ToLowerInvariant() ? Results.Bytes([137, 80, 78, 71], "image/png") : Results.NotFound());
         await _dataServer.StartAsync();
         var address = _dataServer.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
 
@@ -118,5 +129,26 @@ public sealed class AssetCacheTests : IAsyncLifetime
         await _manager.VerifyCacheAsync();
         Assert.True(_manager.IsVersionVerified(new StringVersion(14, 23, 1)));
         Assert.Empty(_manager.GetFailedVersions());
+    }
+
+    [Fact]
+    public async Task Cached_patch_gives_the_runes_and_spells_the_game_state_looks_up_with_their_icons()
+    {
+        _summonerSpells = """[{"id":7,"name":"Heal","iconPath":"/lol-game-data/assets/DATA/Spells/Icons2D/Summoner_heal.png"}]""";
+        _perks = """[{"id":8005,"name":"Press the Attack","iconPath":"/lol-game-data/assets/v1/perk-images/Styles/Precision/PressTheAttack/PressTheAttack.png"}]""";
+        _annieSpells = """{"spells":[{"name":"Disintegrate","abilityIconPath":"/lol-game-data/assets/ASSETS/Characters/Annie/HUD/Icons2D/Annie_Q.png"}]}""";
+        await _manager.RemoveVersionAsync("14.23");
+
+        Assert.True(await _manager.EnsurePatchCachedAsync("EUW1", CacheJobTrigger.Manual));
+
+        // GameStateController looks them up by the game's .dds icon paths and the rune ids.
+        var heal = SummonerSpellDataCache.GetSpellByIcon("14.23", "DATA/Spells/Icons2D/Summoner_Heal.dds")!;
+        var perk = PerkInfoCacheV2.GetPerk(8005)!;
+        var q = ChampionDataCache.GetChampionData("14.23", "Annie")!.Spells.Single(s => s.IconName.Equals("annie_q.png", StringComparison.OrdinalIgnoreCase));
+        Assert.Equal(("Heal", "Press the Attack", "Disintegrate"), (heal.Name, perk.Name, q.SpellName));
+        foreach (var asset in new[] { heal.LocalAsset, perk.IconAsset, q.IconAsset })
+            Assert.True(File.Exists(Path.Combine(MiviDex.Common.Config.ConfigUtils.HostedDataPath, "cdragon", asset.Split("/cdragon/")[1])), asset);
+        // The other tests expect the version without these files.
+        await _manager.RemoveVersionAsync("14.23");
     }
 }

@@ -6,5 +6,9 @@ namespace MiviDex.Common.CommunityDragon.V2;
 public enum CacheAssetType
 {
     ChampionSummary,
-    ChampionIcon
+    ChampionIcon,
+    /// <summary>The summoner spell, rune and champion files.</summary>
+    GameData,
+    /// <summary>A champion spell, summoner spell or rune icon.</summary>
+    GameIcon
 }

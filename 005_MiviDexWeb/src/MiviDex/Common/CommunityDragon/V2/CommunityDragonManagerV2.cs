@@ -9,14 +9,18 @@ using Microsoft.Extensions.Logging;
 namespace MiviDex.Common.CommunityDragon.V2;
 
 /// <summary>
-/// Keeps the game data of each game version (champion list and portraits) from Community Dragon
-/// in the hosted cache folder, one folder a version, and fills <see cref="ChampionDataCache"/>.
+/// Keeps the game data of each game version (champion list and portraits, champion spells, summoner
+/// spells, runes and their icons) from Community Dragon in the hosted cache folder, one folder a
+/// version, and fills <see cref="ChampionDataCache"/>, <see cref="SummonerSpellDataCache"/> and
+/// <see cref="PerkInfoCacheV2"/>.
 /// One job runs at a time; each change of the job is published through JobSnapshotChanged.
 /// </summary>
 public sealed class CommunityDragonManagerV2 : IHostedService
 {
     private const string SummaryFileName = "champion-summary.json";
     private const string IndexFileName = "versions.json";
+    private const string SummonerSpellsFileName = "summoner-spells.json";
+    private const string PerksFileName = "perks.json";
 
     private readonly ILogger<CommunityDragonManagerV2> _logger;
     private readonly CommunityDragonConfig _config;
@@ -137,8 +141,8 @@ public sealed class CommunityDragonManagerV2 : IHostedService
     }
 
     /// <summary>
-    /// Downloads the version's champion list and the portraits missing from its folder. True when
-    /// every file is in place afterwards.
+    /// Downloads the version's champion list, the game data files and the portraits and icons
+    /// missing from its folder. True when every file is in place afterwards.
     /// </summary>
     public async Task<bool> EnsurePatchCachedAsync(StringVersion version, CacheJobTrigger trigger, CancellationToken ct = default)
     {
@@ -150,6 +154,7 @@ public sealed class CommunityDragonManagerV2 : IHostedService
             _status[key] = CacheVersionStatus.Downloading;
             var folder = VersionFolder(key);
             Directory.CreateDirectory(Path.Combine(folder, "champion-icons"));
+            Directory.CreateDirectory(Path.Combine(folder, "champions"));
             var http = _httpClientFactory.CreateClient();
 
             Update(s => s with { Phase = CacheJobPhase.DownloadingManifest, AssetType = CacheAssetType.ChampionSummary, CurrentFile = SummaryFileName });
@@ -158,27 +163,40 @@ public sealed class CommunityDragonManagerV2 : IHostedService
             await File.WriteAllBytesAsync(summaryPath, summary, ct);
 
             var champions = ReadSummary(key, summary);
-            var missing = champions.Where(c => !File.Exists(IconPath(key, c.Id))).ToList();
+            Update(s => s with { AssetType = CacheAssetType.GameData });
+            foreach (var file in DataFiles(champions).Where(f => !File.Exists(Path.Combine(folder, f))))
+            {
+                Update(s => s with { CurrentFile = file });
+                var bytes = await http.GetByteArrayAsync(DataUrl(key, file), ct);
+                await File.WriteAllBytesAsync(Path.Combine(folder, file), bytes, ct);
+            }
+
+            var objects = champions
+                .Select(c => (Type: CacheAssetType.ChampionIcon, Url: DataUrl(key, $"champion-icons/{c.Id}.png"), Path: IconPath(key, c.Id)))
+                .Concat(LoadGameData(key, champions).Select(icon => (Type: CacheAssetType.GameIcon, Url: AssetUrl(key, icon), Path: Path.Combine(folder, icon))))
+                .ToList();
+            var missing = objects.Where(o => !File.Exists(o.Path)).ToList();
             Update(s => s with
             {
                 Phase = CacheJobPhase.DownloadingObjects, AssetType = CacheAssetType.ChampionIcon,
-                TotalAssets = champions.Count, CompletedAssets = champions.Count - missing.Count, IsTotalExact = true
+                TotalAssets = objects.Count, CompletedAssets = objects.Count - missing.Count, IsTotalExact = true
             });
 
             var failed = 0;
-            foreach (var champion in missing)
+            foreach (var item in missing)
             {
                 ct.ThrowIfCancellationRequested();
                 try
                 {
-                    var bytes = await http.GetByteArrayAsync(DataUrl(key, $"champion-icons/{champion.Id}.png"), ct);
-                    await File.WriteAllBytesAsync(IconPath(key, champion.Id), bytes, ct);
-                    Update(s => s with { CompletedAssets = s.CompletedAssets + 1, CurrentFile = $"{champion.Id}.png" });
+                    var bytes = await http.GetByteArrayAsync(item.Url, ct);
+                    Directory.CreateDirectory(Path.GetDirectoryName(item.Path)!);
+                    await File.WriteAllBytesAsync(item.Path, bytes, ct);
+                    Update(s => s with { CompletedAssets = s.CompletedAssets + 1, AssetType = item.Type, CurrentFile = Path.GetFileName(item.Path) });
                 }
                 catch (HttpRequestException ex)
                 {
                     failed++;
-                    _logger.LogWarning(ex, "Failed to download the portrait of {Champion} ({Version})", champion.Alias, VersionKey(key));
+                    _logger.LogWarning(ex, "Failed to download {File} ({Version})", item.Url, VersionKey(key));
                     Update(s => s with { FailedAssets = failed });
                 }
             }
@@ -287,14 +305,15 @@ public sealed class CommunityDragonManagerV2 : IHostedService
         try
         {
             var champions = ReadSummary(version, await File.ReadAllBytesAsync(summaryPath, ct));
+            var icons = LoadGameData(version, champions);
             ChampionDataCache.SetVersion(version, champions);
-            return champions.All(c => File.Exists(IconPath(version, c.Id)))
+            return champions.All(c => File.Exists(IconPath(version, c.Id))) && icons.All(icon => File.Exists(Path.Combine(VersionFolder(version), icon)))
                 ? CacheVersionStatus.Verified
                 : CacheVersionStatus.Failed;
         }
-        catch (JsonException ex)
+        catch (Exception ex) when (ex is JsonException or IOException)
         {
-            _logger.LogWarning(ex, "Unreadable champion list of game version {Version}", VersionKey(version));
+            _logger.LogWarning(ex, "Unreadable game data of game version {Version}", VersionKey(version));
             return CacheVersionStatus.Failed;
         }
     }
@@ -304,6 +323,7 @@ public sealed class CommunityDragonManagerV2 : IHostedService
         _lastUsed.TryRemove(VersionKey(version), out _);
         _status.TryRemove(version, out _);
         ChampionDataCache.RemoveVersion(version);
+        SummonerSpellDataCache.RemoveVersion(VersionKey(version));
         if (Directory.Exists(VersionFolder(version)))
             Directory.Delete(VersionFolder(version), true);
     }
@@ -311,10 +331,54 @@ public sealed class CommunityDragonManagerV2 : IHostedService
     /// <summary>
     /// Community Dragon names the language "default" for en_US and the lower-case locale otherwise.
     /// </summary>
-    private string DataUrl(StringVersion version, string file)
+    private string DataUrl(StringVersion version, string file) => AssetUrl(version, $"v1/{file}");
+
+    private string AssetUrl(StringVersion version, string path)
     {
         var locale = string.Equals(_config.Locale, "en_US", StringComparison.OrdinalIgnoreCase) ? "default" : _config.Locale.ToLowerInvariant();
-        return $"{_config.CommunityDragonRawUrl.TrimEnd('/')}/{VersionKey(version)}/plugins/rcp-be-lol-game-data/{_config.Region}/{locale}/v1/{file}";
+        return $"{_config.CommunityDragonRawUrl.TrimEnd('/')}/{VersionKey(version)}/plugins/rcp-be-lol-game-data/{_config.Region}/{locale}/{path}";
+    }
+
+    private static IEnumerable<string> DataFiles(List<ChampionData> champions) =>
+        champions.Select(c => $"champions/{c.Id}.json").Prepend(PerksFileName).Prepend(SummonerSpellsFileName);
+
+    /// <summary>
+    /// Reads the version's summoner spells, runes and champion spells from its folder into
+    /// <see cref="SummonerSpellDataCache"/>, <see cref="PerkInfoCacheV2"/> and the champions'
+    /// Spells. Answers the icons they name, as paths under the version folder.
+    /// </summary>
+    private static List<string> LoadGameData(StringVersion version, List<ChampionData> champions)
+    {
+        var icons = new List<string>();
+        // Community Dragon names a file "/lol-game-data/assets/<path>"; it serves it lower case
+        // under the game data folder, and the cache keeps it under the same path.
+        string Icon(JsonElement e, string property)
+        {
+            var path = (e.GetProperty(property).GetString() ?? "").Replace("/lol-game-data/assets/", "", StringComparison.OrdinalIgnoreCase).ToLowerInvariant();
+            if (path.Length == 0)
+                return "";
+            icons.Add(path);
+            return $"/{ConfigUtils.RelativeHostedData}/cdragon/{VersionKey(version)}/{path}";
+        }
+        JsonElement Read(string file) => JsonSerializer.Deserialize<JsonElement>(File.ReadAllBytes(Path.Combine(VersionFolder(version), file)));
+
+        SummonerSpellDataCache.SetVersion(VersionKey(version), Read(SummonerSpellsFileName).EnumerateArray()
+            .Select(e => new SummonerSpellData
+            {
+                Id = e.GetProperty("id").GetInt32(), Name = e.GetProperty("name").GetString() ?? "",
+                IconName = Path.GetFileName(e.GetProperty("iconPath").GetString() ?? ""), LocalAsset = Icon(e, "iconPath")
+            }).ToList());
+        PerkInfoCacheV2.Set(Read(PerksFileName).EnumerateArray()
+            .Select(e => new PerkInfo { Id = e.GetProperty("id").GetInt32(), Name = e.GetProperty("name").GetString() ?? "", IconAsset = Icon(e, "iconPath") })
+            .ToList());
+        foreach (var champion in champions)
+            champion.Spells = Read($"champions/{champion.Id}.json").GetProperty("spells").EnumerateArray()
+                .Select(e => new ChampionAbilityData
+                {
+                    IconName = Path.GetFileName(e.GetProperty("abilityIconPath").GetString() ?? ""),
+                    IconAsset = Icon(e, "abilityIconPath"), SpellName = e.GetProperty("name").GetString() ?? ""
+                }).ToList();
+        return icons.Distinct().ToList();
     }
 
     private static string IconPath(StringVersion version, int id) => Path.Combine(VersionFolder(version), "champion-icons", $"{id}.png");
