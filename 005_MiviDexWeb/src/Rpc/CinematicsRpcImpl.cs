@@ -3,6 +3,7 @@ using System.Text;
 using System.Text.Json;
 using System.Threading.Channels;
 using MiviDex.Common.Api.Cinematics;
+using MiviDex.Common.Api.Scene.Events;
 using MiviDex.Common.Hotkey;
 using MiviDex.Common.JsonConverters;
 using MiviDex.GameLib.Cinematics.Data;
@@ -10,6 +11,7 @@ using MiviDex.GameLib.Replay;
 using MiviDex.GameLib.Replay.Data;
 using MiviDex.Rpc;
 using Farsight;
+using Farsight.BBObject;
 using Microsoft.Extensions.Logging;
 using NordeTecIPC.LeagueBroadcast.Cinematics;
 using NordeTecIPC.LeagueBroadcast.Commands.Cinematics;
@@ -26,6 +28,8 @@ public sealed partial class CinematicsRpcImpl : ICinematicsRpc
     private readonly CinematicDbContext _db;
     private readonly SequenceDbContext _sequences;
     private readonly LeagueReplayApi _replayApi;
+    private readonly SceneManager _sceneManager;
+    private readonly SceneEventBroadcaster _sceneEvents;
     private readonly ILogger<CinematicsRpcImpl> _logger;
 
     private readonly Subscribers<CinematicAuthoringEventDto> _authoring;
@@ -47,6 +51,8 @@ public sealed partial class CinematicsRpcImpl : ICinematicsRpc
         CinematicDbContext db,
         SequenceDbContext sequences,
         LeagueReplayApi replayApi,
+        SceneManager sceneManager,
+        SceneEventBroadcaster sceneEvents,
         CinematicEditorPresence editorPresence,
         ILogger<CinematicsRpcImpl> logger)
     {
@@ -55,6 +61,8 @@ public sealed partial class CinematicsRpcImpl : ICinematicsRpc
         _db = db;
         _sequences = sequences;
         _replayApi = replayApi;
+        _sceneManager = sceneManager;
+        _sceneEvents = sceneEvents;
         _logger = logger;
     }
 

@@ -1,5 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using Farsight.BBObject;
+using MiviDex.Common.Api.Scene.Events;
 using MiviDex.Common.Config;
 using MiviDex.Common.Hotkey;
 using MiviDex.GameLib.Cinematics.Data;
@@ -13,7 +15,8 @@ namespace MiviDex.Tests.Cinematics;
 
 /// <summary>
 /// The cinematics services as the program registers them (AddCinematicsHost, AddGlobalHotkeys,
-/// 001's SequenceDbContext, AddGameLib's replay API, the config files), over the test data folder.
+/// 001's SequenceDbContext, AddGameLib's replay API, Startup's SceneManager, the config files), over the
+/// test data folder.
 /// The game's replay API is pointed at a closed port on this machine, so it never answers.
 /// </summary>
 internal static class CinematicsTestHost
@@ -31,6 +34,10 @@ internal static class CinematicsTestHost
         services.AddSingleton<CinematicsRpcImpl>();
         services.AddSingleton<ICinematicsRpc>(static sp => sp.GetRequiredService<CinematicsRpcImpl>());
         services.AddSingleton<CinematicHotkeyHandler>();
+        services.AddSingleton(ConfigUtils.LoadConfig<GizmoHotkeyConfig>());
+        services.AddSingleton<GizmoHotkeyHandler>();
+        services.AddSingleton(sp => new SceneManager(new SceneLibraryPaths(ConfigUtils.SceneLibraryPath), sp.GetRequiredService<ILoggerFactory>()));
+        services.AddSingleton<SceneEventBroadcaster>();
         return services.BuildServiceProvider();
     }
 }

@@ -51,6 +51,8 @@ public class CompanionRpcTests
             .AddSingleton<SequenceDbContext>()
             .AddSingleton<CinematicDbContext>()
             .AddSingleton<CinematicEditorPresence>()
+            .AddSingleton(sp => new Farsight.BBObject.SceneManager(new Farsight.BBObject.SceneLibraryPaths(ConfigUtils.SceneLibraryPath), sp.GetRequiredService<Microsoft.Extensions.Logging.ILoggerFactory>()))
+            .AddSingleton<MiviDex.Common.Api.Scene.Events.SceneEventBroadcaster>()
             .AddSingleton<ICinematicsRpc, CinematicsRpcImpl>()
             .AddSingleton<IStyleVariantSerializer, StyleJsonSerializer>()
             .AddSingleton<StyleVariantManager>()
