@@ -1,5 +1,3 @@
-using System.Text;
-using System.Text.Json;
 using Farsight.BBObject;
 using Microsoft.Extensions.DependencyInjection;
 using MiviDex.Common.Config;
@@ -21,8 +19,8 @@ public class CinematicStagingTests
         using var services = CinematicsTestHost.Build();
         var rpc = services.GetRequiredService<CinematicsRpcImpl>();
         var cinematic = await rpc.CreateCinematic("Staged");
-        var prop = await rpc.AddBoundText(B64(new AddBoundTextRequest { CinematicId = cinematic.Id!, Text = "team.blue.name" }));
-        await rpc.SetTrack(B64(new SetTrackRequest
+        var prop = await rpc.AddBoundText(CinematicsTestHost.Request(new AddBoundTextRequest { CinematicId = cinematic.Id!, Text = "team.blue.name" }));
+        await rpc.SetTrack(CinematicsTestHost.Request(new SetTrackRequest
         {
             CinematicId = cinematic.Id!,
             PropId = prop.Id!,
@@ -84,7 +82,4 @@ public class CinematicStagingTests
 
     private static ComponentTransform Transform(Farsight.BBObject.Scene scene, ulong entityId) =>
         scene.GetEntity(entityId)!.Components!.Single(c => c.Kind == Component.ItemKind.Transform).Transform!;
-
-    private static string B64<T>(T request) =>
-        Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(request, new JsonSerializerOptions(JsonSerializerDefaults.Web))));
 }

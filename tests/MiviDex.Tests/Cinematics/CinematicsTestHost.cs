@@ -1,3 +1,5 @@
+using System.Text;
+using System.Text.Json;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Farsight.BBObject;
@@ -40,4 +42,8 @@ internal static class CinematicsTestHost
         services.AddSingleton<SceneEventBroadcaster>();
         return services.BuildServiceProvider();
     }
+
+    /// <summary>A prop request as the editor sends it: Base64 of the request's JSON.</summary>
+    public static string Request<T>(T request) =>
+        Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(request, new JsonSerializerOptions(JsonSerializerDefaults.Web))));
 }
