@@ -27,6 +27,11 @@ internal static class CinematicsTestHost
     {
         var services = new ServiceCollection();
         services.AddLogging(logging => logging.SetMinimumLevel(LogLevel.Warning));
+        return AddCinematics(services).BuildServiceProvider();
+    }
+
+    public static IServiceCollection AddCinematics(IServiceCollection services)
+    {
         services.AddSingleton(new IngameConfigFile { ReplayApiAddress = "https://127.0.0.1:9/" });
         services.AddSingleton(ConfigUtils.LoadConfig<CinematicHotkeyConfig>());
         services.AddSingleton<LeagueReplayApi>();
@@ -40,7 +45,7 @@ internal static class CinematicsTestHost
         services.AddSingleton<GizmoHotkeyHandler>();
         services.AddSingleton(sp => new SceneManager(new SceneLibraryPaths(ConfigUtils.SceneLibraryPath), sp.GetRequiredService<ILoggerFactory>()));
         services.AddSingleton<SceneEventBroadcaster>();
-        return services.BuildServiceProvider();
+        return services;
     }
 
     /// <summary>A prop request as the editor sends it: Base64 of the request's JSON.</summary>
