@@ -142,6 +142,11 @@ public sealed class ScriptAiMcpTests : IAsyncLifetime
         var component = Assert.Single(components.GetProperty("structuredContent").GetProperty("components").EnumerateArray());
         Assert.Equal("Inter", component.GetProperty("textRenderer").GetProperty("fontName").GetString());
 
+        await _scenes.CreateScriptAsync("Broken", "void update() {");
+        var console = await Call(token, "read_console", new { limit = 10 });
+        var error = Assert.Single(console.GetProperty("structuredContent").GetProperty("errors").EnumerateArray());
+        Assert.Equal("Broken", error.GetProperty("scriptName").GetString());
+
         var refused = await Call(token, "create_script", new { name = "Other", content = "" });
         Assert.True(refused.GetProperty("isError").GetBoolean());
         var draft = await Call(token, "update_script", new { script_id = spin.Id, name = "Spin", content = "void update() { turn(2); }" });
