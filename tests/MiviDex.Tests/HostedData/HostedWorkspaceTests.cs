@@ -6,11 +6,13 @@ using MiviDex.Common.Database;
 using MiviDex.Common.Database.Model.Member;
 using MiviDex.Common.Database.Model.Team;
 using MiviDex.Common.Runtime;
+using MiviDex.Rpc.Client;
 using MiviDex.Rpc.Contracts;
 using MiviDex.Rpc.Contracts.Generated;
 using MiviDex.Tests.Database;
 using MiviDex.Tests.Rpc;
 using MiviDex.Web.Rpc;
+using MiviDex.Web.Rpc.Generated;
 using MiviDex.Web.Services;
 using MiviDex.Web.Services.HostedData;
 
@@ -111,10 +113,17 @@ public sealed class HostedWorkspaceTests : IAsyncLifetime
     {
         await Get<TeamDatabase>().AddTeamAsync(new TeamWithMembers { Name = "Local", Tag = "LOC" });
         SeedWorkspace("ws-1", withMatch: true);
-        var rpc = Get<HostedWorkspaceRpcImpl>();
+        // The settings panel calls the hosted_workspace service on the app's own /ws/rpc.
+        await using var app = await RpcLoopbackServer.StartAsync(register: router =>
+        {
+            router.RegisterDispatcher<IHostedWorkspaceRpc>(HostedWorkspaceRpcDispatcher.Instance);
+            router.RegisterImplementationFactory(typeof(IHostedWorkspaceRpc), _ => Get<HostedWorkspaceRpcImpl>());
+        });
+        await using var panel = new RpcClient(new RpcClientOptions { Url = app.RpcUrl }, new HybridRpcSerializerProvider());
+        await panel.ConnectAsync(app.RpcUrl);
 
         // Join: the workspace's snapshot replaces what the local readers see.
-        var status = await rpc.ActivateHostedWorkspace("ws-1");
+        var status = await panel.CallAsync<HostedWorkspaceStatusDto>("hosted_workspace.activate", new ActivateHostedWorkspace_Args { WorkspaceId = "ws-1" }).WaitAsync(Timeout);
         Assert.Equal("", status.Error);
         Assert.True(status.HostedModeActive);
         Assert.Equal("League", status.FocusedWorkspaceName);
@@ -126,12 +135,12 @@ public sealed class HostedWorkspaceTests : IAsyncLifetime
         Assert.Equal(6, Get<HostedWorkspaceMirror>().LastAppliedSeq);
 
         // Lead: this machine takes the final as the match it captures into.
-        status = await rpc.SetHostedFocusedMatch(11);
+        status = await panel.CallAsync<HostedWorkspaceStatusDto>("hosted_workspace.set_focused_match", new SetHostedFocusedMatch_Args { MatchId = 11 }).WaitAsync(Timeout);
         Assert.Equal(11, status.FocusedMatchId);
         Assert.Equal("Final", status.FocusedMatchName);
 
         // Leave: the stream closes and the local database is read again.
-        status = await rpc.DeactivateHostedWorkspace();
+        status = await panel.CallAsync<HostedWorkspaceStatusDto>("hosted_workspace.deactivate", null).WaitAsync(Timeout);
         Assert.False(status.HostedModeActive);
         Assert.Equal(["Local"], await TeamNamesAsync());
         await Eventually(() => Task.FromResult(_server.SubscriberCount == 0));
