@@ -39,6 +39,8 @@ public static class LeagueConnector
             _connected = true;
             _gameInfo = snapshot;
             LastCameraTarget = null;
+            CameraZoomUnlocked = null;
+            SpectatorGoldFloatingTextFixEnabled = null;
         }
         GameStarted?.Invoke(null, new NativeGameStartedEventArgs());
     }
@@ -97,9 +99,24 @@ public static class LeagueConnector
         }
     }
 
-    public static Task<bool> SetCameraZoomUnlocked(bool unlocked) => Command();
+    public static Task<bool> SetCameraZoomUnlocked(bool unlocked)
+    {
+        // Only a connected game takes the setting; the stand-in keeps what it was sent.
+        if (_connected) CameraZoomUnlocked = unlocked;
+        return Command();
+    }
 
-    public static Task<bool> SetSpectatorGoldFloatingTextFixEnabled(bool enabled) => Command();
+    public static Task<bool> SetSpectatorGoldFloatingTextFixEnabled(bool enabled)
+    {
+        if (_connected) SpectatorGoldFloatingTextFixEnabled = enabled;
+        return Command();
+    }
+
+    /// <summary>The zoom unlock the connected game took; null until one since it connected.</summary>
+    public static bool? CameraZoomUnlocked { get; private set; }
+
+    /// <summary>The gold floating-text fix the connected game took; null until one since it connected.</summary>
+    public static bool? SpectatorGoldFloatingTextFixEnabled { get; private set; }
 
     public static Task<bool> SetCinematicDemoEnabled(bool enabled) => Command();
 

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Net.Http;
+using MiviDex.Common;
 using MiviDex.Host.Abstractions;
 using MiviDex.Host.Services;
 using MiviDex.Web;
@@ -75,7 +76,7 @@ internal class UpdateProvider : IUpdateProvider, IHostedService
             // without lifecycle events only CheckForAndDisplayUpdate triggers it.
             _appLifecycle.ApplicationLoadComplete += async (s, e) =>
             {
-                await UpdateLeagueBroadcast();
+                await UpdateLeagueBroadcast(skipSkippedVersion: true);
             };
         }
     }
@@ -85,7 +86,12 @@ internal class UpdateProvider : IUpdateProvider, IHostedService
         return Task.CompletedTask;
     }
 
-    public async Task<bool> UpdateLeagueBroadcast()
+    /// <summary>
+    /// The check at startup passes <paramref name="skipSkippedVersion"/>, so a version the user
+    /// skipped in the update window is not offered again there; a check the user asks for still
+    /// offers it.
+    /// </summary>
+    public async Task<bool> UpdateLeagueBroadcast(bool skipSkippedVersion = false)
     {
         // Portable or development builds stop here, before any network call.
         if (CanUpdate() == false)
@@ -115,6 +121,13 @@ internal class UpdateProvider : IUpdateProvider, IHostedService
         if (newVersion == null)
         {
             _logger?.LogInformation("No new version found on channel {channel}", _appConfig.ReleaseChannel);
+            return false;
+        }
+
+        var target = newVersion.TargetFullRelease.Version;
+        if (skipSkippedVersion && _appConfig.LastSkippedVersion == new StringVersion(target.Major, target.Minor, target.Patch))
+        {
+            _logger?.LogInformation("Update {version} was skipped by the user", target);
             return false;
         }
 

@@ -12,6 +12,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using MiviDex.Common;
+using MiviDex.Common.Config;
 using MiviDex.Host.Abstractions;
 using MiviDex.Host.Utils;
 using MiviDex.Web.Config;
@@ -343,6 +344,8 @@ namespace MiviDex.Host.Views
             // Only major, minor and patch are kept, so a pre-release label on the target version
             // is not part of the skipped version.
             _config.LastSkippedVersion = new StringVersion(_updateInfo.TargetFullRelease.Version.Major, _updateInfo.TargetFullRelease.Version.Minor, _updateInfo.TargetFullRelease.Version.Patch);
+            // Saved, so the startup check of the next run skips this version too.
+            ConfigUtils.SaveConfig(_config);
             Close();
         }
 
