@@ -23,6 +23,13 @@ public class RpcClient : IAsyncDisposable
     private readonly IRpcSerializerProvider _serializer;
     private readonly ConcurrentDictionary<uint, PendingCall> _pending = new();
     private readonly ConcurrentDictionary<string, SubscriptionEntry> _subscriptions = new();
+    /// <summary>
+    /// The server starts a subscription's events before it sends the reply that names its channel,
+    /// and they travel on another lane, so they can arrive first. While a subscribe is pending,
+    /// events of a channel not yet known wait here for the reply.
+    /// </summary>
+    private readonly ConcurrentDictionary<string, ConcurrentQueue<byte[]>> _earlyEvents = new();
+    private int _pendingSubscribes;
 
     private Connection? _connection;
     private string _url;
@@ -85,15 +92,25 @@ public class RpcClient : IAsyncDisposable
         var subscription = new RpcClientSubscription<T>(this, _serializer, typeof(T), RpcLaneRegistry.GetSubscriptionLane(method));
         var registrationId = Guid.NewGuid();
         using var buffer = _serializer.Serialize(args);
-        // The subscribe request itself always travels on the control lane, whatever lane its
-        // events use, because its reply must not be coalesced away.
-        await RequestAsync(method, buffer.Memory, RpcLane.Control, reply =>
+        Interlocked.Increment(ref _pendingSubscribes);
+        try
         {
-            var channel = Encoding.UTF8.GetString(reply);
-            subscription.AttachChannel(channel);
-            subscription.AttachRegistration(registrationId);
-            _subscriptions[channel] = new SubscriptionEntry(registrationId, subscription.Enqueue);
-        }, ct);
+            // The subscribe request itself always travels on the control lane, whatever lane its
+            // events use, because its reply must not be coalesced away.
+            await RequestAsync(method, buffer.Memory, RpcLane.Control, reply =>
+            {
+                var channel = Encoding.UTF8.GetString(reply);
+                subscription.AttachChannel(channel);
+                subscription.AttachRegistration(registrationId);
+                _subscriptions[channel] = new SubscriptionEntry(registrationId, subscription.Enqueue);
+                if (_earlyEvents.TryRemove(channel, out var early))
+                    foreach (var payload in early) subscription.Enqueue(payload);
+            }, ct);
+        }
+        finally
+        {
+            if (Interlocked.Decrement(ref _pendingSubscribes) == 0) _earlyEvents.Clear();
+        }
         return subscription;
     }
 
@@ -270,6 +287,10 @@ public class RpcClient : IAsyncDisposable
                 if (envelope.Channel is not null && _subscriptions.TryGetValue(envelope.Channel, out var entry))
                 {
                     entry.Enqueue(payload);
+                }
+                else if (envelope.Channel is not null && Volatile.Read(ref _pendingSubscribes) > 0)
+                {
+                    _earlyEvents.GetOrAdd(envelope.Channel, _ => new ConcurrentQueue<byte[]>()).Enqueue(payload);
                 }
                 break;
         }
