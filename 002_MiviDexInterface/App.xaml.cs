@@ -21,6 +21,8 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
+using Serilog;
+using Velopack;
 
 namespace MiviDex.Interface;
 
@@ -134,7 +136,15 @@ public partial class App : Application
 
     private static IHost BuildHost(string[] args)
     {
+        // Velopack's start hooks run first and set the locator the update services read.
+        VelopackApp.Build().Run();
+        LastChanceCrashLogger.Install();
         var builder = Microsoft.Extensions.Hosting.Host.CreateApplicationBuilder(args);
+        // This run's log file, of the kind that file cleanup, bug reports and crash reports read.
+        Log.Logger = new LoggerConfiguration().MinimumLevel.Is(ConfigUtils.LoadConfig<AppConfig>().LogLevel)
+            .WriteTo.File(Path.Combine(ConfigUtils.LogPath, $"log-{DateTime.Now:yyyy-MM-dd-HH-mm-ss}.txt"), hooks: new LogFileHook())
+            .CreateLogger();
+        builder.Logging.AddSerilog();
         var mode = builder.Configuration.GetValue("mode", ServerMode.Broadcast);
         WebAppGlobals.Port = (uint)ConfigUtils.LoadConfig<AppConfig>().Port;
         var services = builder.Services;

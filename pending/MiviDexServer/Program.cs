@@ -1,10 +1,13 @@
 using MiviDex.Common.Config;
 using MiviDex.GameLib.Ingame;
 using MiviDex.Host.Extensions;
+using MiviDex.Host.Services;
 using MiviDex.Web;
 using MiviDex.Web.Config;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+using Serilog;
 using Velopack;
 
 namespace MiviDex.Server;
@@ -28,7 +31,13 @@ public static class Program
     {
         // Velopack's start hooks run first and set the locator the update services read.
         VelopackApp.Build().Run();
+        LastChanceCrashLogger.Install();
         var builder = Microsoft.Extensions.Hosting.Host.CreateApplicationBuilder(args);
+        // This run's log file, of the kind that file cleanup, bug reports and crash reports read.
+        Log.Logger = new LoggerConfiguration().MinimumLevel.Is(ConfigUtils.LoadConfig<AppConfig>().LogLevel)
+            .WriteTo.File(Path.Combine(ConfigUtils.LogPath, $"log-{DateTime.Now:yyyy-MM-dd-HH-mm-ss}.txt"), hooks: new LogFileHook())
+            .CreateLogger();
+        builder.Logging.AddSerilog();
         var mode = builder.Configuration.GetValue("mode", ServerMode.Broadcast);
         WebAppGlobals.Port = builder.Configuration.GetValue<uint?>("port") ?? (uint)ConfigUtils.LoadConfig<AppConfig>().Port;
         builder.Services.AddHostServices(mode);
