@@ -14,7 +14,8 @@ namespace MiviDex.Tests.Host;
 
 public class UpdateProviderTests
 {
-    private sealed class UpdateWindow : IUpdateUIProvider
+    // The user's update window: records what it was asked to show.
+    private sealed class UserWindow : IUpdateUIProvider
     {
         public List<(UpdateInfo Info, IReadOnlyList<UpdateReleaseNote> Notes)> Shown { get; } = new();
 
@@ -47,7 +48,7 @@ public class UpdateProviderTests
         await server.StartAsync();
         var packagesDir = Directory.CreateTempSubdirectory().FullName;
         Environment.SetEnvironmentVariable(UpdateChannelResolver.FeedUrlEnvironmentVariable, server.Urls.First());
-        var window = new UpdateWindow();
+        var window = new UserWindow();
         var appConfig = new AppConfig();
         var provider = new UpdateProvider(NullLogger<UpdateProvider>.Instance, appConfig, new UpdateFeedDescriptor("mividex-updates"), window);
         try
