@@ -4,8 +4,6 @@ using System.Text.Json;
 using MiviDex.Common;
 using MiviDex.Common.Api;
 using MiviDex.Common.Api.Cinematics;
-using MiviDex.Common.Api.LeagueBroadcast;
-using MiviDex.Common.Api.Progress;
 using MiviDex.Common.Api.Scene;
 using MiviDex.Common.Config;
 using MiviDex.Common.CustomOverlay;
@@ -31,11 +29,8 @@ using MiviDex.GameLib.Ingame.State;
 using MiviDex.GameLib.Ingame.State.Serialization;
 using MiviDex.GameLib.Replay;
 using NordeTecIPC.LeagueBroadcast.Commands.Cinematics;
-using NordeTecIPC.LeagueBroadcast.Commands.Progress;
 using NordeTecIPC.LeagueBroadcast.Commands;
 using Farsight.BBObject;
-using Farsight.BBObject.Api;
-using Farsight.Logging;
 using Farsight.Auth;
 using Microsoft.AspNetCore.Mvc.ApplicationParts;
 using Microsoft.OpenApi;
@@ -60,7 +55,6 @@ using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 using Microsoft.Extensions.Http;
 using Microsoft.Extensions.ObjectPool;
-using MiviDex.Common.Api.Types;
 using MiviDex.GameLib.Cinematics;
 
 namespace MiviDex.Web
