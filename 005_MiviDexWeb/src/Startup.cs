@@ -224,6 +224,7 @@ namespace MiviDex.Web
 			services.AddSingleton<InGameSocketServer>();
 			services.AddHostedService<BroadcastSurfaceRuntimeService>();
 			services.AddSingleton<MinionWebSocketServer>();
+			services.AddSingleton<NordeTecMinionManager>();
 
 			services.AddWebRpc("bb-leaguebroadcast-update", "leaguebroadcast", rpc =>
 			{
