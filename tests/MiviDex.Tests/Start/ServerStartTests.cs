@@ -13,7 +13,7 @@ namespace MiviDex.Tests.Start;
 
 /// <summary>
 /// The headless program built as README's command builds it (Program.BuildHost with a command line),
-/// on a free port and the test data folder: REST, /ws/ui and /ws/rpc answer on that port.
+/// on a free port and the test data folder: REST, the Swagger document, /ws/ui and /ws/rpc answer on that port.
 /// </summary>
 public sealed class ServerStartTests : IAsyncLifetime
 {
@@ -49,6 +49,7 @@ public sealed class ServerStartTests : IAsyncLifetime
         var teams = await http.GetAsync("/api/teams");
         Assert.Equal(HttpStatusCode.OK, teams.StatusCode);
         Assert.Equal(JsonValueKind.Array, JsonDocument.Parse(await teams.Content.ReadAsStringAsync()).RootElement.ValueKind);
+        Assert.Equal(HttpStatusCode.OK, (await http.GetAsync("/swagger/v1/swagger.json")).StatusCode);
 
         var connected = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         _host.Services.GetRequiredService<WebUISocketServer>().ClientConnected += (_, _) => connected.TrySetResult();
