@@ -4,7 +4,12 @@ using MiviDex.Host.Extensions;
 using MiviDex.Host.Services;
 using MiviDex.Web;
 using MiviDex.Web.Config;
+using MiviDex.Common.Abstractions;
+using MiviDex.Interface.Services;
+using MiviDex.Web.Services;
+using MiviDex.Web.Services.Login;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Serilog;
@@ -41,6 +46,12 @@ public static class Program
         var mode = builder.Configuration.GetValue("mode", ServerMode.Broadcast);
         WebAppGlobals.Port = builder.Configuration.GetValue<uint?>("port") ?? (uint)ConfigUtils.LoadConfig<AppConfig>().Port;
         builder.Services.AddHostServices(mode);
+        // What the WPF shell hands in (002 App): without a screen, these stand in for its windows.
+        builder.Services.AddSingleton<IWindowService, HeadlessWindowService>();
+        builder.Services.AddSingleton<ILoginUIProvider>(sp => new HostLoginUIProvider(
+            sp.GetRequiredService<ILogger<HostLoginUIProvider>>(), sp.GetRequiredService<IWindowService>(), "webui/login"));
+        builder.Services.AddSingleton<IFolderPickerService, HeadlessFolderPicker>();
+        builder.Services.AddSingleton<IDiscordAuthService, DiscordAuthService>();
         return builder.Build();
     }
 }

@@ -95,6 +95,7 @@ public class HostLoginUIProvider : ILoginUIProvider
 
         // Windows that aren't WPF windows raise no Closed event here, so the reference stays set
         // until CloseLoginWindow clears it.
+#if WINDOWS
         if (window is not System.Windows.Window wpfWindow) return;
 
         void Closed(object? sender, EventArgs e)
@@ -112,6 +113,7 @@ public class HostLoginUIProvider : ILoginUIProvider
         }
 
         wpfWindow.Closed += Closed;
+#endif
     }
 
     /// <inheritdoc />

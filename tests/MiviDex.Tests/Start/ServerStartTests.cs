@@ -4,16 +4,18 @@ using System.Net.WebSockets;
 using System.Text.Json;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using MiviDex.Common.Config;
 using MiviDex.Host.Services;
 using MiviDex.Rpc.Client;
 using MiviDex.Web.Rpc;
 using MiviDex.Web.Websocket;
+using Serilog;
 
 namespace MiviDex.Tests.Start;
 
 /// <summary>
 /// The headless program built as README's command builds it (Program.BuildHost with a command line),
-/// on a free port and the test data folder: REST, the Swagger document, /ws/ui and /ws/rpc answer on that port.
+/// on a free port and a temporary data folder: REST, the Swagger document, /ws/ui and /ws/rpc answer on that port.
 /// </summary>
 public sealed class ServerStartTests : IAsyncLifetime
 {
@@ -21,6 +23,7 @@ public sealed class ServerStartTests : IAsyncLifetime
     private IHost _host = null!;
     private int _port;
     private string? _announcedUrl;
+    private string _sharedDataPath = null!;
 
     public async Task InitializeAsync()
     {
@@ -28,6 +31,11 @@ public sealed class ServerStartTests : IAsyncLifetime
         listener.Start();
         _port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
+
+        // A data folder of its own: the whole program's start-up writes defaults and a log file that
+        // the other test classes' shared folder must not see.
+        _sharedDataPath = ConfigUtils.BaseAppDataPath;
+        ConfigUtils.BaseAppDataPath = Directory.CreateTempSubdirectory("mividex-start-").FullName;
 
         _host = MiviDex.Server.Program.BuildHost(["--port", _port.ToString()]);
         _host.Services.GetRequiredService<AppWebManager>().Started += (_, e) => _announcedUrl = e.Url;
@@ -38,6 +46,8 @@ public sealed class ServerStartTests : IAsyncLifetime
     {
         await _host.StopAsync();
         _host.Dispose();
+        Log.CloseAndFlush();
+        ConfigUtils.BaseAppDataPath = _sharedDataPath;
     }
 
     [Fact]
@@ -50,6 +60,9 @@ public sealed class ServerStartTests : IAsyncLifetime
         Assert.Equal(HttpStatusCode.OK, teams.StatusCode);
         Assert.Equal(JsonValueKind.Array, JsonDocument.Parse(await teams.Content.ReadAsStringAsync()).RootElement.ValueKind);
         Assert.Equal(HttpStatusCode.OK, (await http.GetAsync("/swagger/v1/swagger.json")).StatusCode);
+        // Controllers that take the shell's windows and sign-in pieces resolve without the shell.
+        Assert.Equal(HttpStatusCode.OK, (await http.GetAsync("/api/status/version")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await http.GetAsync("/api/account/status")).StatusCode);
 
         var connected = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         _host.Services.GetRequiredService<WebUISocketServer>().ClientConnected += (_, _) => connected.TrySetResult();
