@@ -121,6 +121,8 @@ public sealed class ScriptAiMcpTests : IAsyncLifetime
         var token = config.RootElement.GetProperty("mcpServers").GetProperty("scene").GetProperty("headers")
             .GetProperty("Authorization").GetString()!["Bearer ".Length..];
 
+        var started = await sceneRpc.GetScriptAgentJob(jobId);
+        Assert.True(started.State is "queued" or "running", $"{started.State}: {started.Error}");
         Assert.Equal(HttpStatusCode.Unauthorized, (await Mcp(null, "tools/list")).Status);
         var tools = (await Mcp(token, "tools/list")).Body.GetProperty("result").GetProperty("tools")
             .EnumerateArray().Select(t => t.GetProperty("name").GetString()).ToList();
