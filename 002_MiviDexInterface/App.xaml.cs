@@ -23,8 +23,6 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Serilog;
 using Velopack;
-using Serilog;
-using Velopack;
 
 namespace MiviDex.Interface;
 
