@@ -115,6 +115,7 @@ public partial class App : Application
         try
         {
             _host = BuildHost(e.Args);
+            _host.Services.GetRequiredService<IMachineInfoProvider>().LogMachineInformation(_host.Services.GetRequiredService<ILogger<App>>());
             await _host.StartAsync();
         }
         catch (Exception ex)
@@ -166,6 +167,7 @@ public partial class App : Application
         services.AddSingleton<IFolderPickerService, WpfFolderPickerService>();
         services.AddSingleton<IDiscordAuthService, DiscordAuthService>();
         services.AddSingleton<IPortConflictHandler, WpfPortConflictHandler>();
+        services.AddSingleton<IMachineInfoProvider, WpfMachineInfoProvider>();
         services.AddSingleton<WebView2EnvironmentService>();
         services.AddSingleton(sp => TelemetryClientFactory.Create(sp, "league-broadcast", TelemetryClientFactory.LeagueBroadcastAppKey));
         services.AddHostedService<InterfaceTelemetryService>();
