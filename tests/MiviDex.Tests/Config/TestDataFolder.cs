@@ -16,5 +16,8 @@ internal static class TestDataFolder
     {
         Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mividex-tests-" + Guid.NewGuid().ToString("N"));
         ConfigUtils.BaseAppDataPath = Path;
+        // The crash report folder is fixed when the generator is first used; a test class that
+        // starts the program in a folder of its own must not be the first.
+        RuntimeHelpers.RunClassConstructor(typeof(MiviDex.Host.Services.CrashReportGenerator).TypeHandle);
     }
 }

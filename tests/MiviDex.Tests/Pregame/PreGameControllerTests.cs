@@ -80,8 +80,11 @@ public sealed class PreGameControllerTests : IAsyncLifetime
         await _app.DisposeAsync();
         _database.Dispose();
         Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        ConfigUtils.BaseAppDataPath = _sharedDataPath;
         try { Directory.Delete(_dataPath, true); } catch (IOException) { }
     }
+
+    private readonly string _sharedDataPath = ConfigUtils.BaseAppDataPath;
 
     private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "mividex-pregame-" + Guid.NewGuid().ToString("N"));
     private DatabaseController _database = null!;
