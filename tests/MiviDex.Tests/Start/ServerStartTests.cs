@@ -1,14 +1,27 @@
+using System.Diagnostics;
 using System.Net;
+using System.Net.Http.Json;
 using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text.Json;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using MiviDex.Common.Auth.Config;
+using MiviDex.Common.Auth.Providers;
 using MiviDex.Common.Config;
+using MiviDex.Common.Window;
+using MiviDex.GameLib.Ingame.Config;
 using MiviDex.Host.Services;
 using MiviDex.Rpc.Client;
+using MiviDex.Web.Controllers;
 using MiviDex.Web.Rpc;
+using MiviDex.Web.Services;
 using MiviDex.Web.Websocket;
+using NordeTecIPC.LeagueBroadcast.Commands;
 using Serilog;
 
 namespace MiviDex.Tests.Start;
@@ -16,6 +29,7 @@ namespace MiviDex.Tests.Start;
 /// <summary>
 /// The headless program built as README's command builds it (Program.BuildHost with a command line),
 /// on a free port and a temporary data folder: REST, the Swagger document, /ws/ui and /ws/rpc answer on that port.
+/// The game's replay API is served on loopback (the game is a host), at the address of the in-game settings.
 /// </summary>
 public sealed class ServerStartTests : IAsyncLifetime
 {
@@ -24,6 +38,8 @@ public sealed class ServerStartTests : IAsyncLifetime
     private int _port;
     private string? _announcedUrl;
     private string _sharedDataPath = null!;
+    private WebApplication _replayApi = null!;
+    private readonly JsonObject _playback = new() { ["time"] = 0f, ["length"] = 600f, ["paused"] = false, ["seeking"] = false, ["speed"] = 1f };
 
     public async Task InitializeAsync()
     {
@@ -37,6 +53,21 @@ public sealed class ServerStartTests : IAsyncLifetime
         _sharedDataPath = ConfigUtils.BaseAppDataPath;
         ConfigUtils.BaseAppDataPath = Directory.CreateTempSubdirectory("mividex-start-").FullName;
 
+        // The game's replay API: keeps the playback it is told, takes the interface visibility.
+        var replayBuilder = WebApplication.CreateSlimBuilder();
+        replayBuilder.WebHost.UseUrls("http://127.0.0.1:0");
+        _replayApi = replayBuilder.Build();
+        _replayApi.MapGet("/replay/playback", () => Results.Text(_playback.ToJsonString(), "application/json"));
+        _replayApi.MapPost("/replay/playback", async (HttpContext context) =>
+        {
+            foreach (var (key, value) in (await JsonNode.ParseAsync(context.Request.Body))!.AsObject())
+                _playback[key] = value?.DeepClone();
+            return Results.Ok();
+        });
+        _replayApi.MapPost("/replay/render", () => Results.Ok());
+        await _replayApi.StartAsync();
+        ConfigUtils.SaveConfig(new IngameConfigFile { ReplayApiAddress = _replayApi.Urls.First() + "/" });
+
         _host = MiviDex.Server.Program.BuildHost(["--port", _port.ToString()]);
         _host.Services.GetRequiredService<AppWebManager>().Started += (_, e) => _announcedUrl = e.Url;
         await _host.StartAsync();
@@ -46,6 +77,7 @@ public sealed class ServerStartTests : IAsyncLifetime
     {
         await _host.StopAsync();
         _host.Dispose();
+        await _replayApi.DisposeAsync();
         Log.CloseAndFlush();
         ConfigUtils.BaseAppDataPath = _sharedDataPath;
     }
@@ -74,5 +106,120 @@ public sealed class ServerStartTests : IAsyncLifetime
         await using var rpc = new RpcClient(new RpcClientOptions { Url = rpcUrl }, new HybridRpcSerializerProvider());
         await rpc.ConnectAsync(rpcUrl);
         Assert.Equal("echo: hello", await rpc.CallAsync<string>("ping.echo", "hello").WaitAsync(Timeout));
+    }
+
+    [Fact]
+    public async Task A_scene_editor_session_pauses_seeks_plays_and_stops_the_replay_the_game_shows()
+    {
+        GrantPlan(Feature.SceneEditorOperator);
+        using var game = StartGameWindow();
+        using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{_port}/api/scene-editor/session/") };
+
+        var begun = await http.PostAsync("begin", null);
+        Assert.Equal(HttpStatusCode.OK, begun.StatusCode);
+        Assert.Equal("Authoring", (await begun.Content.ReadFromJsonAsync<SceneEditorSessionDto>())!.Mode);
+
+        // Pause, then a seek past the end lands on the replay's last second.
+        Assert.Equal(HttpStatusCode.OK, (await http.PostAsync("playback/paused/true", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await http.PostAsync("playback/time/900", null)).StatusCode);
+        Assert.Equal(new SceneEditorPlaybackDto(600f, 600f, true, false), await http.GetFromJsonAsync<SceneEditorPlaybackDto>("playback"));
+        Assert.Equal(HttpStatusCode.OK, (await http.PostAsync("playback/paused/false", null)).StatusCode);
+        Assert.False((await http.GetFromJsonAsync<SceneEditorPlaybackDto>("playback"))!.Paused);
+
+        // Stop: the editor started no game of its own (409), yet the session ends and broadcasting resumes.
+        Assert.Equal(HttpStatusCode.Conflict, (await http.PostAsync("stop", null)).StatusCode);
+        Assert.Equal("Broadcast", (await http.GetFromJsonAsync<SceneEditorSessionDto>(""))!.Mode);
+    }
+
+    [Fact]
+    public async Task The_script_editor_window_opens_once_and_an_open_one_is_switched_over_the_ui_socket()
+    {
+        GrantPlan(Feature.ScriptEditorAccess);
+        using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{_port}/api/scripting/editor/") };
+        using var ui = new ClientWebSocket();
+        await ui.ConnectAsync(new Uri($"ws://127.0.0.1:{_port}/ws/ui"), CancellationToken.None);
+
+        Assert.False(await IsOpen());
+        Assert.False(await OpenAlready("open?scriptId=intro.js&scene=Main"));
+        Assert.True(await IsOpen());
+        Assert.True(await OpenAlready("open?scriptId=outro.js"));
+        var switched = await ReceiveUntil(ui, "script-editor-switch");
+        Assert.Equal("outro.js", switched.GetProperty("scriptId").GetString());
+
+        // The user closes the window in the shell.
+        _host.Services.GetRequiredService<IWindowService>().CloseWindow(WindowType.ScriptEditor);
+        Assert.False(await IsOpen());
+
+        async Task<bool> IsOpen() => (await http.GetFromJsonAsync<JsonElement>("status")).GetProperty("isOpen").GetBoolean();
+        async Task<bool> OpenAlready(string url) =>
+            (await (await http.PostAsync(url, null)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("alreadyOpen").GetBoolean();
+    }
+
+    [Fact]
+    public async Task The_overlay_sockets_accept_and_the_post_game_and_minion_sockets_refuse_a_free_user()
+    {
+        foreach (var path in new[] { "/ws/ui", "/ws/pre", "/ws/in" })
+        {
+            using var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri($"ws://127.0.0.1:{_port}{path}"), CancellationToken.None);
+            Assert.Equal(WebSocketState.Open, socket.State);
+        }
+
+        foreach (var path in new[] { "/ws/post", "/ws/minion" })
+        {
+            using var socket = new ClientWebSocket { Options = { CollectHttpResponseDetails = true } };
+            await Assert.ThrowsAsync<WebSocketException>(() => socket.ConnectAsync(new Uri($"ws://127.0.0.1:{_port}{path}"), CancellationToken.None));
+            Assert.Equal(HttpStatusCode.Forbidden, socket.HttpStatusCode);
+        }
+    }
+
+    /// <summary>
+    /// The test's own call signs a user in with a paid plan's feature.
+    /// </summary>
+    private void GrantPlan(Feature feature)
+    {
+        var credentials = _host.Services.GetRequiredService<CredentialsConfig>();
+        credentials.SetSession(EmailPasswordAuth.ProviderName, "id", "access", "refresh", DateTime.UtcNow.AddHours(1), null);
+        credentials.SetFeatures([feature.ToString()]);
+    }
+
+    /// <summary>
+    /// The game is a host: a process under the game's name stands for its window.
+    /// </summary>
+    private static GameProcess StartGameWindow()
+    {
+        var folder = Directory.CreateTempSubdirectory("mividex-game-").FullName;
+        var executable = Path.Combine(folder, "League of Legends");
+        File.CreateSymbolicLink(executable, "/bin/sleep");
+        return new GameProcess(Process.Start(executable, "60"), folder);
+    }
+
+    private sealed class GameProcess(Process process, string folder) : IDisposable
+    {
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+            process.Dispose();
+            Directory.Delete(folder, true);
+        }
+    }
+
+    private static async Task<JsonElement> ReceiveUntil(ClientWebSocket socket, string type)
+    {
+        var buffer = new byte[64 * 1024];
+        while (true)
+        {
+            using var message = new MemoryStream();
+            WebSocketReceiveResult result;
+            do
+            {
+                result = await socket.ReceiveAsync(buffer, CancellationToken.None).WaitAsync(Timeout);
+                message.Write(buffer, 0, result.Count);
+            } while (!result.EndOfMessage);
+            var json = JsonDocument.Parse(message.ToArray()).RootElement;
+            if (json.TryGetProperty("type", out var t) && t.GetString() == type)
+                return json;
+        }
     }
 }
