@@ -173,6 +173,22 @@ public sealed class ServerStartTests : IAsyncLifetime
         }
     }
 
+    [Fact]
+    public async Task Inactive_mode_shuts_the_overlay_pages_and_sockets_until_broadcast_returns()
+    {
+        using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{_port}") };
+        Assert.Equal(HttpStatusCode.OK, (await http.PutAsJsonAsync("/api/runtime", new { mode = "Inactive" })).StatusCode);
+        Assert.Equal(HttpStatusCode.ServiceUnavailable, (await http.GetAsync("/ingame")).StatusCode);
+        using (var socket = new ClientWebSocket { Options = { CollectHttpResponseDetails = true } })
+        {
+            await Assert.ThrowsAsync<WebSocketException>(() => socket.ConnectAsync(new Uri($"ws://127.0.0.1:{_port}/ws/in"), CancellationToken.None));
+            Assert.Equal(HttpStatusCode.ServiceUnavailable, socket.HttpStatusCode);
+        }
+
+        Assert.Equal(HttpStatusCode.OK, (await http.PutAsJsonAsync("/api/runtime", new { mode = "Broadcast" })).StatusCode);
+        Assert.NotEqual(HttpStatusCode.ServiceUnavailable, (await http.GetAsync("/ingame")).StatusCode);
+    }
+
     /// <summary>
     /// The test's own call signs a user in with a paid plan's feature.
     /// </summary>
