@@ -89,6 +89,8 @@ public partial class App : Application
         var host = _host;
         if (host == null || _stopping) return;
         _stopping = true;
+        // The socket servers close with the host; no new socket may open meanwhile.
+        MiviDex.Web.Startup.StopAcceptingWebSocketConnections();
 
         try
         {
