@@ -90,11 +90,11 @@ public class ChampionSelectEUV2 : IStyleVariant
     {
         return StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2(
-                display: "flex",
-                flexDirection: "column"
+                Display: "flex",
+                FlexDirection: "column"
             ),
             sizing: new SizingStyleV2(
-                width: "90vw"
+                Width: "90vw"
             ),
             positionTransform: new PositionTransformStyleV2(
                 position: "absolute",
@@ -117,17 +117,17 @@ public class ChampionSelectEUV2 : IStyleVariant
                 nodeId: "championSelect.coaches",
                 label: "Coaches",
                 type: "container",
-                order: 0
+                displayOrder: 0
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    display: "flex",
-                    flexDirection: "row",
-                    justifyContent: "space-between",
-                    alignItems: "flex-end"
+                    Display: "flex",
+                    FlexDirection: "row",
+                    JustifyContent: "space-between",
+                    AlignItems: "flex-end"
                 ),
                 sizing: new SizingStyleV2(
-                    width: "100%"
+                    Width: "100%"
                 )
             ),
             blue: Text(
@@ -139,9 +139,9 @@ public class ChampionSelectEUV2 : IStyleVariant
                 align: "left",
                 container: StyleElementDefaultsV2.Container(
                     layout: new LayoutStyleV2(
-                        display: "flex",
-                        alignItems: "center",
-                        padding: "8px"
+                        Display: "flex",
+                        AlignItems: "center",
+                        Padding: "8px"
                     ),
                     background: new ColorStyleV2("#04001A")
                 )
@@ -155,10 +155,10 @@ public class ChampionSelectEUV2 : IStyleVariant
                 align: "right",
                 container: StyleElementDefaultsV2.Container(
                     layout: new LayoutStyleV2(
-                        display: "flex",
-                        justifyContent: "flex-end",
-                        alignItems: "center",
-                        padding: "8px"
+                        Display: "flex",
+                        JustifyContent: "flex-end",
+                        AlignItems: "center",
+                        Padding: "8px"
                     ),
                     background: new ColorStyleV2("#04001A")
                 )
@@ -177,27 +177,27 @@ public class ChampionSelectEUV2 : IStyleVariant
                 nodeId: "championSelect.timer",
                 label: "Phase Timer",
                 type: "container",
-                order: 1
+                displayOrder: 1
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    display: "flex",
-                    justifyContent: "center"
+                    Display: "flex",
+                    JustifyContent: "center"
                 ),
                 sizing: new SizingStyleV2(
-                    width: "100%",
-                    height: "16px"
+                    Width: "100%",
+                    Height: "16px"
                 ),
                 background: new ColorStyleV2("#04001A")
             ),
             fill: Box(
                 id: "championSelect.timer.fill",
                 label: "Timer Progress",
-                layout: new LayoutStyleV2(display: ""),
+                layout: new LayoutStyleV2(Display: ""),
                 background: new ColorStyleV2("var(--lb-side-neutral)"),
                 sizing: new SizingStyleV2(
-                    width: "100%",
-                    height: "100%"
+                    Width: "100%",
+                    Height: "100%"
                 )
             )
         );
@@ -215,16 +215,16 @@ public class ChampionSelectEUV2 : IStyleVariant
                 nodeId: "championSelect.draft",
                 label: "Draft Row",
                 type: "container",
-                order: 2
+                displayOrder: 2
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    display: "grid",
-                    gridTemplateColumns: "1fr 9vw 1fr"
+                    Display: "grid",
+                    GridTemplateColumns: "1fr 9vw 1fr"
                 ),
                 sizing: new SizingStyleV2(
-                    width: "100%",
-                    height: "25vh"
+                    Width: "100%",
+                    Height: "25vh"
                 )
             ),
             blueTeam: CreatePicks("blue", "Blue Picks", BlueGradient()),
@@ -266,12 +266,12 @@ public class ChampionSelectEUV2 : IStyleVariant
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    display: "grid",
-                    gridTemplateColumns: "repeat(5, minmax(0, 1fr))"
+                    Display: "grid",
+                    GridTemplateColumns: "repeat(5, minmax(0, 1fr))"
                 ),
                 sizing: new SizingStyleV2(
-                    width: "100%",
-                    height: "100%"
+                    Width: "100%",
+                    Height: "100%"
                 ),
                 background: background
             ),
@@ -294,11 +294,11 @@ public class ChampionSelectEUV2 : IStyleVariant
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    display: "grid"
+                    Display: "grid"
                 ),
                 sizing: new SizingStyleV2(
-                    width: "100%",
-                    height: "100%"
+                    Width: "100%",
+                    Height: "100%"
                 ),
                 positionTransform: new PositionTransformStyleV2(
                     position: "relative",
@@ -330,13 +330,13 @@ public class ChampionSelectEUV2 : IStyleVariant
                 align: "center",
                 container: StyleElementDefaultsV2.Container(
                     layout: new LayoutStyleV2(
-                        display: "flex",
-                        justifyContent: "center",
-                        alignItems: "center"
+                        Display: "flex",
+                        JustifyContent: "center",
+                        AlignItems: "center"
                     ),
                     sizing: new SizingStyleV2(
-                        width: "100%",
-                        height: "3vh"
+                        Width: "100%",
+                        Height: "3vh"
                     ),
                     positionTransform: new PositionTransformStyleV2(
                         position: "absolute",
@@ -355,13 +355,13 @@ public class ChampionSelectEUV2 : IStyleVariant
                 id: prefix + ".player.statistics",
                 label: "Champion Statistics",
                 layout: new LayoutStyleV2(
-                    display: "flex",
-                    flexDirection: "column",
-                    justifyContent: "center",
-                    alignItems: "center",
-                    padding: "0.35rem"
+                    Display: "flex",
+                    FlexDirection: "column",
+                    JustifyContent: "center",
+                    AlignItems: "center",
+                    Padding: "0.35rem"
                 ),
-                sizing: new SizingStyleV2(width: "100%", height: "3rem"),
+                sizing: new SizingStyleV2(Width: "100%", Height: "3rem"),
                 position: new PositionTransformStyleV2(
                     position: "absolute",
                     bottom: "0px",
@@ -392,16 +392,16 @@ public class ChampionSelectEUV2 : IStyleVariant
                 nodeId: "championSelect.footer",
                 label: "Team Names and Bans",
                 type: "container",
-                order: 3
+                displayOrder: 3
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    display: "grid",
-                    gridTemplateColumns: "1fr 9vw 1fr"
+                    Display: "grid",
+                    GridTemplateColumns: "1fr 9vw 1fr"
                 ),
                 sizing: new SizingStyleV2(
-                    width: "100%",
-                    height: "8vh"
+                    Width: "100%",
+                    Height: "8vh"
                 )
             ),
             blueTeam: CreateTeamFooter("blue", "Blue Team", false),
@@ -413,14 +413,14 @@ public class ChampionSelectEUV2 : IStyleVariant
                 ),
                 container: StyleElementDefaultsV2.Container(
                     layout: new LayoutStyleV2(
-                        display: "flex",
-                        flexDirection: "column",
-                        justifyContent: "center",
-                        alignItems: "center"
+                        Display: "flex",
+                        FlexDirection: "column",
+                        JustifyContent: "center",
+                        AlignItems: "center"
                     ),
                     sizing: new SizingStyleV2(
-                        width: "9vw",
-                        height: "8vh"
+                        Width: "9vw",
+                        Height: "8vh"
                     ),
                     background: new ColorStyleV2("#04001A")
                 ),
@@ -451,25 +451,25 @@ public class ChampionSelectEUV2 : IStyleVariant
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    display: "grid",
-                    gridTemplateColumns: "1fr 1fr"
+                    Display: "grid",
+                    GridTemplateColumns: "1fr 1fr"
                 ),
                 sizing: new SizingStyleV2(
-                    width: "100%",
-                    height: "100%"
+                    Width: "100%",
+                    Height: "100%"
                 )
             ),
             identity: Box(
                 id: prefix + ".identity",
                 label: "Team Identity",
                 layout: new LayoutStyleV2(
-                    display: "flex",
-                    flexDirection: "row",
-                    justifyContent: reverse ? "flex-end" : "flex-start",
-                    alignItems: "center"
+                    Display: "flex",
+                    FlexDirection: "row",
+                    JustifyContent: reverse ? "flex-end" : "flex-start",
+                    AlignItems: "center"
                 ),
                 background: new ColorStyleV2("transparent"),
-                sizing: new SizingStyleV2(width: "100%", height: "100%")
+                sizing: new SizingStyleV2(Width: "100%", Height: "100%")
             ),
             icon: HiddenImage(
                 id: prefix + ".identity.icon",
@@ -490,13 +490,13 @@ public class ChampionSelectEUV2 : IStyleVariant
                 id: prefix + ".bans",
                 label: "Champion Bans",
                 layout: new LayoutStyleV2(
-                    display: "flex",
-                    flexDirection: reverse ? "row" : "row-reverse",
-                    gap: "0.25rem",
-                    justifyContent: "flex-start",
-                    alignItems: "center"
+                    Display: "flex",
+                    FlexDirection: reverse ? "row" : "row-reverse",
+                    Gap: "0.25rem",
+                    JustifyContent: "flex-start",
+                    AlignItems: "center"
                 ),
-                sizing: new SizingStyleV2(width: "100%", height: "100%")
+                sizing: new SizingStyleV2(Width: "100%", Height: "100%")
             ),
             ban: Image(
                 nodeId: prefix + ".ban",
@@ -674,8 +674,8 @@ public class ChampionSelectEUV2 : IStyleVariant
                     type: "image"
                 ),
                 sizing: new SizingStyleV2(
-                    width: imageWidth,
-                    height: imageHeight
+                    Width: imageWidth,
+                    Height: imageHeight
                 ),
                 objectFit: fit,
                 objectPosition: "center",
@@ -691,14 +691,14 @@ public class ChampionSelectEUV2 : IStyleVariant
             ),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2(
-                    display: "flex",
-                    justifyContent: "center",
-                    alignItems: "center",
-                    padding: padding
+                    Display: "flex",
+                    JustifyContent: "center",
+                    AlignItems: "center",
+                    Padding: padding
                 ),
                 sizing: new SizingStyleV2(
-                    width: containerWidth,
-                    height: containerHeight
+                    Width: containerWidth,
+                    Height: containerHeight
                 ),
                 positionTransform: new PositionTransformStyleV2(position: "relative"),
                 background: background

@@ -74,8 +74,8 @@ public class FearlessBanV2 : IStyleVariant
                     new LayoutStyleV2("flex", null, null, null, "0.375rem", alignItems: "center", padding: "0 0.5rem"),
                     new SizingStyleV2(width: "auto", height: "auto"),
                     border: mirrored
-                        ? new BorderStyleV2(width: "0 0 0 1px", color: new ColorStyleV2(MutedGrey), style: "solid")
-                        : new BorderStyleV2(width: "0 1px 0 0", color: new ColorStyleV2(MutedGrey), style: "solid"))),
+                        ? new BorderStyleV2(border: "0 0 0 1px", borderColor: new ColorStyleV2(MutedGrey), borderStyle: "solid")
+                        : new BorderStyleV2(border: "0 1px 0 0", borderColor: new ColorStyleV2(MutedGrey), borderStyle: "solid"))),
             StyleElementDefaultsV2.TextElement(
                 StyleElementDefaultsV2.Node(team + ".label", "Game Label", "container"),
                 new TextStyleV2(

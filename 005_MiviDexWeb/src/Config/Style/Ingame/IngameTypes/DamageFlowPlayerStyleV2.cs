@@ -37,7 +37,7 @@ public class DamageFlowPlayerStyleV2
         StyleElementDefaultsV2.Node("damageFlow.player.portrait", "Champion Portrait", "container"),
         StyleElementDefaultsV2.Image(
             StyleElementDefaultsV2.Node("damageFlow.player.portrait.image", "Champion Portrait Image", "image"),
-            new SizingStyleV2("1.8rem", height: "1.8rem"),
+            new SizingStyleV2("1.8rem", Height: "1.8rem"),
             "cover",
             "center"),
         StyleElementDefaultsV2.Container(

@@ -117,7 +117,7 @@ public class DamageRecapV2 : IStyleVariant
             StyleElementDefaultsV2.Node(id, label, "container"),
             StyleElementDefaultsV2.Image(
                 StyleElementDefaultsV2.Node(id + ".image", label + " Image", "image"),
-                new SizingStyleV2(width, height: height),
+                new SizingStyleV2(width, Height: height),
                 "cover",
                 "center"),
             StyleElementDefaultsV2.Container(
@@ -159,7 +159,7 @@ public class DamageRecapEntryStyleV2
         "damageRecap.entry.spells", "Spell Breakdown", "flex", null, "0.3rem", "0px", "100%");
     public ImageStyleV2 SpellIcon { get; set; } = StyleElementDefaultsV2.Image(
         StyleElementDefaultsV2.Node("damageRecap.entry.spellIcon", "Spell Icon", "image"),
-        new SizingStyleV2("1.3rem", height: "1.3rem"),
+        new SizingStyleV2("1.3rem", Height: "1.3rem"),
         "cover",
         "center");
     public TextStyleV2 SpellDamage { get; set; } = DamageRecapV2.Text("damageRecap.entry.spellDamage", "Spell Damage", "#FFFFFF", "700", "0.62rem");

@@ -37,7 +37,7 @@ public class GoldEfficiencyV2 : IStyleVariant
 
     private static ContainerStyleV2 CreateContainer()
         => StyleElementDefaultsV2.Container(
-            new LayoutStyleV2("flex", flexDirection: "column"),
+            new LayoutStyleV2("flex", direction: "column"),
             new SizingStyleV2("43vw", height: "23.2vh"),
             new PositionTransformStyleV2("absolute", "", "", "0px", "50%", "", "-50%"),
             new ColorStyleV2("var(--lb-overlay-surface-opaque)"),

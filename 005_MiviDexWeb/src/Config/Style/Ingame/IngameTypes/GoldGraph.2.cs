@@ -75,8 +75,8 @@ public class GoldGraphV2 : IStyleVariant
         return StyleElementDefaultsV2.ContainerElement(
             StyleElementDefaultsV2.Node("goldGraph.header", "Result Header", "container", 0),
             StyleElementDefaultsV2.Container(
-                new LayoutStyleV2("grid", gridTemplateColumns: "1fr auto auto 1fr", gap: "0.6rem", alignItems: "center", padding: "0 0.85rem"),
-                new SizingStyleV2(width: "100%", height: HeaderHeight),
+                new LayoutStyleV2("grid", GridTemplateColumns: "1fr auto auto 1fr", Gap: "0.6rem", AlignItems: "center", Padding: "0 0.85rem"),
+                new SizingStyleV2(Width: "100%", Height: HeaderHeight),
                 background: new ColorStyleV2("var(--lb-overlay-surface-base)"),
                 border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-subtle)"), "0 0 1px 0", "solid", "0px")));
     }
@@ -115,7 +115,7 @@ public class GoldGraphV2 : IStyleVariant
         return StyleElementDefaultsV2.ContainerElement(
             StyleElementDefaultsV2.Node("goldGraph.plot", "Graph Plot", "container", 1),
             StyleElementDefaultsV2.Container(
-                sizing: new SizingStyleV2(width: "100%", height: "calc(100% - 2.6rem)"),
+                sizing: new SizingStyleV2(Width: "100%", Height: "calc(100% - 2.6rem)"),
                 background: new ColorStyleV2("var(--lb-overlay-surface-base)")));
     }
 

@@ -187,7 +187,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         public TextStyleV2 Tab { get; set; } = Text("teamfightTimeline.tab", "Panel Tabs", "#FFFFFF", "700", "0.6rem");
 
         public ContainerElementStyleV2 Overview { get; set; } = StyleElementDefaultsV2.ContainerElement(
-            node: StyleElementDefaultsV2.Node("teamfightTimeline.overview", "Fight Overview", order: 1),
+            node: StyleElementDefaultsV2.Node("teamfightTimeline.overview", "Fight Overview", fieldOffset: 1),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2("grid", null, "1fr 11rem 1fr", null, "1rem", null, null, null, null, "0.85rem 1rem", ""),
                 sizing: new SizingStyleV2("100%", "", "", "15.25rem", "", "")
@@ -201,7 +201,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         public TeamfightTimelineTeamStyleV2 RedTeam { get; set; } = CreateTeam("red", "Red Team", "var(--lb-side-red)");
 
         public ContainerElementStyleV2 KillFeed { get; set; } = StyleElementDefaultsV2.ContainerElement(
-            node: StyleElementDefaultsV2.Node("teamfightTimeline.killFeed", "Kill Feed", order: 1),
+            node: StyleElementDefaultsV2.Node("teamfightTimeline.killFeed", "Kill Feed", fieldOffset: 1),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2("flex", "column", null, null, "0.35rem", null, null, null, null, "", ""),
                 sizing: new SizingStyleV2("100%", "", "", "100%", "", ""),
@@ -212,7 +212,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         public TextStyleV2 KillTime { get; set; } = Text("teamfightTimeline.killTime", "Kill Time", "#B6C1D1", "600", "0.58rem");
 
         public ContainerElementStyleV2 Chart { get; set; } = StyleElementDefaultsV2.ContainerElement(
-            node: StyleElementDefaultsV2.Node("teamfightTimeline.chart", "Damage Timeline", order: 2),
+            node: StyleElementDefaultsV2.Node("teamfightTimeline.chart", "Damage Timeline", fieldOffset: 2),
             container: StyleElementDefaultsV2.Container(
                 layout: new LayoutStyleV2("flex", "column", null, null, "0.5rem", null, null, null, null, "0.75rem 1rem", ""),
                 sizing: new SizingStyleV2("100%", "", "", "15.25rem", "", "")

@@ -73,7 +73,7 @@ public class InhibitorTimerStyleV2 : IStyleVariant
             background: new ColorStyleV2("var(--lb-overlay-surface-base)"),
             border: new BorderStyleV2(
                 color: new ColorStyleV2("var(--lb-overlay-border-subtle)"),
-                width: "1px",
+                thickness: "1px",
                 style: "solid",
                 radius: "0 var(--lb-radius-sm) var(--lb-radius-sm) 0")));
 
@@ -162,7 +162,7 @@ public class InhibitorTimerStyleV2 : IStyleVariant
             background: new ColorStyleV2("var(--lb-overlay-surface-muted)"),
             border: new BorderStyleV2(
                 color: new ColorStyleV2("var(--lb-overlay-border-subtle)"),
-                width: "1px",
+                thickness: "1px",
                 style: "solid",
                 radius: "var(--lb-radius-xs)")));
 

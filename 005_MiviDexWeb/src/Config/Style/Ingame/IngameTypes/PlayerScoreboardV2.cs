@@ -46,7 +46,7 @@ public class PlayerScoreboardV2 : IStyleVariant
             new AnimationDirectionStyleV2(Enabled: true, Type: "slide", Direction: "down", Duration: "var(--lb-duration-slow)", Delay: "0s", Easing: "var(--lb-easing-enter)", Distance: "2rem", InitialOpacity: "0.001"),
             new AnimationDirectionStyleV2(Enabled: true, Type: "slide", Direction: "down", Duration: "var(--lb-duration-normal)", Delay: "0s", Easing: "var(--lb-easing-exit)", Distance: "1.25rem", InitialOpacity: "0.001"));
         return StyleElementDefaultsV2.Container(
-            layout: new LayoutStyleV2(display: "flex", flexDirection: "column", gap: "2px"),
+            layout: new LayoutStyleV2(display: "flex", direction: "column", gap: "2px"),
             sizing: new SizingStyleV2(width: "43vw", height: "23.2vh"),
             positionTransform: new PositionTransformStyleV2(position: "absolute", bottom: "0px", left: "50%", translateX: "-50%"),
             background: new ColorStyleV2("var(--lb-overlay-surface-strong)"),
@@ -64,7 +64,7 @@ public class PlayerScoreboardV2 : IStyleVariant
         return new ScoreboardPlayerCardStyleV2(
             StyleElementDefaultsV2.Node($"playerScoreboard.{id}", label),
             StyleElementDefaultsV2.Container(
-                new LayoutStyleV2(display: "grid", gridTemplateColumns: columns, columnGap: "2px", alignItems: "stretch"),
+                new LayoutStyleV2(display: "grid", gridTemplateColumns: columns, columnGap: "2px", align: "stretch"),
                 background: new ColorStyleV2("var(--lb-overlay-surface-base)"),
                 border: new BorderStyleV2(new ColorStyleV2("transparent"), "0px")),
             StyleElementDefaultsV2.ImageElement(
@@ -80,7 +80,7 @@ public class PlayerScoreboardV2 : IStyleVariant
     private static ContainerStyleV2 ShutdownBackdrop()
     {
         return StyleElementDefaultsV2.Container(
-            new LayoutStyleV2(display: "flex", justifyContent: "center", alignItems: "center", margin: "0px 0.15rem"),
+            new LayoutStyleV2(display: "flex", justify: "center", align: "center", margin: "0px 0.15rem"),
             new SizingStyleV2(width: "100%"),
             new PositionTransformStyleV2(position: "absolute", top: "0px", right: "0px", bottom: "0px", left: "50%", zIndex: "2", translateX: "-50%"));
     }
@@ -88,7 +88,7 @@ public class PlayerScoreboardV2 : IStyleVariant
     private static PlayerScoreboardGoldStyleV2 GoldComparisonDefaults() => new(
         StyleElementDefaultsV2.Node("playerScoreboard.gold", "Lane Gold Difference"),
         StyleElementDefaultsV2.Container(
-            new LayoutStyleV2(display: "flex", justifyContent: "center", alignItems: "center"),
+            new LayoutStyleV2(display: "flex", justify: "center", align: "center"),
             new SizingStyleV2(width: "3.2rem", height: "100%"),
             background: new ColorStyleV2("var(--lb-overlay-surface-base)"),
             border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-team-neutral)"), "0 0 2px")),

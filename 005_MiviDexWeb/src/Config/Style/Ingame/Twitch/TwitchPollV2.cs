@@ -50,19 +50,19 @@ public class TwitchPollV2 : IStyleVariant
     private static ContainerStyleV2 CreateRootContainer() =>
         StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2(
-                display: "flex",
-                flexDirection: "column",
-                gap: "1rem",
-                padding: "1.25rem"
+                Display: "flex",
+                FlexDirection: "column",
+                Gap: "1rem",
+                Padding: "1.25rem"
             ),
-            sizing: new SizingStyleV2(width: "22rem", minWidth: "18rem"),
+            sizing: new SizingStyleV2(Width: "22rem", MinWidth: "18rem"),
             positionTransform: new PositionTransformStyleV2(
                 position: "absolute",
                 top: "3rem",
                 right: "3rem",
                 zIndex: "999"
             ),
-            background: new ColorStyleV2(color: "#11131FEE"),
+            background: new ColorStyleV2(Value: "#11131FEE"),
             border: new BorderStyleV2(
                 color: new ColorStyleV2(color: "#9146FF"),
                 width: "1px",
@@ -83,10 +83,10 @@ public class TwitchPollV2 : IStyleVariant
             node: StyleElementDefaultsV2.Node("poll.header", "Header", "container"),
             container: StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
-                    display: "flex",
-                    gap: "1rem",
-                    justifyContent: "space-between",
-                    alignItems: "flex-start"
+                    Display: "flex",
+                    Gap: "1rem",
+                    JustifyContent: "space-between",
+                    AlignItems: "flex-start"
                 )
             )
         );
@@ -117,8 +117,8 @@ public class TwitchPollV2 : IStyleVariant
                 sizing: new SizingStyleV2(minWidth: "3rem"),
                 background: new ColorStyleV2(color: "#9146FF"),
                 border: new BorderStyleV2(
-                    color: new ColorStyleV2(color: "transparent"),
-                    radius: "999px"
+                    Color: new ColorStyleV2(Value: "transparent"),
+                    Radius: "999px"
                 )
             )
         );
@@ -128,9 +128,9 @@ public class TwitchPollV2 : IStyleVariant
             node: StyleElementDefaultsV2.Node("poll.choices", "Choices", "container", 1),
             container: StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
-                    display: "flex",
-                    flexDirection: "column",
-                    gap: "0.75rem"
+                    Display: "flex",
+                    FlexDirection: "column",
+                    Gap: "0.75rem"
                 )
             )
         );
@@ -140,7 +140,7 @@ public class TwitchPollV2 : IStyleVariant
             node: StyleElementDefaultsV2.Node("poll.total", "Total Votes", "container", 2),
             text: StyleElementDefaultsV2.Text(
                 node: StyleElementDefaultsV2.Node("poll.total.text", "Total Votes Text", "text"),
-                color: new ColorStyleV2(color: "#B7BAC8"),
+                color: new ColorStyleV2(Value: "#B7BAC8"),
                 fontWeight: "600",
                 fontSize: "0.7rem",
                 textAlign: "right",
@@ -162,9 +162,9 @@ public class TwitchPollChoiceStyleV2
         StyleElementDefaultsV2.Node("poll.choice", "Choice", "container");
     public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
         new LayoutStyleV2(
-            display: "flex",
-            flexDirection: "column",
-            gap: "0.375rem"
+            Display: "flex",
+            FlexDirection: "column",
+            Gap: "0.375rem"
         )
     );
 
@@ -173,10 +173,10 @@ public class TwitchPollChoiceStyleV2
             node: StyleElementDefaultsV2.Node("poll.choice.summary", "Choice Summary", "container"),
             container: StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
-                    display: "flex",
-                    gap: "0.75rem",
-                    justifyContent: "space-between",
-                    alignItems: "baseline"
+                    Display: "flex",
+                    Gap: "0.75rem",
+                    JustifyContent: "space-between",
+                    AlignItems: "baseline"
                 )
             )
         );
@@ -193,7 +193,7 @@ public class TwitchPollChoiceStyleV2
     public TextStyleV2 Percentage { get; set; } =
         StyleElementDefaultsV2.Text(
             node: StyleElementDefaultsV2.Node("poll.choice.percentage", "Vote Percentage", "text"),
-            color: new ColorStyleV2(color: "#D8C8FF"),
+            color: new ColorStyleV2(Value: "#D8C8FF"),
             fontWeight: "800",
             fontSize: "0.8rem",
             textAlign: "right",
@@ -210,8 +210,8 @@ public class TwitchPollChoiceStyleV2
                 sizing: new SizingStyleV2(width: "100%", height: "0.5rem"),
                 background: new ColorStyleV2(color: "#FFFFFF1F"),
                 border: new BorderStyleV2(
-                    color: new ColorStyleV2(color: "transparent"),
-                    radius: "999px"
+                    Color: new ColorStyleV2(Value: "transparent"),
+                    Radius: "999px"
                 )
             )
         );
@@ -223,8 +223,8 @@ public class TwitchPollChoiceStyleV2
                 sizing: new SizingStyleV2(width: "100%", height: "100%"),
                 background: new ColorStyleV2(color: "#9146FF"),
                 border: new BorderStyleV2(
-                    color: new ColorStyleV2(color: "transparent"),
-                    radius: "999px"
+                    Color: new ColorStyleV2(Value: "transparent"),
+                    Radius: "999px"
                 )
             )
         );

@@ -61,7 +61,7 @@ public class TwitchPredictionV2 : IStyleVariant
                 true,
                 new ColorStyleV2("#00000080"),
                 offsetY: "0.75rem",
-                blur: "2rem",
+                blurRadius: "2rem",
                 inset: false));
 
     /// <summary>
@@ -104,7 +104,7 @@ public class TwitchPredictionV2 : IStyleVariant
                 new SizingStyleV2(minWidth: "3rem"),
                 null,
                 new ColorStyleV2("#9146FF"),
-                new BorderStyleV2(new ColorStyleV2("transparent"), radius: "999px")));
+                new BorderStyleV2(new ColorStyleV2("transparent"), borderRadius: "999px")));
 
     /// <summary>
     /// The trailing 1 is an extra node argument that the header and title nodes do not pass.

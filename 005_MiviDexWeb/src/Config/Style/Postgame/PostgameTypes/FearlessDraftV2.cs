@@ -58,10 +58,10 @@ public class LaneIconStyle
     public LayoutStyle LayoutStyle { get; set; }
     public ColorStyle FillColor { get; set; }
     
-    public LaneIconStyle(LayoutStyle layoutStyle, ColorStyle fillColor)
+    public LaneIconStyle(LayoutStyle layoutStyle, ColorStyle color)
     {
         this.LayoutStyle = layoutStyle;
-        this.FillColor = fillColor;
+        this.FillColor = color;
     }
 }
 
@@ -75,11 +75,11 @@ public class LaneRowLayoutStyle
     public string GapY { get; set; }
     public ColorStyle Background { get; set; }
     
-    public LaneRowLayoutStyle(LayoutStyle layoutStyle, string gapX, string gapY, ColorStyle background)
+    public LaneRowLayoutStyle(LayoutStyle layoutStyle, string gapX, string gapY, ColorStyle defaultColor)
     {
         this.LayoutStyle = layoutStyle;
         this.GapX = gapX;
         this.GapY = gapY;
-        this.Background = background;
+        this.Background = defaultColor;
     }
 }

@@ -130,7 +130,7 @@ namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes
             string border = "transparent")
         {
             return StyleElementDefaultsV2.Container(
-                new LayoutStyleV2(layout, flexDirection: direction, gap: gap, padding: padding),
+                new LayoutStyleV2(layout, direction: direction, gap: gap, padding: padding),
                 new SizingStyleV2(width, height: height),
                 background: new ColorStyleV2(background),
                 border: new BorderStyleV2(new ColorStyleV2(border), radius: ".35rem"));

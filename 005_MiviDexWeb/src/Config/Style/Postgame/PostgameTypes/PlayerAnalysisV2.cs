@@ -35,8 +35,8 @@ public class PlayerAnalysisV2 : IStyleVariant
     // The two grid columns add up to 100% of the viewport width. The identity panel gets 42% and
     // the analysis content gets the remaining 58%.
     public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
-        new LayoutStyleV2("grid", gridTemplateColumns: "42% 58%"),
-        new SizingStyleV2("100vw", height: "100vh"),
+        new LayoutStyleV2("grid", GridTemplateColumns: "42% 58%"),
+        new SizingStyleV2("100vw", Height: "100vh"),
         new PositionTransformStyleV2("relative"),
         new ColorStyleV2("#05090FF7"));
     public PlayerAnalysisIdentityStyleV2 Identity { get; set; } = CreateIdentity();
@@ -61,15 +61,15 @@ public class PlayerAnalysisV2 : IStyleVariant
     // unique.
     static PlayerAnalysisIdentityStyleV2 CreateIdentity() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.identity", "Player Identity"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column"), new SizingStyleV2("100%", height: "100%"), new PositionTransformStyleV2("relative"), new ColorStyleV2("#07101A")),
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column"), new SizingStyleV2("100%", Height: "100%"), new PositionTransformStyleV2("relative"), new ColorStyleV2("#07101A")),
         CreatePortrait(),
         CreateIdentityText());
 
     static PlayerAnalysisPortraitStyleV2 CreatePortrait() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.identity.portrait", "Champion Portrait"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", justifyContent: "flex-end", padding: "3rem"), new SizingStyleV2("100%", height: "100%"), new PositionTransformStyleV2("relative")),
-        Box("playerAnalysis.identity.portrait.scrim", "Portrait Scrim", new LayoutStyleV2(""), new ColorStyleV2("linear-gradient(180deg, #05090F05 20%, #05090FF5 88%)"), new SizingStyleV2("100%", height: "100%"), new PositionTransformStyleV2("absolute", "0", "", "", "0", "1")),
-        StyleElementDefaultsV2.Image(StyleElementDefaultsV2.Node("playerAnalysis.identity.portrait.image", "Image", "image"), new SizingStyleV2("100%", height: "100%"), "cover"));
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", JustifyContent: "flex-end", Padding: "3rem"), new SizingStyleV2("100%", Height: "100%"), new PositionTransformStyleV2("relative")),
+        Box("playerAnalysis.identity.portrait.scrim", "Portrait Scrim", new LayoutStyleV2(""), new ColorStyleV2("linear-gradient(180deg, #05090F05 20%, #05090FF5 88%)"), new SizingStyleV2("100%", Height: "100%"), new PositionTransformStyleV2("absolute", "0", "", "", "0", "1")),
+        StyleElementDefaultsV2.Image(StyleElementDefaultsV2.Node("playerAnalysis.identity.portrait.image", "Image", "image"), new SizingStyleV2("100%", Height: "100%"), "cover"));
 
     static PlayerAnalysisIdentityTextStyleV2 CreateIdentityText() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.identity.text", "Text"),
@@ -86,7 +86,7 @@ public class PlayerAnalysisV2 : IStyleVariant
 
     static PlayerAnalysisLoadoutStyleV2 CreateLoadout() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content.loadout", "Loadout"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("grid", gridTemplateColumns: "1.2fr 0.8fr", gap: "1.25rem"), new SizingStyleV2(minHeight: "0")),
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("grid", GridTemplateColumns: "1.2fr 0.8fr", Gap: "1.25rem"), new SizingStyleV2(MinHeight: "0")),
         CreateRunes(),
         CreateItems());
 
@@ -98,12 +98,12 @@ public class PlayerAnalysisV2 : IStyleVariant
 
     static PlayerAnalysisRunePathsStyleV2 CreateRunePaths() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content.loadout.runes.paths", "Rune Paths"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("grid", gridTemplateColumns: "1fr 1fr", gap: "1.5rem"), new SizingStyleV2(minHeight: "0")),
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("grid", GridTemplateColumns: "1fr 1fr", Gap: "1.5rem"), new SizingStyleV2(MinHeight: "0")),
         Icon("playerAnalysis.content.loadout.runes.paths.path", "Path", IconSize),
         Icon("playerAnalysis.content.loadout.runes.paths.keystone", "Keystone", IconSize),
         Icon("playerAnalysis.content.loadout.runes.paths.rune", "Rune", IconSize),
         Text("playerAnalysis.content.loadout.runes.paths.name", "Rune Name", "#DCE4ED", "600", "0.62rem", "center"),
-        Box("playerAnalysis.content.loadout.runes.paths.divider", "Rune Divider", new LayoutStyleV2(""), new ColorStyleV2("#FFFFFF22"), new SizingStyleV2("1px", height: "1rem")));
+        Box("playerAnalysis.content.loadout.runes.paths.divider", "Rune Divider", new LayoutStyleV2(""), new ColorStyleV2("#FFFFFF22"), new SizingStyleV2("1px", Height: "1rem")));
 
     static PlayerAnalysisItemsStyleV2 CreateItems() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content.loadout.items", "Items"),
@@ -113,11 +113,11 @@ public class PlayerAnalysisV2 : IStyleVariant
 
     static PlayerAnalysisItemTimelineStyleV2 CreateItemTimeline() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content.loadout.items.timeline", "Items Timeline"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", gap: "0.5rem", alignItems: "center"), new SizingStyleV2(minHeight: "0")),
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", Gap: "0.5rem", AlignItems: "center"), new SizingStyleV2(MinHeight: "0")),
         Icon("playerAnalysis.content.loadout.items.timeline.item", "Item", IconSize),
         Text("playerAnalysis.content.loadout.items.timeline.name", "Item Name", "#FFFFFF", "700", "0.62rem", "center"),
         Text("playerAnalysis.content.loadout.items.timeline.time", "Purchase Time", "#8F9BAD", "600", "0.56rem", "center"),
-        Box("playerAnalysis.content.loadout.items.timeline.divider", "Item Divider", new LayoutStyleV2(""), new ColorStyleV2("#D5B35B55"), new SizingStyleV2("1px", height: "1rem")));
+        Box("playerAnalysis.content.loadout.items.timeline.divider", "Item Divider", new LayoutStyleV2(""), new ColorStyleV2("#D5B35B55"), new SizingStyleV2("1px", Height: "1rem")));
 
     static PlayerAnalysisStatisticsStyleV2 CreateStatistics() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content.statistics", "Player Statistics"),
@@ -148,7 +148,7 @@ public class PlayerAnalysisV2 : IStyleVariant
 
     // Square icon of the given size. "contain" keeps the whole icon visible inside the box.
     static ImageStyleV2 Icon(string id, string label, string size) =>
-        StyleElementDefaultsV2.Image(StyleElementDefaultsV2.Node(id, label, "image"), new SizingStyleV2(size, height: size), "contain");
+        StyleElementDefaultsV2.Image(StyleElementDefaultsV2.Node(id, label, "image"), new SizingStyleV2(size, Height: size), "contain");
 }
 
 /// <summary>

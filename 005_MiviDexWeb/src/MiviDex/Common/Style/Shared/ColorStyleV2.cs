@@ -13,9 +13,10 @@ public class ColorStyleV2
     {
     }
 
-    public ColorStyleV2(string color)
+    // Value is the other spelling the style files use for the colour.
+    public ColorStyleV2(string? color = null, string? Value = null)
     {
-        Color = color;
+        Color = color ?? Value ?? "";
     }
 
     public ColorStyleV2(ColorGradientDataV2 gradient)

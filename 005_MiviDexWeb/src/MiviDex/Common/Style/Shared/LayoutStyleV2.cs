@@ -24,18 +24,23 @@ public class LayoutStyleV2
 
     public LayoutStyleV2(string? display = null, string? flexDirection = null, string? gridTemplateColumns = null,
         string? gridTemplateRows = null, string? gap = null, string? aspectRatio = null, string? columnGap = null,
-        string? justifyContent = null, string? alignItems = null, string? padding = null, string? margin = null)
+        string? justifyContent = null, string? alignItems = null, string? padding = null, string? margin = null,
+        // The other spellings the style files use for the same values.
+        string? Display = null, string? FlexDirection = null, string? direction = null, string? GridTemplateColumns = null,
+        string? columns = null, string? Gap = null, string? ContainerGap = null, string? JustifyContent = null,
+        string? justify = null, string? justification = null, string? AlignItems = null, string? align = null,
+        string? Padding = null)
     {
-        Display = display;
-        FlexDirection = flexDirection;
-        GridColumns = gridTemplateColumns;
+        this.Display = display ?? Display;
+        this.FlexDirection = flexDirection ?? FlexDirection ?? direction;
+        GridColumns = gridTemplateColumns ?? GridTemplateColumns ?? columns;
         GridTemplateRows = gridTemplateRows;
-        Gap = gap;
+        this.Gap = gap ?? Gap ?? ContainerGap;
         AspectRatio = aspectRatio;
         ColumnGap = columnGap;
-        JustifyContent = justifyContent;
-        AlignItems = alignItems;
-        Padding = padding;
+        this.JustifyContent = justifyContent ?? JustifyContent ?? justify ?? justification;
+        this.AlignItems = alignItems ?? AlignItems ?? align;
+        this.Padding = padding ?? Padding;
         Margin = margin;
     }
 }

@@ -19,10 +19,12 @@ public class PositionTransformStyleV2
     }
 
     public PositionTransformStyleV2(string? position = null, string? top = null, string? right = null, string? bottom = null,
-        string? left = null, string? zIndex = null, string? translateX = null, string? translateY = null)
+        string? left = null, string? zIndex = null, string? translateX = null, string? translateY = null,
+        // The other spellings the style files use for the same values.
+        string? Position = null, string? Top = null)
     {
-        Position = position;
-        Top = top;
+        this.Position = position ?? Position;
+        this.Top = top ?? Top;
         Right = right;
         Bottom = bottom;
         Left = left;

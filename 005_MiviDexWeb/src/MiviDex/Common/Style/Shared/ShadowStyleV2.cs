@@ -17,14 +17,16 @@ public class ShadowStyleV2
     {
     }
 
-    public ShadowStyleV2(bool enabled, ColorStyleV2? color = null, string offsetX = "", string offsetY = "", string blur = "",
-        string spread = "", bool inset = false)
+    public ShadowStyleV2(bool enabled = false, ColorStyleV2? color = null, string offsetX = "", string offsetY = "", string blur = "",
+        string spread = "", bool inset = false,
+        // The other spellings the style files use for the same values.
+        bool? Enabled = null, string? horizontal = null, string? OffsetY = null, string? blurRadius = null)
     {
-        Enabled = enabled;
+        this.Enabled = Enabled ?? enabled;
         Color = color ?? new ColorStyleV2();
-        OffsetX = offsetX;
-        OffsetY = offsetY;
-        Blur = blur;
+        OffsetX = horizontal ?? offsetX;
+        this.OffsetY = OffsetY ?? offsetY;
+        Blur = blurRadius ?? blur;
         Spread = spread;
         Inset = inset;
     }

@@ -17,13 +17,15 @@ public class SizingStyleV2
     }
 
     public SizingStyleV2(string width = "", string minWidth = "", string maxWidth = "", string height = "",
-        string minHeight = "", string maxHeight = "")
+        string minHeight = "", string maxHeight = "",
+        // The other spellings the style files use for the same values.
+        string? Width = null, string? MinWidth = null, string? Height = null, string? MinHeight = null)
     {
-        Width = width;
-        MinWidth = minWidth;
+        this.Width = Width ?? width;
+        this.MinWidth = MinWidth ?? minWidth;
         MaxWidth = maxWidth;
-        Height = height;
-        MinHeight = minHeight;
+        this.Height = Height ?? height;
+        this.MinHeight = MinHeight ?? minHeight;
         MaxHeight = maxHeight;
     }
 }

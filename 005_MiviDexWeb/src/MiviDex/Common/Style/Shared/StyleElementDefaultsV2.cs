@@ -6,9 +6,11 @@ namespace MiviDex.Common.Style.Shared;
 /// </summary>
 public static class StyleElementDefaultsV2
 {
-    public static StyleNodeMeta Node(string nodeId, string label, string type = StyleNodeMeta.KindValues.Container, int order = 0)
+    // id, displayOrder and fieldOffset are the other spellings the style files use for the id and the order.
+    public static StyleNodeMeta Node(string? nodeId = null, string label = "", string type = StyleNodeMeta.KindValues.Container, int order = 0,
+        string? id = null, int? displayOrder = null, int? fieldOffset = null)
     {
-        return new StyleNodeMeta(nodeId, label, type, order);
+        return new StyleNodeMeta(nodeId ?? id ?? "", label, type, displayOrder ?? fieldOffset ?? order);
     }
 
     /// <summary>
