@@ -58,10 +58,10 @@ public class LaneIconStyle
     public LayoutStyle LayoutStyle { get; set; }
     public ColorStyle FillColor { get; set; }
     
-    public LaneIconStyle(LayoutStyle layoutStyle, ColorStyle color)
+    public LaneIconStyle(LayoutStyle layoutStyle, ColorStyle fillColor)
     {
         this.LayoutStyle = layoutStyle;
-        this.FillColor = color;
+        this.FillColor = fillColor;
     }
 }
 
@@ -75,11 +75,11 @@ public class LaneRowLayoutStyle
     public string GapY { get; set; }
     public ColorStyle Background { get; set; }
     
-    public LaneRowLayoutStyle(LayoutStyle layoutStyle, string gapX, string gapY, ColorStyle defaultColor)
+    public LaneRowLayoutStyle(LayoutStyle layoutStyle, string gapX, string gapY, ColorStyle background)
     {
         this.LayoutStyle = layoutStyle;
         this.GapX = gapX;
         this.GapY = gapY;
-        this.Background = defaultColor;
+        this.Background = background;
     }
 }
