@@ -143,7 +143,7 @@ public class ChampionSelectEUV2 : IStyleVariant
                         AlignItems: "center",
                         Padding: "8px"
                     ),
-                    background: new ColorStyleV2("#04001A")
+                    color: new ColorStyleV2("#04001A")
                 )
             ),
             red: Text(
@@ -160,7 +160,7 @@ public class ChampionSelectEUV2 : IStyleVariant
                         AlignItems: "center",
                         Padding: "8px"
                     ),
-                    background: new ColorStyleV2("#04001A")
+                    color: new ColorStyleV2("#04001A")
                 )
             )
         );
@@ -188,7 +188,7 @@ public class ChampionSelectEUV2 : IStyleVariant
                     Width: "100%",
                     Height: "16px"
                 ),
-                background: new ColorStyleV2("#04001A")
+                color: new ColorStyleV2("#04001A")
             ),
             fill: Box(
                 id: "championSelect.timer.fill",
@@ -273,7 +273,7 @@ public class ChampionSelectEUV2 : IStyleVariant
                     Width: "100%",
                     Height: "100%"
                 ),
-                background: background
+                color: background
             ),
             player: CreatePlayer(prefix, label)
         );
@@ -304,7 +304,7 @@ public class ChampionSelectEUV2 : IStyleVariant
                     position: "relative",
                     zIndex: "1"
                 ),
-                background: new ColorStyleV2("#04001A"),
+                color: new ColorStyleV2("#04001A"),
                 border: new BorderStyleV2(
                     color: new ColorStyleV2("#00000077"),
                     width: "0 1px",
@@ -344,7 +344,7 @@ public class ChampionSelectEUV2 : IStyleVariant
                         left: "0px",
                         zIndex: "2"
                     ),
-                    background: new ColorStyleV2("#04001A")
+                    color: new ColorStyleV2("#04001A")
                 )
             ),
             champion: HiddenText(
@@ -422,7 +422,7 @@ public class ChampionSelectEUV2 : IStyleVariant
                         Width: "9vw",
                         Height: "8vh"
                     ),
-                    background: new ColorStyleV2("#04001A")
+                    color: new ColorStyleV2("#04001A")
                 ),
                 label: Text("championSelect.footer.patch.label", "Patch Label", "#FFFFFF", "200", "1.6vh", "center"),
                 number: Text("championSelect.footer.patch.number", "Patch Number", "#FFFFFF", "200", "2.2vh", "center")
@@ -592,8 +592,8 @@ public class ChampionSelectEUV2 : IStyleVariant
             container: StyleElementDefaultsV2.Container(
                 layout: layout,
                 sizing: sizing,
-                positionTransform: position,
-                background: background
+                position: position,
+                color: background
             )
         );
     }
@@ -700,8 +700,8 @@ public class ChampionSelectEUV2 : IStyleVariant
                     Width: containerWidth,
                     Height: containerHeight
                 ),
-                positionTransform: new PositionTransformStyleV2(position: "relative"),
-                background: background
+                position: new PositionTransformStyleV2(Position: "relative"),
+                color: background
             )
         );
     }

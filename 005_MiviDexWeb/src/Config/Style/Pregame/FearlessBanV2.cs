@@ -84,7 +84,7 @@ public class FearlessBanV2 : IStyleVariant
                     fontFamily: "var(--lb-global-font)",
                     fontWeight: "800",
                     fontSize: "0.85rem",
-                    textAlign: "center",
+                    textAlignment: "center",
                     textTransform: "",
                     textDecoration: "",
                     lineHeight: "1",
@@ -101,15 +101,15 @@ public class FearlessBanV2 : IStyleVariant
                 StyleElementDefaultsV2.Container(
                     null,
                     new SizingStyleV2(width: "2.25rem", height: "2.25rem"),
-                    background: new ColorStyleV2(SurfaceOpaque),
-                    border: new BorderStyleV2(width: "0 0 2px 0", color: new ColorStyleV2(accent), style: "solid", radius: "0.1875rem"))),
+                    color: new ColorStyleV2(SurfaceOpaque),
+                    border: new BorderStyleV2(border: "0 0 2px 0", borderColor: new ColorStyleV2(accent), borderStyle: "solid", borderRadius: "0.1875rem"))),
             StyleElementDefaultsV2.ContainerElement(
                 StyleElementDefaultsV2.Node(team + ".banMark", "Ban Strike", "container"),
                 StyleElementDefaultsV2.Container(
                     null,
                     new SizingStyleV2(width: "120%", height: "1.5px"),
                     positionTransform: new PositionTransformStyleV2("absolute", "50%", "", "", "-10%", "", "", ""),
-                    background: new ColorStyleV2(accent))));
+                    color: new ColorStyleV2(accent))));
     }
 }
 

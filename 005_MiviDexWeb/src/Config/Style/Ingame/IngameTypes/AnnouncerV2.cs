@@ -116,7 +116,7 @@ public class AnnouncerV2 : IStyleVariant
             StyleElementDefaultsV2.Container(
                 sizing: new SizingStyleV2("70%", "", "", "1px"),
                 positionTransform: new PositionTransformStyleV2("absolute", top, "", bottom, "15%"),
-                background: new ColorStyleV2("#E2E8F0E6")));
+                color: new ColorStyleV2("#E2E8F0E6")));
     }
 
     /// <summary>
@@ -169,7 +169,7 @@ public class AnnouncerV2 : IStyleVariant
     {
         return StyleElementDefaultsV2.ContainerElement(
             StyleElementDefaultsV2.Node($"announcer.{id}", label, "container", order),
-            StyleElementDefaultsV2.Container(background: new ColorStyleV2(color)));
+            StyleElementDefaultsV2.Container(color: new ColorStyleV2(color)));
     }
 
     /// <summary>

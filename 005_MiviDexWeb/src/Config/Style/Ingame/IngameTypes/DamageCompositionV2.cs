@@ -57,7 +57,7 @@ public class DamageCompositionV2 : IStyleVariant
         var barSide = alignment == "left" ? "0 0 0 2px" : "0 2px 0 0";
         return new DamageCompositionTeamStyleV2(
             StyleElementDefaultsV2.Node(path, label, "container", order),
-            StyleElementDefaultsV2.Container(layout: new LayoutStyleV2("flex", "column", gap: "2px", padding: "0.5rem 0.55rem 0.55rem"), sizing: new SizingStyleV2("100%", "", "", "100%"), background: new ColorStyleV2("var(--lb-overlay-surface-base)"), border: new BorderStyleV2(new ColorStyleV2(accent), barSide, "solid", "0px")),
+            StyleElementDefaultsV2.Container(layout: new LayoutStyleV2("flex", "column", gap: "2px", padding: "0.5rem 0.55rem 0.55rem"), sizing: new SizingStyleV2("100%", "", "", "100%"), color: new ColorStyleV2("var(--lb-overlay-surface-base)"), border: new BorderStyleV2(new ColorStyleV2(accent), barSide, "solid", "0px")),
             DamageBreakdownDefaultsV2.TeamTotal($"{path}.total", $"{label} Total", accent, alignment),
             DamageBreakdownDefaultsV2.Players($"{path}.players", $"{label} Players"),
             DamageBreakdownDefaultsV2.Player(path, accent, alignment));

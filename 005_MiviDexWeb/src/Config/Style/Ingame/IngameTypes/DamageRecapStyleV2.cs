@@ -25,13 +25,13 @@ public class DamageRecapV2 : IStyleVariant
     // does not cover whatever sits in that right-hand gutter.
     public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
         new LayoutStyleV2(
-            display: "flex",
-            flexDirection: "column"),
+            Display: "flex",
+            Direction: "column"),
         new SizingStyleV2("22rem", "", "", "34rem"),
         new PositionTransformStyleV2(
-            position: "absolute",
-            top: "0px",
-            right: "16.75rem"),
+            Position: "absolute",
+            Top: "0px",
+            Right: "16.75rem"),
         new ColorStyleV2("#07101AF2"),
         new BorderStyleV2(new ColorStyleV2("#FFFFFF26"), "1px", "solid", "0px"),
         new ShadowStyleV2(true, new ColorStyleV2("#00000080"), "0px", "12px", "32px", "0px", false));
@@ -137,11 +137,11 @@ public class DamageRecapEntryStyleV2
     /// </summary>
     public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
         new LayoutStyleV2(
-            display: "grid",
-            gridTemplateColumns: "2.75rem 1fr auto",
-            gap: "0.65rem",
-            alignItems: "center",
-            padding: "0.65rem 0.8rem"),
+            Display: "grid",
+            ColumnsTracks: "2.75rem 1fr auto",
+            ContainerGap: "0.65rem",
+            AlignItems: "center",
+            Padding: "0.65rem 0.8rem"),
         new SizingStyleV2("100%", "", "", "auto"),
         background: new ColorStyleV2("#FFFFFF08"),
         border: new BorderStyleV2(new ColorStyleV2("#FFFFFF14"), "0 0 1px 0", "solid", "0px"));

@@ -53,9 +53,9 @@ public class GoldEfficiencyV2 : IStyleVariant
         => new(
             StyleElementDefaultsV2.Node("goldEfficiency.header", "Header", "container"),
             StyleElementDefaultsV2.Container(
-                layout: new LayoutStyleV2("flex", justifyContent: "space-between", alignItems: "center", padding: "0 0.75rem"),
+                layout: new LayoutStyleV2("flex", justification: "space-between", alignment: "center", padding: "0 0.75rem"),
                 sizing: new SizingStyleV2("100%", height: HeaderHeight),
-                background: new ColorStyleV2("var(--lb-overlay-surface-raised)"),
+                color: new ColorStyleV2("var(--lb-overlay-surface-raised)"),
                 border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-subtle)"), "0 0 1px", "solid", "0px")),
             Text("goldEfficiency.header.title", "Title", "var(--lb-overlay-text-primary)", "800", "0.75rem", "left", 0),
             Text("goldEfficiency.header.subtitle", "Subtitle", "var(--lb-overlay-text-secondary)", "700", "0.625rem", "right", 1));
@@ -64,7 +64,7 @@ public class GoldEfficiencyV2 : IStyleVariant
         => new(
             StyleElementDefaultsV2.Node("goldEfficiency.teams", "Team Comparison", "container"),
             StyleElementDefaultsV2.Container(
-                layout: new LayoutStyleV2("grid", gridTemplateColumns: "minmax(0, 1fr) 1px minmax(0, 1fr)", gap: "0.5rem", padding: "0.375rem 0.5rem", alignItems: "stretch"),
+                layout: new LayoutStyleV2("grid", columns: "minmax(0, 1fr) 1px minmax(0, 1fr)", gap: "0.5rem", padding: "0.375rem 0.5rem", alignment: "stretch"),
                 sizing: new SizingStyleV2("100%", height: "calc(100% - " + HeaderHeight + ")", minWidth: "0", minHeight: "0")),
             CreateTeam("blue", "Blue Team Roster", 0),
             CreateDivider(),
@@ -91,9 +91,9 @@ public class GoldEfficiencyV2 : IStyleVariant
         // Any id other than "blue" is laid out as the red side.
         var blue = id is "blue";
         var container = StyleElementDefaultsV2.Container(
-            layout: new LayoutStyleV2("grid", gridTemplateColumns: blue ? "0.2rem 2rem minmax(0, 1fr)" : "minmax(0, 1fr) 2rem 0.2rem", gap: "0.375rem", alignItems: "center", padding: blue ? "0 0.375rem 0 0" : "0 0 0 0.375rem"),
+            layout: new LayoutStyleV2("grid", columns: blue ? "0.2rem 2rem minmax(0, 1fr)" : "minmax(0, 1fr) 2rem 0.2rem", gap: "0.375rem", alignment: "center", padding: blue ? "0 0.375rem 0 0" : "0 0 0 0.375rem"),
             sizing: new SizingStyleV2("100%", "0", "", "100%", "0"),
-            background: new ColorStyleV2("var(--lb-overlay-surface-base)"),
+            color: new ColorStyleV2("var(--lb-overlay-surface-base)"),
             border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-subtle)"), "0 0 1px", "solid", "0px"));
         var accent = StyleElementDefaultsV2.ContainerElement(
             StyleElementDefaultsV2.Node(playerPrefix + ".accent", "Efficiency Accent", "container", blue ? 0 : 2),
@@ -120,7 +120,7 @@ public class GoldEfficiencyV2 : IStyleVariant
     private static GoldEfficiencyDividerStyleV2 CreateDivider()
         => new(
             StyleElementDefaultsV2.Node("goldEfficiency.teams.divider", "Team Divider", "container", 1),
-            StyleElementDefaultsV2.Container(background: new ColorStyleV2("var(--lb-overlay-divider)")),
+            StyleElementDefaultsV2.Container(color: new ColorStyleV2("var(--lb-overlay-divider)")),
             new ColorStyleV2("var(--lb-overlay-negative)"),
             new ColorStyleV2("var(--lb-overlay-warning)"),
             new ColorStyleV2("var(--lb-overlay-positive)"));

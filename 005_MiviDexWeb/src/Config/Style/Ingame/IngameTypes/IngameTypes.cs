@@ -167,7 +167,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2("flex", "column", null, null, null, null, null, null, null, "", ""),
             sizing: new SizingStyleV2("50rem", "", "", "18rem", "", ""),
-            positionTransform: new PositionTransformStyleV2("absolute", "", "50%", "0px", "", "", "50%", ""),
+            position: new PositionTransformStyleV2("absolute", "", "50%", "0px", "", "", "50%", ""),
             background: new ColorStyleV2("#07101AF2"),
             border: new BorderStyleV2(new ColorStyleV2("#FFFFFF26"), "1px", "solid", "0px")
         );

@@ -32,7 +32,7 @@ public class InhibitorTimerStyleV2 : IStyleVariant
     public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
         layout: new LayoutStyleV2(display: "flex", flexDirection: "column", gap: "var(--lb-space-2)"),
         sizing: new SizingStyleV2(width: "306px", height: "132px"),
-        positionTransform: new PositionTransformStyleV2(position: "absolute", left: "7.4375rem", top: "0px"),
+        position: new PositionTransformStyleV2(position: "absolute", left: "7.4375rem", top: "0px"),
         background: new ColorStyleV2("var(--lb-color-shark)"),
         animation: new AnimationStyleV2(
             new AnimationDirectionStyleV2(

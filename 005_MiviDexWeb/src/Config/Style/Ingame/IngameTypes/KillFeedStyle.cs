@@ -272,7 +272,7 @@ public class KillFeedV2 : IStyleVariant
             "",
             ""
         ),
-        background: null,
+        color: null,
         border: null,
         shadow: null,
         animation: CreateEntryAnimation()
@@ -323,7 +323,7 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
                 maxHeight: ""
             ),
             positionTransform: null,
-            background: null,
+            color: null,
             border: null,
             shadow: null,
             animation: null
@@ -402,7 +402,7 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
                 maxHeight: ""
             ),
             positionTransform: null,
-            background: new ColorStyleV2("var(--lb-overlay-surface-glass)"),
+            color: new ColorStyleV2("var(--lb-overlay-surface-glass)"),
             border: new BorderStyleV2(
                 color: new ColorStyleV2("var(--lb-overlay-border-subtle)"),
                 width: "1px",
@@ -533,7 +533,7 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
                 minHeight: "",
                 maxHeight: ""
             ),
-            background: new ColorStyleV2("")
+            color: new ColorStyleV2("")
         );
 
         // The variant keys "blue", "red" and "neutral" are the keys that migration looks up in

@@ -32,7 +32,7 @@ public class ObjectiveDamagePerTeamV2 : IStyleVariant
         layout: new LayoutStyleV2("flex", "column", null, null, "0.75rem", null, null, null, null, "1rem"),
         sizing: new SizingStyleV2("20rem", "", "", "auto"),
         positionTransform: new PositionTransformStyleV2("absolute", "", "0px", "16rem"),
-        background: new ColorStyleV2("#07101AF2"),
+        colors: new ColorStyleV2("#07101AF2"),
         border: new BorderStyleV2(new ColorStyleV2("#FFFFFF24"), "1px", "solid", "0.25rem"));
 
     public ContainerElementStyleV2 Header { get; set; } = Box("header", "Objective Header", "flex", "", "0.5rem");
@@ -96,7 +96,7 @@ public class ObjectiveDamagePerTeamV2 : IStyleVariant
             StyleElementDefaultsV2.Node($"objectiveDamagePerTeam.{id}", label),
             StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(layout, "column", columns, null, gap, null, null, null, "center", "0.5rem"),
-                background: new ColorStyleV2("#FFFFFF0A"),
+                colors: new ColorStyleV2("#FFFFFF0A"),
                 border: new BorderStyleV2(new ColorStyleV2("#FFFFFF18"), "1px", "solid", "0.1875rem")));
 
     /// <summary>

@@ -26,7 +26,7 @@ public class ObjectiveRecapV2 : IStyleVariant
         layout: new LayoutStyleV2("flex", "column", null, null, "0.5rem", null, null, null, null, "0.75rem"),
         sizing: new SizingStyleV2("46rem", "", "", "auto"),
         positionTransform: new PositionTransformStyleV2("absolute", "", "", "0px", "50%", "", "-50%"),
-        background: new ColorStyleV2("#07101AF2"),
+        colors: new ColorStyleV2("#07101AF2"),
         border: new BorderStyleV2(new ColorStyleV2("#FFFFFF24"), "1px", "solid", "0.25rem"));
 
     public ContainerElementStyleV2 Header { get; set; } = Box("header", "Objective Header", "grid", "3rem 1fr", "0.75rem");
@@ -84,7 +84,7 @@ public class ObjectiveRecapV2 : IStyleVariant
             StyleElementDefaultsV2.Node($"objectiveRecap.{id}", label),
             StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(layout, direction, columns, null, gap, null, null, null, "center", "0.5rem"),
-                background: new ColorStyleV2("#FFFFFF0A"),
+                colors: new ColorStyleV2("#FFFFFF0A"),
                 border: new BorderStyleV2(new ColorStyleV2("#FFFFFF18"), "1px", "solid", "0.1875rem")));
 
     private static TextElementStyleV2 Text(string id, string label, string color, string weight, string size, string alignment = "left")

@@ -51,7 +51,7 @@ public class PlayerScoreboardV2 : IStyleVariant
             positionTransform: new PositionTransformStyleV2(position: "absolute", bottom: "0px", left: "50%", translateX: "-50%"),
             background: new ColorStyleV2("var(--lb-overlay-surface-strong)"),
             border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-strong)"), "1px 1px 0px", "solid", "var(--lb-overlay-radius-top)"),
-            shadow: new ShadowStyleV2(enabled: true, color: new ColorStyleV2("#000000A3"), offsetX: "0", offsetY: "-0.25rem", blur: "1.5rem"),
+            shadow: new ShadowStyleV2(enabled: true, color: new ColorStyleV2("#000000A3"), horizontal: "0", vertical: "-0.25rem", blur: "1.5rem"),
             animation: animation);
     }
 

@@ -44,7 +44,7 @@ public class SkinDisplayStyleV2 : IStyleVariant
         StyleElementDefaultsV2.Node("skinDisplay.panel", "Skin Card", "container", 0),
         StyleElementDefaultsV2.Container(
             sizing: new SizingStyleV2("20rem", "", "", "18rem", "", ""),
-            background: new ColorStyleV2("#07101AF5"),
+            color: new ColorStyleV2("#07101AF5"),
             border: new BorderStyleV2(new ColorStyleV2("#FFFFFF24"), "1px", "solid", "0.375rem"),
             shadow: new ShadowStyleV2(true, new ColorStyleV2("#00000099"), "0", "0.75rem", "2rem", null, false)
         )
@@ -64,7 +64,7 @@ public class SkinDisplayStyleV2 : IStyleVariant
         ),
         StyleElementDefaultsV2.Container(
             sizing: new SizingStyleV2("100%", "", "", "100%", "", ""),
-            positionTransform: new PositionTransformStyleV2("absolute", "0", "", "", "0", "", "", "")
+            position: new PositionTransformStyleV2("absolute", "0", "", "", "0", "", "", "")
         )
     );
 
@@ -76,8 +76,8 @@ public class SkinDisplayStyleV2 : IStyleVariant
         StyleElementDefaultsV2.Node("skinDisplay.scrim", "Readability Scrim", "container", 1),
         StyleElementDefaultsV2.Container(
             sizing: new SizingStyleV2("100%", "", "", "100%", "", ""),
-            positionTransform: new PositionTransformStyleV2("absolute", "0", "", "", "0", "", "", ""),
-            background: new ColorStyleV2("linear-gradient(0deg, #05080DF2 0%, #05080D99 38%, transparent 72%)")
+            position: new PositionTransformStyleV2("absolute", "0", "", "", "0", "", "", ""),
+            color: new ColorStyleV2("linear-gradient(0deg, #05080DF2 0%, #05080D99 38%, transparent 72%)")
         )
     );
 
@@ -96,8 +96,8 @@ public class SkinDisplayStyleV2 : IStyleVariant
         StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2("flex", null, null, null, null, null, null, "center", "center", "", ""),
             sizing: new SizingStyleV2("3.75rem", "", "", "3.75rem", "", ""),
-            positionTransform: new PositionTransformStyleV2("absolute", "0.75rem", "", "", "0.75rem", "", "", ""),
-            background: new ColorStyleV2("#07101ACC"),
+            position: new PositionTransformStyleV2("absolute", "0.75rem", "", "", "0.75rem", "", "", ""),
+            color: new ColorStyleV2("#07101ACC"),
             border: new BorderStyleV2(new ColorStyleV2("#FFFFFF33"), "1px", "solid", "50%")
         )
     );
@@ -111,7 +111,7 @@ public class SkinDisplayStyleV2 : IStyleVariant
         StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2("flex", "column", null, null, "0.25rem", null, null, null, null, "1rem", ""),
             sizing: new SizingStyleV2("100%", "", "", "", "", ""),
-            positionTransform: new PositionTransformStyleV2("absolute", "", "", "0", "0", "", "", "")
+            position: new PositionTransformStyleV2("absolute", "", "", "0", "0", "", "", "")
         )
     );
 
@@ -144,7 +144,7 @@ public class SkinDisplayStyleV2 : IStyleVariant
         StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2("flex", null, null, null, "0.5rem", null, null, "center", "center", "0.5rem 0.75rem", ""),
             sizing: new SizingStyleV2("20rem", "", "", "2.5rem", "", ""),
-            background: new ColorStyleV2("#05080DF5"),
+            color: new ColorStyleV2("#05080DF5"),
             border: new BorderStyleV2(new ColorStyleV2("#FFFFFF1A"), "1px 0 0", "solid", "0 0 0.375rem 0.375rem")
         )
     );
@@ -174,7 +174,7 @@ public class SkinDisplayStyleV2 : IStyleVariant
     private static ContainerStyleV2 CreateRoot() => StyleElementDefaultsV2.Container(
         layout: new LayoutStyleV2("flex", "column", null, null, null, null, null, null, null, "", ""),
         sizing: new SizingStyleV2("20rem", "", "", "", "", ""),
-        positionTransform: new PositionTransformStyleV2("absolute", "7rem", "", "", "0", "100", "", "")
+        position: new PositionTransformStyleV2("absolute", "7rem", "", "", "0", "100", "", "")
     );
 
     /// <summary>

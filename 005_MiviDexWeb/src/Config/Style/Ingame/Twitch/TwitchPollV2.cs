@@ -81,7 +81,7 @@ public class TwitchPollV2 : IStyleVariant
     private static ContainerElementStyleV2 CreateHeader() =>
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.header", "Header", "container"),
-            container: StyleElementDefaultsV2.Container(
+            style: StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
                     Display: "flex",
                     Gap: "1rem",
@@ -126,7 +126,7 @@ public class TwitchPollV2 : IStyleVariant
     private static ContainerElementStyleV2 CreateChoices() =>
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.choices", "Choices", "container", 1),
-            container: StyleElementDefaultsV2.Container(
+            style: StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
                     Display: "flex",
                     FlexDirection: "column",
@@ -171,7 +171,7 @@ public class TwitchPollChoiceStyleV2
     public ContainerElementStyleV2 Summary { get; set; } =
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.choice.summary", "Choice Summary", "container"),
-            container: StyleElementDefaultsV2.Container(
+            style: StyleElementDefaultsV2.Container(
                 new LayoutStyleV2(
                     Display: "flex",
                     Gap: "0.75rem",
@@ -206,9 +206,9 @@ public class TwitchPollChoiceStyleV2
     public ContainerElementStyleV2 Track { get; set; } =
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.choice.track", "Vote Track", "container", 1),
-            container: StyleElementDefaultsV2.Container(
-                sizing: new SizingStyleV2(width: "100%", height: "0.5rem"),
-                background: new ColorStyleV2(color: "#FFFFFF1F"),
+            style: StyleElementDefaultsV2.Container(
+                sizing: new SizingStyleV2(Width: "100%", Height: "0.5rem"),
+                background: new ColorStyleV2(Value: "#FFFFFF1F"),
                 border: new BorderStyleV2(
                     Color: new ColorStyleV2(Value: "transparent"),
                     Radius: "999px"
@@ -219,9 +219,9 @@ public class TwitchPollChoiceStyleV2
     public ContainerElementStyleV2 Fill { get; set; } =
         StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node("poll.choice.fill", "Vote Fill", "container"),
-            container: StyleElementDefaultsV2.Container(
-                sizing: new SizingStyleV2(width: "100%", height: "100%"),
-                background: new ColorStyleV2(color: "#9146FF"),
+            style: StyleElementDefaultsV2.Container(
+                sizing: new SizingStyleV2(Width: "100%", Height: "100%"),
+                background: new ColorStyleV2(Value: "#9146FF"),
                 border: new BorderStyleV2(
                     Color: new ColorStyleV2(Value: "transparent"),
                     Radius: "999px"

@@ -51,8 +51,8 @@ public class TwitchPredictionOutcomeStyleV2
         StyleElementDefaultsV2.Node("prediction.outcome.track", "Point Track", "container", 1),
         StyleElementDefaultsV2.Container(
             sizing: new SizingStyleV2(width: "100%", height: "0.5rem"),
-            background: new ColorStyleV2("#FFFFFF1F"),
-            border: new BorderStyleV2(new ColorStyleV2("transparent"), radius: "999px")));
+            color: new ColorStyleV2("#FFFFFF1F"),
+            border: new BorderStyleV2(new ColorStyleV2("transparent"), borderRadius: "999px")));
     /// <summary>
     /// Fill is 100% of the track by default; the share shown for each outcome has to narrow it at
     /// render time, or every bar reads as full.
@@ -61,8 +61,8 @@ public class TwitchPredictionOutcomeStyleV2
         StyleElementDefaultsV2.Node("prediction.outcome.fill", "Point Fill"),
         StyleElementDefaultsV2.Container(
             sizing: new SizingStyleV2(width: "100%", height: "100%"),
-            background: new ColorStyleV2("#9146FF"),
-            border: new BorderStyleV2(new ColorStyleV2("transparent"), radius: "999px")));
+            color: new ColorStyleV2("#9146FF"),
+            border: new BorderStyleV2(new ColorStyleV2("transparent"), borderRadius: "999px")));
     /// <summary>
     /// Points text takes the node argument 2 where the track takes 1.
     /// </summary>

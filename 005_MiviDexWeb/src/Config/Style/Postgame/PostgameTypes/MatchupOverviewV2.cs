@@ -80,7 +80,7 @@ namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes
                 "cover",
                 "center"),
             StyleElementDefaultsV2.Container(
-                sizing: new SizingStyleV2("3rem", height: "3rem"),
+                size: new SizingStyleV2("3rem", height: "3rem"),
                 border: new BorderStyleV2(new ColorStyleV2("#FFFFFF24"), radius: ".2rem")));
 
         public TextElementStyleV2 Kda { get; set; } =

@@ -201,7 +201,7 @@ namespace MiviDex.Web.Config.Style.Postgame.PostgameTypes
                         "cover",
                         "center"),
                     StyleElementDefaultsV2.Container(
-                        sizing: new SizingStyleV2(iconSize, height: iconSize),
+                        size: new SizingStyleV2(iconSize, height: iconSize),
                         border: new BorderStyleV2(new ColorStyleV2("#FFFFFF24"), radius: "50%"))),
                 MatchupTableV2.Text(id + ".name", "Team Name", "#FFFFFF", "800", "1rem", "center"));
         }

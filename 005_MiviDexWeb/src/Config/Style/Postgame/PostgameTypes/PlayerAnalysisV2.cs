@@ -80,7 +80,7 @@ public class PlayerAnalysisV2 : IStyleVariant
 
     static PlayerAnalysisContentStyleV2 CreateContent() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content", "Analysis Content"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", gap: "1.25rem", padding: "3rem"), new SizingStyleV2(height: "100%", minHeight: "0"), background: new ColorStyleV2("#0B111AEF")),
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", Gap: "1.25rem", Padding: "3rem"), new SizingStyleV2(Height: "100%", MinHeight: "0"), Color: new ColorStyleV2("#0B111AEF")),
         CreateLoadout(),
         CreateStatistics());
 
@@ -127,7 +127,7 @@ public class PlayerAnalysisV2 : IStyleVariant
 
     static PlayerAnalysisStatisticsTitleStyleV2 CreateStatisticsTitle() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content.statistics.title", "Statistics Title"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", padding: "1rem 1.25rem"), background: new ColorStyleV2("#FFFFFF08")),
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", Padding: "1rem 1.25rem"), Color: new ColorStyleV2("#FFFFFF08")),
         Text("playerAnalysis.content.statistics.title.text", "Title", "#FFFFFF", "900", "0.85rem"));
 
     static PlayerAnalysisStatisticsRowStyleV2 CreateStatisticsRow() => new(

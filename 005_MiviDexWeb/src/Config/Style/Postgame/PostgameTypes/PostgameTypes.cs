@@ -144,8 +144,8 @@ public class PostGameTransitionV2 : IStyleVariant
 {
     [JsonPropertyName("_node")]
     public StyleNodeMeta Node { get; set; } = StyleElementDefaultsV2.Node("postGameTransition", "Post-game Transition", "container");
-    public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(null, new SizingStyleV2("100vw", height: "100vh"), new PositionTransformStyleV2("relative"));
-    public ContainerElementStyleV2 Layer { get; set; } = StyleElementDefaultsV2.ContainerElement(StyleElementDefaultsV2.Node("postGameTransition.layer", "Transition Layer", "container"), StyleElementDefaultsV2.Container(null, new SizingStyleV2("100%", height: "100%"), new PositionTransformStyleV2("absolute", top: "0", left: "0")));
+    public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(null, new SizingStyleV2("100vw", Height: "100vh"), new PositionTransformStyleV2("relative"));
+    public ContainerElementStyleV2 Layer { get; set; } = StyleElementDefaultsV2.ContainerElement(StyleElementDefaultsV2.Node("postGameTransition.layer", "Transition Layer", "container"), StyleElementDefaultsV2.Container(null, new SizingStyleV2("100%", Height: "100%"), new PositionTransformStyleV2("absolute", Top: "0", Left: "0")));
     /// <summary>
     /// Fixed to the viewport with a very high z-index so the stinger video covers everything,
     /// including the transition layer.

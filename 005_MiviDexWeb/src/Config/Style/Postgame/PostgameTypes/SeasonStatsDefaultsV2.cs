@@ -44,7 +44,7 @@ internal static class SeasonStatsDefaultsV2
     /// </summary>
     internal static TextElementStyleV2 Text(string id, string label, string color, string weight, string size, string align = "left", string letterSpacing = "")
         => StyleElementDefaultsV2.TextElement(StyleElementDefaultsV2.Node(id, label, "container"),
-            new TextStyleV2(StyleElementDefaultsV2.Node(id + ".text", label + " Text", "text"), new(color), "var(--lb-global-font)", weight, size, align, letterSpacing: letterSpacing));
+            new TextStyleV2(StyleElementDefaultsV2.Node(id + ".text", label + " Text", "text"), new(color), "var(--lb-global-font)", weight, size, align, LetterSpacing: letterSpacing));
     /// <summary>
     /// Width and height both take the one size value, so images are always square; the frame
     /// container gets the same size along with the border.

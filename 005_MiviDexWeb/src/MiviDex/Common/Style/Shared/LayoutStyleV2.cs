@@ -29,17 +29,17 @@ public class LayoutStyleV2
         string? Display = null, string? FlexDirection = null, string? direction = null, string? GridTemplateColumns = null,
         string? columns = null, string? Gap = null, string? ContainerGap = null, string? JustifyContent = null,
         string? justify = null, string? justification = null, string? AlignItems = null, string? align = null,
-        string? Padding = null)
+        string? Padding = null, string? Direction = null, string? ColumnsTracks = null, string? alignment = null)
     {
         this.Display = display ?? Display;
-        this.FlexDirection = flexDirection ?? FlexDirection ?? direction;
-        GridColumns = gridTemplateColumns ?? GridTemplateColumns ?? columns;
+        this.FlexDirection = flexDirection ?? FlexDirection ?? direction ?? Direction;
+        GridColumns = gridTemplateColumns ?? GridTemplateColumns ?? columns ?? ColumnsTracks;
         GridTemplateRows = gridTemplateRows;
         this.Gap = gap ?? Gap ?? ContainerGap;
         AspectRatio = aspectRatio;
         ColumnGap = columnGap;
         this.JustifyContent = justifyContent ?? JustifyContent ?? justify ?? justification;
-        this.AlignItems = alignItems ?? AlignItems ?? align;
+        this.AlignItems = alignItems ?? AlignItems ?? align ?? alignment;
         this.Padding = padding ?? Padding;
         Margin = margin;
     }

@@ -20,13 +20,14 @@ public class ShadowStyleV2
     public ShadowStyleV2(bool enabled = false, ColorStyleV2? color = null, string offsetX = "", string offsetY = "", string blur = "",
         string spread = "", bool inset = false,
         // The other spellings the style files use for the same values.
-        bool? Enabled = null, string? horizontal = null, string? OffsetY = null, string? blurRadius = null)
+        bool? Enabled = null, ColorStyleV2? Color = null, string? horizontal = null, string? vertical = null, string? OffsetY = null,
+        string? Blur = null, string? blurRadius = null)
     {
         this.Enabled = Enabled ?? enabled;
-        Color = color ?? new ColorStyleV2();
+        this.Color = color ?? Color ?? new ColorStyleV2();
         OffsetX = horizontal ?? offsetX;
-        this.OffsetY = OffsetY ?? offsetY;
-        Blur = blurRadius ?? blur;
+        this.OffsetY = OffsetY ?? vertical ?? offsetY;
+        this.Blur = Blur ?? blurRadius ?? blur;
         Spread = spread;
         Inset = inset;
     }

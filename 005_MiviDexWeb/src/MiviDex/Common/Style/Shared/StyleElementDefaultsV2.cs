@@ -7,10 +7,10 @@ namespace MiviDex.Common.Style.Shared;
 public static class StyleElementDefaultsV2
 {
     // id, displayOrder and fieldOffset are the other spellings the style files use for the id and the order.
-    public static StyleNodeMeta Node(string? nodeId = null, string label = "", string type = StyleNodeMeta.KindValues.Container, int order = 0,
-        string? id = null, int? displayOrder = null, int? fieldOffset = null)
+    public static StyleNodeMeta Node(string? nodeId = null, string? label = null, string type = StyleNodeMeta.KindValues.Container, int order = 0,
+        string? id = null, string? name = null, int? displayOrder = null, int? fieldOffset = null)
     {
-        return new StyleNodeMeta(nodeId ?? id ?? "", label, type, displayOrder ?? fieldOffset ?? order);
+        return new StyleNodeMeta(nodeId ?? id ?? "", label ?? name ?? "", type, displayOrder ?? fieldOffset ?? order);
     }
 
     /// <summary>
@@ -18,21 +18,25 @@ public static class StyleElementDefaultsV2
     /// </summary>
     public static ContainerStyleV2 Container(LayoutStyleV2? layout = null, SizingStyleV2? sizing = null,
         PositionTransformStyleV2? positionTransform = null, ColorStyleV2? background = null, BorderStyleV2? border = null,
-        ShadowStyleV2? shadow = null, AnimationStyleV2? animation = null)
+        ShadowStyleV2? shadow = null, AnimationStyleV2? animation = null,
+        // The other spellings the style files use for the same values.
+        SizingStyleV2? size = null, PositionTransformStyleV2? position = null, ColorStyleV2? color = null,
+        ColorStyleV2? Color = null, ColorStyleV2? colors = null)
     {
         return new ContainerStyleV2(
             layout ?? new LayoutStyleV2(),
-            sizing ?? new SizingStyleV2(),
-            positionTransform ?? new PositionTransformStyleV2(),
-            new BackgroundStyleV2(background ?? new ColorStyleV2()),
+            sizing ?? size ?? new SizingStyleV2(),
+            positionTransform ?? position ?? new PositionTransformStyleV2(),
+            new BackgroundStyleV2(background ?? color ?? Color ?? colors ?? new ColorStyleV2()),
             border ?? new BorderStyleV2(),
             shadow,
             animation);
     }
 
-    public static ContainerElementStyleV2 ContainerElement(StyleNodeMeta node, ContainerStyleV2 container)
+    public static ContainerElementStyleV2 ContainerElement(StyleNodeMeta node, ContainerStyleV2? container = null,
+        ContainerStyleV2? style = null)
     {
-        return new ContainerElementStyleV2(node, container);
+        return new ContainerElementStyleV2(node, container ?? style ?? Container());
     }
 
     public static ImageStyleV2 Image(StyleNodeMeta node, SizingStyleV2 sizing, string objectFit = "cover",

@@ -29,18 +29,20 @@ public class TextStyleV2
 
     public TextStyleV2(StyleNodeMeta node, ColorStyleV2 color, string fontFamily = "", string fontWeight = "", string fontSize = "",
         string textAlign = "", string textTransform = "", string textDecoration = "", string lineHeight = "",
-        string letterSpacing = "", string wordSpacing = "", TextOutlineV2? textBorder = null, string? customCss = null)
+        string letterSpacing = "", string wordSpacing = "", TextOutlineV2? textBorder = null, string? customCss = null,
+        // The other spellings the style files use for the same values.
+        string? FontWeight = null, string? textAlignment = null, string? LetterSpacing = null)
     {
         Node = node;
         TextColor = color;
         FontFamily = fontFamily;
-        FontWeight = fontWeight;
+        this.FontWeight = FontWeight ?? fontWeight;
         FontSize = fontSize;
-        TextAlign = textAlign;
+        TextAlign = textAlignment ?? textAlign;
         TextTransform = textTransform;
         TextDecoration = textDecoration;
         LineHeight = lineHeight;
-        LetterSpacing = letterSpacing;
+        this.LetterSpacing = LetterSpacing ?? letterSpacing;
         WordSpacing = wordSpacing;
         TextBorder = textBorder;
         CustomCss = customCss;
