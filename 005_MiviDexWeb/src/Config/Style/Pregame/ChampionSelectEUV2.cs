@@ -522,18 +522,18 @@ public class ChampionSelectEUV2 : IStyleVariant
     {
         return new AnimationStyleV2(
             new AnimationDirectionStyleV2(
-                Enabled: true,
+                ExpandedByDefault: true,
                 Direction: "collapse",
                 Delay: "1.5s",
                 Duration: "0.5s",
-                Easing: "cubic-bezier(.32, .27, .23, .88)"
+                Timing: "cubic-bezier(.32, .27, .23, .88)"
             ),
             new AnimationDirectionStyleV2(
-                Enabled: true,
+                ExpandedByDefault: true,
                 Direction: "collapse",
                 Delay: "1.5s",
                 Duration: "0.5s",
-                Easing: "cubic-bezier(.32, .27, .23, .88)"
+                Timing: "cubic-bezier(.32, .27, .23, .88)"
             )
         );
     }

@@ -44,10 +44,10 @@ public class GoldEfficiencyV2 : IStyleVariant
             new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-strong)"), "1px 1px 0px", "solid", "var(--lb-overlay-radius-top)"),
             new ShadowStyleV2(true, new ColorStyleV2("#000000A3"), "0", "-0.25rem", "1.5rem", "0", false),
             new AnimationStyleV2(
-                new AnimationDirectionStyleV2(Enabled: true, Type: "slide", Easing: "var(--lb-easing-enter)",
-                    Distance: "100%", Scale: "0.001", Direction: "down", Duration: "var(--lb-duration-slow)"),
-                new AnimationDirectionStyleV2(Enabled: true, Type: "slide", Easing: "var(--lb-easing-exit)",
-                    Distance: "100%", Scale: "0.001", Direction: "down", Duration: "var(--lb-duration-normal)")));
+                new AnimationDirectionStyleV2(fade: true, animation: "slide", easing: "var(--lb-easing-enter)",
+                    offset: "100%", scale: "0.001", direction: "down", duration: "var(--lb-duration-slow)"),
+                new AnimationDirectionStyleV2(fade: true, animation: "slide", easing: "var(--lb-easing-exit)",
+                    offset: "100%", scale: "0.001", direction: "down", duration: "var(--lb-duration-normal)")));
 
     private static GoldEfficiencyHeaderStyleV2 CreateHeader()
         => new(

@@ -43,8 +43,8 @@ public class PlayerScoreboardV2 : IStyleVariant
         // Both directions slide downward with near-zero opacity; the enter direction travels 2rem
         // on the slow duration and exit travels 1.25rem on the normal one.
         var animation = new AnimationStyleV2(
-            new AnimationDirectionStyleV2(Enabled: true, Type: "slide", Direction: "down", Duration: "var(--lb-duration-slow)", Delay: "0s", Easing: "var(--lb-easing-enter)", Distance: "2rem", InitialOpacity: "0.001"),
-            new AnimationDirectionStyleV2(Enabled: true, Type: "slide", Direction: "down", Duration: "var(--lb-duration-normal)", Delay: "0s", Easing: "var(--lb-easing-exit)", Distance: "1.25rem", InitialOpacity: "0.001"));
+            new AnimationDirectionStyleV2(enabled: true, type: "slide", direction: "down", duration: "var(--lb-duration-slow)", delay: "0s", easing: "var(--lb-easing-enter)", distance: "2rem", opacity: "0.001"),
+            new AnimationDirectionStyleV2(enabled: true, type: "slide", direction: "down", duration: "var(--lb-duration-normal)", delay: "0s", easing: "var(--lb-easing-exit)", distance: "1.25rem", opacity: "0.001"));
         return StyleElementDefaultsV2.Container(
             layout: new LayoutStyleV2(display: "flex", direction: "column", gap: "2px"),
             sizing: new SizingStyleV2(width: "43vw", height: "23.2vh"),

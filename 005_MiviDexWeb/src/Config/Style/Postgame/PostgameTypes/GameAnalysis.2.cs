@@ -43,17 +43,17 @@ public class GameAnalysisV2 : IStyleVariant
         align: "center",
         animation: new AnimationStyleV2(
             new AnimationDirectionStyleV2(
-                Enabled: true,
-                Type: "fade",
-                Duration: "var(--lb-duration-slow)",
-                Easing: "var(--lb-easing-enter)",
-                IterationCount: "0"),
+                enabled: true,
+                name: "fade",
+                duration: "var(--lb-duration-slow)",
+                easing: "var(--lb-easing-enter)",
+                iterationCount: "0"),
             new AnimationDirectionStyleV2(
-                Enabled: true,
-                Type: "fade",
-                Duration: "var(--lb-duration-normal)",
-                Easing: "var(--lb-easing-exit)",
-                IterationCount: "0")));
+                enabled: true,
+                name: "fade",
+                duration: "var(--lb-duration-normal)",
+                easing: "var(--lb-easing-exit)",
+                iterationCount: "0")));
 
     public ContainerElementStyleV2 Content { get; set; } = GameAnalysisDefaultsV2.Element(
         "gameAnalysis.content",

@@ -12,9 +12,11 @@ public class AnimationStyleV2
     {
     }
 
-    public AnimationStyleV2(AnimationDirectionStyleV2 enter, AnimationDirectionStyleV2 exit)
+    // visible and hidden are the other spellings the style files use for enter and exit.
+    public AnimationStyleV2(AnimationDirectionStyleV2? enter = null, AnimationDirectionStyleV2? exit = null,
+        AnimationDirectionStyleV2? visible = null, AnimationDirectionStyleV2? hidden = null)
     {
-        Enter = enter;
-        Exit = exit;
+        Enter = enter ?? visible ?? Enter;
+        Exit = exit ?? hidden ?? Exit;
     }
 }
