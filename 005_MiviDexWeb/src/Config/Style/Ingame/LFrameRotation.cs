@@ -27,7 +27,7 @@ public class LFrameRotation : StyleVariant
         Layout = new LayoutStyle("15px", "0px", new BorderStyle(), "119px", "306px", "center");
         Color = "#000000";
         SecondsPerSponsor = 30;
-        Position = new GlobalPosition(ContentAlign.BottomCenter, "0px", "0px");
+        Position = new GlobalPosition(ContentAlign.Bottom, "0px", "0px");
         Transition = new() { Type = TransitionType.Fade, Duration = 0.5f };
     }
 
@@ -39,7 +39,7 @@ public class LFrameRotation : StyleVariant
     {
         if(previous < new Version(1, 1))
         {
-            Position = new GlobalPosition(ContentAlign.BottomCenter, "0px", "0px");
+            Position = new GlobalPosition(ContentAlign.Bottom, "0px", "0px");
             SecondsPerSponsor = 30;
 
             // Set only inside the branch, so current files keep the version they were loaded with.

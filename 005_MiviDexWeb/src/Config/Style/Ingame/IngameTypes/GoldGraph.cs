@@ -47,7 +47,7 @@ public class GoldGraph : IStyleVariant
     /// </summary>
     public GoldGraph()
     {
-        Position = new(ContentAlign.Center, "0px", "0px");
+        Position = new(ContentAlign.Middle, "0px", "0px");
         YAxis = new("Arial", "400", "12px", color: "#ffffff");
         XAxis = new("Arial", "400", "12px", color: "#ffffff");
         Title = new("Arial", "700", "14px", color: "#ffffff");

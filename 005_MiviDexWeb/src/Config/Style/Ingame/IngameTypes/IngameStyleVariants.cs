@@ -355,7 +355,7 @@
 
       public GoldEfficiencyStyle()
       {
-          Position = new(ContentAlign.MiddleLeft, "0px", "0px");
+          Position = new(ContentAlign.Left, "0px", "0px");
           // The border shorthand is given twice, inside Layout and again as Border just below;
           // changing one default does not change the other.
           Layout = new("0px", "0px", new("1px", "solid", "rgba(255,255,255,0.15)"), "252px", "770px");

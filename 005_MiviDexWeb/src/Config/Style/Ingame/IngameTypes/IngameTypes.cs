@@ -82,7 +82,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
 
         public TeamfightTimelineStyle()
         {
-            Position = new GlobalPosition(ContentAlign.Center, "0px", "0px");
+            Position = new GlobalPosition(ContentAlign.CENTER, "0px", "0px");
             Layout = new LayoutStyle(
                 "0px",
                 "0px",
@@ -125,9 +125,9 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                 "28px",
                 "28px",
                 "",
-                ObjectFit.Contain,
+                ObjectFit.CONTAIN,
                 1.0f,
-                ChampionIconType.Round);
+                ChampionIconType.ROUND);
 
             DeathIcon = new TeamfightDeathIconStyle
             (

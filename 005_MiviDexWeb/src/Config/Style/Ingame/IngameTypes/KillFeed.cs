@@ -74,7 +74,7 @@ public class KillFeed : IStyleVariant
         new KillFeedIconStyle("30px", "30px"),
         new KillFeedKillIconStyle("32px", "32px", "kill-icon.png", true),
         new KillFeedIconStyle("30px", "30px"),
-        new KillFeedAssistersStyle("30px", "30px", "3px", ContentAlign.MiddleLeft),
+        new KillFeedAssistersStyle("30px", "30px", "3px", ContentAlign.FlexStart),
         true);
 
     public class KillFeedContainerStyle

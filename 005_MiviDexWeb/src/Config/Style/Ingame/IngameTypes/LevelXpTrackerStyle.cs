@@ -38,7 +38,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
             if (previous < new Version(1, 7))
             {
                 // Matches the constructor default; the two must change together.
-                Position = new GlobalPosition(ContentAlign.MiddleLeft, "0px", "110px");
+                Position = new GlobalPosition(ContentAlign.Left, "0px", "110px");
             }
         }
 
@@ -49,7 +49,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
         public Version FileVersion { get; set; } = new(1, 7);
         public LevelXpTrackerStyle()
         {
-            Position = new GlobalPosition(ContentAlign.MiddleLeft, "0px", "110px");
+            Position = new GlobalPosition(ContentAlign.Left, "0px", "110px");
             TextStyle = new TextStyle("Arial", "700", "20px", "", "#FFFFFF", null, false);
             // A plain hex string is assigned straight to the ColorStyle property.
             Background = "#111111";

@@ -28,7 +28,7 @@ public class ObjectiveRecapStyle : IStyleVariant
     /// </summary>
     public ObjectiveRecapStyle()
     {
-        this.Position = new GlobalPosition(ContentAlign.Center, "0px", "0px");
+        this.Position = new GlobalPosition(ContentAlign.CENTER, "0px", "0px");
         // The last two values, 252px and 770px, fix the panel size; unlike the V2 style it does
         // not grow with content.
         this.Layout = new LayoutStyle(

@@ -34,8 +34,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Mixed,
-                    WritingMode.HorizontalTb
+                    TextOrientation.Default,
+                    WritingMode.HORIZONTAL_TB
                 )),
                 new RespawnTimer(new TextStyle(
                     "Arial",
@@ -45,8 +45,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#d13837",
                     "#000000",
                     false,
-                    TextOrientation.Mixed,
-                    WritingMode.HorizontalTb
+                    TextOrientation.Default,
+                    WritingMode.HORIZONTAL_TB
                 )),
                 new ChampionImage(new LayoutStyle(
                     "0px",
@@ -70,8 +70,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Mixed,
-                    WritingMode.HorizontalTb
+                    TextOrientation.Default,
+                    WritingMode.HORIZONTAL_TB
                 ),
                 new TextStyle(
                     "Arial",
@@ -81,8 +81,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Mixed,
-                    WritingMode.HorizontalTb
+                    TextOrientation.Default,
+                    WritingMode.HORIZONTAL_TB
                 ),
                 new TextStyle(
                     "Arial",
@@ -92,8 +92,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Mixed,
-                    WritingMode.HorizontalTb
+                    TextOrientation.Default,
+                    WritingMode.HORIZONTAL_TB
                 )
              ),
              new RoleQuestSlot(new LayoutStyle(
@@ -118,8 +118,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                      "#FFFFFF",
                      "#000000",
                      false,
-                     TextOrientation.Mixed,
-                     WritingMode.HorizontalTb
+                     TextOrientation.Default,
+                     WritingMode.HORIZONTAL_TB
                 ),
                  new TextStyle(
                      "Arial",
@@ -129,8 +129,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                      "#FFFFFF",
                      "#000000",
                      false,
-                     TextOrientation.Mixed,
-                     WritingMode.HorizontalTb
+                     TextOrientation.Default,
+                     WritingMode.HORIZONTAL_TB
                 ),
                 new TextStyle(
                     "Arial",
@@ -140,8 +140,8 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                     "#FFFFFF",
                     "#000000",
                     false,
-                    TextOrientation.Mixed,
-                    WritingMode.HorizontalTb
+                    TextOrientation.Default,
+                    WritingMode.HORIZONTAL_TB
                 )
              )
         );

@@ -33,7 +33,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes {
 		public SkinDisplayStyle() {
 			// Anchored bottom-middle and raised 110px from that edge.
 			Position = new GlobalPosition(
-				Common.Style.Shared.ContentAlign.BottomCenter,
+				Common.Style.Shared.ContentAlign.BottomMiddle,
 				"0px",
 				offsetY: "110px"
 			);

@@ -93,12 +93,12 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                 UltiStyle = new UltiAbilityStyle
                 {
                     Layout = new LayoutStyle("8px", "", new BorderStyle("", "", "", ""), "4rem", "", ""),
-                    TextStyle = new TextStyle("Arial", "700", "1.6rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.HorizontalTb)
+                    TextStyle = new TextStyle("Arial", "700", "1.6rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.Horizontal)
                 },
                 HealthBarStyle = new HealthBarStyle
                 {
                     Layout = new LayoutStyle("", "", new BorderStyle("", "", "", ""), "1rem", "100%", ""),
-                    TextStyle = new TextStyle("Arial", "700", "1rem", "", "#FFFFFF", "", false, TextOrientation.Mixed, WritingMode.HorizontalTb),
+                    TextStyle = new TextStyle("Arial", "700", "1rem", "", "#FFFFFF", "", false, TextOrientation.Mixed, WritingMode.Horizontal),
                     Background = "#052e16",
                     Foreground = new ColorStyle(new ColorGradientData
                     {
@@ -114,13 +114,13 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                 ChampionImageStyle = new ChampionIamgeStyle
                 {
                     Layout = new LayoutStyle("", "", new BorderStyle("", "", "", ""), "100%", "100%", ""),
-                    TextStyle = new TextStyle("Arial", "700", "", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.HorizontalTb),
+                    TextStyle = new TextStyle("Arial", "700", "", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.Horizontal),
                     Background = "#000000"
                 },
                 DamageDealtStyle = new DamageDealtStyle
                 {
                     Layout = new LayoutStyle("0.25rem", "", new BorderStyle("", "", "", ""), "1rem", "100%", ""),
-                    TextStyle = new TextStyle("Arial", "700", "1rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.HorizontalTb),
+                    TextStyle = new TextStyle("Arial", "700", "1rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.Horizontal),
                     Background = "#444444"
                 }
             };
@@ -135,12 +135,12 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                 UltiStyle = new UltiAbilityStyle
                 {
                     Layout = new LayoutStyle("8px", "", new BorderStyle("", "", "", ""), "4rem", "", ""),
-                    TextStyle = new TextStyle("Arial", "700", "1.6rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.HorizontalTb)
+                    TextStyle = new TextStyle("Arial", "700", "1.6rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.Horizontal)
                 },
                 HealthBarStyle = new HealthBarStyle
                 {
                     Layout = new LayoutStyle("", "", new BorderStyle("", "", "", ""), "1rem", "100%", ""),
-                    TextStyle = new TextStyle("Arial", "700", "1rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.HorizontalTb),
+                    TextStyle = new TextStyle("Arial", "700", "1rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.Horizontal),
                     Background = "#052e16",
                     Foreground = new ColorStyle(new ColorGradientData
                     {
@@ -156,13 +156,13 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes
                 ChampionImageStyle = new ChampionIamgeStyle
                 {
                     Layout = new LayoutStyle("", "", new BorderStyle("", "", "", ""), "100%", "100%", ""),
-                    TextStyle = new TextStyle("Arial", "700", "", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.HorizontalTb),
+                    TextStyle = new TextStyle("Arial", "700", "", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.Horizontal),
                     Background = "#000000"
                 },
                 DamageDealtStyle = new DamageDealtStyle
                 {
                     Layout = new LayoutStyle("0.25rem", "", new BorderStyle("", "", "", ""), "1rem", "100%", ""),
-                    TextStyle = new TextStyle("Arial", "500", "1rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.HorizontalTb),
+                    TextStyle = new TextStyle("Arial", "500", "1rem", "", "#FFFFFF", null, false, TextOrientation.Mixed, WritingMode.Horizontal),
                     Background = "#444444"
                 }
             };

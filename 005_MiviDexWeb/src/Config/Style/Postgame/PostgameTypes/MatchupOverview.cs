@@ -99,7 +99,7 @@ public class MatchupOverview : IStyleVariant
             "3vh",
             new ChampionIconStyle("0px", "0px", new BorderStyle("0px", "solid", "transparent", "0px"), "5vh", "5vh", "", ObjectFit.Cover, 1.0f, ChampionIconType.Storage),
             "0.3vh",
-            ContentAlign.Center,
+            ContentAlign.CenterContent,
             new TextStyle("Arial", "700", "2.2vh", "center", "#FFFFFF"),
             new LayoutStyle("0px", "0px 0vw", new BorderStyle("", "", "", ""), "auto", "80px", "center"),
             new TextStyle("Arial", "700", "2.5vh", "center", "#FFFFFF"),

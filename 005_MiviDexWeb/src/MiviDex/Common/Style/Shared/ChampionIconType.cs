@@ -6,5 +6,8 @@ namespace MiviDex.Common.Style.Shared;
 public enum ChampionIconType
 {
     Storage,
-    Round
+    Round,
+
+    // The other spelling the style files use.
+    ROUND = Round
 }

@@ -13,5 +13,15 @@ public enum ContentAlign
     MiddleRight,
     BottomLeft,
     BottomCenter,
-    BottomRight
+    BottomRight,
+
+    // The other spellings the style files use.
+    Left = MiddleLeft,
+    Middle = Center,
+    CENTER = Center,
+    CenterContent = Center,
+    FlexStart = MiddleLeft,
+    Bottom = BottomCenter,
+    BottomMiddle = BottomCenter,
+    RightBottom = BottomRight
 }

@@ -9,5 +9,8 @@ public enum ObjectFit
     Contain,
     Cover,
     None,
-    ScaleDown
+    ScaleDown,
+
+    // The other spelling the style files use.
+    CONTAIN = Contain
 }

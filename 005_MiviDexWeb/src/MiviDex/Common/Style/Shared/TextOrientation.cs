@@ -7,5 +7,8 @@ public enum TextOrientation
 {
     Mixed,
     Upright,
-    Sideways
+    Sideways,
+
+    // The other spelling the style files use: CSS's default orientation.
+    Default = Mixed
 }

@@ -7,5 +7,9 @@ public enum WritingMode
 {
     HorizontalTb,
     VerticalRl,
-    VerticalLr
+    VerticalLr,
+
+    // The other spellings the style files use.
+    HORIZONTAL_TB = HorizontalTb,
+    Horizontal = HorizontalTb
 }
