@@ -300,15 +300,15 @@ public class ChampionSelectEUV2 : IStyleVariant
                     Width: "100%",
                     Height: "100%"
                 ),
-                positionTransform: new PositionTransformStyleV2(
-                    position: "relative",
-                    zIndex: "1"
+                position: new PositionTransformStyleV2(
+                    Position: "relative",
+                    ZIndex: "1"
                 ),
                 color: new ColorStyleV2("#04001A"),
                 border: new BorderStyleV2(
-                    color: new ColorStyleV2("#00000077"),
-                    width: "0 1px",
-                    style: "solid"
+                    Color: new ColorStyleV2("#00000077"),
+                    Width: "0 1px",
+                    Style: "solid"
                 )
             ),
             portrait: Image(
@@ -338,11 +338,11 @@ public class ChampionSelectEUV2 : IStyleVariant
                         Width: "100%",
                         Height: "3vh"
                     ),
-                    positionTransform: new PositionTransformStyleV2(
-                        position: "absolute",
-                        bottom: "0px",
-                        left: "0px",
-                        zIndex: "2"
+                    position: new PositionTransformStyleV2(
+                        Position: "absolute",
+                        Bottom: "0px",
+                        Left: "0px",
+                        ZIndex: "2"
                     ),
                     color: new ColorStyleV2("#04001A")
                 )
@@ -363,10 +363,10 @@ public class ChampionSelectEUV2 : IStyleVariant
                 ),
                 sizing: new SizingStyleV2(Width: "100%", Height: "3rem"),
                 position: new PositionTransformStyleV2(
-                    position: "absolute",
-                    bottom: "0px",
-                    left: "0px",
-                    zIndex: "3"
+                    Position: "absolute",
+                    Bottom: "0px",
+                    Left: "0px",
+                    ZIndex: "3"
                 ),
                 background: new ColorStyleV2("#04001AF2")
             ),

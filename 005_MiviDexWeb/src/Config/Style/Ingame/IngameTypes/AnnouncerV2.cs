@@ -39,10 +39,10 @@ public class AnnouncerV2 : IStyleVariant
             null,
             new ShadowStyleV2(false, null, null, null, null, null, false),
             animation: new AnimationStyleV2(
-                enter: new AnimationDirectionStyleV2(true, "scale", InitialScale: "0.86", Scale: "0", Duration: "460ms",
-                    Easing: "cubic-bezier(0.16, 1, 0.3, 1)"),
-                exit: new AnimationDirectionStyleV2(true, "scale", InitialScale: "0.88", Scale: "0", Duration: "380ms",
-                    Easing: "cubic-bezier(0.7, 0, 0.84, 0)"))));
+                enter: new AnimationDirectionStyleV2(true, "scale", scaleStart: "0.86", scaleEnd: "0", duration: "460ms",
+                    timingFunction: "cubic-bezier(0.16, 1, 0.3, 1)"),
+                exit: new AnimationDirectionStyleV2(true, "scale", scaleStart: "0.88", scaleEnd: "0", duration: "380ms",
+                    timingFunction: "cubic-bezier(0.7, 0, 0.84, 0)"))));
 
     /// <summary>
     /// The two rules differ only in the anchored edge. Top sets top "0" and Bottom sets bottom "0",

@@ -25,13 +25,13 @@ public class DamageFlowPlayerStyleV2
     public ContainerStyleV2 Container { get; set; } = StyleElementDefaultsV2.Container(
         new LayoutStyleV2(
             "grid",
-            gap: "0.4rem",
-            gridTemplateColumns: "1.8rem minmax(0, 1fr)",
-            alignItems: "center",
-            padding: "0.15rem 0.25rem"),
-        new SizingStyleV2("9.75rem", height: "2.25rem"),
-        background: new ColorStyleV2("var(--lb-overlay-surface-base)"),
-        border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-subtle)"), "1px", "solid", "var(--lb-radius-xs)"));
+            ContainerGap: "0.4rem",
+            ColumnsTracks: "1.8rem minmax(0, 1fr)",
+            AlignItems: "center",
+            Padding: "0.15rem 0.25rem"),
+        new SizingStyleV2("9.75rem", Height: "2.25rem"),
+        Background: new ColorStyleV2("var(--lb-overlay-surface-base)"),
+        Border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-subtle)"), "1px", "solid", "var(--lb-radius-xs)"));
 
     public ImageElementStyleV2 Portrait { get; set; } = StyleElementDefaultsV2.ImageElement(
         StyleElementDefaultsV2.Node("damageFlow.player.portrait", "Champion Portrait", "container"),
@@ -42,9 +42,9 @@ public class DamageFlowPlayerStyleV2
             "center"),
         StyleElementDefaultsV2.Container(
             null,
-            new SizingStyleV2("1.8rem", height: "1.8rem"),
-            background: new ColorStyleV2("var(--lb-overlay-surface-raised)"),
-            border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-subtle)"), "1px", "solid", "var(--lb-radius-xs)")));
+            new SizingStyleV2("1.8rem", Height: "1.8rem"),
+            Background: new ColorStyleV2("var(--lb-overlay-surface-raised)"),
+            Border: new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-subtle)"), "1px", "solid", "var(--lb-radius-xs)")));
 
     /// <summary>
     /// Built through the recap helper, so it also gets centered items, an empty border and "auto"

@@ -89,7 +89,7 @@ public class DamageRecapV2 : IStyleVariant
                     justifyContent: id.EndsWith("pagination") ? "center" : "",
                     padding: padding),
                 new SizingStyleV2(width, "", "", height ?? "auto"),
-                border: id.EndsWith("header")
+                Border: id.EndsWith("header")
                     ? new BorderStyleV2(new ColorStyleV2("#FFFFFF1F"), "0 0 1px 0", "solid", "0px")
                     : new BorderStyleV2(new ColorStyleV2(), "", "", ""))
         );
@@ -122,8 +122,8 @@ public class DamageRecapV2 : IStyleVariant
                 "center"),
             StyleElementDefaultsV2.Container(
                 null,
-                new SizingStyleV2(width, height: height),
-                border: new BorderStyleV2(new ColorStyleV2("#E84057"), "2px", "solid", "0px")));
+                new SizingStyleV2(width, Height: height),
+                Border: new BorderStyleV2(new ColorStyleV2("#E84057"), "2px", "solid", "0px")));
     }
 }
 
@@ -143,8 +143,8 @@ public class DamageRecapEntryStyleV2
             AlignItems: "center",
             Padding: "0.65rem 0.8rem"),
         new SizingStyleV2("100%", "", "", "auto"),
-        background: new ColorStyleV2("#FFFFFF08"),
-        border: new BorderStyleV2(new ColorStyleV2("#FFFFFF14"), "0 0 1px 0", "solid", "0px"));
+        Background: new ColorStyleV2("#FFFFFF08"),
+        Border: new BorderStyleV2(new ColorStyleV2("#FFFFFF14"), "0 0 1px 0", "solid", "0px"));
     public ImageElementStyleV2 SourceIcon { get; set; } = DamageRecapV2.Image("damageRecap.entry.sourceIcon", "Source Icon", "2.35rem", "2.35rem");
     public ContainerElementStyleV2 Details { get; set; } = DamageRecapV2.Element(
         "damageRecap.entry.details", "Source Details", "flex", null, "0.35rem", "0px", "100%", "column");

@@ -66,7 +66,7 @@ public class GoldGraphV2 : IStyleVariant
             new PositionTransformStyleV2(position: "absolute", top: "0px", left: "50%", translateX: "-50%"),
             new ColorStyleV2("var(--lb-overlay-surface-strong)"),
             new BorderStyleV2(new ColorStyleV2("var(--lb-overlay-border-strong)"), "1px 1px 0px", "solid", "var(--lb-overlay-radius-top)"),
-            new ShadowStyleV2(true, new ColorStyleV2("#000000A3"), offsetY: "-0.25rem", blur: "1.5rem", inset: false),
+            new ShadowStyleV2(true, new ColorStyleV2("#000000A3"), OffsetY: "-0.25rem", Blur: "1.5rem", Inset: false),
             animation);
     }
 

@@ -234,9 +234,9 @@ public class KillFeedV2 : IStyleVariant
 
     [JsonPropertyName("_node")]
     public StyleNodeMeta? Node { get; set; } = StyleElementDefaultsV2.Node(
-        nodeId: "killFeed",
-        label: "Kill Feed",
-        type: "container",
+        id: "killFeed",
+        name: "Kill Feed",
+        role: "container",
         order: 0
     );
 
@@ -295,9 +295,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
     public ContainerElementStyleV2 Accent { get; set; } = CreateAccent();
     public ContainerElementStyleV2 Assisters { get; set; } = StyleElementDefaultsV2.ContainerElement(
         node: StyleElementDefaultsV2.Node(
-            nodeId: "killFeed.entry.assisters",
-            label: "Assisters",
-            type: "container",
+            id: "killFeed.entry.assisters",
+            name: "Assisters",
+            role: "container",
             order: 3
         ),
         container: StyleElementDefaultsV2.Container(
@@ -343,9 +343,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
     );
     public ImageStyleV2 KillIcon { get; set; } = StyleElementDefaultsV2.Image(
         node: StyleElementDefaultsV2.Node(
-            nodeId: "killFeed.entry.killIcon",
-            label: "Kill Icon",
-            type: "image",
+            id: "killFeed.entry.killIcon",
+            name: "Kill Icon",
+            role: "image",
             order: 6
         ),
         sizing: new SizingStyleV2(
@@ -374,9 +374,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
     /// </summary>
     public KillFeedEntryV2() : base(
         node: StyleElementDefaultsV2.Node(
-            nodeId: "killFeed.entry",
-            label: "Kill Entry",
-            type: "container",
+            id: "killFeed.entry",
+            name: "Kill Entry",
+            role: "container",
             order: 0
         ),
         container: StyleElementDefaultsV2.Container(
@@ -547,9 +547,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
 
         return StyleElementDefaultsV2.ContainerElement(
             node: StyleElementDefaultsV2.Node(
-                nodeId: "killFeed.entry.accent",
-                label: "Team Accent",
-                type: "container",
+                id: "killFeed.entry.accent",
+                name: "Team Accent",
+                role: "container",
                 order: 0
             ),
             container: container
@@ -564,9 +564,9 @@ public class KillFeedEntryV2 : ContainerElementStyleV2
     {
         return StyleElementDefaultsV2.Image(
             node: StyleElementDefaultsV2.Node(
-                nodeId: $"killFeed.entry.{id}",
-                label: name,
-                type: "image",
+                id: $"killFeed.entry.{id}",
+                name: name,
+                role: "image",
                 order: order
             ),
             sizing: new SizingStyleV2(

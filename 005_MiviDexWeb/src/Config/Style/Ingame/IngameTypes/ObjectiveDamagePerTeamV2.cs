@@ -130,6 +130,6 @@ public class ObjectiveDamagePerTeamV2 : IStyleVariant
             StyleElementDefaultsV2.Image(
                 StyleElementDefaultsV2.Node($"objectiveDamagePerTeam.{id}.image", $"{label} Image", "image"),
                 sizing: new SizingStyleV2(size, "", "", size),
-                objectFit: "cover",
-                objectPosition: "center"));
+                fit: "cover",
+                position: "center"));
 }

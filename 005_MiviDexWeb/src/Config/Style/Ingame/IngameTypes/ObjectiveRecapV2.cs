@@ -108,7 +108,7 @@ public class ObjectiveRecapV2 : IStyleVariant
             StyleElementDefaultsV2.Image(
                 StyleElementDefaultsV2.Node($"objectiveRecap.{id}.image", $"{label} Image", "image"),
                 sizing: new SizingStyleV2(size, "", "", size),
-                objectFit: "cover",
-                objectPosition: "center"),
+                fit: "cover",
+                position: "center"),
             StyleElementDefaultsV2.Container(border: new BorderStyleV2(new ColorStyleV2("#FFFFFF30"), "1px", "solid", "0.1875rem")));
 }

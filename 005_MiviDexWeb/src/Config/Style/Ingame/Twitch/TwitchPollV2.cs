@@ -57,24 +57,24 @@ public class TwitchPollV2 : IStyleVariant
             ),
             sizing: new SizingStyleV2(Width: "22rem", MinWidth: "18rem"),
             positionTransform: new PositionTransformStyleV2(
-                position: "absolute",
-                top: "3rem",
-                right: "3rem",
-                zIndex: "999"
+                Position: "absolute",
+                Top: "3rem",
+                Right: "3rem",
+                ZIndex: "999"
             ),
             background: new ColorStyleV2(Value: "#11131FEE"),
             border: new BorderStyleV2(
-                color: new ColorStyleV2(color: "#9146FF"),
-                width: "1px",
-                style: "solid",
-                radius: "0.75rem"
+                Color: new ColorStyleV2(Value: "#9146FF"),
+                Width: "1px",
+                Style: "solid",
+                Radius: "0.75rem"
             ),
             shadow: new ShadowStyleV2(
-                enabled: true,
-                color: new ColorStyleV2(color: "#00000080"),
-                offsetY: "0.75rem",
-                blur: "2rem",
-                inset: false
+                Enabled: true,
+                Color: new ColorStyleV2(Value: "#00000080"),
+                Y: "0.75rem",
+                Blur: "2rem",
+                Inset: false
             )
         );
 

@@ -143,7 +143,7 @@ internal static class GameAnalysisDefaultsV2
             StyleElementDefaultsV2.Image(
                 StyleElementDefaultsV2.Node($"{id}.image", $"{label} Image", "image", 0),
                 new SizingStyleV2(width, "", "", height, "", ""),
-                objectFit: fit),
+                fit: fit),
             bordered
                 ? StyleElementDefaultsV2.Container(
                     sizing: new SizingStyleV2(width, "", "", height, "", ""),

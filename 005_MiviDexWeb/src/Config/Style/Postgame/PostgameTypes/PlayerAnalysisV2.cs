@@ -92,7 +92,7 @@ public class PlayerAnalysisV2 : IStyleVariant
 
     static PlayerAnalysisRunesStyleV2 CreateRunes() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content.loadout.runes", "Runes"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", gap: "1rem", padding: "1.25rem"), new SizingStyleV2(minHeight: "0"), background: new ColorStyleV2("#111A25"), border: new BorderStyleV2(new ColorStyleV2("#FFFFFF18"))),
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", Gap: "1rem", Padding: "1.25rem"), new SizingStyleV2(MinHeight: "0"), Color: new ColorStyleV2("#111A25"), Border: new BorderStyleV2(new ColorStyleV2("#FFFFFF18"))),
         Text("playerAnalysis.content.loadout.runes.title", "Runes Title", "#FFFFFF", "900", "0.85rem", "center"),
         CreateRunePaths());
 
@@ -107,7 +107,7 @@ public class PlayerAnalysisV2 : IStyleVariant
 
     static PlayerAnalysisItemsStyleV2 CreateItems() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content.loadout.items", "Items"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", gap: "1rem", padding: "1.25rem"), new SizingStyleV2(minHeight: "0"), background: new ColorStyleV2("#111A25"), border: new BorderStyleV2(new ColorStyleV2("#FFFFFF18"))),
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", Gap: "1rem", Padding: "1.25rem"), new SizingStyleV2(MinHeight: "0"), Color: new ColorStyleV2("#111A25"), Border: new BorderStyleV2(new ColorStyleV2("#FFFFFF18"))),
         Text("playerAnalysis.content.loadout.items.title", "Items Title", "#FFFFFF", "900", "0.85rem", "center"),
         CreateItemTimeline());
 
@@ -121,7 +121,7 @@ public class PlayerAnalysisV2 : IStyleVariant
 
     static PlayerAnalysisStatisticsStyleV2 CreateStatistics() => new(
         StyleElementDefaultsV2.Node("playerAnalysis.content.statistics", "Player Statistics"),
-        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", gap: "0px"), background: new ColorStyleV2("#111A25"), border: new BorderStyleV2(new ColorStyleV2("#FFFFFF18"))),
+        StyleElementDefaultsV2.Container(new LayoutStyleV2("flex", "column", Gap: "0px"), Color: new ColorStyleV2("#111A25"), Border: new BorderStyleV2(new ColorStyleV2("#FFFFFF18"))),
         CreateStatisticsTitle(),
         CreateStatisticsRow());
 

@@ -165,7 +165,7 @@ public class FearlessLaneStyleV2(StyleNodeMeta node, ContainerElementStyleV2 con
 				background: "#0D1A28", border: "#FFFFFF18")),
 		StyleElementDefaultsV2.ImageElement(StyleElementDefaultsV2.Node(id + ".icon", "Lane Icon", "container"),
 			StyleElementDefaultsV2.Image(StyleElementDefaultsV2.Node(id + ".icon.asset", "Lane Icon Asset", "image"),
-				new("2.5rem", height: "2.5rem"), objectFit: "contain")),
+				new("2.5rem", height: "2.5rem"), fit: "contain")),
 		FearlessStyleDefaultsV2.Text(id + ".heading", "Lane Heading", "#FFFFFF", "800", ".8rem", "center"),
 		FearlessStyleDefaultsV2.Element(id + ".rows", "Ban Rows",
 			FearlessStyleDefaultsV2.Box("100%", "auto", "flex", "column", ".3rem")),

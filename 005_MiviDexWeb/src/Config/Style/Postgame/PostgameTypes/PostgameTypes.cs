@@ -150,7 +150,7 @@ public class PostGameTransitionV2 : IStyleVariant
     /// Fixed to the viewport with a very high z-index so the stinger video covers everything,
     /// including the transition layer.
     /// </summary>
-    public ContainerElementStyleV2 Stinger { get; set; } = StyleElementDefaultsV2.ContainerElement(StyleElementDefaultsV2.Node("postGameTransition.stinger", "Stinger Video", "container"), StyleElementDefaultsV2.Container(null, new SizingStyleV2("100vw", height: "100vh"), new PositionTransformStyleV2("fixed", top: "0", left: "0", zIndex: "9999")));
+    public ContainerElementStyleV2 Stinger { get; set; } = StyleElementDefaultsV2.ContainerElement(StyleElementDefaultsV2.Node("postGameTransition.stinger", "Stinger Video", "container"), StyleElementDefaultsV2.Container(null, new SizingStyleV2("100vw", Height: "100vh"), new PositionTransformStyleV2("fixed", Top: "0", Left: "0", ZIndex: "9999")));
     public CombinedViewTransitionType Type { get; set; } = CombinedViewTransitionType.Fade;
     /// <summary>
     /// Length of the transition effect in milliseconds.

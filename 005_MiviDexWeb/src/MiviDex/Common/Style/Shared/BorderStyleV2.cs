@@ -17,11 +17,11 @@ public class BorderStyleV2
     public BorderStyleV2(ColorStyleV2? color = null, string width = "", string style = "", string radius = "",
         // The other spellings the style files use for the same values.
         ColorStyleV2? Color = null, ColorStyleV2? borderColor = null, string? border = null, string? thickness = null,
-        string? borderStyle = null, string? Radius = null, string? borderRadius = null, string? Width = null)
+        string? borderStyle = null, string? Radius = null, string? borderRadius = null, string? Width = null, string? Style = null)
     {
         this.Color = color ?? Color ?? borderColor ?? new ColorStyleV2();
         this.Width = Width ?? border ?? thickness ?? width;
-        Style = borderStyle ?? style;
+        this.Style = Style ?? borderStyle ?? style;
         this.Radius = Radius ?? borderRadius ?? radius;
     }
 }

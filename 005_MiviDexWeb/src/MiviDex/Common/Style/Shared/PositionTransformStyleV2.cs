@@ -21,14 +21,14 @@ public class PositionTransformStyleV2
     public PositionTransformStyleV2(string? position = null, string? top = null, string? right = null, string? bottom = null,
         string? left = null, string? zIndex = null, string? translateX = null, string? translateY = null,
         // The other spellings the style files use for the same values.
-        string? Position = null, string? Top = null, string? Right = null, string? Bottom = null, string? Left = null)
+        string? Position = null, string? Top = null, string? Right = null, string? Bottom = null, string? Left = null, string? ZIndex = null)
     {
         this.Position = position ?? Position;
         this.Top = top ?? Top;
         this.Right = right ?? Right;
         this.Bottom = bottom ?? Bottom;
         this.Left = left ?? Left;
-        ZIndex = zIndex;
+        this.ZIndex = zIndex ?? ZIndex;
         TranslateX = translateX;
         TranslateY = translateY;
     }

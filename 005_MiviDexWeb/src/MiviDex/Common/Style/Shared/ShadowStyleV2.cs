@@ -20,15 +20,15 @@ public class ShadowStyleV2
     public ShadowStyleV2(bool enabled = false, ColorStyleV2? color = null, string offsetX = "", string offsetY = "", string blur = "",
         string spread = "", bool inset = false,
         // The other spellings the style files use for the same values.
-        bool? Enabled = null, ColorStyleV2? Color = null, string? horizontal = null, string? vertical = null, string? OffsetY = null,
-        string? Blur = null, string? blurRadius = null)
+        bool? Enabled = null, ColorStyleV2? Color = null, string? horizontal = null, string? vertical = null, string? Y = null, string? OffsetY = null,
+        string? Blur = null, string? blurRadius = null, bool? Inset = null)
     {
         this.Enabled = Enabled ?? enabled;
         this.Color = color ?? Color ?? new ColorStyleV2();
         OffsetX = horizontal ?? offsetX;
-        this.OffsetY = OffsetY ?? vertical ?? offsetY;
+        this.OffsetY = OffsetY ?? vertical ?? Y ?? offsetY;
         this.Blur = Blur ?? blurRadius ?? blur;
         Spread = spread;
-        Inset = inset;
+        this.Inset = Inset ?? inset;
     }
 }

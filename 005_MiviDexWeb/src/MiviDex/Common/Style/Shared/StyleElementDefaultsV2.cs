@@ -8,9 +8,9 @@ public static class StyleElementDefaultsV2
 {
     // id, displayOrder and fieldOffset are the other spellings the style files use for the id and the order.
     public static StyleNodeMeta Node(string? nodeId = null, string? label = null, string type = StyleNodeMeta.KindValues.Container, int order = 0,
-        string? id = null, string? name = null, int? displayOrder = null, int? fieldOffset = null)
+        string? id = null, string? name = null, string? role = null, int? displayOrder = null, int? fieldOffset = null)
     {
-        return new StyleNodeMeta(nodeId ?? id ?? "", label ?? name ?? "", type, displayOrder ?? fieldOffset ?? order);
+        return new StyleNodeMeta(nodeId ?? id ?? "", label ?? name ?? "", role ?? type, displayOrder ?? fieldOffset ?? order);
     }
 
     /// <summary>
@@ -21,14 +21,14 @@ public static class StyleElementDefaultsV2
         ShadowStyleV2? shadow = null, AnimationStyleV2? animation = null,
         // The other spellings the style files use for the same values.
         SizingStyleV2? size = null, PositionTransformStyleV2? position = null, ColorStyleV2? color = null,
-        ColorStyleV2? Color = null, ColorStyleV2? colors = null)
+        ColorStyleV2? Color = null, ColorStyleV2? colors = null, ColorStyleV2? Background = null, BorderStyleV2? Border = null)
     {
         return new ContainerStyleV2(
             layout ?? new LayoutStyleV2(),
             sizing ?? size ?? new SizingStyleV2(),
             positionTransform ?? position ?? new PositionTransformStyleV2(),
-            new BackgroundStyleV2(background ?? color ?? Color ?? colors ?? new ColorStyleV2()),
-            border ?? new BorderStyleV2(),
+            new BackgroundStyleV2(background ?? Background ?? color ?? Color ?? colors ?? new ColorStyleV2()),
+            border ?? Border ?? new BorderStyleV2(),
             shadow,
             animation);
     }
@@ -40,9 +40,10 @@ public static class StyleElementDefaultsV2
     }
 
     public static ImageStyleV2 Image(StyleNodeMeta node, SizingStyleV2 sizing, string objectFit = "cover",
-        string objectPosition = "center", IEnumerable<ImageContentStyleV2>? content = null, string? championAsset = null)
+        string objectPosition = "center", IEnumerable<ImageContentStyleV2>? content = null, string? championAsset = null,
+        string? fit = null, string? position = null)
     {
-        return new ImageStyleV2(node, sizing, new ShadowStyleV2(), objectFit, objectPosition, content?.ToList() ?? [])
+        return new ImageStyleV2(node, sizing, new ShadowStyleV2(), fit ?? objectFit, position ?? objectPosition, content?.ToList() ?? [])
         {
             ChampionAsset = championAsset
         };
