@@ -631,7 +631,7 @@ public class AppAccountController(
     {
         var window = windowService.OpenWebWindow(
             MiviDex.Web.Services.WindowType.Login,
-            MiviDex.Web.Services.WindowType.Main
+            MiviDex.Web.Services.WindowType.Home
         );
         if (window == null)
             return StatusCode(500, "Could not start plan window");

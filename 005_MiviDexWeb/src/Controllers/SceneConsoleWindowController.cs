@@ -36,7 +36,7 @@ public class SceneConsoleWindowController : Controller
             url += "?scene=" + Uri.EscapeDataString(scene);
         }
 
-        var window = _windowService.OpenWebWindow(WindowType.Console, null, url);
+        var window = _windowService.OpenWebWindow(WindowType.SceneConsole, null, url);
         // A null window means the window service could not create it, reported as 500 with a
         // plain-text message.
         if (window == null)

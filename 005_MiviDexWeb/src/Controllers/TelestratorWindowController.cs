@@ -20,7 +20,7 @@ public class TelestratorWindowController(ILogger<TelestratorWindowController> lo
     public IActionResult OpenTelestrator()
     {
         logger.LogTrace("Opening Telestrator window");
-        var window = windowService.OpenWindow(WindowType.Drawing) as INavigatableWindow;
+        var window = windowService.OpenWindow(WindowType.Telestrator) as INavigatableWindow;
         // Only windows that implement INavigatableWindow can be pointed at a page, so a null or
         // non-navigable result ends in a 500.
         if (window is null)

@@ -43,7 +43,11 @@ public enum WindowType : byte
     Console,
     SceneEditor,
 
-    // The shell's names for the windows above, and its own web view window.
+    // The other names the back end and the shell use for the windows above, and the shell's own
+    // web view window.
+    Home = Main,
+    SceneConsole = Console,
+    Telestrator = Drawing,
     MainWindow = Main,
     Loading = Startup,
     PowerSettings = Drawing,
