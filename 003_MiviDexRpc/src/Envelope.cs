@@ -23,7 +23,12 @@ public enum RpcLane : byte
 public enum RpcDispatch : byte
 {
     Sequential = 0,
-    Concurrent = 1
+    Concurrent = 1,
+
+    // The contracts' other names: a priority call is not queued behind slower ones; a per-tenant
+    // call runs in order on its caller's connection.
+    Priority = Concurrent,
+    PerTenant = Sequential
 }
 
 public interface IRpcCoalescable

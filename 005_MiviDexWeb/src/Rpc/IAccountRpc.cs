@@ -12,7 +12,7 @@ public interface IAccountRpc
     /// <summary>
     /// Dispatched at priority, so account status is not queued behind slower calls.
     /// </summary>
-    [RpcDispatch(RpcDispatch.Concurrent)]
+    [RpcDispatch(RpcDispatch.Priority)]
     Task<AccountStatusDto> GetStatus();
 
     /// <summary>Login with Google. Desktop starts an auth-code + PKCE flow: opens the system

@@ -9,7 +9,7 @@ namespace MiviDex.Web.Rpc;
 /// automatic login/profile hydration path.
 /// </summary>
 [FlatBuffersRpc("profile")]
-[RpcDispatch(RpcDispatch.Concurrent)]
+[RpcDispatch(RpcDispatch.Priority)]
 public interface IProfileRpc
 {
     /// <summary>Joined profile + identity read. Refreshes the advisory identity only when the server handed back a token.</summary>

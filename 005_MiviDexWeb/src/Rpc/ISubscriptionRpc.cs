@@ -3,10 +3,10 @@ using MiviDex.Rpc;
 namespace MiviDex.Web.Rpc;
 
 /// <summary>
-/// Dispatched in order on each connection.
+/// Dispatched per tenant, so each call is resolved against the calling tenant.
 /// </summary>
 [FlatBuffersRpc("subscription")]
-[RpcDispatch(RpcDispatch.Sequential)]
+[RpcDispatch(RpcDispatch.PerTenant)]
 public interface ISubscriptionRpc
 {
     Task<SubscriptionStatusDto> GetStatus();
