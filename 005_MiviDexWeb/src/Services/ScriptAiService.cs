@@ -84,7 +84,7 @@ public sealed class ScriptAiService(ManagedOllamaRuntime ollama, ILogger<ScriptA
         return await ollama.GenerateAsync(settings.CompletionEndpoint, settings.CompletionModel, prefix, suffix, cancellationToken);
     }
 
-    public ScriptAiMcpSession? GetMcpSession(string token) =>
+    internal ScriptAiMcpSession? GetMcpSession(string token) =>
         token.Length > 0 && _sessions.TryGetValue(token, out var session) ? session : null;
 
     public string StartAgent(ScriptAgentRequestDto request)
@@ -100,7 +100,7 @@ public sealed class ScriptAiService(ManagedOllamaRuntime ollama, ILogger<ScriptA
         var jobId = Guid.NewGuid().ToString("N");
         var workspace = Path.Combine(Path.GetTempPath(), "mividex-script-ai", jobId);
         Directory.CreateDirectory(workspace);
-        var drafts = new Dictionary<string, string>();
+        var drafts = new ConcurrentDictionary<string, string>();
         var originals = new Dictionary<string, ScriptAgentInputDto>();
         foreach (var script in request.Scripts)
         {
@@ -111,18 +111,9 @@ public sealed class ScriptAiService(ManagedOllamaRuntime ollama, ILogger<ScriptA
         }
 
         var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(32)).ToLowerInvariant();
-        _sessions[token] = new ScriptAiMcpSession
-        {
-            SceneName = request.SceneName,
-            ReadScene = settings.AgentReadScene,
-            ReadAssets = settings.AgentReadAssets,
-            ReadConsole = settings.AgentReadConsole,
-            WriteScripts = settings.AgentWriteScripts,
-            WriteEntities = settings.AgentWriteEntities,
-            WriteComponents = settings.AgentWriteComponents,
-            SaveScene = settings.AgentSaveScene,
-            ScriptWorkspacePaths = drafts
-        };
+        _sessions[token] = new ScriptAiMcpSession(request.SceneName, settings.AgentReadScene, settings.AgentReadAssets,
+            settings.AgentReadConsole, settings.AgentWriteScripts, settings.AgentWriteEntities, settings.AgentWriteComponents,
+            settings.AgentSaveScene, drafts);
 
         var mcpUrl = $"http://127.0.0.1:{WebAppGlobals.Port}/api/script-ai/mcp";
         File.WriteAllText(Path.Combine(workspace, "mcp.json"), JsonSerializer.Serialize(new
@@ -164,7 +155,7 @@ public sealed class ScriptAiService(ManagedOllamaRuntime ollama, ILogger<ScriptA
     }
 
     private async Task RunAgentAsync(AgentJob job, ProcessStartInfo startInfo, TimeSpan timeout, string token, string workspace,
-        Dictionary<string, string> drafts, Dictionary<string, ScriptAgentInputDto> originals)
+        ConcurrentDictionary<string, string> drafts, Dictionary<string, ScriptAgentInputDto> originals)
     {
         using var timeoutSource = CancellationTokenSource.CreateLinkedTokenSource(job.Cancellation.Token);
         timeoutSource.CancelAfter(timeout);
