@@ -163,9 +163,9 @@ public sealed partial class CompanionRpcImpl : ICompanionRpc
         {
             CurrentSeriesId = currentMatch?.MatchId,
             Series = series,
-            PregameStyleSets = GetStyleSetNames(SetPhaseType.PreGame),
-            IngameStyleSets = GetStyleSetNames(SetPhaseType.InGame),
-            PostgameStyleSets = GetStyleSetNames(SetPhaseType.PostGame)
+            PregameStyleSets = GetStyleSetNames(SetPhaseType.Pregame),
+            IngameStyleSets = GetStyleSetNames(SetPhaseType.Ingame),
+            PostgameStyleSets = GetStyleSetNames(SetPhaseType.Postgame)
         };
     }
 
@@ -261,8 +261,8 @@ public sealed partial class CompanionRpcImpl : ICompanionRpc
                 componentType,
                 matchId: matchId,
                 gameId: gameId,
-                teamSide: normalizedScope == "team" ? team : normalizedScope == "player" ? Team.Blue : null,
-                playerIndex: normalizedScope == "player" ? (byte)playerIndex : null);
+                team: normalizedScope == "team" ? team : normalizedScope == "player" ? Team.Blue : null,
+                playerPosition: normalizedScope == "player" ? (byte)playerIndex : null);
             // Pinning stops the mock rotation from replacing the component the remote just chose.
             // ClearPostgameComponent unpins it again.
             _postgameMockRotation.PinExternal(componentType);
@@ -285,7 +285,7 @@ public sealed partial class CompanionRpcImpl : ICompanionRpc
                     componentType,
                     matchId: previousGame.MatchId,
                     gameId: previousGame.GameId,
-                    teamSide: normalizedScope == "team" ? team : null);
+                    team: normalizedScope == "team" ? team : null);
             }
         }
 
@@ -521,13 +521,13 @@ public sealed partial class CompanionRpcImpl : ICompanionRpc
         var activeSetUpdate = new ActiveStyleSetUpdateMessage(_activeSet, setPhase);
         switch (setPhase)
         {
-            case SetPhaseType.PreGame:
+            case SetPhaseType.Pregame:
                 await _pregameSocketServer.BroadcastAsync(activeSetUpdate);
                 break;
-            case SetPhaseType.InGame:
+            case SetPhaseType.Ingame:
                 await _ingameSocketServer.BroadcastAsync(activeSetUpdate);
                 break;
-            case SetPhaseType.PostGame:
+            case SetPhaseType.Postgame:
                 await _postgameSocketServer.BroadcastAsync(activeSetUpdate);
                 break;
         }

@@ -121,14 +121,14 @@ public sealed partial class LeagueUiVisibilityApplier(
     /// </summary>
     private StyleSet? TryGetActiveIngameSet()
     {
-        if (!activeSet.ActiveSets.TryGetValue(SetPhaseType.InGame, out var styleSetName)
+        if (!activeSet.ActiveSets.TryGetValue(SetPhaseType.Ingame, out var styleSetName)
             || string.IsNullOrEmpty(styleSetName))
         {
             logger.LogWarning("No in-game active style set found; automatic League UI rules cannot resolve.");
             return null;
         }
 
-        var styleSet = setManager.GetStyleSet(SetPhaseType.InGame, styleSetName);
+        var styleSet = setManager.GetStyleSet(SetPhaseType.Ingame, styleSetName);
         if (styleSet is null)
         {
             logger.LogWarning("Could not load in-game active style set {StyleSetName}", styleSetName);

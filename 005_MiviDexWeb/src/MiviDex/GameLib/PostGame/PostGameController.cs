@@ -43,9 +43,11 @@ public class PostGameController
     }
 
     public void SetActiveComponent(string componentType, uint? matchId, uint? gameId, Team? teamSide = null,
-        byte? playerIndex = null, Dictionary<string, string>? componentSettings = null)
+        byte? playerIndex = null, Dictionary<string, string>? componentSettings = null,
+        // team and playerPosition: the companion's names for the side and the player.
+        Team? team = null, byte? playerPosition = null)
     {
-        var active = new ActiveComponentChangedEventArgs(componentType, matchId, gameId, teamSide, playerIndex)
+        var active = new ActiveComponentChangedEventArgs(componentType, matchId, gameId, teamSide ?? team, playerIndex ?? playerPosition)
         {
             ComponentSettings = componentSettings,
         };
