@@ -25,10 +25,14 @@ public enum RpcDispatch : byte
     Sequential = 0,
     Concurrent = 1,
 
-    // The contracts' other names: a priority call is not queued behind slower ones; a per-tenant
-    // call runs in order on its caller's connection.
+    // The contracts' other names: a priority or per-instance call is not queued behind slower ones;
+    // a per-tenant, server, local or default call runs in order on its caller's connection.
     Priority = Concurrent,
-    PerTenant = Sequential
+    Instance = Concurrent,
+    PerTenant = Sequential,
+    Server = Sequential,
+    Local = Sequential,
+    Default = Sequential
 }
 
 public interface IRpcCoalescable

@@ -79,11 +79,11 @@ public sealed class ProfileRpcDispatcher : IRpcDispatcher
 
     public RpcDispatch GetDispatch(string method) => method switch
     {
-        "profile.get_profile" => RpcDispatch.Concurrent,
-        "profile.update_name" => RpcDispatch.Concurrent,
-        "profile.change_email" => RpcDispatch.Concurrent,
-        "profile.verify_email" => RpcDispatch.Concurrent,
-        "profile.change_password" => RpcDispatch.Concurrent,
-        _ => RpcDispatch.Sequential
+        "profile.get_profile" => RpcDispatch.Instance,
+        "profile.update_name" => RpcDispatch.Instance,
+        "profile.change_email" => RpcDispatch.Instance,
+        "profile.verify_email" => RpcDispatch.Instance,
+        "profile.change_password" => RpcDispatch.Instance,
+        _ => RpcDispatch.Default
     };
 }

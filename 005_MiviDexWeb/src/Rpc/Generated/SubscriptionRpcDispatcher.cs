@@ -113,14 +113,17 @@ namespace MiviDex.Web.Rpc.Generated
         /// </summary>
         public RpcDispatch GetDispatch(string method)
         {
-            // Every method, listed or not, is dispatched in order on its connection.
+            // All four known methods run on the server; only names not listed here fall back to
+            // Local.
             switch (method)
             {
-                case "subscription.get_status": return RpcDispatch.Sequential;
-                case "subscription.get_pricing": return RpcDispatch.Sequential;
-                case "subscription.create_checkout": return RpcDispatch.Sequential;
-                case "subscription.get_portal_url": return RpcDispatch.Sequential;
-                default: return RpcDispatch.Sequential;
+                case "subscription.get_status": return RpcDispatch.Server;
+                case "subscription.get_pricing": return RpcDispatch.Server;
+                case "subscription.create_checkout": return RpcDispatch.Server;
+                case "subscription.get_portal_url": return RpcDispatch.Server;
+                // A method added to the switches above but not here would silently dispatch
+                // locally.
+                default: return RpcDispatch.Local;
             }
         }
     }
