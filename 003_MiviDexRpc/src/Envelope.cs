@@ -17,7 +17,15 @@ public enum RpcLane : byte
 {
     Control = 0,
     Ordered = 1,
-    State = 2
+    State = 2,
+
+    // The contracts' other names: the latest, lossy or in-place value of a state; the stream of a
+    // subscription; a plain request.
+    Latest = State,
+    Lossy = State,
+    InPlace = State,
+    Stream = Ordered,
+    Request = Control
 }
 
 public enum RpcDispatch : byte

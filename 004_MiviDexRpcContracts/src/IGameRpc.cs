@@ -9,12 +9,12 @@ public interface IGameRpc
     RpcSubscription<GameMirrorStateDto> SubscribeMirrorState(string roomName);
     
     /// <summary>
-    /// Camera send and its subscription share the State lane; change both together.
+    /// Camera send and its subscription share the InPlace lane; change both together.
     /// </summary>
-    [RpcLane(RpcLane.State)]
+    [RpcLane(RpcLane.InPlace)]
     Task SendCameraState(CameraSyncStateDto state);
     
-    [RpcLane(RpcLane.State)]
+    [RpcLane(RpcLane.InPlace)]
     [RpcSubscribe]
     RpcSubscription<CameraSyncStateDto> SubscribeCameraState(string roomName);
 

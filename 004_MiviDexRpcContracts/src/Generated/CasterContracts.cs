@@ -575,10 +575,10 @@ public sealed class GameRpcDispatcher : IRpcDispatcher
     /// </summary>
     public RpcLane GetLane(string method) => method switch
     {
-        "game.send_camera_state" => RpcLane.State,
-        "game.subscribe_camera_state" => RpcLane.State,
-        _ when IsSubscription(method) => RpcLane.Ordered,
-        _ => RpcLane.Control
+        "game.send_camera_state" => RpcLane.Lossy,
+        "game.subscribe_camera_state" => RpcLane.Lossy,
+        _ when IsSubscription(method) => RpcLane.Stream,
+        _ => RpcLane.Request
     };
 }
 

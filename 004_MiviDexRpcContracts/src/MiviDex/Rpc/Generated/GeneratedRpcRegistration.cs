@@ -66,9 +66,9 @@ public static class GeneratedRpcRegistration
     /// <summary>Registers lane affinity for generated RPC methods.</summary>
     public static void RegisterGeneratedRpcLanes(this RpcRouter router)
     {
-        // Camera-state calls use the State lane, so a newer update can replace one still queued
+        // Camera-state calls use the Latest lane, so a newer update can replace one still queued
         // and only the newest camera position is kept.
-        RpcLaneRegistry.Register("game.send_camera_state", RpcLane.State);
-        RpcLaneRegistry.Register("game.subscribe_camera_state", RpcLane.State);
+        RpcLaneRegistry.Register("game.send_camera_state", RpcLane.Latest);
+        RpcLaneRegistry.Register("game.subscribe_camera_state", RpcLane.Latest);
     }
 }
