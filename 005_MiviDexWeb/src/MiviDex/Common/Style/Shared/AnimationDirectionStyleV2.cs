@@ -30,11 +30,11 @@ public record AnimationDirectionStyleV2
         // The other spellings the style files use for the same values.
         bool? enabled = null, bool? fade = null, bool? ExpandedByDefault = null, string? type = null, string? name = null,
         string? animation = null, string? direction = null, string? duration = null, string? delay = null,
-        string? easing = null, string? Timing = null, string? timingFunction = null, string? keyframes = null, string? offset = null, string? distance = null, string? scale = null,
+        string? easing = null, string? Timing = null, string? timingFunction = null, string? offset = null, string? distance = null, string? scale = null,
         string? scaleEnd = null, string? scaleStart = null, string? opacity = null, string? iterationCount = null)
     {
         this.Enabled = enabled ?? fade ?? ExpandedByDefault ?? Enabled;
-        this.Type = type ?? name ?? animation ?? keyframes ?? Type;
+        this.Type = type ?? name ?? animation ?? Type;
         this.Direction = direction ?? Direction;
         this.Duration = duration ?? Duration;
         this.Delay = delay ?? Delay;

@@ -12,11 +12,9 @@ public class AnimationStyleV2
     {
     }
 
-    // visible and hidden are the other spellings the style files use for enter and exit.
-    public AnimationStyleV2(AnimationDirectionStyleV2? enter = null, AnimationDirectionStyleV2? exit = null,
-        AnimationDirectionStyleV2? visible = null, AnimationDirectionStyleV2? hidden = null)
+    public AnimationStyleV2(AnimationDirectionStyleV2 enter, AnimationDirectionStyleV2 exit)
     {
-        Enter = enter ?? visible ?? Enter;
-        Exit = exit ?? hidden ?? Exit;
+        Enter = enter;
+        Exit = exit;
     }
 }

@@ -22,6 +22,5 @@ public enum ContentAlign
     CenterContent = Center,
     FlexStart = MiddleLeft,
     Bottom = BottomCenter,
-    BottomMiddle = BottomCenter,
-    RightBottom = BottomRight
+    BottomMiddle = BottomCenter
 }

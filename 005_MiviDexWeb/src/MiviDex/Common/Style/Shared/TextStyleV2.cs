@@ -31,13 +31,13 @@ public class TextStyleV2
         string textAlign = "", string textTransform = "", string textDecoration = "", string lineHeight = "",
         string letterSpacing = "", string wordSpacing = "", TextOutlineV2? textBorder = null, string? customCss = null,
         // The other spellings the style files use for the same values.
-        string? FontWeight = null, string? FontSize = null, string? textAlignment = null, string? LetterSpacing = null)
+        string? textAlignment = null, string? LetterSpacing = null)
     {
         Node = node;
         TextColor = color;
         FontFamily = fontFamily;
-        this.FontWeight = FontWeight ?? fontWeight;
-        this.FontSize = FontSize ?? fontSize;
+        FontWeight = fontWeight;
+        FontSize = fontSize;
         TextAlign = textAlignment ?? textAlign;
         TextTransform = textTransform;
         TextDecoration = textDecoration;
