@@ -1,67 +1,24 @@
-// Stand-in for the Cognito user pool service and its SDK client (AWSSDK.CognitoIdentityProvider is
-// not served by the registry). The pool is not rebuilt: this keeps an in-process user list that
-// only a test's own SignUpAsync/AdminConfirmSignUpAsync fills, checks passwords against it and
-// issues opaque tokens. It knows nothing of plans or features.
-using System.Collections.Concurrent;
-using System.Security.Cryptography;
+// Stand-in for the Cognito user pool's SDK client (AWSSDK.CognitoIdentityProvider is not served by
+// the registry): sends InitiateAuth to the user pool at the SDK's endpoint setting
+// (AWS_ENDPOINT_URL_COGNITO_IDENTITY_PROVIDER), which README's sign-in server stand-in serves.
 using Amazon.CognitoIdentityProvider.Model;
+using Amazon.Runtime;
+using Amazon.Runtime.Internal;
 
 namespace Amazon.CognitoIdentityProvider;
 
-public class AmazonCognitoIdentityProviderClient
+public class AmazonCognitoIdentityProviderClient(RegionEndpoint region)
 {
-    private const int TokenLifetimeSeconds = 3600;
+    private readonly Uri _endpoint = AwsJsonClient.Endpoint("COGNITO_IDENTITY_PROVIDER", $"https://cognito-idp.{region.SystemName}.amazonaws.com/");
 
-    private sealed record PoolUser(string Password, bool Confirmed);
+    public Task<InitiateAuthResponse> InitiateAuthAsync(InitiateAuthRequest request, CancellationToken cancellationToken = default) =>
+        AwsJsonClient.PostAsync<InitiateAuthResponse>(_endpoint, "AWSCognitoIdentityProviderService.InitiateAuth", request, Refusal, cancellationToken);
 
-    private static readonly ConcurrentDictionary<string, PoolUser> Users = new(StringComparer.OrdinalIgnoreCase);
-    private static readonly ConcurrentDictionary<string, string> RefreshTokens = new();
-
-    public Task<SignUpResponse> SignUpAsync(SignUpRequest request, CancellationToken cancellationToken = default)
+    private static Exception Refusal(string type, string message) => type switch
     {
-        if (!Users.TryAdd(request.Username, new PoolUser(request.Password, false)))
-            throw new UsernameExistsException("An account with the given email already exists.");
-        return Task.FromResult(new SignUpResponse { UserConfirmed = false });
-    }
-
-    public Task<AdminConfirmSignUpResponse> AdminConfirmSignUpAsync(AdminConfirmSignUpRequest request, CancellationToken cancellationToken = default)
-    {
-        if (!Users.TryGetValue(request.Username, out var user))
-            throw new UserNotFoundException("User does not exist.");
-        Users[request.Username] = user with { Confirmed = true };
-        return Task.FromResult(new AdminConfirmSignUpResponse());
-    }
-
-    public Task<InitiateAuthResponse> InitiateAuthAsync(InitiateAuthRequest request, CancellationToken cancellationToken = default)
-    {
-        string username;
-        if (request.AuthFlow == AuthFlowType.REFRESH_TOKEN_AUTH)
-        {
-            if (!request.AuthParameters.TryGetValue("REFRESH_TOKEN", out var refreshToken)
-                || !RefreshTokens.TryGetValue(refreshToken, out username!))
-                throw new NotAuthorizedException("Invalid Refresh Token.");
-            return Task.FromResult(new InitiateAuthResponse { AuthenticationResult = IssueTokens(username, null) });
-        }
-
-        request.AuthParameters.TryGetValue("USERNAME", out username!);
-        request.AuthParameters.TryGetValue("PASSWORD", out var password);
-        if (username is null || !Users.TryGetValue(username, out var user) || user.Password != password)
-            throw new NotAuthorizedException("Incorrect username or password.");
-        if (!user.Confirmed)
-            throw new UserNotConfirmedException("User is not confirmed.");
-
-        var newRefreshToken = NewToken();
-        RefreshTokens[newRefreshToken] = username;
-        return Task.FromResult(new InitiateAuthResponse { AuthenticationResult = IssueTokens(username, newRefreshToken) });
-    }
-
-    private static AuthenticationResultType IssueTokens(string username, string? refreshToken) => new()
-    {
-        IdToken = NewToken(),
-        AccessToken = NewToken(),
-        RefreshToken = refreshToken,
-        ExpiresIn = TokenLifetimeSeconds
+        "NotAuthorizedException" => new NotAuthorizedException(message),
+        "UserNotConfirmedException" => new UserNotConfirmedException(message),
+        "UserNotFoundException" => new UserNotFoundException(message),
+        _ => new AmazonServiceException(message)
     };
-
-    private static string NewToken() => Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
 }

@@ -37,6 +37,7 @@ using MiviDex.Web.Services.LeagueUi;
 using MiviDex.Web.Services.Login;
 using MiviDex.Web.Services.Telemetry;
 using NordeTecIPC.LeagueBroadcast.PostGame;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
@@ -191,9 +192,9 @@ public static class HostServiceExtensions
             sp.GetRequiredService<AWSCredentials>(),
             ct => sp.GetRequiredService<ICredentialsValidationService>().ValidateAndRefreshAsync(ct),
             sp.GetRequiredService<ILogger<AuthApiGatewayClient>>(),
-            $"https://{sigV4ApiGatewayId}.execute-api.{awsRegion.SystemName}.amazonaws.com/"
+            sp.GetService<IConfiguration>()?["AuthApiGateway:BaseUrl"] ?? $"https://{sigV4ApiGatewayId}.execute-api.{awsRegion.SystemName}.amazonaws.com/"
         ));
-        services.AddSingleton<ApiGatewayServiceOptions>();
+        services.AddSingleton(sp => sp.GetService<IConfiguration>()?.GetSection("ApiGatewayService").Get<ApiGatewayServiceOptions>() ?? new());
         services.AddTransient<ApiGatewayService>();
         services.AddSingleton<PendingReferralCodeService>();
         services.AddSingleton<TelemetryTokenProvider>();

@@ -1,5 +1,5 @@
 // Stand-in for the AWSSDK.CognitoIdentityProvider model (not served by the registry): the members
-// the program and the user pool stand-in use.
+// the program uses.
 namespace Amazon.CognitoIdentityProvider.Model;
 
 public class InitiateAuthResponse

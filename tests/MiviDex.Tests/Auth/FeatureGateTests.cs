@@ -1,6 +1,4 @@
 using System.Net;
-using Amazon.CognitoIdentityProvider;
-using Amazon.CognitoIdentityProvider.Model;
 using Farsight.Auth;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -22,7 +20,7 @@ using Swashbuckle.AspNetCore.SwaggerGen;
 namespace MiviDex.Tests.Auth;
 
 /// <summary>
-/// A user signed in by email through the user pool stand-in, and the feature gates of the
+/// A signed-in user and the feature gates of the
 /// controllers, registered the way HostServiceExtensions registers the feature provider.
 /// </summary>
 public sealed class FeatureGateTests : IAsyncLifetime
@@ -30,7 +28,6 @@ public sealed class FeatureGateTests : IAsyncLifetime
     private WebApplication _app = null!;
     private HttpClient _client = null!;
     private CredentialsConfig _credentials = null!;
-    private EmailPasswordAuth _emailPasswordAuth = null!;
 
     public async Task InitializeAsync()
     {
@@ -41,7 +38,6 @@ public sealed class FeatureGateTests : IAsyncLifetime
         builder.Services.AddTransient<IFeatureProvider>(sp => sp.GetRequiredService<CredentialsConfig>());
         builder.Services.AddScoped<IFeatureEntitlementService, FeatureEntitlementService>();
         builder.Services.AddSingleton<IWindowService, OpenedWindows>();
-        builder.Services.AddSingleton<EmailPasswordAuth>();
         // As Startup documents the API.
         builder.Services.AddTransient<SwaggerTierOperationFilter>();
         builder.Services.AddSwaggerGen(c => c.SwaggerDoc("v1", new OpenApiInfo { Title = "Api", Version = "v1" }));
@@ -54,30 +50,15 @@ public sealed class FeatureGateTests : IAsyncLifetime
         await _app.StartAsync();
         _client = _app.GetTestClient();
         _credentials = _app.Services.GetRequiredService<CredentialsConfig>();
-        _emailPasswordAuth = _app.Services.GetRequiredService<EmailPasswordAuth>();
     }
 
     public async Task DisposeAsync() => await _app.DisposeAsync();
 
-    private static async Task<(string Email, string Password)> RegisterUser(bool confirmed)
-    {
-        var pool = new AmazonCognitoIdentityProviderClient();
-        var email = $"user-{Guid.NewGuid():N}@example.com";
-        const string password = "Correct-Horse-7";
-        await pool.SignUpAsync(new SignUpRequest { Username = email, Password = password });
-        if (confirmed)
-            await pool.AdminConfirmSignUpAsync(new AdminConfirmSignUpRequest { Username = email });
-        return (email, password);
-    }
-
     [Fact]
-    public async Task FreeSignInHoldsNoPlanFeatureAndIsRefusedByTheGates()
+    public async Task AFreeSessionHoldsNoPlanFeatureAndIsRefusedByTheGates()
     {
-        var (email, password) = await RegisterUser(confirmed: true);
-
-        Assert.True(await _emailPasswordAuth.RequestLogin(_credentials, email, password, CancellationToken.None));
-        Assert.True(_credentials.IsValid());
-        Assert.Equal(email, _credentials.User?.Email);
+        // Signed in (the sign-in itself runs through the program's start in ServerStartTests).
+        _credentials.SetSession(EmailPasswordAuth.ProviderName, "id", "access", "refresh", DateTime.UtcNow.AddHours(1), null);
         Assert.Empty(_credentials.GetCurrentFeatures());
 
         var console = await _client.PostAsync("/api/scripting/console/open", null);
@@ -91,22 +72,9 @@ public sealed class FeatureGateTests : IAsyncLifetime
         Assert.Equal(HttpStatusCode.OK, console.StatusCode);
         telestrator = await _client.PostAsync("/api/drawing/telestrator/open", null);
         Assert.Equal(HttpStatusCode.Forbidden, telestrator.StatusCode);
-    }
-
-    [Fact]
-    public async Task WrongPasswordAndUnconfirmedAccountGiveNoSession()
-    {
-        var (email, password) = await RegisterUser(confirmed: true);
-        Assert.False(await _emailPasswordAuth.RequestLogin(_credentials, email, password + "x", CancellationToken.None));
-        Assert.False(await _emailPasswordAuth.RequestLogin(_credentials, "nobody-" + email, password, CancellationToken.None));
-        Assert.False(_credentials.IsValid());
-
-        var (unconfirmed, unconfirmedPassword) = await RegisterUser(confirmed: false);
-        await Assert.ThrowsAsync<UserNotConfirmedException>(() =>
-            _emailPasswordAuth.RequestLogin(_credentials, unconfirmed, unconfirmedPassword, CancellationToken.None));
-        Assert.False(_credentials.IsValid());
 
         // Features granted to a session do not outlive it.
+        _credentials.ClearSession();
         _credentials.SetFeatures(["SceneEditorOperator"]);
         Assert.Empty(_credentials.GetCurrentFeatures());
     }

@@ -37,7 +37,7 @@ public class BrushRemoteRpcTests
         Assert.False(refused.Entitled);
         Assert.Empty(host.Relay.BrushStates);
 
-        await host.SignInWithFeaturesAsync("BrushingRemote", "Strokes_Remote");
+        host.SignInWithFeatures("BrushingRemote", "Strokes_Remote");
         var started = await client.CallRawAsync<BrushSessionStatusDto>("brush_remote.start_brush_remote", []).WaitAsync(Timeout);
         Assert.True(started.Active, started.Error);
         Assert.Equal("finals stage", started.RoomName);

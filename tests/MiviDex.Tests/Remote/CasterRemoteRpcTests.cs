@@ -52,7 +52,7 @@ public class CasterRemoteRpcTests
         Assert.False(refused.Entitled);
         Assert.Empty(host.Relay.PanelStates);
 
-        await host.SignInWithFeaturesAsync("OBS");
+        host.SignInWithFeatures("OBS");
         var started = await client.CallRawAsync<CasterSessionStatusDto>("caster_remote.start_session", []).WaitAsync(Timeout);
         Assert.True(started.Active, started.Error);
         var port = new Uri(host.Server.RpcUrl).Port;

@@ -1,6 +1,4 @@
 using System.Net;
-using Amazon.CognitoIdentityProvider;
-using Amazon.CognitoIdentityProvider.Model;
 using Farsight.Auth;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -27,7 +25,6 @@ public class MinionControllerTests
         builder.Services.AddSingleton(new CredentialsConfig());
         builder.Services.AddTransient<IFeatureProvider>(sp => sp.GetRequiredService<CredentialsConfig>());
         builder.Services.AddScoped<IFeatureEntitlementService, FeatureEntitlementService>();
-        builder.Services.AddSingleton<EmailPasswordAuth>();
         builder.Services.AddSingleton<NordeTecMinionManager>();
         await using var app = builder.Build();
         app.UseTierContext();
@@ -48,11 +45,7 @@ public class MinionControllerTests
         Assert.Empty(manager.Minions);
 
         var credentials = app.Services.GetRequiredService<CredentialsConfig>();
-        var email = $"minion-{Guid.NewGuid():N}@example.com";
-        var pool = new AmazonCognitoIdentityProviderClient();
-        await pool.SignUpAsync(new SignUpRequest { Username = email, Password = "Correct-Horse-7" });
-        await pool.AdminConfirmSignUpAsync(new AdminConfirmSignUpRequest { Username = email });
-        Assert.True(await app.Services.GetRequiredService<EmailPasswordAuth>().RequestLogin(credentials, email, "Correct-Horse-7", CancellationToken.None));
+        credentials.SetSession(EmailPasswordAuth.ProviderName, "id", "access", "refresh", DateTime.UtcNow.AddHours(1), null);
         credentials.SetFeatures(["REPLAY"]);
 
         Assert.Equal(StatusCodes.Status200OK, (await Post("register")).Response.StatusCode);

@@ -1,5 +1,3 @@
-using Amazon.CognitoIdentityProvider;
-using Amazon.CognitoIdentityProvider.Model;
 using Farsight.Auth;
 using Microsoft.Extensions.DependencyInjection;
 using MiviDex.Common.Auth.Config;
@@ -79,16 +77,11 @@ public sealed class RemoteTestHost : IAsyncDisposable
         config.LastRoomPassword = password;
     }
 
-    /// <summary>Signs a new account in through the user pool stand-in and grants it the given plan features.</summary>
-    public async Task SignInWithFeaturesAsync(params string[] features)
+    /// <summary>The test's own call signs a session in and grants it the given plan features.</summary>
+    public void SignInWithFeatures(params string[] features)
     {
         var credentials = Services.GetRequiredService<CredentialsConfig>();
-        var email = $"remote-{Guid.NewGuid():N}@example.com";
-        const string password = "Correct-Horse-7";
-        var pool = new AmazonCognitoIdentityProviderClient();
-        await pool.SignUpAsync(new SignUpRequest { Username = email, Password = password });
-        await pool.AdminConfirmSignUpAsync(new AdminConfirmSignUpRequest { Username = email });
-        Assert.True(await Services.GetRequiredService<EmailPasswordAuth>().RequestLogin(credentials, email, password, CancellationToken.None));
+        credentials.SetSession(EmailPasswordAuth.ProviderName, "id", "access", "refresh", DateTime.UtcNow.AddHours(1), null);
         credentials.SetFeatures(features);
     }
 

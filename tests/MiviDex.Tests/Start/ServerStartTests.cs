@@ -17,6 +17,7 @@ using MiviDex.Common.Window;
 using MiviDex.GameLib.Ingame.Config;
 using MiviDex.Host.Services;
 using MiviDex.Rpc.Client;
+using MiviDex.Tests.Auth;
 using MiviDex.Web.Controllers;
 using MiviDex.Web.Rpc;
 using MiviDex.Web.Services;
@@ -38,6 +39,7 @@ public sealed class ServerStartTests : IAsyncLifetime
     private int _port;
     private string? _announcedUrl;
     private string _sharedDataPath = null!;
+    private SignInService _signIn = null!;
     private WebApplication _replayApi = null!;
     private readonly JsonObject _playback = new() { ["time"] = 0f, ["length"] = 600f, ["paused"] = false, ["seeking"] = false, ["speed"] = 1f };
 
@@ -68,7 +70,8 @@ public sealed class ServerStartTests : IAsyncLifetime
         await _replayApi.StartAsync();
         ConfigUtils.SaveConfig(new IngameConfigFile { ReplayApiAddress = _replayApi.Urls.First() + "/" });
 
-        _host = MiviDex.Server.Program.BuildHost(["--port", _port.ToString()]);
+        _signIn = await SignInService.GetAsync();
+        _host = MiviDex.Server.Program.BuildHost(["--port", _port.ToString(), .._signIn.ProgramArguments]);
         _host.Services.GetRequiredService<AppWebManager>().Started += (_, e) => _announcedUrl = e.Url;
         await _host.StartAsync();
     }
@@ -106,6 +109,44 @@ public sealed class ServerStartTests : IAsyncLifetime
         await using var rpc = new RpcClient(new RpcClientOptions { Url = rpcUrl }, new HybridRpcSerializerProvider());
         await rpc.ConnectAsync(rpcUrl);
         Assert.Equal("echo: hello", await rpc.CallAsync<string>("ping.echo", "hello").WaitAsync(Timeout));
+    }
+
+    [Fact]
+    public async Task A_new_user_signs_up_confirms_signs_in_on_the_free_plan_and_signs_out()
+    {
+        var email = $"user-{Guid.NewGuid():N}@example.com";
+        using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{_port}/api/account/") };
+        async Task<HttpStatusCode> Post(string path, object body) => (await http.PostAsJsonAsync(path, body)).StatusCode;
+
+        Assert.Equal(HttpStatusCode.BadRequest, await Post("email/sign-up", new { email, password = " " }));
+        Assert.Equal(HttpStatusCode.Created, await Post("email/sign-up", new { email, password = "Correct-Horse-7" }));
+        Assert.Equal(HttpStatusCode.Conflict, await Post("email/sign-up", new { email, password = "Correct-Horse-7" }));
+        Assert.Equal(HttpStatusCode.Conflict, await Post("email/login", new { email, password = "Correct-Horse-7" }));
+        Assert.Equal(HttpStatusCode.BadRequest, await Post("email/confirm", new { email, code = "000000x" }));
+        Assert.Equal(HttpStatusCode.OK, await Post("email/confirm", new { email, code = _signIn.CodeFor(email) }));
+
+        // The login page: the e-mail provider, a wrong then the right password, then the plan.
+        Assert.Equal(HttpStatusCode.OK, (await http.PostAsync("oauth2/login/Email", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, await Post("email/login", new { email, password = "Wrong-Horse-7" }));
+        var login = await http.PostAsJsonAsync("email/login", new { email, password = "Correct-Horse-7" });
+        Assert.Equal("plans", (await login.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("nextStep").GetString());
+        Assert.Equal(HttpStatusCode.Conflict, await Post("plan/checkout", new { plan = "Pro", interval = "Monthly" }));
+        Assert.Equal(HttpStatusCode.OK, await Post("plan/checkout", new { plan = "Free", interval = "Monthly" }));
+
+        var status = await http.GetFromJsonAsync<JsonElement>("status");
+        Assert.True(status.GetProperty("isAuthenticated").GetBoolean());
+        Assert.Equal(0, status.GetProperty("features").GetArrayLength());
+        Assert.Equal("Free", (await http.GetFromJsonAsync<JsonElement>("plan/details")).GetProperty("plan").GetString());
+        Assert.Equal(HttpStatusCode.OK, (await http.PutAsJsonAsync("profile/name", new { firstName = "Ann", lastName = "Lee" })).StatusCode);
+        var profile = await http.GetFromJsonAsync<JsonElement>("profile");
+        Assert.Equal((email, "Ann Lee"), (profile.GetProperty("email").GetString(), profile.GetProperty("name").GetString()));
+        Assert.Equal(HttpStatusCode.Forbidden, (await http.PostAsync("/api/scripting/console/open", null)).StatusCode);
+
+        // Signing out clears the session and restarts, which ends the headless program.
+        var stopping = _host.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStopping;
+        Assert.Equal(HttpStatusCode.OK, (await http.PostAsync("logout", null)).StatusCode);
+        Assert.False(_host.Services.GetRequiredService<CredentialsConfig>().IsValid());
+        Assert.True(SpinWait.SpinUntil(() => stopping.IsCancellationRequested, Timeout));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using Amazon;
 using Amazon.CognitoIdentityProvider;
 using Amazon.CognitoIdentityProvider.Model;
 using MiviDex.Common.Auth.Config;
@@ -18,7 +19,7 @@ public class EmailPasswordAuth
     private const string UserPoolClientId = "USER_POOL_CLIENT_ID";
 
     private readonly ILogger<EmailPasswordAuth> _logger;
-    private readonly AmazonCognitoIdentityProviderClient _client = new();
+    private readonly AmazonCognitoIdentityProviderClient _client = new(RegionEndpoint.EUCentral1);
 
     public EmailPasswordAuth(ILogger<EmailPasswordAuth> logger)
     {

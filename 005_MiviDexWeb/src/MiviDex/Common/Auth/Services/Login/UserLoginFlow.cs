@@ -16,7 +16,8 @@ public class UserLoginFlow
     private readonly ILogger<UserLoginFlow> _logger;
 
     private readonly TaskCompletionSource<AuthProvider> _authType = new(TaskCreationOptions.RunContinuationsAsynchronously);
-    private readonly TaskCompletionSource<bool> _loginCompleted = new(TaskCreationOptions.RunContinuationsAsynchronously);
+    // Continues the flow at once, so the sign-in that completes it sees the plan step it reaches.
+    private readonly TaskCompletionSource<bool> _loginCompleted = new();
     private readonly TaskCompletionSource<string> _selectedPlan = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
     public UserLoginFlow(ILoginUIProvider loginUI, GoogleOAuth googleOAuth, CredentialsConfig credentials, ILogger<UserLoginFlow> logger)

@@ -1,8 +1,0 @@
-// Stand-in for the AWSSDK.CognitoIdentityProvider model (not served by the registry): the members
-// the program and the user pool stand-in use.
-namespace Amazon.CognitoIdentityProvider.Model;
-
-public class SignUpResponse
-{
-    public bool UserConfirmed { get; set; }
-}
