@@ -49,7 +49,7 @@ public sealed class HeadlessWindowService(ILogger<HeadlessWindowService> logger,
 
     public void Restart() => lifetime.StopApplication();
 
-    private sealed class HeadlessWindow : INavigatableWindow
+    public class HeadlessWindow : INavigatableWindow
     {
         public string? Url { get; private set; }
 

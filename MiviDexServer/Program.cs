@@ -1,11 +1,14 @@
 using MiviDex.Common.Config;
 using MiviDex.GameLib.Ingame;
+using MiviDex.Host.Abstractions;
 using MiviDex.Host.Extensions;
 using MiviDex.Host.Services;
 using MiviDex.Web;
 using MiviDex.Web.Config;
 using MiviDex.Common.Abstractions;
+using MiviDex.Interface;
 using MiviDex.Interface.Services;
+using MiviDex.Interface.Views.Windows;
 using MiviDex.Web.Services;
 using MiviDex.Web.Services.Login;
 using Microsoft.Extensions.Configuration;
@@ -52,6 +55,19 @@ public static class Program
             sp.GetRequiredService<ILogger<HostLoginUIProvider>>(), sp.GetRequiredService<IWindowService>(), "webui/login"));
         builder.Services.AddSingleton<IFolderPickerService, HeadlessFolderPicker>();
         builder.Services.AddSingleton<IDiscordAuthService, DiscordAuthService>();
-        return builder.Build();
+        // The shell's start-up (002 App, AddAppStartup): the sign-in flow at start, then
+        // ApplicationHostService starts the app once the user has signed in.
+        builder.Services.AddSingleton<ApplicationHostService>();
+        builder.Services.AddSingleton<IAppStartupHandler>(sp => sp.GetRequiredService<ApplicationHostService>());
+        builder.Services.AddSingleton<IAppLifecycleEvents>(sp => sp.GetRequiredService<ApplicationHostService>());
+        builder.Services.AddSingleton<HeadlessStartup>();
+        builder.Services.AddSingleton<IUiDispatcher>(sp => sp.GetRequiredService<HeadlessStartup>());
+        builder.Services.AddSingleton<IStartupSplash>(sp => sp.GetRequiredService<HeadlessStartup>());
+        builder.Services.AddSingleton<StartupService>();
+        builder.Services.AddHostedService(sp => sp.GetRequiredService<StartupService>());
+        builder.Services.AddSingleton<MainWindow>();
+        var host = builder.Build();
+        App.Services = host.Services;
+        return host;
     }
 }

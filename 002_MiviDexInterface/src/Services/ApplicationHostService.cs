@@ -55,6 +55,7 @@ internal class ApplicationHostService : IAppStartupHandler, IAppLifecycleEvents
         WebUISocketServer = uiSocketServer;
         WindowManager = windowManager;
         NotificationRelay = notificationRelay;
+        WebUISocketServer.ClientConnected += WebUISocketServer_ClientConnected;
     }
 
     private IServiceProvider ServiceProvider { get; init; }

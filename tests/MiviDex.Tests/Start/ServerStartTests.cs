@@ -15,9 +15,10 @@ using MiviDex.Common.Auth.Providers;
 using MiviDex.Common.Config;
 using MiviDex.Common.Window;
 using MiviDex.GameLib.Ingame.Config;
+using MiviDex.GameLib.Pregame.Lcu;
+using MiviDex.Host.Abstractions;
 using MiviDex.Host.Services;
 using MiviDex.Rpc.Client;
-using MiviDex.Tests.Auth;
 using MiviDex.Web.Controllers;
 using MiviDex.Web.Rpc;
 using MiviDex.Web.Services;
@@ -39,7 +40,7 @@ public sealed class ServerStartTests : IAsyncLifetime
     private int _port;
     private string? _announcedUrl;
     private string _sharedDataPath = null!;
-    private SignInService _signIn = null!;
+    private StandInServers _standIns = null!;
     private WebApplication _replayApi = null!;
     private readonly JsonObject _playback = new() { ["time"] = 0f, ["length"] = 600f, ["paused"] = false, ["seeking"] = false, ["speed"] = 1f };
 
@@ -70,8 +71,8 @@ public sealed class ServerStartTests : IAsyncLifetime
         await _replayApi.StartAsync();
         ConfigUtils.SaveConfig(new IngameConfigFile { ReplayApiAddress = _replayApi.Urls.First() + "/" });
 
-        _signIn = await SignInService.GetAsync();
-        _host = MiviDex.Server.Program.BuildHost(["--port", _port.ToString(), .._signIn.ProgramArguments]);
+        _standIns = await StandInServers.GetAsync();
+        _host = MiviDex.Server.Program.BuildHost(["--port", _port.ToString(), .._standIns.ProgramArguments]);
         _host.Services.GetRequiredService<AppWebManager>().Started += (_, e) => _announcedUrl = e.Url;
         await _host.StartAsync();
     }
@@ -123,7 +124,7 @@ public sealed class ServerStartTests : IAsyncLifetime
         Assert.Equal(HttpStatusCode.Conflict, await Post("email/sign-up", new { email, password = "Correct-Horse-7" }));
         Assert.Equal(HttpStatusCode.Conflict, await Post("email/login", new { email, password = "Correct-Horse-7" }));
         Assert.Equal(HttpStatusCode.BadRequest, await Post("email/confirm", new { email, code = "000000x" }));
-        Assert.Equal(HttpStatusCode.OK, await Post("email/confirm", new { email, code = _signIn.CodeFor(email) }));
+        Assert.Equal(HttpStatusCode.OK, await Post("email/confirm", new { email, code = _standIns.CodeFor(email) }));
 
         // The login page: the e-mail provider, a wrong then the right password, then the plan.
         Assert.Equal(HttpStatusCode.OK, (await http.PostAsync("oauth2/login/Email", null)).StatusCode);
@@ -147,6 +148,40 @@ public sealed class ServerStartTests : IAsyncLifetime
         Assert.Equal(HttpStatusCode.OK, (await http.PostAsync("logout", null)).StatusCode);
         Assert.False(_host.Services.GetRequiredService<CredentialsConfig>().IsValid());
         Assert.True(SpinWait.SpinUntil(() => stopping.IsCancellationRequested, Timeout));
+    }
+
+    [Fact]
+    public async Task After_sign_in_the_start_up_reads_champion_select_from_the_league_client_and_adds_the_default_teams()
+    {
+        // The League client is a host: its local API on loopback, in champion select.
+        var clientBuilder = WebApplication.CreateSlimBuilder();
+        clientBuilder.WebHost.UseUrls("http://127.0.0.1:0");
+        await using var leagueClient = clientBuilder.Build();
+        leagueClient.MapGet("/lol-gameflow/v1/gameflow-phase", () => Results.Json("ChampSelect"));
+        leagueClient.MapGet("/lol-champ-select/v1/session", () => Results.Text(
+            """{ "myTeam": [ { "cellId": 0, "team": 1, "championId": 1 } ], "theirTeam": [ { "cellId": 5, "team": 2 } ], "actions": [] }""",
+            "application/json"));
+        await leagueClient.StartAsync();
+        _host.Services.GetRequiredService<LeagueClientConfig>().Address = leagueClient.Urls.First();
+        var loaded = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        _host.Services.GetRequiredService<IAppLifecycleEvents>().ApplicationLoadComplete += (_, _) => loaded.TrySetResult();
+        using var pre = new ClientWebSocket();
+        await pre.ConnectAsync(new Uri($"ws://127.0.0.1:{_port}/ws/pre"), CancellationToken.None);
+        using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{_port}") };
+        Assert.Equal(0, (await http.GetFromJsonAsync<JsonElement>("/api/teams")).GetArrayLength());
+
+        var email = $"user-{Guid.NewGuid():N}@example.com";
+        await http.PostAsJsonAsync("/api/account/email/sign-up", new { email, password = "Correct-Horse-7" });
+        await http.PostAsJsonAsync("/api/account/email/confirm", new { email, code = _standIns.CodeFor(email) });
+        await http.PostAsync("/api/account/oauth2/login/Email", null);
+        await http.PostAsJsonAsync("/api/account/email/login", new { email, password = "Correct-Horse-7" });
+        await http.PostAsJsonAsync("/api/account/plan/checkout", new { plan = "Free", interval = "Monthly" });
+
+        var state = (await ReceiveUntil(pre, "champion-select-state-update")).GetProperty("state");
+        Assert.True(state.GetProperty("isActive").GetBoolean());
+        await loaded.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.Equal(["Blue", "Red"], (await http.GetFromJsonAsync<JsonElement>("/api/teams")).EnumerateArray().Select(t => t.GetProperty("name").GetString()));
+        Assert.Equal("Default Match", (await http.GetFromJsonAsync<JsonElement>("/api/match"))[0].GetProperty("name").GetString());
     }
 
     [Fact]
