@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.Security.Cryptography;
 using System.Text.Json;
 using MiviDex.Common.Config;
+using MiviDex.Rpc;
+using MiviDex.Web.Config;
 using MiviDex.Web.Rpc;
 
 namespace MiviDex.Web.Services;
@@ -14,39 +16,63 @@ namespace MiviDex.Web.Services;
 /// (/api/script-ai/mcp) with a bearer token that is valid for that run only. What the program
 /// changed in the workspace files comes back as the run's changes.
 /// </summary>
-public sealed class ScriptAiService(ManagedOllamaRuntime ollama, ILogger<ScriptAiService> logger)
+public sealed class ScriptAiService(ScriptAiConfig config, ManagedOllamaRuntime ollama, ILogger<ScriptAiService> logger)
 {
     private static readonly JsonSerializerOptions s_json = new() { WriteIndented = true };
 
     private readonly object _settingsLock = new();
     private readonly ConcurrentDictionary<string, AgentJob> _jobs = new();
     private readonly ConcurrentDictionary<string, ScriptAiMcpSession> _sessions = new();
-    private ScriptAiSettingsDto? _settings;
-
-    private static string SettingsPath => Path.Combine(ConfigUtils.ConfigPath, "script-ai.json");
 
     public ScriptAiSettingsDto GetSettings()
     {
         lock (_settingsLock)
         {
-            _settings ??= File.Exists(SettingsPath)
-                ? JsonSerializer.Deserialize<ScriptAiSettingsDto>(File.ReadAllText(SettingsPath)) ?? new()
-                : new ScriptAiSettingsDto();
-            return Copy(_settings);
+            return new ScriptAiSettingsDto
+            {
+                AgentEnabled = config.AgentEnabled,
+                AgentProvider = config.AgentProvider,
+                AgentExecutable = config.AgentExecutable,
+                AgentModel = config.AgentModel,
+                AgentTimeoutSeconds = config.AgentTimeoutSeconds,
+                AgentReadScene = config.AgentReadScene,
+                AgentReadAssets = config.AgentReadAssets,
+                AgentReadConsole = config.AgentReadConsole,
+                AgentWriteScripts = config.AgentWriteScripts,
+                AgentWriteEntities = config.AgentWriteEntities,
+                AgentWriteComponents = config.AgentWriteComponents,
+                AgentSaveScene = config.AgentSaveScene,
+                CompletionEnabled = config.CompletionEnabled,
+                CompletionEndpoint = config.CompletionEndpoint,
+                CompletionModel = config.CompletionModel
+            };
         }
     }
 
     public ScriptAiSettingsDto UpdateSettings(ScriptAiSettingsDto settings)
     {
         if (settings.AgentTimeoutSeconds <= 0)
-            throw new ArgumentException("The agent timeout must be at least one second.");
+            throw RpcException.BadRequest("The agent timeout must be at least one second.");
         lock (_settingsLock)
         {
-            _settings = Copy(settings);
-            Directory.CreateDirectory(ConfigUtils.ConfigPath);
-            File.WriteAllText(SettingsPath, JsonSerializer.Serialize(_settings, s_json));
-            return Copy(_settings);
+            config.AgentEnabled = settings.AgentEnabled;
+            config.AgentProvider = settings.AgentProvider;
+            config.AgentExecutable = settings.AgentExecutable;
+            config.AgentModel = settings.AgentModel;
+            config.AgentTimeoutSeconds = settings.AgentTimeoutSeconds;
+            config.AgentReadScene = settings.AgentReadScene;
+            config.AgentReadAssets = settings.AgentReadAssets;
+            config.AgentReadConsole = settings.AgentReadConsole;
+            config.AgentWriteScripts = settings.AgentWriteScripts;
+            config.AgentWriteEntities = settings.AgentWriteEntities;
+            config.AgentWriteComponents = settings.AgentWriteComponents;
+            config.AgentSaveScene = settings.AgentSaveScene;
+            config.CompletionEnabled = settings.CompletionEnabled;
+            config.CompletionEndpoint = settings.CompletionEndpoint;
+            config.CompletionModel = settings.CompletionModel;
+            ConfigUtils.SaveConfig(config);
         }
+        return GetSettings();
     }
 
     public async Task<ScriptAiHealthDto> CheckHealthAsync(CancellationToken cancellationToken = default)
@@ -80,7 +106,7 @@ public sealed class ScriptAiService(ManagedOllamaRuntime ollama, ILogger<ScriptA
     {
         var settings = GetSettings();
         if (!settings.CompletionEnabled)
-            throw new InvalidOperationException("Script completion is turned off.");
+            throw RpcException.Conflict("Script completion is turned off.");
         return await ollama.GenerateAsync(settings.CompletionEndpoint, settings.CompletionModel, prefix, suffix, cancellationToken);
     }
 
@@ -91,11 +117,11 @@ public sealed class ScriptAiService(ManagedOllamaRuntime ollama, ILogger<ScriptA
     {
         var settings = GetSettings();
         if (!settings.AgentEnabled)
-            throw new InvalidOperationException("The script agent is turned off.");
+            throw RpcException.Conflict("The script agent is turned off.");
         if (string.IsNullOrWhiteSpace(request.SceneName))
-            throw new ArgumentException("The agent needs a scene.");
+            throw RpcException.BadRequest("The agent needs a scene.");
         var executable = ResolveExecutable(settings.AgentExecutable)
-            ?? throw new InvalidOperationException($"'{settings.AgentExecutable}' was not found.");
+            ?? throw RpcException.Conflict($"'{settings.AgentExecutable}' was not found.");
 
         var jobId = Guid.NewGuid().ToString("N");
         var workspace = Path.Combine(Path.GetTempPath(), "mividex-script-ai", jobId);
@@ -143,14 +169,14 @@ public sealed class ScriptAiService(ManagedOllamaRuntime ollama, ILogger<ScriptA
 
     public ScriptAgentJobDto GetAgentJob(string jobId)
     {
-        var job = _jobs.TryGetValue(jobId, out var found) ? found : throw new KeyNotFoundException($"Agent job '{jobId}' does not exist.");
+        var job = _jobs.TryGetValue(jobId, out var found) ? found : throw RpcException.NotFound($"Agent job '{jobId}' does not exist.");
         lock (job)
             return new ScriptAgentJobDto { JobId = job.Id, State = job.State, Summary = job.Summary, Error = job.Error, Changes = job.Changes.ToList() };
     }
 
     public void CancelAgent(string jobId)
     {
-        var job = _jobs.TryGetValue(jobId, out var found) ? found : throw new KeyNotFoundException($"Agent job '{jobId}' does not exist.");
+        var job = _jobs.TryGetValue(jobId, out var found) ? found : throw RpcException.NotFound($"Agent job '{jobId}' does not exist.");
         job.Cancellation.Cancel();
     }
 
@@ -226,9 +252,6 @@ public sealed class ScriptAiService(ManagedOllamaRuntime ollama, ILogger<ScriptA
     }
 
     private static ScriptAiHealthPartDto Part(bool ready, string message) => new() { Ready = ready, Message = message };
-
-    private static ScriptAiSettingsDto Copy(ScriptAiSettingsDto settings) =>
-        JsonSerializer.Deserialize<ScriptAiSettingsDto>(JsonSerializer.Serialize(settings))!;
 
     private sealed class AgentJob(string id)
     {

@@ -9,6 +9,7 @@ using MiviDex.Common.Config;
 using MiviDex.GameLib.Cinematics.Data;
 using MiviDex.Rpc.Client;
 using MiviDex.Tests.Rpc;
+using MiviDex.Web.Config;
 using MiviDex.Web.Rpc;
 using MiviDex.Web.Rpc.Generated;
 using MiviDex.Web.Services;
@@ -20,7 +21,8 @@ namespace MiviDex.Tests.Scene;
 
 /// <summary>
 /// The scene RPC service on /ws/rpc as a browser client reaches it: its answers cross the wire in
-/// the DTOs' table layout, and a subscriber hears the scene's component changes.
+/// the DTOs' table layout, and a subscriber hears the scene's component changes. The account holds
+/// the scene and script editor features unless a test takes them away.
 /// </summary>
 public sealed class SceneRpcWireTests : IAsyncLifetime
 {
@@ -33,6 +35,7 @@ public sealed class SceneRpcWireTests : IAsyncLifetime
     {
         _server = await RpcLoopbackServer.StartAsync(services =>
         {
+            ConfigUtils.RegisterAllConfigs(services);
             services.AddHttpClient();
             services.AddSingleton(new SceneManager(new SceneLibraryPaths(_libraryPath), NullLoggerFactory.Instance));
             services.AddSceneApi();
@@ -47,6 +50,9 @@ public sealed class SceneRpcWireTests : IAsyncLifetime
             services.AddSingleton<GizmoHotkeyHandler>();
             services.AddScoped<ISceneRpc, SceneRpcImpl>();
         }, router => router.RegisterDispatcher<ISceneRpc>(SceneRpcDispatcher.Instance));
+        var credentials = _server.Services.GetRequiredService<CredentialsConfig>();
+        credentials.SetSession("test", "id", "access", "refresh", DateTime.UtcNow.AddHours(1), null);
+        credentials.SetFeatures(["SceneEditorOperator", "ScriptEditorAccess"]);
         _client = new RpcClient(new RpcClientOptions { Url = _server.RpcUrl }, new HybridRpcSerializerProvider());
         await _client.ConnectAsync(_server.RpcUrl);
     }
@@ -119,4 +125,61 @@ public sealed class SceneRpcWireTests : IAsyncLifetime
             _client.CallAsync<SceneDetailDto>("scene.get_scene", new GetScene_Args { SceneName = "Nowhere" }).WaitAsync(Timeout));
         Assert.Equal(404, missing.Code);
     }
+
+    [Fact]
+    public async Task ScriptAiSettingsAreReadFromAndSavedToTheScriptAiConfigFile()
+    {
+        var path = ConfigUtils.GetFilePath<ScriptAiConfig>();
+        await File.WriteAllTextAsync(path, """{"completionEnabled":true,"completionEndpoint":"http://localhost:11435"}""");
+        var settings = await _client.CallRawAsync<ScriptAiSettingsDto>("scene.get_script_ai_settings", []).WaitAsync(Timeout);
+        Assert.True(settings.CompletionEnabled);
+        Assert.Equal("http://localhost:11435", settings.CompletionEndpoint);
+
+        settings.CompletionModel = "coder";
+        await _client.CallAsync<ScriptAiSettingsDto>("scene.update_script_ai_settings", new UpdateScriptAiSettings_Args { Settings = settings }).WaitAsync(Timeout);
+        Assert.Equal("coder", ConfigUtils.LoadConfig<ScriptAiConfig>().CompletionModel);
+        Assert.False(File.Exists(Path.Combine(ConfigUtils.ConfigPath, "script-ai.json")));
+    }
+
+    [Fact]
+    public async Task ACallersMistakesAnswerTheirCodesNotInternalErrors()
+    {
+        await _client.CallAsync<SceneSummaryDto>("scene.create_scene", new CreateScene_Args { Name = "Stage" }).WaitAsync(Timeout);
+        Assert.Equal(400, await Code(_client.CallAsync<SceneSummaryDto>("scene.create_scene", new CreateScene_Args { Name = "" })));
+        Assert.Equal(409, await Code(_client.CallAsync<SceneSummaryDto>("scene.create_scene", new CreateScene_Args { Name = "Stage" })));
+
+        var script = await _client.CallAsync<ScriptAssetDto>("scene.create_script_asset", new CreateScriptAsset_Args { SceneName = "Stage", Name = "Spin", Content = "" }).WaitAsync(Timeout);
+        await _client.CallAsync<EntityIdsResultDto>("scene.add_entities", new AddEntities_Args
+        {
+            SceneName = "Stage",
+            ComponentsJson = $$$"""{"name":"Ball","script":{"scripts":[{"assetId":"{{{script.Id}}}","name":"Spin"}]}}"""
+        }).WaitAsync(Timeout);
+        Assert.Equal(409, await Code(_client.CallAsync("scene.delete_script_asset", new DeleteScriptAsset_Args { SceneName = "Stage", ScriptId = script.Id })));
+
+        var settings = await _client.CallRawAsync<ScriptAiSettingsDto>("scene.get_script_ai_settings", []).WaitAsync(Timeout);
+        settings.AgentTimeoutSeconds = 0;
+        Assert.Equal(400, await Code(_client.CallAsync<ScriptAiSettingsDto>("scene.update_script_ai_settings", new UpdateScriptAiSettings_Args { Settings = settings })));
+        Assert.Equal(404, await Code(_client.CallAsync<ScriptAgentJobDto>("scene.get_script_agent_job", new GetScriptAgentJob_Args { JobId = "none" })));
+        // The account has the scene editor but not the Pro tier.
+        Assert.Equal(403, await Code(_client.CallAsync("scene.start_whep", new StartWhep_Args { AssetName = "Cam", EndpointUrl = "http://localhost:8889/cam/whep", BearerToken = "" })));
+    }
+
+    [Fact]
+    public async Task EachOperationNeedsTheFeatureOfItsRestTwin()
+    {
+        var credentials = _server.Services.GetRequiredService<CredentialsConfig>();
+        credentials.SetFeatures([]);
+        Assert.Equal(403, await Code(_client.CallRawAsync<SceneListResultDto>("scene.list_scenes", [])));
+        Assert.Equal(403, await Code(_client.CallAsync<SceneSummaryDto>("scene.create_scene", new CreateScene_Args { Name = "Stage" })));
+        Assert.Equal(403, await Code(_client.CallRawAsync<ScriptAiSettingsDto>("scene.get_script_ai_settings", [])));
+        Assert.Empty(_server.Services.GetRequiredService<SceneManager>().Scenes);
+
+        // The script editor's feature opens the script assistant, not the scenes.
+        credentials.SetFeatures(["ScriptEditorAccess"]);
+        await _client.CallRawAsync<ScriptAiSettingsDto>("scene.get_script_ai_settings", []).WaitAsync(Timeout);
+        Assert.Equal(403, await Code(_client.CallRawAsync<SceneListResultDto>("scene.list_scenes", [])));
+    }
+
+    private static async Task<int> Code(Task call) =>
+        (await Assert.ThrowsAsync<MiviDex.Rpc.RpcException>(() => call.WaitAsync(Timeout))).Code;
 }

@@ -14,6 +14,7 @@ using MiviDex.Common.Api.Scene;
 using MiviDex.Common.Auth.Config;
 using MiviDex.Common.Config;
 using MiviDex.GameLib.Cinematics.Data;
+using MiviDex.Web.Config;
 using MiviDex.Web.Controllers;
 using MiviDex.Web.Rpc;
 using MiviDex.Web.Services;
@@ -50,6 +51,7 @@ public sealed class ScriptAiMcpTests : IAsyncLifetime
         builder.Services.AddSingleton(_scenes);
         builder.Services.AddSceneApi();
         builder.Services.AddSingleton<ManagedOllamaRuntime>();
+        builder.Services.AddSingleton(new ScriptAiConfig());
         builder.Services.AddSingleton<ScriptAiService>();
         builder.Services.AddSingleton<FontManager>();
         builder.Services.AddSingleton(new CredentialsConfig());
@@ -62,6 +64,9 @@ public sealed class ScriptAiMcpTests : IAsyncLifetime
         _app = builder.Build();
         _app.MapControllers();
         await _app.StartAsync();
+        var credentials = _app.Services.GetRequiredService<CredentialsConfig>();
+        credentials.SetSession("test", "id", "access", "refresh", DateTime.UtcNow.AddHours(1), null);
+        credentials.SetFeatures(["SceneEditorOperator", "ScriptEditorAccess"]);
         var address = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
         _client = new HttpClient { BaseAddress = new Uri(address) };
     }
