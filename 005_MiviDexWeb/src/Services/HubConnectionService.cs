@@ -32,7 +32,7 @@ public class HubConnectionService : IHostedService, IAsyncDisposable, IBroadcast
     }
 
     /// <summary>
-    /// Read without the lock; reflects only the adopted client, not one still connecting.
+    /// Read without the lock; false while the adopted client is still connecting.
     /// </summary>
     public bool IsConnected => _rpcClient?.IsConnected ?? false;
 
@@ -176,6 +176,15 @@ public class HubConnectionService : IHostedService, IAsyncDisposable, IBroadcast
         };
         client.Error += ex => _logger.LogError(ex, "[HubConn] Broadcast Server connection error for {Url}", url);
 
+        // Replace any previously adopted client, disposing it in the background. Adopted before the
+        // handshake: the Connected handlers, raised as it completes, read RpcClient.
+        lock (_lock) {
+            // Disposal of the old client is not awaited, so its Disconnected event may arrive
+            // after the swap; the _currentClient check drops it.
+            if (_rpcClient != null) _ = Observe(_rpcClient.DisposeAsync().AsTask());
+            _rpcClient = client;
+        }
+
         try {
             await client.ConnectAsync(url, ct);
             _logger.LogInformation("[HubConn] WebSocket connect completed for {Url}", url);
@@ -189,13 +198,6 @@ public class HubConnectionService : IHostedService, IAsyncDisposable, IBroadcast
             return;
         }
 
-        // Replace any previously adopted client, disposing it in the background.
-        lock (_lock) {
-            // Disposal of the old client is not awaited, so its Disconnected event may arrive
-            // after the swap; the _currentClient check drops it.
-            if (_rpcClient != null) _ = Observe(_rpcClient.DisposeAsync().AsTask());
-            _rpcClient = client;
-        }
         SetState(BroadcastConnectionState.Connected);
 
         // The URL is persisted only after a successful handshake.

@@ -162,6 +162,23 @@ public sealed class HostedWorkspaceTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task ARestartSignsInAndReopensTheSavedWorkspaceOnceTheHubConnects()
+    {
+        SeedWorkspace("ws-1", withMatch: false);
+        // A restart: the hosted services start in the host's order, the workspace client before the
+        // hub, which connects on its own to the saved server.
+        await using var hub = new HubConnectionService(new ServerConnectionConfig { ServerUrl = _loopback.RpcUrl, AutoConnect = true }, NullLogger<HubConnectionService>.Instance);
+        using var client = ActivatorUtilities.CreateInstance<HostedWorkspaceClient>(_services, hub, new HostedModeConfig { ActiveWorkspaceId = "ws-1" });
+        await client.StartAsync(CancellationToken.None);
+        await hub.StartAsync(CancellationToken.None);
+
+        // Re-opened: the snapshot is in the mirror and the change stream is open from its seq.
+        await Eventually(() => Task.FromResult(_server.SubscriberCount == 1));
+        Assert.True(client.IsAuthenticated);
+        Assert.Equal(("ws-1", 5L), (client.ActiveWorkspaceId, Get<HostedWorkspaceMirror>().LastAppliedSeq));
+    }
+
+    [Fact]
     public async Task ATeamEditedWhileHostingIsSavedOnTheServerAndAnEditOnAStaleRevisionIsRefused()
     {
         SeedWorkspace("ws-1", withMatch: false);
