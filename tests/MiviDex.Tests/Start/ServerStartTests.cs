@@ -189,6 +189,32 @@ public sealed class ServerStartTests : IAsyncLifetime
         Assert.NotEqual(HttpStatusCode.ServiceUnavailable, (await http.GetAsync("/ingame")).StatusCode);
     }
 
+    [Fact]
+    public async Task A_style_set_exported_and_deleted_imports_back_beside_the_built_in_variants_it_carries()
+    {
+        using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{_port}/api/style/") };
+        Assert.Equal(HttpStatusCode.OK, (await http.PostAsync("set/InGame/DefaultIngame/duplicate?newName=Mine", null)).StatusCode);
+        var package = await http.GetByteArrayAsync("set/InGame/Mine/export");
+        async Task<HttpResponseMessage> DeleteAndImport(string query = "")
+        {
+            Assert.Equal(HttpStatusCode.OK, (await http.DeleteAsync("set/InGame/Mine")).StatusCode);
+            using var form = new MultipartFormDataContent { { new ByteArrayContent(package), "file", "Mine.lbstyle" } };
+            return await http.PostAsync("set/import" + query, form);
+        }
+
+        // The package carries the built-in "Default" variants, which are still there unchanged.
+        Assert.Equal(HttpStatusCode.OK, (await DeleteAndImport()).StatusCode);
+
+        // A "Default" changed since is a collision unless overwrite is asked for.
+        var feed = await http.GetFromJsonAsync<JsonObject>("variants/KillFeedV2/Default");
+        feed!["customCss"] = ".entry { opacity: 0.5; }";
+        Assert.Equal(HttpStatusCode.OK, (await http.PutAsJsonAsync("variants/KillFeedV2/Default", feed)).StatusCode);
+        var conflict = await DeleteAndImport();
+        Assert.Equal((HttpStatusCode.Conflict, "Variant 'Default' of KillFeedV2 already exists."), (conflict.StatusCode, await conflict.Content.ReadFromJsonAsync<string>()));
+        Assert.Equal(HttpStatusCode.OK, (await http.PostAsync("set/import?overwrite=true", new MultipartFormDataContent { { new ByteArrayContent(package), "file", "Mine.lbstyle" } })).StatusCode);
+        Assert.NotEqual(".entry { opacity: 0.5; }", (await http.GetFromJsonAsync<JsonObject>("variants/KillFeedV2/Default"))!["customCss"]?.GetValue<string>());
+    }
+
     /// <summary>
     /// The test's own call signs a user in with a paid plan's feature.
     /// </summary>

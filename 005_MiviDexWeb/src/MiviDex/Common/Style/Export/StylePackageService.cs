@@ -109,7 +109,7 @@ public class StylePackageService
 
     /// <summary>
     /// Imports a package as a custom set. Nothing is written when the package is invalid or, without
-    /// OverwriteExisting, when its set, a variant or an asset already exists.
+    /// OverwriteExisting, when its set, a variant of other content or an asset already exists.
     /// </summary>
     public async Task<StyleImportResult> ImportStylePackageAsync(string packagePath, StyleImportOptions options,
         CancellationToken cancellationToken = default)
@@ -181,7 +181,10 @@ public class StylePackageService
                 return StyleImportResult.Failed(StyleImportErrorKind.Conflict, $"Style set with name '{name}' already exists.");
             }
 
-            var variant = variants.FirstOrDefault(v => _styleVariantManager.VariantExists(GetIdentifier(v.Type), v.Name));
+            // A variant that is already there with the same content (such as a built-in "Default")
+            // is no collision.
+            var variant = variants.FirstOrDefault(v => _styleVariantManager.VariantExists(GetIdentifier(v.Type), v.Name)
+                && !IsSameVariant(v.Type, v.Name, v.Json));
             if (variant.Type != null)
             {
                 return StyleImportResult.Failed(StyleImportErrorKind.Conflict,
@@ -224,6 +227,29 @@ public class StylePackageService
         result.StyleSetName = name;
         result.Phase = manifest.Phase;
         return result;
+    }
+
+    /// <summary>
+    /// Whether the existing variant of that name holds what the package's JSON holds: both are
+    /// compared as the export writes them, so what differs only in formatting is the same.
+    /// </summary>
+    private bool IsSameVariant(Type type, string name, string json)
+    {
+        if (!_styleVariantManager.TryGetStyleVariant(GetIdentifier(type), name, out var existing) || existing == null)
+        {
+            return false;
+        }
+
+        try
+        {
+            var imported = JsonSerializer.Deserialize(json, type, ConfigUtils.SerializerOptions);
+            return imported != null && JsonSerializer.Serialize(existing, type, ConfigUtils.SerializerOptions)
+                == JsonSerializer.Serialize(imported, type, ConfigUtils.SerializerOptions);
+        }
+        catch (JsonException)
+        {
+            return false;
+        }
     }
 
     private static async Task<T?> ReadJsonAsync<T>(ZipArchive archive, string entryName, CancellationToken cancellationToken)
