@@ -36,6 +36,7 @@ namespace MiviDex.Tests.Start;
 public sealed class ServerStartTests : IAsyncLifetime
 {
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
+    private const string DejaVu = "/usr/share/fonts/truetype/dejavu/";
     private IHost _host = null!;
     private int _port;
     private string? _announcedUrl;
@@ -55,6 +56,9 @@ public sealed class ServerStartTests : IAsyncLifetime
         // the other test classes' shared folder must not see.
         _sharedDataPath = ConfigUtils.BaseAppDataPath;
         ConfigUtils.BaseAppDataPath = Directory.CreateTempSubdirectory("mividex-start-").FullName;
+        // A font the user put in the cache folder (Debian's fonts-dejavu-core).
+        Directory.CreateDirectory(ConfigUtils.HostedFontPath);
+        File.Copy($"{DejaVu}DejaVuSans.ttf", Path.Combine(ConfigUtils.HostedFontPath, "DejaVuSans.ttf"));
 
         // The game's replay API: keeps the playback it is told, takes the interface visibility.
         var replayBuilder = WebApplication.CreateSlimBuilder();
@@ -182,6 +186,19 @@ public sealed class ServerStartTests : IAsyncLifetime
         await loaded.Task.WaitAsync(TimeSpan.FromSeconds(30));
         Assert.Equal(["Blue", "Red"], (await http.GetFromJsonAsync<JsonElement>("/api/teams")).EnumerateArray().Select(t => t.GetProperty("name").GetString()));
         Assert.Equal("Default Match", (await http.GetFromJsonAsync<JsonElement>("/api/match"))[0].GetProperty("name").GetString());
+    }
+
+    [Fact]
+    public async Task A_cached_font_is_loaded_at_start_and_an_uploaded_font_is_listed_by_its_family_name()
+    {
+        using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{_port}/api/fonts/") };
+        var font = Convert.ToBase64String(await File.ReadAllBytesAsync($"{DejaVu}DejaVuSerif.ttf"));
+        var added = await http.PutAsJsonAsync("", new { font = "data:font/ttf;base64," + font });
+        Assert.Equal(HttpStatusCode.OK, added.StatusCode);
+
+        var local = (await http.GetFromJsonAsync<JsonElement>("")).GetProperty("local").EnumerateArray().Select(f => f.GetString());
+        Assert.Equal(["DejaVu Sans", "DejaVu Serif"], local.Order());
+        Assert.Equal(HttpStatusCode.OK, (await http.GetAsync("DejaVu+Serif")).StatusCode);
     }
 
     [Fact]
