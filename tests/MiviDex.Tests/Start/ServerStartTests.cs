@@ -12,6 +12,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using MiviDex.Common.Auth.Config;
 using MiviDex.Common.Auth.Providers;
+using MiviDex.Common.CommunityDragon.V2;
 using MiviDex.Common.Config;
 using MiviDex.Common.Window;
 using MiviDex.GameLib.Ingame.Config;
@@ -59,6 +60,9 @@ public sealed class ServerStartTests : IAsyncLifetime
         // A font the user put in the cache folder (Debian's fonts-dejavu-core).
         Directory.CreateDirectory(ConfigUtils.HostedFontPath);
         File.Copy($"{DejaVu}DejaVuSans.ttf", Path.Combine(ConfigUtils.HostedFontPath, "DejaVuSans.ttf"));
+        // A game version the asset cache lists but whose files are gone.
+        Directory.CreateDirectory(Path.Combine(ConfigUtils.HostedDataPath, "cdragon"));
+        File.WriteAllText(Path.Combine(ConfigUtils.HostedDataPath, "cdragon", "versions.json"), $$"""{ "14.1": "{{DateTime.UtcNow:O}}" }""");
 
         // The game's replay API: keeps the playback it is told, takes the interface visibility.
         var replayBuilder = WebApplication.CreateSlimBuilder();
@@ -199,6 +203,21 @@ public sealed class ServerStartTests : IAsyncLifetime
         var local = (await http.GetFromJsonAsync<JsonElement>("")).GetProperty("local").EnumerateArray().Select(f => f.GetString());
         Assert.Equal(["DejaVu Sans", "DejaVu Serif"], local.Order());
         Assert.Equal(HttpStatusCode.OK, (await http.GetAsync("DejaVu+Serif")).StatusCode);
+    }
+
+    [Fact]
+    public async Task The_first_ui_client_is_told_of_the_cached_game_versions_that_could_not_be_loaded()
+    {
+        var assets = _host.Services.GetRequiredService<CommunityDragonManagerV2>();
+        Assert.True(SpinWait.SpinUntil(() => assets.GetFailedVersions().Count > 0, Timeout));
+        using var ui = new ClientWebSocket();
+        await ui.ConnectAsync(new Uri($"ws://127.0.0.1:{_port}/ws/ui"), CancellationToken.None);
+
+        using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{_port}") };
+        var notifications = default(JsonElement);
+        Assert.True(SpinWait.SpinUntil(() =>
+            (notifications = http.GetFromJsonAsync<JsonElement>("/api/status/notifications").Result).GetArrayLength() > 0, Timeout));
+        Assert.Contains("- 14.1", notifications[0].GetRawText());
     }
 
     [Fact]
