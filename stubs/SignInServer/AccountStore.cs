@@ -33,7 +33,7 @@ public sealed class AccountStore(TextWriter mail)
         var user = new PoolUser { Email = email, Password = password!, ConfirmationCode = NewCode() };
         _usersByEmail[email] = user;
         Mail($"Confirmation code for {email}: {user.ConfirmationCode}");
-        return new { userConfirmed = false, userSub = user.Sub };
+        return new { userConfirmed = false };
     }
 
     public object Confirm(string? email, string? code)
