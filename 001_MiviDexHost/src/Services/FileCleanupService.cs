@@ -34,9 +34,15 @@ internal class FileCleanupService : IHostedService
                 foreach (var logFile in logs.OrderBy(f => f.CreationTime)
                              .Take(logs.Length - _appConfig.LogsToKeep).ToArray())
                 {
-                    // A file locked by the running logger throws here and stops the startup of the
-                    // host.
-                    logFile.Delete();
+                    // A file locked by the running logger is skipped so the host still starts.
+                    try
+                    {
+                        logFile.Delete();
+                    }
+                    catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+                    {
+                        _logger.LogWarning(ex, "Could not delete old log {LogFile}", logFile.FullName);
+                    }
                 }
             }
         }
@@ -52,7 +58,14 @@ internal class FileCleanupService : IHostedService
                 foreach (var logFile in logs.OrderBy(f => f.CreationTime)
                              .Take(logs.Length - _appConfig.LogsToKeep).ToArray())
                 {
-                    logFile.Delete();
+                    try
+                    {
+                        logFile.Delete();
+                    }
+                    catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+                    {
+                        _logger.LogWarning(ex, "Could not delete old log {LogFile}", logFile.FullName);
+                    }
                 }
             }
         }
