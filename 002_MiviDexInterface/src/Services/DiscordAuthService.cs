@@ -218,12 +218,15 @@ public class DiscordAuthService : IDiscordAuthService
 
     private async Task<bool> TryRefreshWithLock()
     {
+        var staleAccessToken = CredentialsConfig.DiscordAuthToken?.AccessToken;
         await TokenSemaphore.WaitAsync();
         try
         {
-            // Re-check under the lock. If another caller refreshed while this one waited,
-            // ValidUntil is already in the future and no second refresh is sent.
-            if (CredentialsConfig.DiscordAuthToken != null && CredentialsConfig.DiscordAuthToken.ValidUntil > DateTime.UtcNow)
+            // Re-check under the lock. If another caller refreshed while this one waited, the
+            // access token has changed, ValidUntil is in the future and no second refresh is sent.
+            if (CredentialsConfig.DiscordAuthToken != null
+                && CredentialsConfig.DiscordAuthToken.AccessToken != staleAccessToken
+                && CredentialsConfig.DiscordAuthToken.ValidUntil > DateTime.UtcNow)
             {
                 return true;
             }
