@@ -42,6 +42,7 @@ namespace MiviDex.Interface.Views.Windows
         private const int MaxNavigationRetries = 3;
         private const int NavigationRetryDelayMs = 500;
         private string? _pendingNavigationUrl;
+        private bool _chunkReloadAttempted;
 
         public MainWindowViewModel ViewModel { get; }
         
@@ -206,6 +207,7 @@ namespace MiviDex.Interface.Views.Windows
 
             _pendingNavigationUrl = url;
             _navigationFailureCount = 0;
+            _chunkReloadAttempted = false;
 
             // Wait for server readiness if service is available
             if (_serverReadinessService != null)
@@ -335,17 +337,18 @@ namespace MiviDex.Interface.Views.Windows
 
         /// <summary>
         /// This shares _navigationFailureCount with navigation retries, so a chunk reload happens
-        /// only while no navigation retry has been counted since the last success, and it also uses
-        /// up one retry.
+        /// once per navigation, only while no navigation retry has been counted since the last
+        /// success, and it also uses up one retry.
         /// </summary>
         private async Task HandleChunkLoadFailureAsync()
         {
             // Only retry once to avoid infinite loop
-            if (_navigationFailureCount >= 1)
+            if (_navigationFailureCount >= 1 || _chunkReloadAttempted)
             {
                 return;
             }
 
+            _chunkReloadAttempted = true;
             _navigationFailureCount++;
             _logger.LogInformation("Chunk load failure detected, reloading page after delay...");
 
