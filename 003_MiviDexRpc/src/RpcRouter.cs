@@ -215,8 +215,6 @@ public class RpcRouter
             _eventPumps.TryRemove(pumpKey, out _);
             previousCts.Cancel();
             previousCts.Dispose();
-            // The old pump's finally block may still run after this and remove entries by the same
-            // key, including the new ones added below.
             Logger.Debug("Replaced existing pump for {Channel} on connection {ConnectionId}", channel, connectionId);
         }
 
@@ -336,14 +334,20 @@ public class RpcRouter
         }
         finally
         {
-            // Removed by key, not by identity, so a pump that finishes after being replaced can
-            // remove its successor's entries.
-            _pumpCancellations.TryRemove(pumpKey, out _);
-            _eventPumps.TryRemove(pumpKey, out _);
+            // Skipped once cancelled: whoever cancelled this pump has already removed its entries,
+            // and a replacing pump may have added its own under the same key.
+            if (!ct.IsCancellationRequested)
+            {
+                _pumpCancellations.TryRemove(pumpKey, out _);
+                _eventPumps.TryRemove(pumpKey, out _);
+            }
             // Clean up this connection's subscription.
             if (_eventSubscribers.TryGetValue(channel, out var subs))
             {
-                subs.TryRemove(connectionId, out _);
+                if (!ct.IsCancellationRequested)
+                {
+                    subs.TryRemove(connectionId, out _);
+                }
 
                 if (subs.IsEmpty)
                 {
