@@ -67,8 +67,8 @@ public class RpcWebSocketServer
         //                         allowlisted origin.
         //   ownOriginBrowserPeer  an Origin-stamped browser request from the host's own
         //                         UI.
-        //   loopback              a client over loopback without an allowlisted
-        //                         cross-origin Origin.
+        //   loopback              a client over loopback without a browser
+        //                         Origin.
         bool anonymousBrowserPeer = false;
         bool ownOriginBrowserPeer = false;
         string? pairedClientId = null;
@@ -125,9 +125,10 @@ public class RpcWebSocketServer
         Guid connectionId = Guid.NewGuid();
         var state = new RpcConnectionState(_options.SendBufferSize);
         IPAddress? remoteIp = context.Connection.RemoteIpAddress;
-        // A loopback RemoteIp that is not an allowlisted cross-origin browser peer
+        // A loopback RemoteIp that is not an Origin-stamped browser peer
         // is trusted without an auth frame.
         bool isTrustedNative = !anonymousBrowserPeer
+            && !ownOriginBrowserPeer
             && remoteIp is not null
             && IPAddress.IsLoopback(remoteIp);
 
