@@ -177,7 +177,7 @@ public class GlobalScoreboardV2
                     sizing: new SizingStyleV2
                     (
                         width: "fit-content",
-                        height: "0px",
+                        height: "",
                         minWidth: "",
                         maxWidth: "100%",
                         minHeight: "",
