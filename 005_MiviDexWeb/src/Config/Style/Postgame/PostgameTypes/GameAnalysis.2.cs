@@ -118,8 +118,8 @@ public class GameAnalysisV2 : IStyleVariant
     public void UpdateFileVersion(Version? previous)
     {
         // A null previous version compares as less than any Version, so settings with no recorded
-        // version fall through and are reset, but the null then reaches the Major check below and
-        // throws there; every version below 2.3 gets the full layout reset, while 2.3 and later
+        // version fall through and are reset, and the check below treats them as older than 2.0;
+        // every version below 2.3 gets the full layout reset, while 2.3 and later
         // keep every saved value.
         if (previous >= new Version(2, 3)) return;
 
@@ -136,9 +136,9 @@ public class GameAnalysisV2 : IStyleVariant
         // focus timing survives an upgrade from any 2.x version.
         GoldGraph = defaults.GoldGraph;
 
-        // Node, ShowHeralds and CustomCss are reset only when coming from a version before 2.0;
-        // upgrades within 2.x keep the user's custom CSS and herald setting.
-        if (previous.Major < 2)
+        // Node, ShowHeralds and CustomCss are reset only when coming from a version before 2.0 or
+        // with no recorded version; upgrades within 2.x keep the user's custom CSS and herald setting.
+        if (previous is null || previous.Major < 2)
         {
             Node = defaults.Node;
             ShowHeralds = defaults.ShowHeralds;
