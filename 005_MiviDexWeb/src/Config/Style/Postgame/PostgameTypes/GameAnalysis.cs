@@ -62,8 +62,8 @@ public class GameAnalysis : IStyleVariant
                     new LayoutStyle("0px", "0px 0px 0px 0px", new BorderStyle("", "", "", ""), "41px", "", ""),
                     new LayoutStyle("0px", "0px 0px 0px 0px", new BorderStyle("", "", "", ""), "41px", "", "")),
                 new TeamSummaryStyle(new TextStyle("Roboto Mono", "normal", "2vh", color: "#FFFFFF"),
-                    new LayoutStyle("0px", "0px 0px 0px 0px", new BorderStyle("", "", "", ""), "80%", "", ""),
-                    new LayoutStyle("0px", "0px 0px 0px 0px", new BorderStyle("", "", "", ""), "80%", "", ""))),
+                    new LayoutStyle("0px", "0px 0px 0px 0px", new BorderStyle("", "", "", ""), "41px", "", ""),
+                    new LayoutStyle("0px", "0px 0px 0px 0px", new BorderStyle("", "", "", ""), "41px", "", ""))),
            new GoldGraphStyle(new TextStyle("Roboto Flex", "700", "2.75vh", color: "#FFFFFF"),
                 new TextStyle("Roboto Mono", "", "", color: "#FFFFFF"), new CurveStyle(
                     new LayoutStyle("0px", "0px 0px 0px 0px", new BorderStyle("0px", "", "transparent", ""), "", "", ""),
@@ -94,9 +94,6 @@ public class GameAnalysis : IStyleVariant
             // The defaults instance is discarded after this block, so its section objects are
             // adopted directly rather than copied.
             this.ContentContainer = defaults.ContentContainer;
-            // This puts the outer background colour "#6052FF" on the container. The 1.6 step
-            // restores "#0E0F1999" only when "previous" is older than 1.6.
-            ContentContainer.Background = defaults.Background;
             this.Background = defaults.Background;
             this.Layout = defaults.Layout;
             FileVersion = defaults.FileVersion;
