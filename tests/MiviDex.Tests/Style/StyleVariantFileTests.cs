@@ -57,6 +57,9 @@ public class StyleVariantFileTests
                 var reread = JsonSerializer.Serialize(loaded, type, ConfigUtils.SerializerOptions);
                 if (written != reread)
                     failures.Add(type.Name + ": values differ");
+                // The editor reads each node's metadata under "_node".
+                if (written.Contains("\"node\":"))
+                    failures.Add(type.Name + ": node metadata is not under \"_node\"");
             }
             catch (Exception e)
             {

@@ -11,15 +11,16 @@ namespace MiviDex.Web.Config.Style.Pregame;
 /// team type, so a change to that type affects both.
 /// </summary>
 public class ChampionSelectFooterStyleV2(
-    [property: JsonPropertyName("_node")] StyleNodeMeta node,
+    StyleNodeMeta node,
     ContainerStyleV2 container,
     ChampionSelectTeamFooterStyleV2 blueTeam,
     ChampionSelectPatchStyleV2 patch,
     ChampionSelectTeamFooterStyleV2 redTeam)
 {
     /// <summary>
-    /// Serialized as "_node" through the primary-constructor property attribute, not as "Node".
+    /// Serialized as "_node" through the property attribute, not as "Node".
     /// </summary>
+    [JsonPropertyName("_node")]
     public StyleNodeMeta Node { get; set; } = node;
     public ContainerStyleV2 Container { get; set; } = container;
     public ChampionSelectTeamFooterStyleV2 BlueTeam { get; set; } = blueTeam;
@@ -31,11 +32,12 @@ public class ChampionSelectFooterStyleV2(
 /// Patch block between the two team footers, with a label text and a number text.
 /// </summary>
 public class ChampionSelectPatchStyleV2(
-    [property: JsonPropertyName("_node")] StyleNodeMeta node,
+    StyleNodeMeta node,
     ContainerStyleV2 container,
     TextElementStyleV2 label,
     TextElementStyleV2 number)
 {
+    [JsonPropertyName("_node")]
     public StyleNodeMeta Node { get; set; } = node;
     public ContainerStyleV2 Container { get; set; } = container;
     public TextElementStyleV2 Label { get; set; } = label;
@@ -47,7 +49,7 @@ public class ChampionSelectPatchStyleV2(
 /// the single Ban image style.
 /// </summary>
 public class ChampionSelectTeamFooterStyleV2(
-    [property: JsonPropertyName("_node")] StyleNodeMeta node,
+    StyleNodeMeta node,
     ContainerStyleV2 container,
     ContainerElementStyleV2 identity,
     ImageElementStyleV2 icon,
@@ -56,6 +58,7 @@ public class ChampionSelectTeamFooterStyleV2(
     ContainerElementStyleV2 bans,
     ImageElementStyleV2 ban)
 {
+    [JsonPropertyName("_node")]
     public StyleNodeMeta Node { get; set; } = node;
     public ContainerStyleV2 Container { get; set; } = container;
     public ContainerElementStyleV2 Identity { get; set; } = identity;
