@@ -117,7 +117,7 @@ public class FearlessBanV2 : IStyleVariant
 /// Per-team fearless ban style. Members map one to one onto the arguments that CreateTeam passes.
 /// </summary>
 public class FearlessBanTeamStyleV2(
-    [property: JsonPropertyName("_node")] StyleNodeMeta node,
+    StyleNodeMeta node,
     ContainerStyleV2 container,
     ContainerElementStyleV2 gameGroup,
     TextElementStyleV2 gameLabel,
@@ -125,6 +125,7 @@ public class FearlessBanTeamStyleV2(
     ImageElementStyleV2 champion,
     ContainerElementStyleV2 banMark)
 {
+    [JsonPropertyName("_node")]
     public StyleNodeMeta Node { get; set; } = node;
     public ContainerStyleV2 Container { get; set; } = container;
     public ContainerElementStyleV2 GameGroup { get; set; } = gameGroup;
