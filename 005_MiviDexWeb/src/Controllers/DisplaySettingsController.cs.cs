@@ -74,7 +74,7 @@ public class DisplaySettingsController : Controller
     }
 
     [HttpGet("assets/recent")]
-    public IActionResult GetRecentlyUploadedAssets([FromBody] int maxCount = 10)
+    public IActionResult GetRecentlyUploadedAssets([FromQuery] int maxCount = 10)
     {
         var assets = _assetManager.GetRecentAssets(maxCount);
         return Ok(new
