@@ -138,12 +138,16 @@ public class GameController : Controller
             await _gameDb.SetGameWinner(currentGame, game.GameWinnerId.Value);
         }
 
-        // Any non-null IsActive, including false, ends whichever game is current and then starts
-        // this one. The flag's value itself is never read.
-        if (game.IsActive != null)
+        // IsActive true ends whichever game is current and then starts this one. IsActive false
+        // ends this game only if it is the current one.
+        if (game.IsActive == true)
         {
             await _gameDb.FinishCurrentGameAsync();
             await _gameDb.StartGameAsync(currentGame);
+        }
+        else if (game.IsActive == false && currentGame.IsActive)
+        {
+            await _gameDb.FinishCurrentGameAsync();
         }
 
         if (game.IsComplete != null)
