@@ -326,11 +326,16 @@ public class GameStateController : Controller
 		var metaData = await _teamDb.GetTeamAsync(teamId);
 		if (metaData == null) return NotFound();
 
+		// The in-game team index follows the order of the currently playing teams, as in GetAllTeamParticipants.
+		var arrayPos = (await _teamDb.GetCurrentlyPlayingTeamsAsync()).ToList().FindIndex(t => t.TeamId == teamId);
+		if (arrayPos < 0) return Ok(new List<TabPlayer>());
+		var teamIndex = IngameUtils.GetTeamIndexFromArrayIndex((short)arrayPos);
+
 		// Make them load
 		_stateDataSource.ChampionCache?.Initialize(_stateDataSource.MajorMinorGameVersion, snapshot.Heroes ?? new List<AIHeroClient>());
 
 		var participants = snapshot.Heroes?
-					.Where(hero => hero.Info.Team == teamId)
+					.Where(hero => hero.Info.Team == teamIndex)
 					.Select(hero =>
 					{
 						var dbMember = metaData.Members.FirstOrDefault(m => m.Alias == hero.Info.Name);

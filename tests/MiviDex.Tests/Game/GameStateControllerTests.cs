@@ -33,6 +33,8 @@ public class GameStateControllerTests
             services.AddTransient<UniqueChampionData>();
         });
         var client = host.Client;
+        // A team that is not playing takes the first id, so the playing teams' ids differ from their sides.
+        await host.Get<TeamDatabase>().AddTeamAsync(new TeamWithMembers { Name = "Bench" });
         var blue = await host.Get<TeamDatabase>().AddTeamAsync(new TeamWithMembers { Name = "Blue", Members = [new TeamMember { Alias = "Alpha#EUW", GivenName = "Ada" }] });
         var red = await host.Get<TeamDatabase>().AddTeamAsync(new TeamWithMembers { Name = "Red" });
         await host.Get<MatchDatabase>().AddMatchAsync(new MatchData { IsActive = true, Type = BestOfType.BO1 }, [blue, red]);
@@ -64,6 +66,8 @@ public class GameStateControllerTests
             Assert.Equal((6f, 304f, 3), (q.GetProperty("totalCooldown").GetSingle(), q.GetProperty("readyAt").GetSingle(), q.GetProperty("level").GetInt32()));
             var beta = Assert.Single(teams.GetProperty(red.ToString()).EnumerateArray());
             Assert.Equal(310f, beta.GetProperty("respawnAt").GetSingle());
+            var blueOnly = JsonDocument.Parse(await client.GetStringAsync($"api/game/state/team/{blue}/participant")).RootElement;
+            Assert.Equal("Alpha#EUW", Assert.Single(blueOnly.EnumerateArray()).GetProperty("name").GetString());
 
             // The order must name every player once.
             Assert.Equal(HttpStatusCode.BadRequest, (await client.PutAsJsonAsync("api/game/state/team/all/participant/order", new[] { "Alpha#EUW", "Gamma#EUW" })).StatusCode);
