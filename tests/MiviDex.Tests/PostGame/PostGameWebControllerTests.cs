@@ -107,6 +107,11 @@ public sealed class PostGameWebControllerTests : IAsyncLifetime
 
         var stats = await GetJson($"api/postgame/player_stats/{gameId}/Red/Mid");
         Assert.Equal("Ahri", stats.GetProperty("championIdentifier").GetString());
+
+        // A game's match data is found by the game's id.
+        var rematch = await matches.AddMatchAsync(new MatchData { Name = "Rematch", Type = BestOfType.BO3 }, [blue, red]);
+        var lastGameId = (await matches.GetMatchAsync(rematch))!.Games[2].GameId;
+        Assert.Equal(rematch, (await GetJson($"api/postgame/matchdata/{lastGameId}")).GetProperty("matchId").GetUInt32());
     }
 
     [Fact]

@@ -246,7 +246,7 @@ public class PostGameWebController : Controller
     public async Task<IActionResult> GetMatchData(uint gameId)
     {
         _logger.LogTrace("Getting match data for game {GameId}", gameId);
-        var matchData = await _matchDb.GetMatchAsync(gameId);
+        var matchData = await _matchDb.GetMatchByGameIdAsync(gameId);
         if (matchData == null)
         {
             _logger.LogWarning("No match data found for game {GameId}", gameId);
