@@ -376,8 +376,8 @@ public sealed class ScriptAiMcpController(ScriptAiService scriptAi, ISceneRpc sc
         // kind is selected from them.
         var record = SceneEntityData.ParseToEntityRecord(json);
         byte wireKind = ToWireKind(kind);
-        return (record.Components ?? throw new ArgumentException($"The value does not define a '{kind}' component."))
-            .FirstOrDefault(component => (byte)component.Kind == wireKind)!;
+        return record.Components?.FirstOrDefault(component => (byte)component.Kind == wireKind)
+            ?? throw new ArgumentException($"The value does not define a '{kind}' component.");
     }
 
     private static IReadOnlyList<McpToolDefinition> GetTools(ScriptAiMcpSession session) => AllTools.Where(tool => IsEnabled(session, tool.Name)).ToList();
