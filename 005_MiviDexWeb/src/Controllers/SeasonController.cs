@@ -628,8 +628,9 @@ namespace MiviDex.Web.Controllers
                     }
 
                     seasonData.IconUri = savedUri;
-                    // SeasonId is not set from importedSeasonId on seasonData, so this update
-                    // still carries id 0.
+                    // SeasonId is set from importedSeasonId on seasonData, so this update
+                    // targets the new season row.
+                    seasonData.SeasonId = importedSeasonId;
                     await _seasonDb.UpdateSeasonAsync(seasonData);
                 }
 
