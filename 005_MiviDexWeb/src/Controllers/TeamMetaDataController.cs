@@ -371,7 +371,12 @@ public class TeamMetaDataController : Controller
 		}
 		else
 		{
-			team.IconUri = (await TeamDatabase.SaveTeamIcon(teamid, json))!;
+			string? fileName = await TeamDatabase.SaveTeamIcon(teamid, json);
+			if (string.IsNullOrEmpty(fileName))
+			{
+				return BadRequest("Could not update team icon");
+			}
+			team.IconUri = fileName;
 			await _teamDb.UpdateTeamAsync(team);
 		}
 

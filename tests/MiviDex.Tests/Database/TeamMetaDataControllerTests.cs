@@ -84,6 +84,8 @@ public sealed class TeamMetaDataControllerTests : IAsyncLifetime
         var id = await (await _client.PostAsync("api/teams", Json("""{"name":"Red","tag":"RED","members":[]}"""))).Content.ReadFromJsonAsync<uint>();
         // Four colours are needed, one each for primary, secondary, tertiary and background.
         Assert.Equal(HttpStatusCode.BadRequest, (await _client.PutAsync($"api/teams/{id}/colors", Json("""["#FF0000"]"""))).StatusCode);
+        // An icon body that is no image is refused.
+        Assert.Equal(HttpStatusCode.BadRequest, (await _client.PutAsync($"api/teams/{id}/icon", Json("\"not an image\""))).StatusCode);
         // A free account may not set player display names.
         var named = await _client.PostAsync("api/teams", Json("""{"name":"X","tag":"X","members":[{"alias":"A","displayName":"Shown"}]}"""));
         Assert.Equal(HttpStatusCode.Forbidden, named.StatusCode);
