@@ -210,7 +210,13 @@ public partial class CustomOverlayRoutingMiddleware
         if (overlayRelativePath.Length == 0)
             overlayRelativePath = "index.html";
 
-        var fullPath = Path.Combine(overlay.SourcePath, overlayRelativePath.Replace('/', Path.DirectorySeparatorChar));
+        var rootPath = Path.GetFullPath(overlay.SourcePath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+        var fullPath = Path.GetFullPath(Path.Combine(rootPath, overlayRelativePath.Replace('/', Path.DirectorySeparatorChar)));
+        if (!fullPath.StartsWith(rootPath, StringComparison.Ordinal))
+        {
+            context.Response.StatusCode = 404;
+            return;
+        }
 
         // SPA fallback: file not found → try index.html
         var usedSpaFallback = false;
@@ -300,7 +306,12 @@ public partial class CustomOverlayRoutingMiddleware
                 return m.Value;
             return m.Groups[1].Value + basePath + path;
         });
-        text = RewriteCssUrls(text, basePath);
+        var source = text;
+        // Skip url() references already prefixed by the rewrites above.
+        text = CssUrlRegex().Replace(source, m =>
+            string.CompareOrdinal(source, m.Index + m.Length, "custom/", 0, "custom/".Length) == 0
+                ? m.Value
+                : m.Groups[1].Value + basePath + "/");
         return text;
     }
 
