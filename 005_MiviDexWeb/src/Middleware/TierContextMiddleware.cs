@@ -48,8 +48,8 @@ public class TierContextMiddleware
             await context.Response.WriteAsJsonAsync(new
             {
                 error = "Internal server error",
-                message = ex.Message,
-                detail = ex.InnerException?.Message
+                message = "An unexpected error occurred.",
+                detail = (string?)null
             });
         }
     }

@@ -103,7 +103,7 @@ public sealed class FeatureGateTests : IAsyncLifetime
         Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
         using var body = System.Text.Json.JsonDocument.Parse(await response.Content.ReadAsStringAsync());
         Assert.Equal("Internal server error", body.RootElement.GetProperty("error").GetString());
-        Assert.Equal("store unreadable", body.RootElement.GetProperty("message").GetString());
+        Assert.Equal("An unexpected error occurred.", body.RootElement.GetProperty("message").GetString());
     }
 
     /// <summary>
