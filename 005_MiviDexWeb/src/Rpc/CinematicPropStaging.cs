@@ -260,13 +260,17 @@ internal sealed class CinematicPropStaging : IDisposable
             var entity = FindPropEntity(scene, prop.Id);
             if (entity is null) continue;
 
-            var pose = CinematicSampler.Sample(prop, time);
-            var transform = ToTransform(pose);
+            CinematicSampler.CinematicPose pose;
+            ComponentTransform transform;
 
             // Seeds the live transform with the sampled pose, so CaptureAsync on an untouched prop
             // compares a pose against itself and keys nothing.
             lock (_lock)
+            {
+                pose = CinematicSampler.Sample(prop, time);
+                transform = ToTransform(pose);
                 _liveTransforms[entity.Id] = transform;
+            }
 
             batch.Add(new SetComponent
             {
@@ -481,41 +485,44 @@ internal sealed class CinematicPropStaging : IDisposable
                 return false;
         }
 
-        var prop = (cinematic.Props ?? []).FirstOrDefault(p => p.Id == propId);
-        if (prop is null) return false;
-
-        // The baseline is the curve at the edit time, sampled before any key is written, so each
-        // channel is compared to its own unedited value.
-        var baseline = CinematicSampler.Sample(prop, time);
         var changed = false;
-
-        var gizmoPosition = new Vector3(transform.Position.X, transform.Position.Y, transform.Position.Z);
-        if (Differs(baseline.Position, gizmoPosition, PositionEpsilon))
+        lock (_lock)
         {
-            UpsertKey(prop, TrackKind.Translation, time, gizmoPosition);
-            changed = true;
-        }
+            var prop = (cinematic.Props ?? []).FirstOrDefault(p => p.Id == propId);
+            if (prop is null) return false;
 
-        var gizmoScale = new Vector3(transform.Scale.X, transform.Scale.Y, transform.Scale.Z);
-        // A missing scale channel counts as unit scale, so an unchanged gizmo scale adds no track.
-        if (Differs(baseline.Scale ?? Vector3.One, gizmoScale, ScaleEpsilon))
-        {
-            UpsertKey(prop, TrackKind.Scale, time, gizmoScale);
-            changed = true;
-        }
+            // The baseline is the curve at the edit time, sampled before any key is written, so each
+            // channel is compared to its own unedited value.
+            var baseline = CinematicSampler.Sample(prop, time);
 
-        var gizmoRotation = new Quaternion(
-            transform.Rotation.X, transform.Rotation.Y, transform.Rotation.Z, transform.Rotation.W);
-        var baselineEuler = baseline.RotationEulerDegrees ?? Vector3.Zero;
-        // Converts using the baseline Euler angles as a hint, so an equivalent rotation such as
-        // 180° versus -180° is not seen as a change.
-        var gizmoEuler = CinematicRotation.ToEulerDegrees(gizmoRotation, baselineEuler);
-        // Passes the nullable baseline, so a prop with no rotation channel is always keyed on its
-        // first commit.
-        if (Differs(baseline.RotationEulerDegrees, gizmoEuler, RotationDegreesEpsilon))
-        {
-            UpsertKey(prop, TrackKind.Rotation, time, gizmoEuler);
-            changed = true;
+            var gizmoPosition = new Vector3(transform.Position.X, transform.Position.Y, transform.Position.Z);
+            if (Differs(baseline.Position, gizmoPosition, PositionEpsilon))
+            {
+                UpsertKey(prop, TrackKind.Translation, time, gizmoPosition);
+                changed = true;
+            }
+
+            var gizmoScale = new Vector3(transform.Scale.X, transform.Scale.Y, transform.Scale.Z);
+            // A missing scale channel counts as unit scale, so an unchanged gizmo scale adds no track.
+            if (Differs(baseline.Scale ?? Vector3.One, gizmoScale, ScaleEpsilon))
+            {
+                UpsertKey(prop, TrackKind.Scale, time, gizmoScale);
+                changed = true;
+            }
+
+            var gizmoRotation = new Quaternion(
+                transform.Rotation.X, transform.Rotation.Y, transform.Rotation.Z, transform.Rotation.W);
+            var baselineEuler = baseline.RotationEulerDegrees ?? Vector3.Zero;
+            // Converts using the baseline Euler angles as a hint, so an equivalent rotation such as
+            // 180° versus -180° is not seen as a change.
+            var gizmoEuler = CinematicRotation.ToEulerDegrees(gizmoRotation, baselineEuler);
+            // Passes the nullable baseline, so a prop with no rotation channel is always keyed on its
+            // first commit.
+            if (Differs(baseline.RotationEulerDegrees, gizmoEuler, RotationDegreesEpsilon))
+            {
+                UpsertKey(prop, TrackKind.Rotation, time, gizmoEuler);
+                changed = true;
+            }
         }
 
         if (changed)
@@ -580,7 +587,8 @@ internal sealed class CinematicPropStaging : IDisposable
         {
             // Save failures are logged and swallowed; the in-memory keys stay, so a later commit
             // will try to save again.
-            _db.Save(cinematic);
+            lock (_lock)
+                _db.Save(cinematic);
         }
         catch (Exception ex)
         {
