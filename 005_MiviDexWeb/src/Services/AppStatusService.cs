@@ -44,6 +44,7 @@ public sealed class AppStatusService : IDisposable
     private readonly IDisposable _champSelectMockSubscription;
     private readonly IDisposable _ingameMockSubscription;
     private readonly Lock _stateLock = new();
+    private readonly Lock _publishLock = new();
     private bool _disposed;
     private AppStatusAssetCacheSnapshot _assetCache = new();
     private AppStatusLifecycleSnapshot _lifecycle = new();
@@ -269,22 +270,25 @@ public sealed class AppStatusService : IDisposable
         if (_disposed)
             return;
 
-        var snapshot = GetSnapshot();
-        // The full JSON text is the change key, so a change to any field, including error detail
-        // or version, counts as a change.
-        var signature = JsonSerializer.Serialize(snapshot);
-
-        lock (_stateLock)
+        lock (_publishLock)
         {
-            // The compare and the store happen under one lock, so an identical signature is
-            // published once.
-            if (signature == _lastSignature)
-                return;
-            _lastSignature = signature;
-        }
+            var snapshot = GetSnapshot();
+            // The full JSON text is the change key, so a change to any field, including error detail
+            // or version, counts as a change.
+            var signature = JsonSerializer.Serialize(snapshot);
 
-        // The handlers run after the lock is released, so they do not hold it while they run.
-        SnapshotChanged?.Invoke(snapshot);
+            lock (_stateLock)
+            {
+                // The compare and the store happen under one lock, so an identical signature is
+                // published once.
+                if (signature == _lastSignature)
+                    return;
+                _lastSignature = signature;
+            }
+
+            // The handlers run after the state lock is released, so they do not hold it while they run.
+            SnapshotChanged?.Invoke(snapshot);
+        }
     }
 
     public void Dispose()
