@@ -239,7 +239,9 @@ public class BrushRemoteBridge : IHostedService, ICasterSessionController, IDisp
             catch (OperationCanceledException) { }
         }
 
-        // Clear server state
+        // Clear server state. The publish gate is held so an in-flight publish finishes before
+        // the clear is sent and none can follow it.
+        await _publishGate.WaitAsync();
         try
         {
             var client = _hubConnection.RpcClient;
@@ -254,6 +256,10 @@ public class BrushRemoteBridge : IHostedService, ICasterSessionController, IDisp
         {
             _logger.LogWarning(ex,
                 "[BrushBridge] Failed to clear brush state for room {RoomName}", roomName);
+        }
+        finally
+        {
+            _publishGate.Release();
         }
 
         _logger.LogInformation(
@@ -466,6 +472,8 @@ public class BrushRemoteBridge : IHostedService, ICasterSessionController, IDisp
         await _publishGate.WaitAsync();
         try
         {
+            if (_roomName != roomName) return;
+
             var state = await BuildBrushStateAsync(roomName);
 
             // The fingerprint is serialized before Revision is assigned, so two builds of
