@@ -276,8 +276,8 @@ public class CameraReceiveService : FeatureGatedHostedService, ICameraReceiveSer
         }
 
         _currentRoomName = null;
-        // Reset to the default so the next subscribe to any room starts following.
-        _followRequested = true;
+        // Cleared for the release below; reset to the default afterwards.
+        _followRequested = false;
         _framesSeen = false;
         _mirrorStatus.CameraFollowRequested = false;
         _mirrorStatus.CameraLastUpdateUtc = 0;
@@ -288,6 +288,9 @@ public class CameraReceiveService : FeatureGatedHostedService, ICameraReceiveSer
         {
             await ApplyEngagementAsync(force: true, "stopped receiving");
         }
+
+        // Reset to the default so the next subscribe to any room starts following.
+        _followRequested = true;
 
         // Set after the forced apply, so the status reads disabled even if that apply reported the
         // game reachable.
