@@ -197,13 +197,14 @@ public class CustomOverlayDevServerManager : IHostedService, IDisposable
             throw new NodeNotFoundException();
         }
 
+        var startingState = new DevServerState { Status = DevServerStatus.Starting };
         lock (_lock)
         {
             // Check and Starting mark happen in one lock, so two concurrent starts cannot both
             // spawn a script.
             if (_scripts.ContainsKey(overlay.Id) || (_states.TryGetValue(overlay.Id, out var existing) && existing.Status == DevServerStatus.Starting))
                 return;
-            _states[overlay.Id] = new DevServerState { Status = DevServerStatus.Starting };
+            _states[overlay.Id] = startingState;
         }
 
         try
@@ -220,6 +221,11 @@ public class CustomOverlayDevServerManager : IHostedService, IDisposable
             {
                 // Stored before RunAsync so StopServer or overlay removal can stop a script that
                 // is still starting.
+                if (!_states.TryGetValue(overlay.Id, out var current) || !ReferenceEquals(current, startingState))
+                {
+                    script.Dispose();
+                    return;
+                }
                 _scripts[overlay.Id] = script;
             }
 
@@ -231,6 +237,8 @@ public class CustomOverlayDevServerManager : IHostedService, IDisposable
 
             lock (_lock)
             {
+                if (!_states.TryGetValue(overlay.Id, out var current) || !ReferenceEquals(current, startingState))
+                    return;
                 if (!string.IsNullOrEmpty(script.Url))
                 {
                     _states[overlay.Id] = new DevServerState { Status = DevServerStatus.Running, Url = script.Url };
@@ -249,6 +257,8 @@ public class CustomOverlayDevServerManager : IHostedService, IDisposable
             AppendLog(overlay.Id, ex.Message, DevServerLogLevel.Error);
             lock (_lock)
             {
+                if (!_states.TryGetValue(overlay.Id, out var current) || !ReferenceEquals(current, startingState))
+                    return;
                 // Removes a half-started script so a later start is not blocked by the ContainsKey
                 // check.
                 if (_scripts.Remove(overlay.Id, out var script))
