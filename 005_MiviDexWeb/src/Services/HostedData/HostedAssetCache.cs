@@ -125,7 +125,8 @@ public sealed class HostedAssetCache
             if (_inFlight.TryGetValue(assetId, out var inFlight))
                 return inFlight;
             var task = PrefetchCoreAsync(assetId, meta, file);
-            _inFlight[assetId] = task;
+            if (!task.IsCompleted)
+                _inFlight[assetId] = task;
             return task;
         }
     }
