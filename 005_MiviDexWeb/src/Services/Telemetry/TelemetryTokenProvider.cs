@@ -24,9 +24,10 @@ public sealed class TelemetryTokenProvider
     private readonly SemaphoreSlim _gate = new(1, 1);
 
     /// <summary>
-    /// One token is cached for all apps, whichever app id was asked for first.
+    /// One token is cached at a time, together with the app id it was minted for.
     /// </summary>
     private string?        _token;
+    private string?        _tokenApp;
     private DateTimeOffset _expiresAt = DateTimeOffset.MinValue;
 
     public TelemetryTokenProvider(
@@ -49,7 +50,7 @@ public sealed class TelemetryTokenProvider
     public async Task<string?> GetTokenAsync(string app, CancellationToken ct = default)
     {
         // Fast path — no lock needed, reads are atomic on reference types.
-        if (_token is not null && DateTimeOffset.UtcNow < _expiresAt - TimeSpan.FromSeconds(60))
+        if (_token is not null && _tokenApp == app && DateTimeOffset.UtcNow < _expiresAt - TimeSpan.FromSeconds(60))
             return _token;
 
         // Cancellation here throws before the try, so the semaphore is never released without
@@ -58,7 +59,7 @@ public sealed class TelemetryTokenProvider
         try
         {
             // Re-check inside the lock — another thread may have refreshed while we waited.
-            if (_token is not null && DateTimeOffset.UtcNow < _expiresAt - TimeSpan.FromSeconds(60))
+            if (_token is not null && _tokenApp == app && DateTimeOffset.UtcNow < _expiresAt - TimeSpan.FromSeconds(60))
                 return _token;
 
             // Credentials are refreshed first because the request is signed with the AWS
@@ -81,7 +82,9 @@ public sealed class TelemetryTokenProvider
             var dto = await response.Content.ReadFromJsonAsync<TokenDto>(ct).ConfigureAwait(false);
             if (dto is null || string.IsNullOrEmpty(dto.Token)) return null;
 
+            _tokenApp  = null;
             _token     = dto.Token;
+            _tokenApp  = app;
             // Exp is in Unix seconds. For example, 1700000000 gives an expiry at that UTC instant,
             // so reuse stops 60 s before it.
             _expiresAt = DateTimeOffset.FromUnixTimeSeconds(dto.Exp);
