@@ -166,7 +166,7 @@ namespace MiviDex.Web
 							.AllowAnyHeader());
 			});
 
-			// This bypasses the normal certificate verification so trusted and untrusted will connect
+			// Certificates are verified normally; only loopback hosts (local game client) may present untrusted ones
 			services.AddHttpClient(Options.DefaultName).ConfigurePrimaryHttpMessageHandler(() =>
 			{
 				return new HttpClientHandler()
@@ -174,7 +174,8 @@ namespace MiviDex.Web
 					ClientCertificateOptions = ClientCertificateOption.Manual,
 					ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
 					{
-						return true;
+						return policyErrors == System.Net.Security.SslPolicyErrors.None
+							|| (httpRequestMessage.RequestUri?.IsLoopback ?? false);
 					}
 				};
 			});
