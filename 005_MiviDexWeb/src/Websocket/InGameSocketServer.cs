@@ -183,7 +183,7 @@ public class InGameSocketServer : IWebComponentSocketServer
         {
             using (_connectionsLock.EnterScope())
             {
-                if (!_connections.TryRemove(socket.Id, out _))
+                if (!_connections.TryRemove(new KeyValuePair<string, WebsocketConnection>(socket.Id, socket)))
                 {
                     _logger.LogWarning("Failed to remove connection {Id}", socket.Id);
                     return;
@@ -197,11 +197,12 @@ public class InGameSocketServer : IWebComponentSocketServer
         // Every new client learns the current status first, even outside a game.
         await socket.SendMessage(new GameStatusMessage(_ingameController.CurrentGameStatus.Value));
 
-        // Ingame status updates will be sent once the game has started
-        if (!_ingameController.IsInGame)
+        // Ingame status updates will be sent once the game has started; without a state from the
+        // start handler there is nothing to send yet.
+        var gameState = _gameState;
+        if (!_ingameController.IsInGame || gameState == null)
             return;
-        // Relies on _gameState having been set by the start handler whenever IsInGame is true.
-        var (state, events) = _gameState.GameUpdate.Value;
+        var (state, events) = gameState.GameUpdate.Value;
         var message = new IngameStateMessage(state, events);
         var sendBuffer = CreateData(message, _frontendStateSerializationOptions);
         socket.SendData(sendBuffer);
