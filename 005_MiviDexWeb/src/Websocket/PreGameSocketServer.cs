@@ -103,10 +103,10 @@ public class PreGameSocketServer : IWebComponentSocketServer
         // have not closed.
         socket.OnConnectionClosed += (sender, args) =>
         {
-            // If Close already cleared the map, the lookup fails and removedSocket is null, yet
-            // the disconnect event still fires with it.
-            _connections.Remove(socket.Id, out var removedSocket);
-            ClientDisconnected?.Invoke(this, new ConnectionEventArgs(removedSocket!));
+            // The entry is removed only while it still maps to this socket, so a newer connection
+            // with the same id stays registered.
+            _connections.TryRemove(new KeyValuePair<string, WebsocketConnection>(socket.Id, socket));
+            ClientDisconnected?.Invoke(this, new ConnectionEventArgs(socket));
         };
     }
 
