@@ -1,17 +1,75 @@
+using System.Text.Json;
+using MiviDex.Common.Hotkey;
+using MiviDex.GameLib.Ingame.State.Serialization;
+using MiviDex.Rpc;
+using MiviDex.Rpc.Client;
+using MiviDex.Rpc.Contracts;
+using MiviDex.Web.Services;
+
 namespace MiviDex.Web.Rpc;
 
-public partial class CasterModeConfigJsonDto
+/// <summary>
+///     Caster-mode surface, backed by in-process services.
+/// </summary>
+public class CasterModeRpcImpl(
+    CastermodeConfig castermodeConfig,
+    IngameSerializationManager serializationManager,
+    CasterCommandExecutor executor,
+    CasterRemoteBridge remoteBridge
+) : ICasterModeRpc
 {
     /// <summary>
-    /// Carries the configuration as raw JSON text; empty by default.
+    /// Web defaults give camelCase names and case-insensitive reads, so the JSON matches what the
+    /// panel sends and expects.
     /// </summary>
-    public string Json { get; set; } = "";
-}
+    private static readonly JsonSerializerOptions WebJson = new(JsonSerializerDefaults.Web);
 
-public partial class CasterActiveOverlaysDto
-{
-    /// <summary>
-    /// Never null by default; an empty array means no overlays are active.
-    /// </summary>
-    public string[] Overlays { get; set; } = System.Array.Empty<string>();
+    /// <inheritdoc />
+    public Task<CasterModeConfigJsonDto> GetConfig()
+    {
+        var config = castermodeConfig.GetConfig();
+        return Task.FromResult(new CasterModeConfigJsonDto { Json = JsonSerializer.Serialize(config, WebJson) });
+    }
+
+    /// <inheritdoc />
+    public Task SetConfig(CasterModeConfigJsonDto update)
+    {
+        // A payload of JSON null deserializes to null and is rejected as a bad request rather than
+        // saved.
+        var config = JsonSerializer.Deserialize<MiviDex.Common.Dtos.CasterModeConfigDto>(update.Json, WebJson)
+                     ?? throw RpcException.BadRequest("Config payload is empty");
+        castermodeConfig.UpdateCasterModeConfig(config);
+        remoteBridge.SchedulePublish();
+        return Task.CompletedTask;
+    }
+
+    /// <inheritdoc />
+    public Task<CasterActiveOverlaysDto> GetActiveOverlays()
+    {
+        return Task.FromResult(new CasterActiveOverlaysDto { Overlays = serializationManager.Common.GetActiveOverlays().ToArray() });
+    }
+
+    /// <inheritdoc />
+    public async Task<CasterCommandResultDto> Execute(CasterCommandDto cmd)
+    {
+        var result = await executor.ExecuteAsync(cmd, "panel");
+        // Only a 401 becomes an exception; other failures come back as a result with Ok false.
+        if (!result.Ok && result.ErrorCode == 401)
+        {
+            throw RpcException.Unauthorized(result.Error);
+        }
+
+        // Runs on failure too, so remote viewers get a fresh state after every attempt.
+        remoteBridge.SchedulePublish();
+        return new CasterCommandResultDto
+        {
+            Ok = result.Ok,
+            Error = result.Error,
+            EntryJson = CasterCommandExecutor.SerializeEntry(result.Entry),
+        };
+    }
+
+    /// <inheritdoc />
+    public RpcSubscription<CasterPanelStateDto> SubscribeLocalPanelState() =>
+        remoteBridge.SubscribeLocalPanelState();
 }
