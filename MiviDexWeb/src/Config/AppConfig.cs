@@ -33,7 +33,7 @@ public class AppConfig : IConfigFile, INotifyPropertyChanged
     /// <summary>
     /// UpdateFileVersion resets to this same number, so change both together.
     /// </summary>
-    private int _port = 58869; // Default port, can be overridden
+    private int _port = (int)WebAppGlobals.DefaultPort; // Default port, can be overridden
     private LogEventLevel _logLevel = LogEventLevel.Information;
     private int _logsToKeep = 10;
     private string _appLocale = "en-US";
@@ -233,7 +233,7 @@ public class AppConfig : IConfigFile, INotifyPropertyChanged
 
         if (previous <= new System.Version(1, 1))
         {
-            _port = 58869;
+            _port = (int)WebAppGlobals.DefaultPort;
         }
 
         if (previous <= new System.Version(1, 2))
