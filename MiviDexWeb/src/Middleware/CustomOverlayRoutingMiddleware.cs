@@ -306,12 +306,7 @@ public partial class CustomOverlayRoutingMiddleware
                 return m.Value;
             return m.Groups[1].Value + basePath + path;
         });
-        var source = text;
-        // Skip url() references already prefixed by the rewrites above.
-        text = CssUrlRegex().Replace(source, m =>
-            string.CompareOrdinal(source, m.Index + m.Length, "custom/", 0, "custom/".Length) == 0
-                ? m.Value
-                : m.Groups[1].Value + basePath + "/");
+        text = RewriteCssUrls(text, basePath);
         return text;
     }
 
@@ -324,8 +319,9 @@ public partial class CustomOverlayRoutingMiddleware
     [GeneratedRegex(@"((?:src|href|action|data-src|content|poster|manifest)="")(\/(?!\/))", RegexOptions.IgnoreCase)]
     private static partial Regex HtmlAttributeRegex();
 
-    // CSS url() with a root-relative path → prefix with basePath.
-    [GeneratedRegex(@"(url\(['""]?)(?!//)(/)", RegexOptions.IgnoreCase)]
+    // CSS url() with a root-relative path → prefix with basePath. A path already under /custom/,
+    // such as one the asset-dir rewrite above prefixed, is left as it is.
+    [GeneratedRegex(@"(url\(['""]?)(?!//|/custom/)(/)", RegexOptions.IgnoreCase)]
     private static partial Regex CssUrlRegex();
 
     // JS asset directory references — broadest pattern: any quoted/backticked string starting with a known
