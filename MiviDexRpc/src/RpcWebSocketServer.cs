@@ -14,6 +14,8 @@ public class RpcWebSocketServer
 {
     private static readonly ILogger Logger = Log.ForContext<RpcWebSocketServer>();
     private const int ReceiveBufferSize = 4096;
+    // Largest message a connection that is not authenticated may send; its anonymous calls are small.
+    private const int MaxUnauthenticatedMessageSize = 1024 * 1024;
     private static readonly TimeSpan KeepAliveInterval = TimeSpan.FromSeconds(15);
     private static readonly TimeSpan KeepAliveTimeout = TimeSpan.FromSeconds(20);
 
@@ -303,6 +305,12 @@ public class RpcWebSocketServer
                 }
 
                 continue;
+            }
+
+            if (!state.IsAuthenticated && messageBuffer.Length + result.Count > MaxUnauthenticatedMessageSize)
+            {
+                await socket.CloseOutputAsync(WebSocketCloseStatus.MessageTooBig, "Message too big", CancellationToken.None);
+                return;
             }
 
             messageBuffer.Write(buffer, 0, result.Count);

@@ -96,4 +96,25 @@ public sealed class WebsocketServerTests : IAsyncLifetime
         Assert.Empty(_server.GetConnectedClients());
         Assert.Equal(WebSocketState.Closed, client.State);
     }
+
+    [Fact]
+    public async Task A_client_whose_message_never_ends_is_disconnected()
+    {
+        var disconnected = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        _server.ClientDisconnected += (_, _) => disconnected.TrySetResult();
+        using var client = await _host.ConnectAsync();
+
+        try
+        {
+            for (var i = 0; i < 64; i++)
+                await client.SendAsync(new byte[64 * 1024], WebSocketMessageType.Text, false, CancellationToken.None);
+        }
+        catch (WebSocketException)
+        {
+            // The server ended the connection while fragments were still being sent.
+        }
+
+        await disconnected.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Empty(_server.GetConnectedClients());
+    }
 }

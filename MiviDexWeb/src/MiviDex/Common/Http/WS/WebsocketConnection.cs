@@ -14,6 +14,8 @@ namespace MiviDex.Common.Http.WS;
 public class WebsocketConnection : IDisposable
 {
     private const int ReceiveBufferSize = 4096;
+    // Largest message a client may send; the clients' messages are small JSON.
+    private const int MaxMessageSize = 1024 * 1024;
 
     /// <summary>
     /// The servers' message options: camelCase keys, matched without regard to case when reading.
@@ -112,6 +114,12 @@ public class WebsocketConnection : IDisposable
                     // Answers the client's close; after our own close frame the socket is closed now.
                     if (_socket.State == WebSocketState.CloseReceived)
                         await CloseAsync();
+                    break;
+                }
+
+                if (message.Length + result.Count > MaxMessageSize)
+                {
+                    await CloseAsync();
                     break;
                 }
 
