@@ -50,14 +50,14 @@ public static class UpdateChannelResolver
         };
     }
 
-    /// <summary>Names a feed URL that replaces the bucket's site (a mirror, or a test's server).</summary>
+    /// <summary>Names a feed URL that replaces the bucket's address (a mirror, or a test's server).</summary>
     public const string FeedUrlEnvironmentVariable = "MIVIDEX_UPDATE_FEED_URL";
 
     /// <summary>Staging feeds live in a parallel bucket (`*-staging`) so staging deploys never
     /// overwrite stable releases.</summary>
     public static string ResolveFeedUrl(string baseBucket) =>
         Environment.GetEnvironmentVariable(FeedUrlEnvironmentVariable) is { Length: > 0 } feedUrl ? feedUrl.TrimEnd('/') + "/" :
-        $"http://{(UpdateChannelResolver.IsStagingBuild() ? baseBucket + "-staging" : baseBucket)}.s3-website.eu-central-1.amazonaws.com/";
+        $"https://{(UpdateChannelResolver.IsStagingBuild() ? baseBucket + "-staging" : baseBucket)}.s3.eu-central-1.amazonaws.com/";
 
     /// <summary>Staging builds present their own update identity (title, install/startup
     /// registration) so a tester's staging client can run beside their stable client without

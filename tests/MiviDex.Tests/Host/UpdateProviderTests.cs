@@ -74,4 +74,11 @@ public class UpdateProviderTests
             Environment.SetEnvironmentVariable(UpdateChannelResolver.FeedUrlEnvironmentVariable, null);
         }
     }
+
+    [Fact]
+    public void The_bucket_feed_is_fetched_over_https()
+    {
+        Assert.Equal("https://mividex-updates.s3.eu-central-1.amazonaws.com/releases.win.json",
+            UpdateChannelResolver.ResolveManifestUrl("mividex-updates", UpdateChannelResolver.StableChannel));
+    }
 }
