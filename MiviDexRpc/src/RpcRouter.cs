@@ -98,7 +98,9 @@ public class RpcRouter
         // building any service.
         EnsureRequiredPayload(entry.dispatcher, method, payload);
 
-        var impl = ResolveImplementation(entry.interfaceType);
+        var impl = ResolveImplementation(entry.interfaceType, out var scope);
+        // A container-resolved implementation's scope ends when this call returns.
+        using var callScope = scope;
         object? args = null;
 
         if (entry.dispatcher.ParameterTypes.TryGetValue(method, out var paramType) && paramType != null)
@@ -171,7 +173,7 @@ public class RpcRouter
 
         EnsureRequiredPayload(entry.dispatcher, method, payload);
 
-        var impl = ResolveImplementation(entry.interfaceType);
+        var impl = ResolveImplementation(entry.interfaceType, out var scope);
         object? args = null;
 
         if (entry.dispatcher.ParameterTypes.TryGetValue(method, out var paramType) && paramType != null)
@@ -225,6 +227,8 @@ public class RpcRouter
         // waiting for any event.
         var pumpTask = PumpToSubscriberAsync(connectionId, state, subscription, channel, pumpKey, lane, cts.Token);
         _eventPumps[pumpKey] = pumpTask;
+        // A container-resolved implementation's scope ends with the pump that reads from it.
+        if (scope != null) _ = pumpTask.ContinueWith(_ => scope.Dispose(), TaskScheduler.Default);
         return channel;
     }
 
@@ -413,8 +417,9 @@ public class RpcRouter
         }
     }
 
-    private object ResolveImplementation(Type interfaceType)
+    private object ResolveImplementation(Type interfaceType, out IServiceScope? scope)
     {
+        scope = null;
         if (_implementationFactories.TryGetValue(interfaceType, out var factory))
         {
             // GetOrAdd can run the factory more than once under concurrency, and only one result
@@ -427,9 +432,9 @@ public class RpcRouter
 
         try
         {
-            // The scope is disposed on return, so a scoped or transient IDisposable implementation
-            // comes back already disposed.
-            using var scope = _serviceProvider.CreateScope();
+            // The scope is handed to the caller, which disposes it once the call or subscription
+            // is done with the implementation.
+            scope = _serviceProvider.CreateScope();
             return scope.ServiceProvider.GetService(interfaceType)
                 ?? throw NotWired(interfaceType);
         }
