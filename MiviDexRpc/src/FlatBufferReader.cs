@@ -98,6 +98,9 @@ public class FlatBufferReader
         return offset;
     }
 
+    /// <summary>True when the field was written; an omitted scalar otherwise reads as its default.</summary>
+    public bool HasField(int fieldIndex) => GetFieldOffset(fieldIndex) != 0;
+
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public bool ReadBool(int fieldIndex)
     {

@@ -91,7 +91,7 @@ public class CompanionSlowStateDto : IRpcSerializable<CompanionSlowStateDto>
         public CompanionSlowStateDto Deserialize(FlatBufferReader reader)
         {
             var dto = new CompanionSlowStateDto();
-            dto.CurrentSeriesId = reader.ReadUInt(0);
+            dto.CurrentSeriesId = reader.HasField(0) ? reader.ReadUInt(0) : null;
             // A missing vector becomes an empty list, so readers of this record never get a null
             // collection.
             dto.Series = reader.ReadTableVector(1, r => CompanionSeriesSummaryDto.Serializer.Deserialize(r)) ?? new List<CompanionSeriesSummaryDto>();

@@ -83,9 +83,14 @@ public class CompanionRpcTests
         Assert.False(status.HotkeysEnabled);
         Assert.False(ConfigUtils.LoadConfig<AppConfig>().HotkeysEnabled);
 
+        // With no current match the series id comes back as none, not as match 0.
+        (kind, payload) = await CallAsync(phone, 3, "companion.get_slow_state", []);
+        Assert.Equal(EnvelopeKind.Response, kind);
+        Assert.Null(CompanionSlowStateDto.Serializer.Deserialize(new FlatBufferReader(payload)).CurrentSeriesId);
+
         // Revoking the token takes the open connection's pairing away with it.
         Assert.IsType<OkResult>(pairing.RevokeToken(created.Id));
-        (kind, _) = await CallAsync(phone, 3, "companion.get_status", []);
+        (kind, _) = await CallAsync(phone, 4, "companion.get_status", []);
         Assert.Equal(EnvelopeKind.Error, kind);
     }
 
