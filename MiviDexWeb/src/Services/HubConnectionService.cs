@@ -103,8 +103,8 @@ public class HubConnectionService : IHostedService, IAsyncDisposable, IBroadcast
                 _logger.LogInformation("[HubConn] Connection already in progress, joining existing attempt for {Url}", url);
                 return _connectingTask;
             }
-            // Compared against the configured ServerUrl, not the URL last connected to.
-            if (IsConnected && _config.ServerUrl == url) {
+            // Compared against the URL last connected to, which the handshake stores in LastServerUrl.
+            if (IsConnected && _config.LastServerUrl == url) {
                 _logger.LogInformation("[HubConn] Already connected to {Url}", url);
                 return Task.CompletedTask;
             }
