@@ -60,6 +60,10 @@ public class StyleVariantFileTests
                 // The editor reads each node's metadata under "_node".
                 if (written.Contains("\"node\":"))
                     failures.Add(type.Name + ": node metadata is not under \"_node\"");
+                // A box placed at left 50% is centred by moving it back half its width.
+                using (var document = JsonDocument.Parse(written))
+                    if (PushedRightFromTheMiddle(document.RootElement))
+                        failures.Add(type.Name + ": a box at left 50% is pushed right instead of centred");
             }
             catch (Exception e)
             {
@@ -69,4 +73,13 @@ public class StyleVariantFileTests
 
         Assert.True(failures.Count == 0, string.Join("\n", failures));
     }
+
+    private static bool PushedRightFromTheMiddle(JsonElement element) => element.ValueKind switch
+    {
+        JsonValueKind.Object => element.TryGetProperty("left", out var left) && left.ToString() == "50%"
+                                && element.TryGetProperty("translateX", out var shift) && shift.ToString() == "50%"
+                                || element.EnumerateObject().Any(property => PushedRightFromTheMiddle(property.Value)),
+        JsonValueKind.Array => element.EnumerateArray().Any(PushedRightFromTheMiddle),
+        _ => false,
+    };
 }

@@ -41,7 +41,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes {
 
 		/// <summary>
 		/// Panel is 1312px by 272px, pinned to the top and centred horizontally from left 50% with
-		/// a 50% X transform.
+		/// a -50% X transform.
 		/// </summary>
 		private static ContainerStyleV2 CreateRootContainer() {
 			return StyleElementDefaultsV2.Container(
@@ -61,7 +61,7 @@ namespace MiviDex.Web.Config.Style.Ingame.IngameTypes {
 					position: "absolute",
 					left: "50%",
 					top: "0px",
-					translateX: "50%"
+					translateX: "-50%"
 				),
 				background: new ColorStyleV2("#07101AF2"),
 				border: new BorderStyleV2(
