@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.WebSockets;
+using Microsoft.Extensions.DependencyInjection;
 using MiviDex.Rpc;
 using MiviDex.Rpc.Client;
 using MiviDex.Rpc.Contracts;
@@ -88,6 +89,48 @@ public class RpcRuntimeTests
         paired.Options.SetRequestHeader("Authorization", "Bearer " + token);
         await paired.ConnectAsync(new Uri(server.RpcUrl), CancellationToken.None);
         Assert.Equal(WebSocketState.Open, paired.State);
+    }
+
+    private sealed class DisposablePing : IPingRpc, IDisposable
+    {
+        private bool _disposed;
+
+        public Task<string> Echo(string message) =>
+            _disposed ? throw new ObjectDisposedException(nameof(DisposablePing)) : Task.FromResult("scoped: " + message);
+
+        public void Dispose() => _disposed = true;
+    }
+
+    [Fact]
+    public async Task A_scoped_disposable_service_is_alive_for_its_call()
+    {
+        await using var server = await RpcLoopbackServer.StartAsync(services => services.AddScoped<IPingRpc, DisposablePing>());
+        await using var client = await ConnectAsync(server);
+
+        Assert.Equal("scoped: hi", await client.CallAsync<string>("ping.echo", "hi").WaitAsync(Timeout));
+    }
+
+    [Fact]
+    public async Task An_unauthenticated_peer_that_never_ends_its_message_is_disconnected()
+    {
+        await using var server = await RpcLoopbackServer.StartAsync();
+        server.Services.GetRequiredService<FlatBuffersRpcOptions>().AllowedBrowserOrigins.Add("https://studio.example");
+        using var browser = new ClientWebSocket();
+        browser.Options.SetRequestHeader("Origin", "https://studio.example");
+        await browser.ConnectAsync(new Uri(server.RpcUrl), CancellationToken.None);
+        await WaitUntil(() => server.RpcServer.GetActiveConnectionIds().Count == 1);
+
+        try
+        {
+            for (var i = 0; i < 64; i++)
+                await browser.SendAsync(new byte[64 * 1024], WebSocketMessageType.Binary, false, CancellationToken.None);
+        }
+        catch (WebSocketException)
+        {
+            // The server ended the connection while fragments were still being sent.
+        }
+
+        await WaitUntil(() => server.RpcServer.GetActiveConnectionIds().Count == 0);
     }
 
     private static async Task WaitUntil(Func<bool> condition)
